@@ -1,0 +1,31 @@
+using BraneLin.Apps.Common.DependencyServices;
+using BraneLin.Apps.Common.Net.Exceptions;
+
+namespace BraneLin.Apps.Common.Net.Connectivity;
+
+public static class NetworkConnection
+{
+    /// <summary>
+    /// Throws only for NotReachable. Any other status passes.
+    /// </summary>
+    public static void CheckNetworkAvailable()
+    {
+        var networkConnectivity = XDependencyService.Get<INetworkConnectivity>();
+        var networkStatus = networkConnectivity.GetStatus();
+
+        if (networkStatus == NetworkStatus.NotReachable)
+        {
+            throw new NoNetworkAvailableException();
+        }
+    }
+
+    public static bool IsInternetAvailable()
+    {
+        var networkConnectivity = XDependencyService.Get<INetworkConnectivity>();
+        var networkStatus = networkConnectivity.GetStatus();
+
+        // This relies on the enum order: every status from ReachableViaCarrierDataNetwork upward
+        // counts as internet.
+        return (networkStatus >= NetworkStatus.ReachableViaCarrierDataNetwork);
+    }
+}

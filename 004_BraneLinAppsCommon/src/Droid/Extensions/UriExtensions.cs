@@ -1,0 +1,35 @@
+using BraneLin.Apps.Common.Web;
+
+namespace BraneLin.Apps.Common.Droid.Extensions;
+
+/// <summary>
+/// Extensions for uri conversion.
+/// </summary>
+public static class UriExtensions
+{
+    /// <summary>
+    /// Converts a .NET uri into an Android uri.
+    /// </summary>
+    public static Android.Net.Uri ToPlatformUri(this System.Uri uri)
+    {
+        var builder = new Android.Net.Uri.Builder();
+        var scheme = uri.Scheme;
+        // LocalPath is the unescaped path, and the builder encodes it again.
+        var path = uri.LocalPath;
+        var query = uri.Query;
+
+        builder.Scheme(scheme);
+        if (path != null)
+            builder.Path(path);
+
+        if (!string.IsNullOrEmpty(query))
+        {
+            // Query parameters are re-added one by one so the Android builder encodes each key and
+            // value itself.
+            foreach (var parameter in new UrlParam(query).Parameters)
+                builder.AppendQueryParameter(parameter.Key, parameter.Value);
+        }
+
+        return builder.Build()!;
+    }
+}

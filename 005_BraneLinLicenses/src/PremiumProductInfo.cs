@@ -1,0 +1,6 @@
+namespace BraneLin.Licenses;
+
+public class PremiumProductInfo
+{
+	public string Price { get; set; }
+}

@@ -1,0 +1,15 @@
+namespace PrideTia.Apps.Model.Domain.Sync
+{
+  public enum SyncResultCode
+  {
+    /// <summary>
+    /// Value 0, so an unset SyncResultCode reads as Succes.
+    /// </summary>
+    Succes,
+    NoNetwork,
+    NoInternet,
+    AccountErrors,
+    Cancelled,
+    GeneralErrors
+  }
+}

@@ -1,0 +1,16 @@
+namespace PrideTia.Apps.Model.Exceptions;
+
+public enum AccountAuthorizationErrorCode
+{
+  /// <summary>
+  /// Unknown is 0, the default for an unset ErrorCode property.
+  /// </summary>
+  Unknown,
+  AccountDisabled,
+  PasswordChangeRequired,
+  PasswordExpired,
+  TokenInvalid,
+  DigestNotSupported,
+  iOS17ExtraPermissionRequired,
+  ScopeMissing
+}

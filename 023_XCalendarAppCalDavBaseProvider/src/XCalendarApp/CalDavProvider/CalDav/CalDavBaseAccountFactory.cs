@@ -1,0 +1,26 @@
+using XCalendarApp.Model.Data;
+using XCalendarApp.ProviderBase;
+using XCalendarApp.Model.OAuth2;
+
+namespace XCalendarApp.CalDavProvider.CalDav
+{
+    /// <summary>
+    /// Base factory for CalDAV accounts; these accounts sign in without OAuth2, so the OAuth2
+    /// sign-in entry point throws NotSupportedException.
+    /// </summary>
+    public abstract class CalDavBaseAccountFactory<T> : AccountFactoryProviderBase<T> where T : class, ICalendarAccount, new()
+    {
+        public override IOAuth2Signin OAuth2Signin
+        {
+            get
+            {
+                throw new System.NotSupportedException();
+            }
+        }
+
+        protected sealed override T New()
+        {
+            return new T();
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace XCalendarApp.Common.Clipboard
+{
+  public interface IXClipboardHelper
+  {
+    void AddText(string text);
+  }
+}

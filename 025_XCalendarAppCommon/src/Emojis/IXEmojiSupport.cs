@@ -1,0 +1,7 @@
+namespace XCalendarApp.Common.Emojis
+{
+  public interface IXEmojiSupport
+  {
+    bool IsEmojiSupported(string emoji);
+  }
+}

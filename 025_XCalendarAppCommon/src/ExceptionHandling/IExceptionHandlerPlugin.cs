@@ -1,0 +1,7 @@
+namespace XCalendarApp.Common.ExceptionHandling
+{
+  public interface IExceptionHandlerPlugin
+  {
+    void Handle(ExceptionInfo exceptionInfo);
+  }
+}

@@ -1,0 +1,11 @@
+namespace XCalendarApp.Common.ExceptionHandling
+{
+  public enum IntelliAction
+  {
+    None,
+    Starting,
+    Ended,
+    View,
+    Event
+  }
+}

@@ -1,0 +1,9 @@
+namespace XCalendarApp.Common.Features
+{
+  public enum PriceRetrievalStatusEnum
+  {
+    OK,
+    NoInternet,
+    Unknown
+  }
+}

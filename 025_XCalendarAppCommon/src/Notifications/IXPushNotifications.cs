@@ -1,0 +1,8 @@
+namespace XCalendarApp.Common.Notifications
+{
+  public interface IXPushNotifications
+  {    
+    byte GetNotificationServicesType();
+    string GetDeviceNotificationUri();
+  }
+}

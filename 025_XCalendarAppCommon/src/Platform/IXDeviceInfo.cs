@@ -1,0 +1,9 @@
+namespace XCalendarApp.Common.Platform
+{
+  public interface IXDeviceInfo
+  {
+    FormFactorType FormFactor { get; }
+    OSType GetOSType();
+  }
+
+}

@@ -1,0 +1,7 @@
+namespace XCalendarApp.Common.Regions
+{
+  public interface IXRegionHelper
+  {
+    string GetTwoLetterHomeRegion();
+  }
+}

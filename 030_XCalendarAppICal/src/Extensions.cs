@@ -1,0 +1,25 @@
+using CalDav.iCalendar;
+using System;
+using XCalendarApp.Common.TimeZones;
+using XCalendarApp.Common.Timezones;
+
+namespace XCalendarApp.ICal
+{
+    public static class Extensions
+    {
+        public static TZDateTime CalendarDateTimeToTZ(this CalendarDateTime cdt, string calendarTimeZoneId)
+        {
+            // All-day values carry no time zone, so they are built with zone id 0 instead of a
+            // looked-up zone.
+            if (cdt.IsDate)
+            {
+                return new TZDateTime(cdt.DateTime, 0);
+            }
+            // Zone falls back from the value's own zone to the calendar's zone to the app default
+            // Olson id.
+            var xtz = TimeZoneHelper.Instance.GetTimeZone(cdt.TimeZone ?? calendarTimeZoneId ?? AppTimeZone.Instance.DefaultTimeZone.DefaultOlsonId);
+                
+            return new TZDateTime(cdt.DateTime, xtz.DallaLinId);
+        }
+    }
+}

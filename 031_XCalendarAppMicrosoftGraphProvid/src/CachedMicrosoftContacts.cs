@@ -1,0 +1,11 @@
+using XCalendarApp.ProviderBase;
+
+namespace XCalendarApp.MicrosoftGraphProvider
+{
+    /// <summary>
+    /// Contact cache for this provider, fixing the generic contact and item types.
+    /// </summary>
+    public class CachedMicrosoftContacts : CachedContacts<CachedMicrosoftContact, ProviderTypes.Contact>
+    {
+    }
+}

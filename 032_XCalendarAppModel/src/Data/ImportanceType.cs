@@ -1,0 +1,14 @@
+using XCalendarApp.Common.OsSpecific;
+
+namespace XCalendarApp.Model.Data
+{
+    /// <summary>
+    /// Priority of an appointment.
+    /// </summary>
+    public enum ImportanceType
+    {
+        Low,
+        Normal,
+        High
+    }
+}

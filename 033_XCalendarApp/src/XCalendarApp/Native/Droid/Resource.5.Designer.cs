@@ -1,0 +1,22 @@
+#pragma warning disable 1591
+
+namespace XCalendarApp.Native.Droid {
+	
+	
+	/// <summary>
+	///  Gets the resource identifier.
+	/// </summary>
+	public partial class Resource {
+		
+		public partial class String {
+			
+			static String() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+
+			private String() {
+			}
+		}
+	}
+}
+#pragma warning restore 1591

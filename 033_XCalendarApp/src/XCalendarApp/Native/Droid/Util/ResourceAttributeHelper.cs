@@ -1,0 +1,29 @@
+using Android.Content;
+using Android.Content.Res;
+using Android.Graphics;
+using Android.Runtime;
+using Android.Util;
+using Java.Lang;
+using System;
+using XCalendarApp.Native.Droid.Views.Main;
+using XCalendarApp.Native.XGui;
+
+namespace XCalendarApp.Native.Droid.Util
+{
+    public class ResourceAttributeHelper
+    {
+        /// <summary>
+        /// Resolved against the main activity theme on every read; the result is 0 if the attribute
+        /// does not resolve to a resource.
+        /// </summary>
+        public static int SelectableItemBackgroundResourceId
+        {
+            get
+            {
+                var typedValue = new TypedValue();
+                MainActivity.Instance.Theme.ResolveAttribute(Android.Resource.Attribute.SelectableItemBackground, typedValue, true);
+                return typedValue.ResourceId;
+            }
+         }
+    }
+}

@@ -1,0 +1,13 @@
+using XCalendarApp.Common.Timezones;
+using XCalendarApp.Model.Data;
+
+namespace XCalendarApp.ProviderBase
+{
+    /// <summary>
+    /// An appointment occurrence that also exposes the start time it originally had.
+    /// </summary>
+    public interface IAppointmentOccurence : IAppointment
+    {
+        TZDateTime OriginalStartDateTime { get; }
+    }
+}

@@ -1,0 +1,103 @@
+namespace XCalendarApp.ProviderBase
+{
+    using System.Collections.Generic;
+    using System.Linq;
+    using SQLite;
+    using XCalendarApp.Model.Data;
+    using XCalendarApp.Model.InvitesData;
+    using XCalendarApp.Model.Settings;
+    using XCalendarApp.SQLite.Reports;
+    using XCalendarApp.Common.Timezones;
+
+    /// <summary>
+    /// Class InvitesDataManager.
+    /// </summary>
+    /// <seealso cref="XCalendarApp.Model.InvitesData.IInvitesDataManager" />
+    public class InvitesDataManager : IInvitesDataManager
+    {
+        /// <summary>
+        /// Gets the unanswered.
+        /// </summary>
+        /// <param name="viewSettings">The view settings.</param>
+        /// <returns>List&lt;IInviteData&gt;.</returns>
+        public List<IInviteData> GetUnanswered(ViewSettings viewSettings)
+        {
+            // Passing the current UTC time as the lower bound drops invites that have already
+            // passed.
+            return GetInvites(RsvpType.NotResponded, viewSettings, UtcDateTime.Now);
+        }
+
+        /// <summary>
+        /// Gets the history.
+        /// </summary>
+        /// <param name="viewSettings">The view settings.</param>
+        /// <returns>List&lt;IInviteData&gt;.</returns>
+        public List<IInviteData> GetHistory(ViewSettings viewSettings)
+        {
+            // Taken in app-local time, not UTC, so it compares directly with AppEndDateTime, which
+            // the filter reads as local for timezoneless events.
+            var now = AppDateTime.Now;
+
+            // can't filter by date here because some events are timezoneless (all-day for example)
+            return GetInvites(RsvpType.Accepted, viewSettings, null).Where(i => (i.RsvpStatus != RsvpType.NotResponded) || (i.AppEndDateTime < now)).ToList();
+        }
+
+        /// <summary>
+        /// Gets the invites.
+        /// </summary>
+        /// <param name="rsvpStatus">The rsvp status.</param>
+        /// <param name="viewSettings">The view settings.</param>
+        /// <param name="dtFrom">The dt from.</param>
+        /// <returns>List&lt;IInviteData&gt;.</returns>
+        private List<IInviteData> GetInvites(RsvpType rsvpStatus, ViewSettings viewSettings, UtcDateTime? dtFrom)
+        {
+            using (var uow = new SQLite.UnitOfWork(readOnly: true, loggerCallerMemberName: "GetInvites"))
+            {
+                // The excluded categories are copied to a list before they go to the query; a null
+                // dtFrom means no date bound.
+                List<InviteReport> invites = uow.AppointmentItems.GetInvitesList(rsvpStatus, viewSettings.ExcludedCategories.ToList(), dtFrom);
+
+                // The conversion runs while the unit of work is still open, before it is disposed.
+                return Appointments2Invites(invites);
+            }
+        }
+
+        /// <summary>
+        /// Converts the appointments to invites.
+        /// </summary>
+        /// <param name="appointments">The appointments.</param>
+        /// <returns>List&lt;IInviteData&gt;.</returns>
+        private List<IInviteData> Appointments2Invites(List<InviteReport> appointments)
+        {
+            // The appointment item ID becomes the invite's UniqueModelID as a string; every other
+            // field is copied unchanged.
+            return appointments.Select(a => new InviteData
+            {
+                UniqueModelID = new UniqueModelID(a.AppointmentItemID.ToString()),
+                CategoryID = a.CategoryID,
+                IsRecurrence = a.IsRecurrence,
+                Location = a.Location,
+                OrganizerName = a.OrganizerName,
+                RsvpStatus = a.RsvpStatus,
+                AppStartDateTime = a.AppStartDateTime,
+                AppEndDateTime = a.AppEndDateTime,
+                Subject = a.Subject,
+                RespondUrl = a.RespondUrl
+            }).Cast<IInviteData>().ToList();
+        }
+
+        /// <summary>
+        /// Gets the unanswered count.
+        /// </summary>
+        /// <returns>System.Int32.</returns>
+        public int GetUnansweredCount()
+        {
+            using (var uow = new SQLite.UnitOfWork(readOnly: true, loggerCallerMemberName: "GetUnansweredCount"))
+            {
+                // This count applies no category or date filter, so it can differ from the length
+                // of GetUnanswered.
+                return uow.AppointmentItems.GetCount(RsvpType.NotResponded);
+            }
+        }
+    }
+}

@@ -1,0 +1,53 @@
+using BraneLin.Apps.Common.ExceptionHandling.IntelliTrace;
+using BraneLin.Apps.Common.Logging;
+using SQLite;
+using XCalendarApp.Model;
+using XCalendarApp.SQLite.Repositories;
+using System.Runtime.CompilerServices;
+
+namespace XCalendarApp.SQLite
+{
+    /// <summary>
+    /// Owns dallalin context and its connection for the length of a using block.
+    /// </summary>
+    internal class UnitOfWork : IUnitOfWork
+    {
+        CalendarDbContext? _dbContext;
+        private string? caller;
+
+        public CalendarDbContext DbContext => _dbContext!;
+
+       /// <summary>
+       /// The caller name is filled in by the compiler and used for trace entries.
+       /// </summary>
+       public UnitOfWork(CalendarDatabase database, bool readOnly = false, bool create = false, [CallerMemberName] string? caller = null)
+        {
+            SqlIntelliTrace.AddInfo(BraneLin.Apps.Common.ExceptionHandling.IntelliAction.Start, caller);
+            this.caller = caller;
+            _dbContext = new CalendarDbContext(database, readOnly, create, caller);
+        }
+
+        /// <summary>
+        /// Each call blocks on the global lock until no other transaction is open.
+        /// </summary>
+        public ITransaction StartTransaction()
+        {
+            return new Transaction(this);
+        }
+
+        /// <summary>
+        /// Disposing closes the connection; any open transaction on it should be finished first.
+        /// </summary>
+        public void Dispose()
+        {
+            SqlIntelliTrace.AddInfo(BraneLin.Apps.Common.ExceptionHandling.IntelliAction.Stop, caller);
+            if (_dbContext != null)
+            {
+                Logger.LogDebug(Module.CalenderSql, "Dispose unitOfWork");
+                _dbContext.Dispose();
+
+                _dbContext = null;
+            }
+        }
+    }
+}
