@@ -60,7 +60,7 @@ public static IServiceCollection AddCommonServices(this IServiceCollection servi
             OSType.Android => OsType.Android,
             OSType.ChromeOS => OsType.Android,
             OSType.iOS => OsType.iOS,
-            OSType.MacOS => OsType.MacOS,
+            OSType.MacOS => OsType.macOS,
             _ => throw new Exception($"Unknown OSType {osType}")
         };
         // The id, version and device description are passed as delegates so they are resolved from

@@ -49,7 +49,7 @@ namespace BraneLin.Licenses
             {
                 using (var cancellationTokenSource = GetTimeoutCancellationTokenSource(15))
                 {
-                    await _singleWebRequest.Get(url, XHttpClientRequirements.None, cancellationTokenSource.Token);
+                    await _singleWebRequest.Get(url, XHttpClientRequirements.Default, cancellationTokenSource.Token);
                 }
             }
             finally
@@ -77,7 +77,7 @@ namespace BraneLin.Licenses
                     using (var cancellationTokenSource = GetTimeoutCancellationTokenSource(15))
                     {
                         _singleWebRequest.DelayBeforeAbort(url, cancellationTokenSource.Token, 5000);
-                        var accessToken = await _singleWebRequest.Get(url, XHttpClientRequirements.None, cancellationTokenSource.Token);
+                        var accessToken = await _singleWebRequest.Get(url, XHttpClientRequirements.Default, cancellationTokenSource.Token);
                     }
                 }
                 return true;

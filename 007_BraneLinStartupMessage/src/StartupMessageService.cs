@@ -84,7 +84,7 @@ public class StartupMessageService(StartupMessageOptions startupMessageOptions,
             // Caps the download at ten seconds so a slow server cannot hold up startup
             // indefinitely.
             cancellationTokenSource.CancelAfter(10000);
-            var decodedData = JsonTextUtility.Decode<MessagesDto>(await _singleWebRequest.Get(_configUrl, XHttpClientRequirements.None, cancellationTokenSource.Token));
+            var decodedData = JsonTextUtility.Decode<MessagesDto>(await _singleWebRequest.Get(_configUrl, XHttpClientRequirements.Default, cancellationTokenSource.Token));
 
             if (decodedData == null)
             {

@@ -326,7 +326,7 @@ namespace XCalendarApp.MicrosoftProvider
         protected override List<IAppointmentOccurence> ExpandAllOccurrences(UtcDateTime rangeStartDate,
             UtcDateTime rangeEndDate)
         {
-            if (this.SyncOperation == SyncOperation.Add)
+            if (this.SyncOperation == SyncOperation.ToBeAdded)
             {
                 return base.ExpandAllOccurrences(rangeStartDate, rangeEndDate);
             }

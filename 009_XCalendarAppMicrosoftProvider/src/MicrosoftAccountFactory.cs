@@ -11,7 +11,7 @@ namespace XCalendarApp.MicrosoftProvider
     /// </summary>
     public class MicrosoftAccountFactory : AccountFactoryProviderBase<MicrosoftAccount>
 	{
-		public override AccountAuthorizationMode AuthorizationMode => AccountAuthorizationMode.OAuth2;
+		public override AccountAuthorizationMode AuthorizationMode => AccountAuthorizationMode.OAuth;
 
 		public override IOAuth2Signin OAuth2Signin
 			=> XDependencyService.Get<OAuth2MicrosoftSignin>();

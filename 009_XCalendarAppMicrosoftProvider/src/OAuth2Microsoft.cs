@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using XCalendarApp.Common.Authorization;
 using XCalendarApp.Common.Logging;
 using XCalendarApp.Common.Web;
-using XCalendarApp.Model.OAuth2;
+using BraneLin.Apps.Common.OAuth;
 using XCalendarApp.MicrosoftProvider.ProviderTypes;
 
 namespace XCalendarApp.MicrosoftProvider

@@ -6,6 +6,7 @@ using XCalendarApp.Model.Data;
 using CalDav.iCalendar;
 using XCalendarApp.Model;
 using XCalendarApp.Common.Timezones;
+using XCalendarApp.Common.Timezones.DateTimes;
 using XCalendarApp.ICal;
 using XCalendarApp.Model.Recurrences;
 

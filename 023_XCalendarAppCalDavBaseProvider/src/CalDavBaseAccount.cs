@@ -24,6 +24,9 @@ using Dav.Client.Common;
 
 using CalDav.iCalendar;
 using CardDav.vCard;
+using PrideTia.Apps.Model.Domain.Accounts;
+using PrideTia.Apps.Model.Exceptions;
+using PrideTia.Apps.Model.Settings;
 
 namespace XCalendarApp.CalDavBaseProvider
 {

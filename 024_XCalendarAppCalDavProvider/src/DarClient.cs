@@ -79,7 +79,7 @@ public class DavBasicConnection : IConnection
     /// </summary>
     public async Task<XHttpWebResponse> Request(Uri url, string httpMethod, string contentType, string requestContent, Dictionary<string, string> requestHeaders, int maxRedirects)
     {
-        const XHttpClientRequirements httpClientRequest = XHttpClientRequirements.General;
+        const XHttpClientRequirements httpClientRequest = XHttpClientRequirements.Default;
         try
         {
             var webResponse = await this._scopedWebRequest.ExecuteRaw(this.CancelToken, httpClientRequest, url.ToString(), httpMethod, contentType, requestContent, this.Authorization, requestHeaders, null, false, true, Encoding.UTF8);

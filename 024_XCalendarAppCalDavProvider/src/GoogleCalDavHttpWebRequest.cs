@@ -8,6 +8,7 @@ using XCalendarApp.CalDavProvider.Google;
 using XCalendarApp.Common.Net;
 using XCalendarApp.ProviderBase;
 using XCalendarApp.ProviderBase.Exceptions;
+using PrideTia.Apps.Model.Exceptions;
 
 namespace XCalendarApp.CalDavProvider
 {

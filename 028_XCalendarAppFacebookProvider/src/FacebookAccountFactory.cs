@@ -10,7 +10,7 @@ namespace XCalendarApp.FacebookProvider
         /// <summary>
         /// Sign-in goes through the browser using the OAuth2 sign-in object for this provider.
         /// </summary>
-        public override AccountAuthorizationMode AuthorizationMode => AccountAuthorizationMode.SigninWithBrowser;
+        public override AccountAuthorizationMode AuthorizationMode => AccountAuthorizationMode.OAuth;
 
         /// <summary>
         /// Resolved from the dependency service each time the property is read.

@@ -5,7 +5,7 @@ using System.Threading;
 using XCalendarApp.Common.ExceptionHandling;
 using XCalendarApp.Common.Logging;
 using XCalendarApp.Common.Web;
-using XCalendarApp.Model.OAuth2;
+using BraneLin.Apps.Common.OAuth;
 using XCalendarApp.ProviderBase.Exceptions;
 using XCalendarApp.ProviderBase.OAuth2;
 

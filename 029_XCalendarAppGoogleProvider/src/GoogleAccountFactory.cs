@@ -10,7 +10,7 @@ namespace XCalendarApp.GoogleProvider {
   /// dependency service on every access.
   /// </summary>
   public class GoogleAccountFactory : AccountFactoryProviderBase<GoogleAccount> {
-    public override AccountAuthorizationMode AuthorizationMode => AccountAuthorizationMode.OAuth2;
+    public override AccountAuthorizationMode AuthorizationMode => AccountAuthorizationMode.OAuth;
 
     public override IOAuth2Signin OAuth2Signin => XDependencyService.Get<OAuth2GoogleSignin>();
   }

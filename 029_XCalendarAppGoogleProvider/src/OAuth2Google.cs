@@ -3,7 +3,7 @@ using XCalendarApp.ProviderBase.OAuth2;
 using System.Threading.Tasks;
 using XCalendarApp.Common.Logging;
 using XCalendarApp.Common.Web;
-using XCalendarApp.Model.OAuth2;
+using BraneLin.Apps.Common.OAuth;
 using XCalendarApp.ProviderBase.Exceptions;
 using System.Threading;
 using System.Net;

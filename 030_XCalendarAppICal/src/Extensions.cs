@@ -2,6 +2,7 @@ using CalDav.iCalendar;
 using System;
 using XCalendarApp.Common.TimeZones;
 using XCalendarApp.Common.Timezones;
+using XCalendarApp.Common.Timezones.DateTimes;
 
 namespace XCalendarApp.ICal
 {

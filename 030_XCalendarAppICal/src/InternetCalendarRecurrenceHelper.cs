@@ -6,6 +6,7 @@ using XCalendarApp.Common;
 using XCalendarApp.Common.ExceptionHandling;
 using XCalendarApp.Common.Settings;
 using XCalendarApp.Common.Timezones;
+using XCalendarApp.Common.Timezones.DateTimes;
 using XCalendarApp.Common.TimeZones;
 using XCalendarApp.Model.Recurrences;
 
@@ -403,13 +404,13 @@ namespace XCalendarApp.ICal
         {
             switch (dayOfWeek)
             {
-                case DayOfWeek.Sunday: return RecurrenceDayOfWeekType.Su;
-                case DayOfWeek.Monday: return RecurrenceDayOfWeekType.Mo;
-                case DayOfWeek.Tuesday: return RecurrenceDayOfWeekType.Tu;
-                case DayOfWeek.Wednesday: return RecurrenceDayOfWeekType.We;
-                case DayOfWeek.Thursday: return RecurrenceDayOfWeekType.Th;
-                case DayOfWeek.Friday: return RecurrenceDayOfWeekType.Fr;
-                case DayOfWeek.Saturday: return RecurrenceDayOfWeekType.Sa;
+                case DayOfWeek.Sunday: return RecurrenceDayOfWeekType.Sunday;
+                case DayOfWeek.Monday: return RecurrenceDayOfWeekType.Monday;
+                case DayOfWeek.Tuesday: return RecurrenceDayOfWeekType.Tuesday;
+                case DayOfWeek.Wednesday: return RecurrenceDayOfWeekType.Wednesday;
+                case DayOfWeek.Thursday: return RecurrenceDayOfWeekType.Thursday;
+                case DayOfWeek.Friday: return RecurrenceDayOfWeekType.Friday;
+                case DayOfWeek.Saturday: return RecurrenceDayOfWeekType.Saturday;
             }
             throw new NotImplementedException("Unknown DayOfWeek: " + dayOfWeek.ToString());
         }
@@ -665,7 +666,7 @@ namespace XCalendarApp.ICal
                     }
                     else if (this.ByDayList.IsWeekdays)
                     {
-                        recurrenceDayOfWeekType = RecurrenceDayOfWeekType.WeekDay;
+                        recurrenceDayOfWeekType = RecurrenceDayOfWeekType.Weekday;
                         return true;
                     }
                     else if (this.ByDayList.IsWeekendDag)
@@ -689,7 +690,7 @@ namespace XCalendarApp.ICal
                 }
                 else if (this.ByDayList.IsWeekdays)
                 {
-                    recurrenceDayOfWeekType = RecurrenceDayOfWeekType.WeekDay;
+                    recurrenceDayOfWeekType = RecurrenceDayOfWeekType.Weekday;
                     return true;
                 }
                 else if (this.ByDayList.IsWeekendDag)
@@ -808,20 +809,20 @@ namespace XCalendarApp.ICal
         {
             switch (pattern.RecurrenceDayOfWeekType)
             {
-                case RecurrenceDayOfWeekType.Su:
-                case RecurrenceDayOfWeekType.Mo:
-                case RecurrenceDayOfWeekType.Tu:
-                case RecurrenceDayOfWeekType.We:
-                case RecurrenceDayOfWeekType.Th:
-                case RecurrenceDayOfWeekType.Fr:
-                case RecurrenceDayOfWeekType.Sa:
+                case RecurrenceDayOfWeekType.Sunday:
+                case RecurrenceDayOfWeekType.Monday:
+                case RecurrenceDayOfWeekType.Tuesday:
+                case RecurrenceDayOfWeekType.Wednesday:
+                case RecurrenceDayOfWeekType.Thursday:
+                case RecurrenceDayOfWeekType.Friday:
+                case RecurrenceDayOfWeekType.Saturday:
                     //Normal looking - on week
                     string day = pattern.RecurrenceDayOfWeekType.ToString().Substring(0, 2).ToUpper();
                     return string.Format(";INTERVAL={0};BYDAY={1}{2}", pattern.Interval, pattern.DayOfWeekIndex, day);
 
 
                 case RecurrenceDayOfWeekType.Day:
-                case RecurrenceDayOfWeekType.WeekDay:
+                case RecurrenceDayOfWeekType.Weekday:
                 case RecurrenceDayOfWeekType.WeekendDay:
                     //relative
                     //FREQ=MONTHLY;INTERVAL=1;BYDAY=-1MO,-1TU,-1WE,-1TH,-1FR,-1SA,-1SU
@@ -866,7 +867,7 @@ namespace XCalendarApp.ICal
                 case RecurrenceDayOfWeekType.Day:
                     return string.Format("{0}MO,{0}TU,{0}WE,{0}TH,{0}FR,{0}SA,{0}SU", startTag);
 
-                case RecurrenceDayOfWeekType.WeekDay:
+                case RecurrenceDayOfWeekType.Weekday:
                     return string.Format("{0}MO,{0}TU,{0}WE,{0}TH,{0}FR", startTag);
 
                 case RecurrenceDayOfWeekType.WeekendDay:

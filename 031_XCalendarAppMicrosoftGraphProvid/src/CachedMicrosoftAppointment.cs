@@ -278,7 +278,7 @@ namespace XCalendarApp.MicrosoftGraphProvider
         /// </summary>
         protected override List<IAppointmentOccurence> ExpandAllOccurrences(UtcDateTime rangeStartDate, UtcDateTime rangeEndDate)
         {
-            if (SyncOperation == SyncOperation.AddUpdateFromRemote)
+            if (SyncOperation == SyncOperation.ToBeAdded)
             {
                 return base.ExpandAllOccurrences(rangeStartDate, rangeEndDate);
             }

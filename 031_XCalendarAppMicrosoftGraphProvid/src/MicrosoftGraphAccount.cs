@@ -50,7 +50,7 @@ namespace XCalendarApp.MicrosoftGraphProvider
 
         public override AccountType AccountType
         {
-            get { return AccountType.GraphApiApplication; }
+            get { return AccountType.MicrosoftGraph; }
         }
 
         protected override async Task CreateSyncScope(IServiceProvider scope)

@@ -12,7 +12,7 @@ namespace XCalendarApp.MicrosoftGraphProvider;
 /// </summary>
 public class MicrosoftGraphAccountFactory : AccountFactoryProviderBase<MicrosoftGraphAccount>
 {
-    public override AccountAuthorizationMode AuthorizationMode => AccountAuthorizationMode.ApplicationInOutsideBrowser;
+    public override AccountAuthorizationMode AuthorizationMode => AccountAuthorizationMode.OAuthSecure;
 
     public override IOAuth2Signin OAuth2Signin => XDependencyService.Get<OAuth2MicrosoftSignin>();
 }

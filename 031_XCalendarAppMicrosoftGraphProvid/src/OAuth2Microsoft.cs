@@ -2,7 +2,7 @@ using System.Net;
 using System.Threading.Tasks;
 using XCalendarApp.Common.Logging;
 using XCalendarApp.Common.Web;
-using XCalendarApp.Model.OAuth2;
+using BraneLin.Apps.Common.OAuth;
 using XCalendarApp.ProviderBase.Exceptions;
 using XCalendarApp.ProviderBase.OAuth2;
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using XCalendarApp.Common.Timezones;
+using XCalendarApp.Common.Timezones.DateTimes;
 using XCalendarApp.Model.Data;
 using XCalendarApp.Model.ExpandedData;
 using XCalendarApp.Model.InvitesData;
@@ -20,6 +21,11 @@ namespace XCalendarApp.Model
         ViewSettings ViewSettings { get; }
 
         bool IsSyncing { get; }
+
+        /// <summary>
+        /// Raised after IsSyncing has changed.
+        /// </summary>
+        event EventHandler SyncStatusChanged;
 
         /// <summary>
         /// AppDate overloads take days in app time; UtcDateTime overloads take exact moments.

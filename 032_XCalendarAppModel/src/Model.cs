@@ -12,6 +12,7 @@ using XCalendarApp.Common.Localization;
 using XCalendarApp.Common.Logging;
 using XCalendarApp.Common.Settings;
 using XCalendarApp.Common.Timezones;
+using XCalendarApp.Common.Timezones.DateTimes;
 using XCalendarApp.Common.Responsiveness;
 using XCalendarApp.Common.Net;
 using XCalendarApp.Model.InvitesData;
@@ -21,6 +22,9 @@ using XCalendarApp.Model.Data;
 using XCalendarApp.Model.Data.SyncResults;
 using XCalendarApp.Model.Updates;
 using XCalendarApp.Model.DebugData;
+using PrideTia.Apps.Model.Domain.Sync;
+using Localizer = XCalendarApp.Common.Localizer;
+using Module = XCalendarApp.Common.Logging.Module;
 
 namespace XCalendarApp.Model
 {
@@ -36,6 +40,7 @@ namespace XCalendarApp.Model
     public event EventHandler CalendarColorChanged;
     public event EventHandler<ModelUpdateEventArgs> ModelUpdated;
     public event PropertyChangedEventHandler PropertyChanged;
+    public event EventHandler SyncStatusChanged;
 
     private IExpandedDataManager mExpandedDataManager;
     private IInvitesDataManager mInvitesDataManager;
@@ -63,6 +68,8 @@ namespace XCalendarApp.Model
           mIsSyncing = value;
           if (PropertyChanged != null)
             PropertyChanged(this, new PropertyChangedEventArgs("IsSyncing"));
+          if (SyncStatusChanged != null)
+            SyncStatusChanged(this, EventArgs.Empty);
         }
       }
     }
@@ -165,9 +172,9 @@ namespace XCalendarApp.Model
       // Returns before IsSyncing is set, so a cancelled call raises no property change and no
       // model update.
       if (cancellationToken.IsCancellationRequested)
-        return new AllSyncResults { AllSyncResultCode = AllSyncResultCode.Cancelled };
+        return new AllSyncResults { AllSyncResultCode = SyncResultCode.Cancelled };
 
-      Logger.LogInfo(Module.SyncManager, "Model.ExecuteSync Start");
+      Logger.LogInfo(Module.Synchronisation, "Model.ExecuteSync Start");
 
       using (Logger.LogTime(Module.Model, "ExecuteSync"))
       {
@@ -205,11 +212,11 @@ namespace XCalendarApp.Model
           }
           catch (NoNetworkAvailableException)
           {
-            allSyncResults.AllSyncResultCode = AllSyncResultCode.NoNetwork;
+            allSyncResults.AllSyncResultCode = SyncResultCode.NoNetwork;
           }
           catch (NoInternetAvailableException)
           {
-            allSyncResults.AllSyncResultCode = AllSyncResultCode.NoInternet;
+            allSyncResults.AllSyncResultCode = SyncResultCode.NoInternet;
           }
           catch (Exception ex)
           {
@@ -233,7 +240,7 @@ namespace XCalendarApp.Model
 
           // Check if operation is canceled
           if (cancellationToken.IsCancellationRequested)
-            allSyncResults.AllSyncResultCode = AllSyncResultCode.Cancelled;
+            allSyncResults.AllSyncResultCode = SyncResultCode.Cancelled;
 
           // Trigger events on model changed
           try
@@ -252,7 +259,7 @@ namespace XCalendarApp.Model
         }
         finally
         {
-          Logger.LogInfo(Module.SyncManager, "Model.ExecuteSync Finished");
+          Logger.LogInfo(Module.Synchronisation, "Model.ExecuteSync Finished");
         }
       }
     }

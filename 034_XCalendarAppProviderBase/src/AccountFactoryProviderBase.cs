@@ -2,22 +2,28 @@ using System;
 using System.Threading.Tasks;
 
 using XCalendarApp.Model.Data;
-using XCalendarApp.Model.OAuth2;
 using XCalendarApp.Model.Settings;
+using BraneLin.Apps.Common.DependencyServices;
+using BraneLin.Apps.Common.OAuth;
+using PrideTia.Apps.Model.Domain.Accounts;
+using PrideTia.Apps.Model.Settings;
 
 namespace XCalendarApp.ProviderBase
 {
     /// <summary>
-    /// Base for provider account factories; subclasses supply the concrete account type through
-    /// New().
+    /// Base for provider account factories; New() resolves the concrete account type from the
+    /// service container.
     /// </summary>
-    public abstract class AccountFactoryProviderBase<T> : IAccountFactory where T : ICalendarAccount
+    public abstract class AccountFactoryProviderBase<T> : IAccountProviderFactory where T : class, ICalendarAccount
     {
         public abstract AccountAuthorizationMode AuthorizationMode { get; }
 
         public abstract IOAuth2Signin OAuth2Signin { get; }
 
-        protected abstract T New();
+        protected virtual T New()
+        {
+            return XDependencyService.Get<T>();
+        }
 
         /// <summary>
         /// Mutates the caller's options by setting ForceUpdate, so the same instance stays forced
@@ -30,10 +36,23 @@ namespace XCalendarApp.ProviderBase
             // Force update remote information, to achieve e-mail address.
             accountOptions.ForceUpdate = true;
 
-            // Account is returned only after Update completes; a failing Update propagates and
+            // Account is returned only after Create completes; a failing Create propagates and
             // nothing is returned.
-            await account.Update(accountSecurityInfo, accountOptions);
+            await account.Create(accountSecurityInfo, accountOptions);
             return account;
+        }
+
+        /// <summary>
+        /// Providers without a single sign-on of their own do not support it.
+        /// </summary>
+        public virtual Task<AccountSecurityInfo> SingleSignOn()
+        {
+            throw new NotSupportedException();
+        }
+
+        public IAccount Load(Guid accountID)
+        {
+            return New().Load(accountID);
         }
     }
 }

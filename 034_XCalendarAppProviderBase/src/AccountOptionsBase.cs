@@ -1,14 +1,17 @@
 using XCalendarApp.Model.Data;
+using PrideTia.Apps.Model.Domain.Accounts;
 
 namespace XCalendarApp.ProviderBase
 {
     /// <summary>
-    /// Empty base for account options that providers can extend.
+    /// Base for account options that providers can extend.
     /// </summary>
     public class AccountOptionsBase : IAccountOptions
     {
         public AccountOptionsBase()
         {
         }
+
+        public bool ForceUpdate { get; set; }
     }
 }

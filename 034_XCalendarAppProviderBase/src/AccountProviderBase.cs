@@ -10,10 +10,10 @@ using XCalendarApp.Model.ExpandedData;
 using XCalendarApp.Model.Settings;
 using XCalendarApp.Model.Updates;
 using XCalendarApp.Common.Timezones;
+using XCalendarApp.Common.Timezones.DateTimes;
 using System.Runtime.CompilerServices;
 using XCalendarApp.SQLite;
 using XCalendarApp.SQLite.Entities;
-using XCalendarApp.SQLite.Migrators;
 using XCalendarApp.Common.Net;
 using XCalendarApp.Common.Settings;
 using System.Threading;
@@ -27,6 +27,17 @@ using XCalendarApp.Common.Notifications;
 using XCalendarApp.Common.DependencyServices;
 using XCalendarApp.Common.Responsiveness;
 using XCalendarApp.Common.Extensions;
+using PrideTia.Apps.Model.Domain.Accounts;
+using PrideTia.Apps.Model.Domain.Sync;
+using PrideTia.Apps.Model.Exceptions;
+using PrideTia.Apps.Model.Settings;
+using BraneLin.Apps.Common.Mediator;
+using BraneLin.Apps.Common.Scopes.ContextAccessor;
+using BraneLin.Apps.Common.Scopes.Contexts;
+using Microsoft.Extensions.DependencyInjection;
+using XCalendarApp.ProviderBase.Data;
+using XCalendarApp.Queries;
+using XCalendarApp.Queries.Debug;
 
 namespace XCalendarApp.ProviderBase
 {
@@ -53,9 +64,13 @@ namespace XCalendarApp.ProviderBase
         private List<ICalendar> mCalendars;
         private TCachedContacts mContacts;
         protected AccountSupportsFeatures mSupportedFeatures;
-        private AccountEntity mAccountEntity;
-        protected StorageManager<TCachedCalendar, TProviderCalendarItem, TCachedAppointment, TProviderAppointmentItem, TCachedContacts, TCachedContact, TProviderContactItem,
-            TAppointmentDbData> mStorageManager;
+        private AccountData mAccountEntity;
+        protected IStorageManager<TCachedCalendar, TProviderCalendarItem, TCachedAppointment, TProviderAppointmentItem, TCachedContact, TProviderContactItem> mStorageManager;
+        private readonly IServiceProvider _serviceProvider;
+        protected readonly IExpandedDataManager _expandedDataManager;
+        private readonly IMediator _mediator;
+        private readonly IXTimeZoneHelper _xTimeZoneHelper;
+        protected readonly ApplicationSettings _applicationSettings;
 
         public abstract AccountType AccountType { get; }
 
@@ -80,7 +95,7 @@ namespace XCalendarApp.ProviderBase
 
         protected ApplicationSettings mApplicationSettings
         {
-            get { return ApplicationSettings.Instance; }
+            get { return _applicationSettings; }
         }
 
         private void StoreAccountEntity()
@@ -95,6 +110,14 @@ namespace XCalendarApp.ProviderBase
                     trans.Commit();
                 }
             }
+        }
+
+        /// <summary>
+        /// A unit of work on the calendar database for a subclass's own reads and writes.
+        /// </summary>
+        protected IUnitOfWork GetUnitOfWork([CallerMemberName] string caller = null)
+        {
+            return new UnitOfWork(false, false, caller);
         }
 
         public Guid AccountID
@@ -146,7 +169,7 @@ namespace XCalendarApp.ProviderBase
         /// This and the Update methods below write within the caller's transaction; the caller
         /// commits.
         /// </summary>
-        protected void UpdateLastContactsUpdateTime(Transaction trans, UtcDateTime? lastContactsUpdateTime)
+        protected void UpdateLastContactsUpdateTime(ITransaction trans, UtcDateTime? lastContactsUpdateTime)
         {
             mAccountEntity.LastContactsUpdateTime = lastContactsUpdateTime;
             mStorageManager.UpdateAccount(trans, mAccountEntity);
@@ -155,7 +178,7 @@ namespace XCalendarApp.ProviderBase
         {
             get { return mAccountEntity.LastContactsSyncState; }
         }
-        protected void UpdateLastContactsSyncState(Transaction trans, string syncState)
+        protected void UpdateLastContactsSyncState(ITransaction trans, string syncState)
         {
             mAccountEntity.LastContactsSyncState = syncState;
             mStorageManager.UpdateAccount(trans, mAccountEntity);
@@ -164,7 +187,7 @@ namespace XCalendarApp.ProviderBase
         {
             get { return mAccountEntity.LastContactsReceiveAttempt; }
         }
-        protected void UpdateLastContactsReceiveAttempt(Transaction trans, UtcDateTime? lastContactsReceiveAttempt)
+        protected void UpdateLastContactsReceiveAttempt(ITransaction trans, UtcDateTime? lastContactsReceiveAttempt)
         {
             mAccountEntity.LastContactsReceiveAttempt = lastContactsReceiveAttempt;
             mStorageManager.UpdateAccount(trans, mAccountEntity);
@@ -174,7 +197,7 @@ namespace XCalendarApp.ProviderBase
         {
             get { return mAccountEntity.NextNotificationSubscriptionDateTime; }
         }
-        protected void UpdateNextNotificationSubscriptionDateTime(Transaction trans, UtcDateTime nextNotificationSubscriptionDateTime)
+        protected void UpdateNextNotificationSubscriptionDateTime(ITransaction trans, UtcDateTime nextNotificationSubscriptionDateTime)
         {
             mAccountEntity.NextNotificationSubscriptionDateTime = nextNotificationSubscriptionDateTime;
             mStorageManager.UpdateAccount(trans, mAccountEntity);
@@ -184,7 +207,7 @@ namespace XCalendarApp.ProviderBase
         {
             get { return mAccountEntity.NotificationSubscriptionErrorCount; }
         }
-        protected void UpdateNotificationSubscriptionErrorCount(Transaction trans, int notificationSubscriptionErrorCount)
+        protected void UpdateNotificationSubscriptionErrorCount(ITransaction trans, int notificationSubscriptionErrorCount)
         {
             mAccountEntity.NotificationSubscriptionErrorCount = notificationSubscriptionErrorCount;
             mStorageManager.UpdateAccount(trans, mAccountEntity);
@@ -252,8 +275,15 @@ namespace XCalendarApp.ProviderBase
 
         protected CancellationToken mCancellationToken = CancellationToken.None;
 
-        public AccountProviderBase()
+        public AccountProviderBase(IServiceProvider serviceProvider, IStorageManager<TCachedCalendar, TProviderCalendarItem, TCachedAppointment, TProviderAppointmentItem, TCachedContact, TProviderContactItem> storageManager,
+            IExpandedDataManager expandedDataManager, IMediator mediator, IXTimeZoneHelper xTimeZoneHelper, Categories categories, ApplicationSettings applicationSettings)
         {
+            _serviceProvider = serviceProvider;
+            mStorageManager = storageManager;
+            _expandedDataManager = expandedDataManager;
+            _mediator = mediator;
+            _xTimeZoneHelper = xTimeZoneHelper;
+            _applicationSettings = applicationSettings;
             mCalendars = null;
             mContacts = new TCachedContacts();
             mLastSyncResult = null;
@@ -264,6 +294,8 @@ namespace XCalendarApp.ProviderBase
 
         public async Task Create(AccountSecurityInfo accountSecurityInfo, IAccountOptions accountOptions)
         {
+            using var scope = _serviceProvider.CreateScope();
+            await CreateSecurityScope(scope.ServiceProvider, accountSecurityInfo);
             // Hiermee zorgen we dat deze action niet de UI thread belast
             Task t = null;
             await ApplicationResponsiveness.RunInBackground(() =>
@@ -279,8 +311,10 @@ namespace XCalendarApp.ProviderBase
             mCalendars = (await CreateInitialCalendars()).ToList<ICalendar>();
         }
 
-        public async Task UpdateSecurityInfo(Model.Settings.AccountSecurityInfo accountSecurityInfo)
+        public async Task UpdateSecurityInfo(AccountSecurityInfo accountSecurityInfo)
         {
+            using var scope = _serviceProvider.CreateScope();
+            await CreateSecurityScope(scope.ServiceProvider, accountSecurityInfo);
             var accountInfo = await CheckProviderAccountInfo(accountSecurityInfo);
             // Only credentials for the same provider account are accepted. On a mismatch the
             // stored security info stays as it was.
@@ -295,13 +329,12 @@ namespace XCalendarApp.ProviderBase
             NetworkConnection.CheckNetworkAvailable();
             var accountInfo = await CheckProviderAccountInfo(accountSecurityInfo);
             Guid accountID = Guid.NewGuid();
-            // The storage manager must exist before mAccountSecurityInfo is assigned, because that
-            // setter goes through it.
-            mStorageManager = new StorageManager<TCachedCalendar, TProviderCalendarItem, TCachedAppointment, TProviderAppointmentItem, TCachedContacts, TCachedContact, TProviderContactItem,
-                TAppointmentDbData>(accountID);
+            // The storage manager must know the account before mAccountSecurityInfo is assigned,
+            // because that setter goes through it.
+            mStorageManager.Init(accountID);
             // IsNew keeps StoreAccountEntity from writing, so the setters below only change the
             // entity in memory. The row is first written by Init.
-            mAccountEntity = new AccountEntity()
+            mAccountEntity = new AccountData()
             {
                 IsNew = true,
                 AccountID = accountID,
@@ -356,8 +389,7 @@ namespace XCalendarApp.ProviderBase
 
         public IAccount Load(Guid accountID)
         {
-            mStorageManager = new StorageManager<TCachedCalendar, TProviderCalendarItem, TCachedAppointment, TProviderAppointmentItem, TCachedContacts, TCachedContact, TProviderContactItem,
-                TAppointmentDbData>(accountID);
+            mStorageManager.Init(accountID);
             mAccountEntity = mStorageManager.GetAccount();
             return this;
         }
@@ -484,7 +516,7 @@ namespace XCalendarApp.ProviderBase
                     // the exception to identify the item.
                     if (!existingAppointment.Enabled.IsSet(AppointmentSupportedType.Edit) && !existingAppointment.Enabled.IsSet(AppointmentSupportedType.EditLimited))
                     {
-                        string debugData = (new DebugDataManager()).GetAppointmentDebugData(uniqueModelID);
+                        string debugData = _mediator.Send<DebugAppointmentDataQuery, string>(new DebugAppointmentDataQuery(uniqueModelID));
                         throw new ArgumentException("No edit of appointment allowed") { Data = { { "AppointmentDebugData", debugData } } };
                     }
 
@@ -501,7 +533,7 @@ namespace XCalendarApp.ProviderBase
                     var existingOccurence = existingAppointment.GetOccurrence(uniqueModelID.InstanceID.Value);
                     if (!existingOccurence.Enabled.IsSet(AppointmentSupportedType.Edit) && !existingOccurence.Enabled.IsSet(AppointmentSupportedType.EditLimited))
                     {
-                        string debugData = (new DebugDataManager()).GetAppointmentDebugData(uniqueModelID);
+                        string debugData = _mediator.Send<DebugAppointmentDataQuery, string>(new DebugAppointmentDataQuery(uniqueModelID));
                         throw new ArgumentException("No edit of appointment occurrence allowed") { Data = { { "AppointmentDebugData", debugData } } };
                     }
 
@@ -534,7 +566,7 @@ namespace XCalendarApp.ProviderBase
                     updateRange.AddAppointment(existingAppointment);
                     // An appointment still pending Add was never sent to the provider, so it is
                     // removed locally outright.
-                    if (existingAppointment.SyncOperation == SyncOperation.Add)
+                    if (existingAppointment.SyncOperation == SyncOperation.ToBeAdded)
                     {
                         using (var trans = unitOfWork.StartTransaction("DeleteAppointment"))
                         {
@@ -547,7 +579,7 @@ namespace XCalendarApp.ProviderBase
                         // Otherwise the appointment is kept and marked Delete, so SyncSendCalendar
                         // sends the delete. Storing it in this state drops its expanded rows,
                         // because expansion skips items marked Delete.
-                        existingAppointment.SyncOperation = SyncOperation.Delete;
+                        existingAppointment.SyncOperation = SyncOperation.ToBeDeleted;
                         using (var trans = unitOfWork.StartTransaction("DeleteAppointment"))
                         {
                             UpdateAppointmentAndExpanded(trans, existingAppointment);
@@ -624,10 +656,12 @@ namespace XCalendarApp.ProviderBase
             mCancellationToken = cancellationToken;
 
             LogSync("Start");
+            using (var scope = _serviceProvider.CreateScope())
             using (Logger.LogTime(Module.Sync, "Sync " + AccountDescription))
             {
                 try
                 {
+                    await CreateSyncScope(scope.ServiceProvider);
                     await InitSync(syncParam);
 
                     CheckCancelled();
@@ -635,7 +669,7 @@ namespace XCalendarApp.ProviderBase
                     await CheckAccountStatus(accountSyncResult);
                     // An authorization failure sets FailedAccountSettings, and all sync steps are
                     // skipped.
-                    if (accountSyncResult.AccountSyncResultCode == AccountSyncResultCode.Success)
+                    if (accountSyncResult.AccountSyncResultCode == AccountSyncResultCode.Succes)
                     {
                         SyncResult syncResult;
                         // The calendar list is refreshed only for a full sync: not for a single
@@ -666,7 +700,7 @@ namespace XCalendarApp.ProviderBase
                 }
                 catch (Exception e)
                 {
-                    HandleUnexpectedSyncException(accountSyncResult, e, SyncAction.Error, null);
+                    HandleUnexpectedSyncException(accountSyncResult, e, SyncAction.SyncAccount, null);
                 }
                 finally
                 {
@@ -687,14 +721,14 @@ namespace XCalendarApp.ProviderBase
                 }
                 catch (Exception e)
                 {
-                    HandleUnexpectedSyncException(accountSyncResult, e, SyncAction.Error, null);
+                    HandleUnexpectedSyncException(accountSyncResult, e, SyncAction.SyncAccount, null);
                 }
             }
             // Cancellation overrides whatever result code the steps left.
             if (mCancellationToken.IsCancellationRequested)
             {
                 LogSync("Cancelled");
-                accountSyncResult.AccountSyncResultCode = AccountSyncResultCode.UserCancelled;
+                accountSyncResult.AccountSyncResultCode = AccountSyncResultCode.Cancelled;
             }
             return accountSyncResult;
         }
@@ -709,6 +743,10 @@ namespace XCalendarApp.ProviderBase
             {
                 var accountInfo = await CheckProviderAccountInfo(mAccountSecurityInfo);
                 CheckCancelled();
+                // Credentials of another provider account are no authorization failure: they land
+                // in the general catch below and leave the result code as it is.
+                if (accountInfo.ProviderAccountID != ProviderAccountID)
+                    throw new AccountSecurityInfoException(Localizer.GetString("AccountSecurityInfoMismatch"));
                 // Compared first because the setter writes the account row.
                 if (ProviderAccountEMail != accountInfo.ProviderAccountEMail)
                     ProviderAccountEMail = accountInfo.ProviderAccountEMail;
@@ -718,7 +756,7 @@ namespace XCalendarApp.ProviderBase
                 // Only authorization failures stop the sync. Other errors are recorded and the
                 // result code is left as it is.
                 accountSyncResult.AddError(this, ex, SyncAction.CheckAccountStatus);
-                accountSyncResult.AccountSyncResultCode = AccountSyncResultCode.FailedAccountSettings;
+                accountSyncResult.AccountSyncResultCode = AccountSyncResultCode.AuthorizationError;
             }
             catch (OperationCanceledException)
             {
@@ -730,10 +768,28 @@ namespace XCalendarApp.ProviderBase
             }
         }
 
+        /// <summary>
+        /// Fills the scope a sync runs in. Subclasses add their own contexts and resolve their
+        /// provider API from it.
+        /// </summary>
+        protected virtual async Task CreateSyncScope(IServiceProvider scope)
+        {
+            scope.SetContext<ICancellationContext>(new CancellationContext(mCancellationToken));
+        }
+
+        /// <summary>
+        /// Fills the scope in which the given security info is checked, before the account keeps
+        /// it.
+        /// </summary>
+        protected virtual async Task CreateSecurityScope(IServiceProvider scope, AccountSecurityInfo accountSecurityInfo)
+        {
+            scope.SetContext<ICancellationContext>(new CancellationContext(mCancellationToken));
+        }
+
         protected virtual async Task InitSync(SyncParam syncParam)
         {
             // Cached time zone data is dropped at the start of each sync.
-            XDependencyService.Get<IXTimeZoneHelper>().ClearCachedData();
+            _xTimeZoneHelper.ClearCachedData();
         }
 
         protected virtual void EndSync()
@@ -791,7 +847,7 @@ namespace XCalendarApp.ProviderBase
             }
             catch (Exception ex)
             {
-                HandleUnexpectedSyncException(syncCalendarsResult, ex, SyncAction.SendReceiveCalendars, null);
+                HandleUnexpectedSyncException(syncCalendarsResult, ex, SyncAction.SyncCalendars, null);
             }
             return syncCalendarsResult;
         }
@@ -818,15 +874,15 @@ namespace XCalendarApp.ProviderBase
                         // changes below are still sent.
                         case SyncOperation.None:
                             break;
-                        case SyncOperation.Add:
+                        case SyncOperation.ToBeAdded:
                             await SyncSendAppointmentAdd(appointment);
                             result.Added++;
                             break;
-                        case SyncOperation.Update:
+                        case SyncOperation.ToBeUpdated:
                             await SyncSendAppointmentUpdate(appointment);
                             result.Updated++;
                             break;
-                        case SyncOperation.Delete:
+                        case SyncOperation.ToBeDeleted:
                             await SyncSendAppointmentDelete(calendar, appointment);
                             result.Deleted++;
                             break;
@@ -844,11 +900,11 @@ namespace XCalendarApp.ProviderBase
                         {
                             switch (toBeModfiedOccurence.SyncOperation)
                             {
-                                case SyncOperation.Update:
+                                case SyncOperation.ToBeUpdated:
                                     await SyncSendAppointmentOccurrenceUpdate(appointment, toBeModfiedOccurence);
                                     result.Updated++;
                                     break;
-                                case SyncOperation.Delete:
+                                case SyncOperation.ToBeDeleted:
                                     await SyncSendAppointmentOccurrenceDelete(calendar, appointment, toBeModfiedOccurence);
                                     result.Deleted++;
                                     break;
@@ -881,16 +937,16 @@ namespace XCalendarApp.ProviderBase
                     // reported.
                     try
                     {
-                        exception.AppointmentData = Common.Serialization.Serializers.SerializeXml(appointment);
+                        exception.AppointmentData = BraneLin.Apps.Common.Serialization.Serializers.SerializeXml(appointment);
                     }
                     catch (Exception)
                     {
                     }
-                    HandleUnexpectedSyncException(result, exception, SyncAction.SendAppointment, "Subject: " + appointment?.Subject);
+                    HandleUnexpectedSyncException(result, exception, SyncAction.SendCalendar, "Subject: " + appointment?.Subject);
                 }
                 catch (Exception ex)
                 {
-                    HandleUnexpectedSyncException(result, ex, SyncAction.SendAppointment, "Subject: " + appointment?.Subject);
+                    HandleUnexpectedSyncException(result, ex, SyncAction.SendCalendar, "Subject: " + appointment?.Subject);
                 }
             }
 
@@ -1038,7 +1094,7 @@ namespace XCalendarApp.ProviderBase
             }
             catch (Exception ex)
             {
-                HandleUnexpectedSyncException(syncResult, ex, SyncAction.CalendarList, null);
+                HandleUnexpectedSyncException(syncResult, ex, SyncAction.SyncCalendarList, null);
             }
             return syncResult;
         }
@@ -1100,7 +1156,7 @@ namespace XCalendarApp.ProviderBase
             return syncResult;
         }
 
-        protected void SyncReceiveAppointmentCreateOrUpdate(Transaction trans, TCachedCalendar cachedCalendar, TProviderAppointmentItem providerItem, SyncResult syncResult)
+        protected void SyncReceiveAppointmentCreateOrUpdate(ITransaction trans, TCachedCalendar cachedCalendar, TProviderAppointmentItem providerItem, SyncResult syncResult)
         {
             var providerId = GetProviderItemID(providerItem);
             // The lookup is limited to this calendar, so the same provider ID in another calendar
@@ -1133,7 +1189,7 @@ namespace XCalendarApp.ProviderBase
         {
         }
 
-        protected bool SyncReceiveAppointmentDelete(Transaction trans, TCachedCalendar cachedCalendar, string providerID, SyncResult syncResult)
+        protected bool SyncReceiveAppointmentDelete(ITransaction trans, TCachedCalendar cachedCalendar, string providerID, SyncResult syncResult)
         {
             var cachedAppointment = mStorageManager.GetAppointmentByProviderID(trans.UnitOfWork, cachedCalendar.CalendarID, providerID);
             if (cachedAppointment != null)
@@ -1193,7 +1249,7 @@ namespace XCalendarApp.ProviderBase
             return syncResult;
         }
 
-        protected void SyncReceiveContactCreateOrUpdate(Transaction trans, TProviderContactItem providerItem, SyncResult syncResult)
+        protected void SyncReceiveContactCreateOrUpdate(ITransaction trans, TProviderContactItem providerItem, SyncResult syncResult)
         {
             // Contacts are not scoped to a calendar; only the provider ID is used.
             var cachedContact = mStorageManager.GetContactByProviderID(trans.UnitOfWork, GetProviderItemID(providerItem));
@@ -1215,7 +1271,7 @@ namespace XCalendarApp.ProviderBase
             }
         }
 
-        private void UpdateContactAndExpanded(Transaction trans, TCachedContact contact)
+        private void UpdateContactAndExpanded(ITransaction trans, TCachedContact contact)
         {
             mStorageManager.UpdateContact(trans, contact, GetProviderItemID(contact.ProviderItem), GetProviderItemLastUpdated(contact.ProviderItem));
             // Old birthday rows are removed before re-expanding, so an update leaves no
@@ -1223,12 +1279,12 @@ namespace XCalendarApp.ProviderBase
             mStorageManager.DeleteExpandedItems(trans, contact.UniqueModelID.ID);
             UpdateExpandedDataForContact(trans, contact);
         }
-        private void AddContactAndExpanded(Transaction trans, TCachedContact contact)
+        private void AddContactAndExpanded(ITransaction trans, TCachedContact contact)
         {
             mStorageManager.AddContact(trans, contact, GetProviderItemID(contact.ProviderItem), GetProviderItemLastUpdated(contact.ProviderItem));
             UpdateExpandedDataForContact(trans, contact);
         }
-        private void UpdateExpandedDataForContact(Transaction trans, TCachedContact contact)
+        private void UpdateExpandedDataForContact(ITransaction trans, TCachedContact contact)
         {
             var dbCiExpanded = new List<Birthday>();
 
@@ -1243,11 +1299,11 @@ namespace XCalendarApp.ProviderBase
                 mStorageManager.AddCIExpanded(trans, ci);
         }
 
-        protected bool SyncReceiveContactDelete(Transaction trans, TProviderContactItem providerContactItem, SyncResult syncResult)
+        protected bool SyncReceiveContactDelete(ITransaction trans, TProviderContactItem providerContactItem, SyncResult syncResult)
         {
             return SyncReceiveContactDelete(trans, GetProviderItemID(providerContactItem), syncResult);
         }
-        protected bool SyncReceiveContactDelete(Transaction trans, string providerContactItemId, SyncResult syncResult)
+        protected bool SyncReceiveContactDelete(ITransaction trans, string providerContactItemId, SyncResult syncResult)
         {
             var cachedContact = mStorageManager.GetContactByProviderID(trans.UnitOfWork, providerContactItemId);
             if (cachedContact != null)
@@ -1436,12 +1492,12 @@ namespace XCalendarApp.ProviderBase
             // Reported wrapped in SubscribeException.
             GlobalExceptionHandler.HandleUnexpectedError(new SubscribeException(ex));
         }
-        private void AddAppointmentAndExpanded(Transaction trans, TCachedAppointment appointment)
+        private void AddAppointmentAndExpanded(ITransaction trans, TCachedAppointment appointment)
         {
             mStorageManager.AddAppointment(trans, appointment, GetProviderItemID(appointment.ProviderItem), GetProviderItemLastUpdated(appointment.ProviderItem));
             UpdateExpandedDataForAppointment(trans, appointment);
         }
-        protected void UpdateAppointmentAndExpanded(Transaction trans, TCachedAppointment appointment)
+        protected void UpdateAppointmentAndExpanded(ITransaction trans, TCachedAppointment appointment)
         {
             mStorageManager.UpdateAppointment(trans, appointment, GetProviderItemID(appointment.ProviderItem), GetProviderItemLastUpdated(appointment.ProviderItem));
             // Old expanded rows are removed first, so a moved or shortened series leaves no stale
@@ -1449,7 +1505,7 @@ namespace XCalendarApp.ProviderBase
             mStorageManager.DeleteExpandedItems(trans, appointment.UniqueModelID.ID);
             UpdateExpandedDataForAppointment(trans, appointment);
         }
-        private void UpdateExpandedDataForAppointment(Transaction trans, TCachedAppointment appointment)
+        private void UpdateExpandedDataForAppointment(ITransaction trans, TCachedAppointment appointment)
         {
             var products = new List<IAppointment>();
 
@@ -1458,7 +1514,7 @@ namespace XCalendarApp.ProviderBase
             // Items marked Delete, or in a hidden calendar, get no expanded rows. A series yields
             // one row per occurrence in range; any other item yields one row.
             if (appointment.IsInDateRange(expansionRange.UtcExpandedStartDateTime, expansionRange.UtcExpandedEndDateTime)
-                && appointment.SyncOperation != SyncOperation.Delete && appointment.Calendar.Display)
+                && appointment.SyncOperation != SyncOperation.ToBeDeleted && appointment.Calendar.Display)
             {
                 if (appointment.RecurrenceType == RecurrenceType.Series)
                     products.AddRange(appointment.ExpandReccurence(expansionRange.UtcExpandedStartDateTime, expansionRange.UtcExpandedEndDateTime));
@@ -1471,7 +1527,7 @@ namespace XCalendarApp.ProviderBase
                 mStorageManager.AddCIExpanded(trans, ci);
         }
 
-        private void DeleteAppointmentAndExpanded(Transaction trans, TCachedAppointment oldAppointment)
+        private void DeleteAppointmentAndExpanded(ITransaction trans, TCachedAppointment oldAppointment)
         {
             // Expanded rows are keyed by the appointment ID and removed before the appointment.
             mStorageManager.DeleteExpandedItems(trans, oldAppointment.UniqueModelID.ID);
@@ -1531,7 +1587,7 @@ namespace XCalendarApp.ProviderBase
             }
         }
 
-        protected void OnTokenRefresh(Model.OAuth2.OAuth2AccessToken newToken)
+        protected void OnTokenRefresh(BraneLin.Apps.Common.OAuth.OAuth2AccessToken newToken)
         {
             var securityInfo = mAccountSecurityInfo;
             // Read, changed and assigned back so the setter persists the token.
@@ -1580,7 +1636,7 @@ namespace XCalendarApp.ProviderBase
             }
         }
 
-        private void ExpandCalendar(Transaction trans, Guid calendarID)
+        private void ExpandCalendar(ITransaction trans, Guid calendarID)
         {
             var expansionRange = mStorageManager.GetExpandedCurrentRange(trans.UnitOfWork);
             // GetAppointmentsInRange is called without calendarID. AddIfNotExistsCIExpanded skips
@@ -1634,7 +1690,7 @@ namespace XCalendarApp.ProviderBase
             }
         }
 
-        private void ExpandContacts(Transaction trans)
+        private void ExpandContacts(ITransaction trans)
         {
             var expansionRange = mStorageManager.GetExpandedCurrentRange(trans.UnitOfWork);
 
@@ -1691,7 +1747,7 @@ namespace XCalendarApp.ProviderBase
             {
                 // Same filter as UpdateExpandedDataForAppointment: no deleted items and no hidden
                 // calendars.
-                foreach (var appointment in appointments.Where(a => a.IsInDateRange(dayStartDate, dayEndDate) && a.SyncOperation != SyncOperation.Delete && a.Calendar.Display).ToList())
+                foreach (var appointment in appointments.Where(a => a.IsInDateRange(dayStartDate, dayEndDate) && a.SyncOperation != SyncOperation.ToBeDeleted && a.Calendar.Display).ToList())
                 {
                     if (appointment.RecurrenceType == RecurrenceType.Series)
                         products.AddRange(appointment.ExpandReccurence(dayStartDate, dayEndDate));
@@ -1719,10 +1775,7 @@ namespace XCalendarApp.ProviderBase
 
         public virtual async Task<List<MeetingPerson>> SearchMeetingContacts(string searchText, int maxResults)
         {
-            using (var unitOfWork = new UnitOfWork(true, false, "SearchMeetingContacts"))
-            {
-                return unitOfWork.ContactItems.Search(AccountID, searchText, maxResults);
-            }
+            return _mediator.Send<ContactItemsSearchQuery, List<MeetingPerson>>(new ContactItemsSearchQuery(AccountID, searchText, maxResults));
         }
 
         protected void LogSync(string msg, TCachedCalendar calendar = null, SyncResult syncResult = null)

@@ -1,5 +1,6 @@
 using XCalendarApp.Model.Settings;
 using XCalendarApp.SQLite;
+using PrideTia.Apps.Model.Domain.Accounts;
 
 namespace XCalendarApp.ProviderBase
 {

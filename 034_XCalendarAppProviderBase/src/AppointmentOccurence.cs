@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using XCalendarApp.Common.DateTimes;
 using XCalendarApp.Common.ExceptionHandling;
 using XCalendarApp.Common.Timezones;
+using XCalendarApp.Common.Timezones.DateTimes;
 using XCalendarApp.Model.Data;
 using XCalendarApp.Model.Recurrences;
+using PrideTia.Apps.Model.Domain.Sync;
 
 namespace XCalendarApp.ProviderBase
 {

@@ -9,10 +9,11 @@ using XCalendarApp.Common.ExceptionHandling;
 using XCalendarApp.Common.Extensions;
 using XCalendarApp.Common.Settings;
 using XCalendarApp.Common.Timezones;
+using XCalendarApp.Common.Timezones.DateTimes;
 using XCalendarApp.Model.Data;
-using XCalendarApp.Model.Model;
 using XCalendarApp.Model.Recurrences;
 using XCalendarApp.SQLite.Entities;
+using PrideTia.Apps.Model.Domain.Sync;
 
 namespace XCalendarApp.ProviderBase
 {
@@ -90,7 +91,7 @@ namespace XCalendarApp.ProviderBase
             {
                 // Pending local edits take priority. For Create there is no provider item at all,
                 // so provider fields must not be mapped here.
-                if(SyncOperation == SyncOperation.Create || SyncOperation == SyncOperation.Update)
+                if(SyncOperation == SyncOperation.ToBeAdded || SyncOperation == SyncOperation.ToBeUpdated)
                 {
                     return mAddedOrUpdatedFieldValues;
                 }
@@ -235,7 +236,7 @@ namespace XCalendarApp.ProviderBase
             if (ToBeModifiedOrDeletedOccurences != null)
             {
                               result = ToBeModifiedOrDeletedOccurences
-                    .Where(tbm => tbm.SyncOperation == SyncOperation.Update)
+                    .Where(tbm => tbm.SyncOperation == SyncOperation.ToBeUpdated)
                     .Select(tbm => new CachedModifiedAppointmentOccurrence(this, tbm, OccurrenceEnabled) as IAppointmentOccurence).ToList();
             }
             return result;
@@ -246,7 +247,7 @@ namespace XCalendarApp.ProviderBase
             if (ToBeModifiedOrDeletedOccurences != null)
             {
                 result = ToBeModifiedOrDeletedOccurences
-                    .Where(tbd => tbd.SyncOperation == SyncOperation.Delete)
+                    .Where(tbd => tbd.SyncOperation == SyncOperation.ToBeDeleted)
                     .Select(tbd => tbd.OriginalStartDateTime).ToList();
             }
             return result;
@@ -378,7 +379,7 @@ namespace XCalendarApp.ProviderBase
             // The provider item stays null. Reads are served from these fields because
             // SyncOperation is Create.
             this.mAddedOrUpdatedFieldValues = new CachedAppointmentFields(newAppointmentFields);
-            this.SyncOperation = SyncOperation.Create;
+            this.SyncOperation = SyncOperation.ToBeAdded;
             this.SyncStatus = AppointmentSyncStatus.Completed;
             this.SyncStatusMessage = null;
         }
@@ -413,9 +414,9 @@ namespace XCalendarApp.ProviderBase
             mAddedOrUpdatedFieldValues = new CachedAppointmentFields(updatedAppointmentFields);
             // A pending Create stays a Create so the item is still sent as new rather than as an
             // update of something the server lacks.
-            if (this.SyncOperation != SyncOperation.Create)
+            if (this.SyncOperation != SyncOperation.ToBeAdded)
             {
-                this.SyncOperation = SyncOperation.Update;
+                this.SyncOperation = SyncOperation.ToBeUpdated;
             }
         }
 
@@ -435,7 +436,7 @@ namespace XCalendarApp.ProviderBase
         /// <param name="updateFields">The field values to set</param>
         public void UpdateOccurence(TZDateTime originalStartDateTime, IAppointmentFields updateFields)
         {
-            this.UpdateOrDeleteOccurence(originalStartDateTime, updateFields, SyncOperation.Update);
+            this.UpdateOrDeleteOccurence(originalStartDateTime, updateFields, SyncOperation.ToBeUpdated);
             // An updated occurrence can end after the pattern's last date, so the series end is
             // recomputed. A delete cannot extend it, so no recompute is done there.
             SetRecurrenceEndDate();
@@ -446,7 +447,7 @@ namespace XCalendarApp.ProviderBase
         /// <param name="originalStartDateTime">The original start datetime</param>
         public void DeleteOccurence(TZDateTime originalStartDateTime)
         {
-            this.UpdateOrDeleteOccurence(originalStartDateTime, null, SyncOperation.Delete);
+            this.UpdateOrDeleteOccurence(originalStartDateTime, null, SyncOperation.ToBeDeleted);
         }
         private void UpdateOrDeleteOccurence(TZDateTime originalStartDateTime, IAppointmentFields updateFields, 
                     SyncOperation syncOperation)

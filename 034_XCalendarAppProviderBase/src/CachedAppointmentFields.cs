@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using XCalendarApp.Common.Timezones;
+using XCalendarApp.Common.Timezones.DateTimes;
 using XCalendarApp.Model.Data;
-using XCalendarApp.Model.Model;
 using XCalendarApp.Model.Recurrences;
 
 namespace XCalendarApp.ProviderBase

@@ -1,5 +1,7 @@
 using XCalendarApp.Common.Timezones;
+using XCalendarApp.Common.Timezones.DateTimes;
 using XCalendarApp.Model.Data;
+using PrideTia.Apps.Model.Domain.Sync;
 
 namespace XCalendarApp.ProviderBase
 {

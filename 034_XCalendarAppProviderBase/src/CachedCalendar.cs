@@ -6,6 +6,7 @@ namespace XCalendarApp.ProviderBase
     using Model.Data;
     using SQLite.Entities;
     using XCalendarApp.Common.Timezones;
+    using XCalendarApp.Common.Timezones.DateTimes;
     using XCalendarApp.Common.TimeZones;
     
     /// <summary>

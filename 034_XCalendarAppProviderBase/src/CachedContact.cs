@@ -6,11 +6,12 @@ namespace XCalendarApp.ProviderBase
     using Common.DateTimes;
     using Common.ExceptionHandling;
     using Common.Timezones;
-    using Model.Common;
+    using XCalendarApp.Common.Timezones.DateTimes;
     using Model.Data;
     using Newtonsoft.Json;
     using Model.Settings;
     using SQLite.Entities;
+    using PrideTia.Apps.Model.Domain.Accounts;
 
     /// <summary>
     /// Base for a contact cached from a provider; turns its birth date into one all-day Birthday

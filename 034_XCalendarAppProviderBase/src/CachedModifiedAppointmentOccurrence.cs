@@ -4,8 +4,10 @@ namespace XCalendarApp.ProviderBase
     using System.Collections.Generic;
     using Common.ExceptionHandling;
     using Common.Timezones;
+    using XCalendarApp.Common.Timezones.DateTimes;
     using Model.Data;
     using Model.Recurrences;
+    using PrideTia.Apps.Model.Domain.Sync;
 
     /// <summary>
     /// A single edited occurrence of a recurring series: its own values come from the update

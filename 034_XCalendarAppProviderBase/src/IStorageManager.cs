@@ -82,6 +82,8 @@ public interface IStorageManager<TCachedCalendar, TProviderCalendarItem, TCached
 
 	List<TCachedContact> GetContacts(IUnitOfWork unitOfWork);
 
+	List<int> GetUsedCategories(IUnitOfWork unitOfWork);
+
 	IExpansionRange GetExpandedCurrentRange(IUnitOfWork unitOfWork);
 
 	void Preload();

@@ -1,6 +1,7 @@
 namespace XCalendarApp.ProviderBase
 {
     using Common.Timezones;
+    using XCalendarApp.Common.Timezones.DateTimes;
     using Model.Data;
     using Model.InvitesData;
 

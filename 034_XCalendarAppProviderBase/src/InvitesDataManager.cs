@@ -8,6 +8,7 @@ namespace XCalendarApp.ProviderBase
     using XCalendarApp.Model.Settings;
     using XCalendarApp.SQLite.Reports;
     using XCalendarApp.Common.Timezones;
+    using XCalendarApp.Common.Timezones.DateTimes;
 
     /// <summary>
     /// Class InvitesDataManager.

@@ -1,4 +1,5 @@
 using XCalendarApp.Common.Timezones;
+using XCalendarApp.Common.Timezones.DateTimes;
 using XCalendarApp.Model.Data;
 
 namespace XCalendarApp.ProviderBase

@@ -15,7 +15,7 @@ namespace XCalendarApp.SQLite
     {
         internal SQLiteConnection SqlConnection { get; private set; }
 
-        public DbConnection(Database database, bool readOnly, bool create = false)
+        public DbConnection(Database database, bool readOnly = true, bool create = false)
         {
             var databasePath = database.Path;
             var flag = SQLiteOpenFlags.FullMutex | SQLiteOpenFlags.PrivateCache;

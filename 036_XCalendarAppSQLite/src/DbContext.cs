@@ -1,4 +1,4 @@
-using BraneLin.Apps.Common.ExceptionHandling.IntelliTrace;
+using static BraneLin.Apps.Common.ExceptionHandling.IntelliTrace;
 using BraneLin.Apps.Common.Logging;
 using SQLite;
 using System;

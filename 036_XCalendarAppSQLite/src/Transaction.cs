@@ -4,12 +4,10 @@ using SQLite;
 using System;
 using XCalendarApp.SQLite.Repositories;
 using BraneLin.Apps.Common.ExceptionHandling;
-using BraneLin.Apps.Common.ExceptionHandling.IntelliTrace;
+using static BraneLin.Apps.Common.ExceptionHandling.IntelliTrace;
 using BraneLin.Apps.Common.Timezones;
 using XCalendarApp.Common.Timezones.DateTimes;
-using XCalendarApp.Model.ModelObjects;
 using XCalendarApp.SQLite.Extensions;
-using XCalendarApp.ProviderBase.Logging;
 using XCalendarApp.Model;
 
 namespace XCalendarApp.SQLite

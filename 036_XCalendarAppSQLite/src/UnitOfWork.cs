@@ -1,4 +1,5 @@
-using BraneLin.Apps.Common.ExceptionHandling.IntelliTrace;
+using static BraneLin.Apps.Common.ExceptionHandling.IntelliTrace;
+using BraneLin.Apps.Common.DependencyServices;
 using BraneLin.Apps.Common.Logging;
 using SQLite;
 using XCalendarApp.Model;
@@ -28,11 +29,26 @@ namespace XCalendarApp.SQLite
         }
 
         /// <summary>
+        /// Opens the registered calendar database.
+        /// </summary>
+        public UnitOfWork(bool readOnly, bool create = false, [CallerMemberName] string? caller = null)
+            : this(XDependencyService.Get<CalendarDatabase>(), readOnly, create, caller)
+        {
+        }
+
+        public CalendarRepository Calendars => DbContext.Calendars;
+
+        /// <summary>
         /// Each call blocks on the global lock until no other transaction is open.
         /// </summary>
         public ITransaction StartTransaction()
         {
             return new Transaction(this);
+        }
+
+        public ITransaction StartTransaction(string caller)
+        {
+            return StartTransaction();
         }
 
         /// <summary>

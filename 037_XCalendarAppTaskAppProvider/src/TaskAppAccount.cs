@@ -42,7 +42,7 @@ namespace XCalendarApp.TaskAppProvider;
 /// </summary>
 public class TaskAppAccount : AccountProviderBase<CachedTaskAppCalendar, CalendarDto, CachedTaskAppAppointment, EventDto, CachedTaskAppContacts, CachedTaskAppContact, string, TaskAppAppointmentDbData, AccountOptionsBase>
 {
-    public override AccountType AccountType => AccountType.TaskProvider;
+    public override AccountType AccountType => AccountType.TaskApp;
 
     private readonly ITaskAppEventStoreReader _eventStoreReader;
     private readonly ILocalizer _localizer;
@@ -217,7 +217,7 @@ public class TaskAppAccount : AccountProviderBase<CachedTaskAppCalendar, Calenda
                 {
                     // Completed, undated or sync-deleted tasks are removed from the calendar, so
                     // only open tasks with a due date show.
-                    if (upsertEvt.IsCompleted || upsertEvt.EndDate == null || upsertEvt.SyncOperation == SyncOperation.Delete)
+                    if (upsertEvt.IsCompleted || upsertEvt.EndDate == null || upsertEvt.SyncOperation == SyncOperation.ToBeDeleted)
                     {
                         SyncReceiveAppointmentDelete(trans, cachedTaskAppCalendar, evt.EntityId, syncResult);
                     }

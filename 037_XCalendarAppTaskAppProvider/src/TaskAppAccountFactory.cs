@@ -13,6 +13,6 @@ namespace XCalendarApp.TaskAppProvider;
 /// </summary>
 public class TaskAppAccountFactory : AccountFactoryProviderBase<TaskAppAccount>
 {
-    public override AccountAuthorizationMode AuthorizationMode => AccountAuthorizationMode.TaskAppProvider;
+    public override AccountAuthorizationMode AuthorizationMode => AccountAuthorizationMode.SingleSignOn;
     public override IOAuth2Signin OAuth2Signin => throw new NotSupportedException();
 }

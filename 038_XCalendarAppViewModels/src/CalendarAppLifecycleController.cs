@@ -468,7 +468,7 @@ public abstract class CalendarAppLifecycleController : PrideTiaAppLifecycleContr
     public override Task ActivateApp()
     {
         // Only the first OneDrive account is synced when the app resumes.
-        IAccount? onedriveAccount = _mediator.Send(new GetAccountsQuery()).FirstOrDefault(a => a.AccountType == AccountType.OneDrive);
+        IAccount? onedriveAccount = _mediator.Send(new GetAccountsQuery()).FirstOrDefault(a => a.AccountType == AccountType.TaskApp);
         if (onedriveAccount != null)
             XDependencyService.Get<SyncManager>().StartSync(new SyncParam(SyncReason.Resume) { AccountToSync = onedriveAccount });
 

@@ -36,7 +36,7 @@ namespace XCalendarApp.WebCalProvider
             mSupportedFeatures.BirthdaysFromContacts = false;
         }
 
-        public override AccountType AccountType => AccountType.Webcal;
+        public override AccountType AccountType => AccountType.WebCal;
 
         /// <summary>
         /// The context must be set before WebCalApi is resolved, because its constructor reads the

@@ -10,7 +10,7 @@ namespace XCalendarApp.WebCalProvider
         /// <summary>
         /// Sign-in only needs the address; OAuth is never used for this provider.
         /// </summary>
-        public override AccountAuthorizationMode AuthorizationMode => AccountAuthorizationMode.Simple;
+        public override AccountAuthorizationMode AuthorizationMode => AccountAuthorizationMode.WebCal;
 
         public override BraneLin.Apps.Common.OAuth.IOAuth2Signin OAuth2Signin => throw new System.NotSupportedException();
     }

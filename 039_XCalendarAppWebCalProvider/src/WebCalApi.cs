@@ -77,7 +77,7 @@ namespace XCalendarApp.WebCalProvider
                 // address can both download.
                 responseStr = await _scopedWebRequest.Execute(
                     cancellationToken, 
-                    XHttpClientRequirements.None, 
+                    XHttpClientRequirements.Default, 
                     url, 
                     httpMethod, 
                     body: null /*body*/, 

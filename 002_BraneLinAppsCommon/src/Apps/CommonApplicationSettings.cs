@@ -17,7 +17,7 @@ public class CommonApplicationSettings : ICommonApplicationSettings
         _settings = settings;
         // When nothing is stored, the format comes from the current culture. A pattern containing
         // lowercase "h", such as "h:mm tt", is 12-hour; "HH:mm" gives H24.
-        _timeDisplayFormat = _settings.GetSetting("TimeDisplayFormat", (DateTimeFormatInfo.CurrentInfo.ShortTimePattern.Contains("h") ? TimeDisplayFormat.H12 : TimeDisplayFormat.H24));
+        _timeDisplayFormat = _settings.GetSetting("TimeDisplayFormat", (DateTimeFormatInfo.CurrentInfo.ShortTimePattern.Contains("h") ? TimeDisplayFormat.Hours12AmPm : TimeDisplayFormat.Hours24));
     }
 
     public TimeDisplayFormat TimeDisplayFormat

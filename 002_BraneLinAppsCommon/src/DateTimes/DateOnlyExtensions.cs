@@ -44,10 +44,10 @@ public static class DateOnlyExtensions
     /// Accepts only the exact yyyy-MM-dd shape with invariant digits and throws FormatException on
     /// anything else, including surrounding whitespace.
     /// </summary>
-    public static DateOnly FromDateString(this string dateString) => DateOnly.ParseExact(dateString,
-        DateFormatString, CultureInfo.InvariantCulture, DateTimeStyles.None);
+    public static DateOnly FromDateString(this string dateString) => new DateOnly(DateTime.ParseExact(dateString,
+        DateFormatString, CultureInfo.InvariantCulture, DateTimeStyles.None));
 
     public static string? ToDateString(this DateOnly? dateOnly) => dateOnly != null ? ToDateString(dateOnly.Value) : null;
 
-    public static string ToDateString(this DateOnly dateOnly) => dateOnly.ToString(DateFormatString, CultureInfo.InvariantCulture);
+    public static string ToDateString(this DateOnly dateOnly) => dateOnly.ToDateTime().ToString(DateFormatString, CultureInfo.InvariantCulture);
 }

@@ -8,7 +8,7 @@ namespace BraneLin.Apps.Common.Extensions
         /// Expects eight hex digits AARRGGBB with no "#" prefix. Six digits parse with alpha 0, so
         /// "FF0000" becomes fully transparent red.
         /// </summary>
-        public static BraneLin.Apps.Common.Drawing.Color FromHexString(string str)
+        public static BraneLin.Apps.Common.Drawing.Color FromHexString(this string str)
         {
             int number = int.Parse(str, NumberStyles.HexNumber);
 

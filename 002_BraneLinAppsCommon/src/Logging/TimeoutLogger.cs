@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using BraneLin.Apps.Common.ExceptionHandling;
-using BraneLin.Apps.Common.ExceptionHandling.IntelliTrace;
+using static BraneLin.Apps.Common.ExceptionHandling.IntelliTrace;
 
 namespace BraneLin.Apps.Common.Logging;
 

@@ -1,4 +1,3 @@
-using BraneLin.Apps.Common.Messages.Types;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

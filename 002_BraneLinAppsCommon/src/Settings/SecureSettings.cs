@@ -29,7 +29,7 @@ namespace BraneLin.Apps.Common.Settings
                 GlobalExceptionHandler.HandleUnexpectedError(e, $"Error in SecureStorage Get");
                 // A failed secure read returns the plain setting, so a value saved by the Set
                 // fallback can still be read back.
-                return _appSettings.GetSetting(key);
+                return _appSettings.GetSetting(key, (string)null);
             }
         }
         public async Task Set(string key, string value)

@@ -165,7 +165,7 @@ namespace Dav.Client.CalDav
         /// passed to each request is the one from the previous response, so each round continues
         /// where the last one stopped.
         /// </summary>
-        public async Task<(List<string>, List<string>, string)> GetSyncChanges(string syncToken, bool ignore507LimitsCheck)
+        public async Task<(List<string>, List<string>, string)> GetSyncChanges(string syncToken, bool ignore507LimitsCheck = false)
         {
             var addUpdateHrefs = new List<string>();
             var deletedHrefs = new List<string>();

@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using BraneLin.Apps.Common.Common;
 using BraneLin.Apps.Common.ExceptionHandling;
 using BraneLin.Apps.Common.OAuth;
 using BraneLin.Apps.Common.Threading;
@@ -95,5 +94,7 @@ namespace PrideTia.Apps.Model.Settings
     /// Auto-property: setting the token raises no PropertyChanged.
     /// </summary>
     public OAuth2AccessToken OAuth2AccessToken { get; set; }
+
+    public AccountSecurityStatus AccountSecurityStatus { get; set; }
   }
 }

@@ -58,13 +58,13 @@ public class AccountFactory : IAccountFactory
                 accountTypes = new List<AccountType>()
                 {
                     AccountType.MicrosoftGraph,
-                    AccountType.Outlook,
+                    AccountType.Exchange,
                     AccountType.Google,
-                    AccountType.ICloud,
-                    AccountType.CalDav,
+                    AccountType.iCloud,
+                    AccountType.CalDAV,
                     AccountType.WebCal,
                     AccountType.Yahoo,
-                    AccountType.Gmx,
+                    AccountType.GMX,
                     AccountType.MailboxOrg,
                     AccountType.Nextcloud,
                     AccountType.Synology,
@@ -78,12 +78,12 @@ public class AccountFactory : IAccountFactory
                 {
                     AccountType.Google,
                     AccountType.MicrosoftGraph,
-                    AccountType.ICloud,
-                    AccountType.Outlook,
-                    AccountType.CalDav,
+                    AccountType.iCloud,
+                    AccountType.Exchange,
+                    AccountType.CalDAV,
                     AccountType.WebCal,
                     AccountType.Yahoo,
-                    AccountType.Gmx,
+                    AccountType.GMX,
                     AccountType.MailboxOrg,
                     AccountType.Nextcloud,
                     AccountType.Synology,
@@ -95,15 +95,15 @@ public class AccountFactory : IAccountFactory
             case OSType.iOS:
                 accountTypes = new List<AccountType>()
                 {
-                    AccountType.EventKit,
-                    AccountType.ICloud,
+                    AccountType.iCloudDevice,
+                    AccountType.iCloud,
                     AccountType.MicrosoftGraph,
                     AccountType.Google,
-                    AccountType.Outlook,
-                    AccountType.CalDav,
+                    AccountType.Exchange,
+                    AccountType.CalDAV,
                     AccountType.WebCal,
                     AccountType.Yahoo,
-                    AccountType.Gmx,
+                    AccountType.GMX,
                     AccountType.MailboxOrg,
                     AccountType.Nextcloud,
                     AccountType.Synology,
@@ -113,15 +113,15 @@ public class AccountFactory : IAccountFactory
             case OSType.macOS:
                 accountTypes = new List<AccountType>()
                 {
-                    AccountType.EventKit,
-                    AccountType.ICloud,
+                    AccountType.iCloudDevice,
+                    AccountType.iCloud,
                     AccountType.MicrosoftGraph,
                     AccountType.Google,
-                    AccountType.Outlook,
-                    AccountType.CalDav,
+                    AccountType.Exchange,
+                    AccountType.CalDAV,
                     AccountType.WebCal,
                     AccountType.Yahoo,
-                    AccountType.Gmx,
+                    AccountType.GMX,
                     AccountType.MailboxOrg,
                     AccountType.Nextcloud,
                     AccountType.Synology,
@@ -163,7 +163,7 @@ public class AccountFactory : IAccountFactory
         {
             switch (accountType)
             {
-                case AccountType.Outlook:
+                case AccountType.Exchange:
                     providerAccountFactory = new ExchangeAccountFactory();
                     break;
                 case AccountType.Google:
@@ -181,15 +181,15 @@ public class AccountFactory : IAccountFactory
                 case AccountType.WebCal:
                     providerAccountFactory = new WebCalAccountFactory();
                     break;
-                case AccountType.ICloud:
+                case AccountType.iCloud:
                     providerAccountFactory = new ICloudAccountFactory();
                     break;
-                case AccountType.CalDav:
+                case AccountType.CalDAV:
                     providerAccountFactory = new CalDavAccountFactory();
                     break;
                 // The EventKit factory is created by reflection from an assembly-qualified name,
                 // so this project needs no reference to the per-platform EventKit assemblies.
-                case AccountType.EventKit:
+                case AccountType.iCloudDevice:
                 {
                     string? className = null;
                     // On any other OS className stays null, and Type.GetType throws on a null
@@ -222,7 +222,7 @@ public class AccountFactory : IAccountFactory
                 case AccountType.OwnCloud:
                     providerAccountFactory = new OwnCloudAccountFactory();
                     break;
-                case AccountType.Gmx:
+                case AccountType.GMX:
                     providerAccountFactory = new GmxAccountFactory();
                     break;
                 case AccountType.MailboxOrg:

@@ -40,7 +40,7 @@ public class CalDavAccount : CalDavBasicConnectionBaseAccount<CachedCalDavBaseCa
         WriteTimeZones = false
     };
 
-    public override AccountType AccountType => AccountType.Caldav;
+    public override AccountType AccountType => AccountType.CalDAV;
 
     protected override string GetCalDavServerUrl(AccountSecurityInfo accountSecurityInfo)
     {

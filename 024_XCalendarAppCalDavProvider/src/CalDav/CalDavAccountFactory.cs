@@ -8,5 +8,5 @@ namespace XCalendarApp.CalDavProvider.CalDav;
 /// </summary>
 public class CalDavAccountFactory : CalDavBaseAccountFactory<CalDavAccount>
 {
-	public override AccountAuthorizationMode AuthorizationMode => AccountAuthorizationMode.PasswordWithServerUrl;
+	public override AccountAuthorizationMode AuthorizationMode => AccountAuthorizationMode.CaldavUsernamePasswordServerOptions;
 }

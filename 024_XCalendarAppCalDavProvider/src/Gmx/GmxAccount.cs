@@ -62,7 +62,7 @@ public class GmxAccount : CalDavBasicConnectionBaseAccount<CachedCalDavBaseCalen
     /// <summary>
     /// Gets the account type of the Gmx cloud provider.
     /// </summary>
-    public override AccountType AccountType => AccountType.Gmx;
+    public override AccountType AccountType => AccountType.GMX;
 
     /// <summary>
     /// Gets the server url for caldav access.

@@ -6,5 +6,5 @@ namespace XCalendarApp.CalDavProvider.Gmx;
 
 public class GmxAccountFactory : CalDavBaseAccountFactory<GmxAccount>
 {
-    public override AccountAuthorizationMode AuthorizationMode => AccountAuthorizationMode.Password;
+    public override AccountAuthorizationMode AuthorizationMode => AccountAuthorizationMode.CaldavUsernamePassword;
 }

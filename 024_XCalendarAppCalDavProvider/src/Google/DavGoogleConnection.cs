@@ -55,7 +55,7 @@ public class DavGoogleConnection : IConnection
         try
         {
             var response = await _scopedWebRequest.ExecuteRaw(_cancellationContext.CancellationToken,
-                XHttpClientRequirements.None, url.ToString(), httpMethod, contentType, requestContent,
+                XHttpClientRequirements.Default, url.ToString(), httpMethod, contentType, requestContent,
                 _oAuthToken.GetAccessTokenString()
                     .ToBearerToken(), requestHeaders, allowCompression: true, suppressWarnings: true);
 

@@ -10,7 +10,7 @@ namespace XCalendarApp.CalDavProvider.Google;
 /// </summary>
 public class GoogleCalDavAccountFactory : CalDavBaseAccountFactory<GoogleCalDavAccount>
 {
-    public override AccountAuthorizationMode AuthorizationMode => AccountAuthorizationMode.OAuth2;
+    public override AccountAuthorizationMode AuthorizationMode => AccountAuthorizationMode.OAuth;
 
     /// <summary>
     /// The sign-in handler is resolved on each access.

@@ -2,7 +2,7 @@ using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
 using XCalendarApp.Common.Logging;
-using XCalendarApp.Model.OAuth2;
+using BraneLin.Apps.Common.OAuth;
 using XCalendarApp.ProviderBase.Exceptions;
 
 namespace XCalendarApp.CalDavProvider.Google

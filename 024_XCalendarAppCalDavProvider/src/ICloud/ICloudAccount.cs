@@ -52,7 +52,7 @@ public class ICloudAccount : CalDavBasicConnectionBaseAccount<CachedCalDavBaseCa
         }
     }
 
-    public override AccountType AccountType => AccountType.ICloud;
+    public override AccountType AccountType => AccountType.iCloud;
 
     /// <summary>
     /// A null setting is passed through unchanged to the base class.

@@ -9,5 +9,5 @@ namespace XCalendarApp.CalDavProvider.ICloud;
 /// </summary>
 public class ICloudAccountFactory : CalDavBaseAccountFactory<ICloudAccount>
 {
-    public override AccountAuthorizationMode AuthorizationMode => AccountAuthorizationMode.Password;
+    public override AccountAuthorizationMode AuthorizationMode => AccountAuthorizationMode.CaldavUsernamePassword;
 }

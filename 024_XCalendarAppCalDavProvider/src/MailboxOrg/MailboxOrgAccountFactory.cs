@@ -9,5 +9,5 @@ public class MailboxOrgAccountFactory : CalDavBaseAccountFactory<MailboxOrgAccou
     /// <summary>
     /// Dns mode, like the other account with fixed addresses.
     /// </summary>
-    public override AccountAuthorizationMode AuthorizationMode => AccountAuthorizationMode.Dns;
+    public override AccountAuthorizationMode AuthorizationMode => AccountAuthorizationMode.CaldavUsernamePassword;
 }

@@ -27,7 +27,7 @@ public class OwnCloudAccount : CalDavBasicConnectionBaseAccount<CachedCalDavBase
 
     public override CaldavAccountOptions AccountOptions { get => _default; set { } }
 
-    public override AccountType AccountType => AccountType.Owncloud;
+    public override AccountType AccountType => AccountType.OwnCloud;
 
     /// <summary>
     /// Used as stored, with no path added, so the user's address must already reach the calendar

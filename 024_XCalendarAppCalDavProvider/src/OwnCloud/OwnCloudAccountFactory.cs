@@ -17,5 +17,5 @@ public class OwnCloudAccountFactory : CalDavBaseAccountFactory<OwnCloudAccount>
     /// <summary>
     /// Basic mode: the user supplies the server address with user name and password.
     /// </summary>
-    public override AccountAuthorizationMode AuthorizationMode => AccountAuthorizationMode.Basic;
+    public override AccountAuthorizationMode AuthorizationMode => AccountAuthorizationMode.CaldavUsernamePasswordServer;
 }

@@ -17,5 +17,5 @@ namespace XCalendarApp.CalDavProvider.Synology;
 /// </summary>
 public class SynologyAccountFactory : CalDavBaseAccountFactory<SynologyAccount>
 {
-    public override AccountAuthorizationMode AuthorizationMode => AccountAuthorizationMode.Basic;
+    public override AccountAuthorizationMode AuthorizationMode => AccountAuthorizationMode.CaldavUsernamePasswordServer;
 }

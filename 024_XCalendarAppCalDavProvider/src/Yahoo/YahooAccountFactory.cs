@@ -11,5 +11,5 @@ public class YahooAccountFactory : CalDavBaseAccountFactory<YahooAccount>
     /// <summary>
     /// Uses Dns mode, unlike the self-hosted types, which use Basic.
     /// </summary>
-    public override AccountAuthorizationMode AuthorizationMode => AccountAuthorizationMode.Dns;
+    public override AccountAuthorizationMode AuthorizationMode => AccountAuthorizationMode.CaldavUsernamePassword;
 }

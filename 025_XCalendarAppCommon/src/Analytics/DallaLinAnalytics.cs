@@ -1,7 +1,7 @@
 using Plugin.GoogleAnalytics.Abstractions;
 using System;
 using XCalendarApp.Common.DependencyServices;
-using XCalendarApp.Common.ExceptionHandling.IntelliTrace;
+using static XCalendarApp.Common.ExceptionHandling.IntelliTrace;
 using XCalendarApp.Common.Extensions;
 using XCalendarApp.Common.Logging;
 
@@ -139,7 +139,7 @@ namespace XCalendarApp.Common.Analytics
     private static IXGoogleAnalytics GetTracker()
     {
       if (_tracker==null)
-        _tracker = XDependencyService.Handler.Get<IXGoogleAnalytics>();
+        _tracker = XDependencyService.Get<IXGoogleAnalytics>();
 
       return _tracker;
     }

@@ -25,7 +25,7 @@ namespace XCalendarApp.Common.Configuration
         string timeSep =
             DateTime.Now.ToString("%:", DateTimeFormatInfo.CurrentInfo);
 
-        if (ApplicationSettings.Instance.TimeDisplayFormat != TimeDisplayFormat.Hours24)
+        if (ApplicationSettings.Instance.TimeDisplayFormat != BraneLin.Apps.Common.DateTimes.TimeDisplayFormat.Hours24)
         {
           // A single "t" gives the one-letter AM/PM designator, so 14:05 becomes "02:05p" after
           // lowercasing.
@@ -43,7 +43,7 @@ namespace XCalendarApp.Common.Configuration
         string timeSep =
             DateTime.Now.ToString("%:", DateTimeFormatInfo.CurrentInfo);
 
-        if (ApplicationSettings.Instance.TimeDisplayFormat != TimeDisplayFormat.Hours24)
+        if (ApplicationSettings.Instance.TimeDisplayFormat != BraneLin.Apps.Common.DateTimes.TimeDisplayFormat.Hours24)
         {
           // Unpadded hour: 14:05 gives "2:05p" after lowercasing, "14:05" in 24-hour mode.
           return "h" + timeSep + "mmt";
@@ -66,7 +66,7 @@ namespace XCalendarApp.Common.Configuration
 
     public static string ToTimeFormat(this DateTime dt)
     {
-      if (ApplicationSettings.Instance.TimeDisplayFormat != TimeDisplayFormat.Hours24)
+      if (ApplicationSettings.Instance.TimeDisplayFormat != BraneLin.Apps.Common.DateTimes.TimeDisplayFormat.Hours24)
       {
         // Uses a fixed ":" separator and full designator; dots are stripped so "p.m." becomes
         // "pm", e.g. "2:05 pm".

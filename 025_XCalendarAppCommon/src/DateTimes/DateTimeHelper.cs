@@ -1,4 +1,3 @@
-using BraneLin.Apps.Common.Globalization;
 
 namespace XCalendarApp.Common.DateTimes
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using XCalendarApp.Common.Timezones;
+using XCalendarApp.Common.Timezones.DateTimes;
 
 namespace XCalendarApp.Common.DateTimes
 {

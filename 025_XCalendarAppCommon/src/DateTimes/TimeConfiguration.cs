@@ -18,7 +18,7 @@ namespace XCalendarApp.Common.DateTimes
                 // "%:" yields just the culture's time separator, so it may not be a colon.
                 var separator = DateTime.Now.ToString("%:", DateTimeFormatInfo.CurrentInfo);
 
-                if (ApplicationSettings.Instance.TimeDisplayFormat == TimeDisplayFormat.Hours24)
+                if (ApplicationSettings.Instance.TimeDisplayFormat == BraneLin.Apps.Common.DateTimes.TimeDisplayFormat.Hours24)
                 {
                     return @"HH" + separator + @"mm";
                 }
@@ -35,7 +35,7 @@ namespace XCalendarApp.Common.DateTimes
             {
                 var separator = DateTime.Now.ToString("%:", DateTimeFormatInfo.CurrentInfo);
 
-                if (ApplicationSettings.Instance.TimeDisplayFormat == TimeDisplayFormat.Hours24)
+                if (ApplicationSettings.Instance.TimeDisplayFormat == BraneLin.Apps.Common.DateTimes.TimeDisplayFormat.Hours24)
                 {
                     return @"H" + separator + @"mm";
                 }
@@ -56,7 +56,7 @@ namespace XCalendarApp.Common.DateTimes
 
         public static string ToTimeFormat(this DateTime dt)
         {
-            if (ApplicationSettings.Instance.TimeDisplayFormat != TimeDisplayFormat.Hours24)
+            if (ApplicationSettings.Instance.TimeDisplayFormat != BraneLin.Apps.Common.DateTimes.TimeDisplayFormat.Hours24)
             {
                 // Here the full designator is kept and dots are removed, so a "p.m." designator
                 // gives "2:05 pm".

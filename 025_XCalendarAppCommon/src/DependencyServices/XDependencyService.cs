@@ -1,7 +1,8 @@
 namespace XCalendarApp.Common.DependencyServices
 {
     /// <summary>
-    /// Static front for the locator; Handler must be assigned before any Get call.
+    /// Static front for the locator; Get resolves from the one container of
+    /// BraneLin.Apps.Common.DependencyServices.XDependencyService.
     /// </summary>
     public class XDependencyService
     {
@@ -10,8 +11,7 @@ namespace XCalendarApp.Common.DependencyServices
         public static T Get<T>()
           where T : class
         {
-            // A null Handler here raises NullReferenceException rather than NotSupportedException.
-            return XDependencyService.Handler.Get<T>();
+            return BraneLin.Apps.Common.DependencyServices.XDependencyService.Get<T>();
         }
     }
 }

@@ -9,7 +9,7 @@ namespace XCalendarApp.Common.Diagnostics
     {
         public static string GetOsVersion()
         {
-            // Throws if XDependencyService.Handler is unset or IXDiagnostics is not registered.
+            // Throws if IXDiagnostics is not registered.
             return XDependencyService.Get<IXDiagnostics>().GetOsVersion();
         }
     }

@@ -55,11 +55,11 @@ namespace XCalendarApp.Common.ExceptionHandling
             {
                 string res = DateTime.Now.ToString(TimeFormat) + "-Start IntelliTrace" + Environment.NewLine;
                 // Visits every slot once, from the newest entry back to the oldest. Slots whose
-                // Action is none are skipped.
+                // Action is None are skipped.
                 for (int i = currentIndex + Size; i > currentIndex; i--)
                 {
                     var it = Info[i % Size];
-                    if (it.Action != IntelliAction.none)
+                    if (it.Action != IntelliAction.None)
                     {
                         res += Info[i % Size].ToString() + Environment.NewLine;
                     }

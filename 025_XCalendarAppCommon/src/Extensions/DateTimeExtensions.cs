@@ -173,7 +173,7 @@ namespace XCalendarApp.Common.Extensions
             // In a custom format '/' is replaced by the culture's date separator, while '-' stays
             // literal. Any separator other than '/' falls back to '-'.
             string seperator = CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern.Contains("/") ? "/" : "-";
-            var dayBeforeMonth = Localizer.IsDayBeforeMonthInFormat();
+            var dayBeforeMonth = Localization.Localizer.IsDayBeforeMonthInFormat();
 
             string format = dayBeforeMonth ? "d" + seperator + "M" : "M" + seperator + "d";
             return dt.ToString(format);

@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Formatting = Newtonsoft.Json.Formatting;
 using XCalendarApp.Common.Responsiveness;
-using XCalendarApp.Common.Serialization;
+using BraneLin.Apps.Common.Serialization;
 
 namespace XCalendarApp.Common.Json
 {

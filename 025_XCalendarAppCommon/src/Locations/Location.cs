@@ -36,7 +36,7 @@ namespace XCalendarApp.Common.Locations
                 case OSType.MacOS:
                     return new List<LocationPreference> { LocationPreference.Google, LocationPreference.Apple, LocationPreference.Waze };
 
-                case OSType.Web:
+                case OSType.ChromeOS:
                     return new List<LocationPreference> { LocationPreference.Google, LocationPreference.Waze };
 
                 default:
@@ -62,7 +62,7 @@ namespace XCalendarApp.Common.Locations
                     case OSType.MacOS:
                         return LocationPreference.Apple;
 
-                    case OSType.Web:
+                    case OSType.ChromeOS:
                         return LocationPreference.Google;
 
                     default:

@@ -23,7 +23,7 @@ namespace XCalendarApp.Common.Locations
         {
             // Tracked before dispatch, so an unknown preference is still recorded before it
             // throws.
-            DallaLinAnalytics.TrackEvent(AnalyticsEventCategory.Widget, AnalyticsEventAction.LocationNavigateTo, Preference.ToString());
+            DallaLinAnalytics.TrackEvent(AnalyticsEventCategory.UserInterface, AnalyticsEventAction.UINavigateTo, Preference.ToString());
             switch (Preference)
             {
                 case LocationPreference.Google:
@@ -43,7 +43,7 @@ namespace XCalendarApp.Common.Locations
 
         public void ShowOnMap(string location)
         {
-            DallaLinAnalytics.TrackEvent(AnalyticsEventCategory.Widget, AnalyticsEventAction.LocationShowOnMap, Preference.ToString());
+            DallaLinAnalytics.TrackEvent(AnalyticsEventCategory.UserInterface, AnalyticsEventAction.UIShowOnMap, Preference.ToString());
             switch (Preference)
             {
                 case LocationPreference.Google:

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using XCalendarApp.Common.ExceptionHandling.IntelliTrace;
+using static XCalendarApp.Common.ExceptionHandling.IntelliTrace;
 
 namespace XCalendarApp.Common.Logging
 {

@@ -12,6 +12,7 @@ using XCalendarApp.Common.DependencyServices;
 using XCalendarApp.Common.Localization;
 using XCalendarApp.Common.Logging;
 using XCalendarApp.Common.Settings;
+using CalendarWebResponse = BraneLin.Apps.Common.Net.HttpClients.OneWebResponse;
 
 namespace XCalendarApp.Common.Net
 {

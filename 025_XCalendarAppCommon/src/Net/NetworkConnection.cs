@@ -4,7 +4,7 @@ using XCalendarApp.Common.Localization;
 namespace XCalendarApp.Common.Net
 {
     /// <summary>
-    /// NotReachable means no network at all; Limited or higher counts as internet available.
+    /// NoAccess means no network at all; InternetAccess or higher counts as internet available.
     /// </summary>
     public static class NetworkConnection
     {
@@ -14,7 +14,7 @@ namespace XCalendarApp.Common.Net
         /// <exception cref="NoNetworkAvailableException">If no network is available</exception>
         public static void CheckNetworkAvailable()
         {
-            if (XDependencyService.Handler.Get<IXNetworkConnectivity>().GetStatus() == NetworkStatus.NotReachable)
+            if (XDependencyService.Get<IXNetworkConnectivity>().GetStatus() == XNetworkConnectivityStatus.NoAccess)
             {
                 throw new NoNetworkAvailableException();
             }
@@ -22,8 +22,8 @@ namespace XCalendarApp.Common.Net
 
         public static bool IsInternetAvailable()
         {
-            // Relies on NetworkStatus values being ordered by connectivity level.
-            return XDependencyService.Handler.Get<IXNetworkConnectivity>().GetStatus() >= NetworkStatus.Limited;
+            // Relies on XNetworkConnectivityStatus values being ordered by connectivity level.
+            return XDependencyService.Get<IXNetworkConnectivity>().GetStatus() >= XNetworkConnectivityStatus.InternetAccess;
         }
     }
 

@@ -2,7 +2,7 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Xml;
-using XCalendarApp.Common.Serialization;
+using BraneLin.Apps.Common.Serialization;
 
 namespace XCalendarApp.Common.Net
 {

@@ -1,4 +1,4 @@
-namespace XCalendarApp.Common.Timezones
+namespace XCalendarApp.Common.Timezones.DateTimes
 {
     using System;
     using System.Diagnostics.CodeAnalysis;
@@ -8,7 +8,6 @@ namespace XCalendarApp.Common.Timezones
     using XCalendarApp.Common.Extensions;
     using XCalendarApp.Common.Settings;
     using XCalendarApp.Common.TimeZones;
-    using XCalendarApp.Common.ValueTypes;
 
     /// <summary>
     /// A calendar date with no time of day, read in the app's current time zone. Equality and order
@@ -297,6 +296,11 @@ namespace XCalendarApp.Common.Timezones
         public string ToString(string format)
         {
             return this.DateTime.ToString(format);
+        }
+
+        public string ToString(string format, IFormatProvider provider)
+        {
+            return this.DateTime.ToString(format, provider);
         }
 
         /// <summary>

@@ -10,7 +10,7 @@ using XCalendarApp.Common.TimeZones;
 
 
 
-namespace XCalendarApp.Common.Timezones
+namespace XCalendarApp.Common.Timezones.DateTimes
 {
     /// <summary>
     /// Wall-clock time in the app's current zone, stored with Kind Unspecified; the zone itself is
@@ -54,6 +54,21 @@ namespace XCalendarApp.Common.Timezones
                 // Converts to the zone that is current at construction time; a later
                 // SetAppTimeZone does not update values already built.
                 DateTime = TimeZoneHelper.Instance.ConvertTimeFromUtc(utcDateTime, AppTimeZone.Instance.Current.SystemTimeZoneInfo);
+            }
+        }
+        /// <summary>
+        /// As the two-argument constructor, but with noTimeZone the ticks are taken as the wall
+        /// clock time as they are, without conversion and with the time of day kept.
+        /// </summary>
+        public AppDateTime(long utcTicks, bool wholeDay, bool noTimeZone)
+        {
+            if (noTimeZone)
+            {
+                DateTime = new DateTime(utcTicks, DateTimeKind.Unspecified);
+            }
+            else
+            {
+                this = new AppDateTime(utcTicks, wholeDay);
             }
         }
         public AppDateTime(int year, int month, int day, int hour, int minute, int second)
@@ -181,6 +196,10 @@ namespace XCalendarApp.Common.Timezones
 		public string ToString(string format)
 		{
             return DateTime.ToString(format, CultureInfo.CurrentCulture);
+		}
+		public string ToString(string format, IFormatProvider provider)
+		{
+            return DateTime.ToString(format, provider);
 		}
 		public string ToTimeFormatH()
 		{

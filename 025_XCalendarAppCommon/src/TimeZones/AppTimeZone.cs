@@ -2,7 +2,7 @@ using XCalendarApp.Common.Settings;
 using XCalendarApp.Common.TimeZones;
 
 
-namespace XCalendarApp.Common.Timezones
+namespace XCalendarApp.Common.Timezones.DateTimes
 {
 	/// <summary>
 	/// Holds the app's active time zone: the device zone or a saved default, chosen by the

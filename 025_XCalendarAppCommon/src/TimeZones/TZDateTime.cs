@@ -9,7 +9,7 @@ using XCalendarApp.Common.Extensions;
 using XCalendarApp.Common.TimeZones;
 using XCalendarApp.Common.Configuration;
 
-namespace XCalendarApp.Common.Timezones
+namespace XCalendarApp.Common.Timezones.DateTimes
 {
     /// <summary>
     ///     Represents a point in time with specific time zone information.
@@ -50,6 +50,22 @@ namespace XCalendarApp.Common.Timezones
         /// </summary>
         public TZDateTime(AppDateTime appDateTime)
             : this(appDateTime.DateTime, AppTimeZone.Instance.CurrentId)
+        {
+        }
+
+        /// <summary>
+        /// An all-day date.
+        /// </summary>
+        public TZDateTime(int year, int month, int day)
+            : this(year, month, day, TZ_ALLDAY)
+        {
+        }
+
+        /// <summary>
+        /// A wall-clock time in the current app zone.
+        /// </summary>
+        public TZDateTime(int year, int month, int day, int hour, int minute, int second)
+            : this(year, month, day, hour, minute, second, AppTimeZone.Instance.CurrentId)
         {
         }
 
@@ -179,6 +195,11 @@ namespace XCalendarApp.Common.Timezones
         public string ToString(string format)
         {
             return DateTime.ToString(format);
+        }
+
+        public string ToString(string format, IFormatProvider provider)
+        {
+            return DateTime.ToString(format, provider);
         }
 
 

@@ -7,7 +7,7 @@ using XCalendarApp.Common.Diagnostics;
 using XCalendarApp.Common.Extensions;
 using XCalendarApp.Common.TimeZones;
 
-namespace XCalendarApp.Common.Timezones
+namespace XCalendarApp.Common.Timezones.DateTimes
 {
     /// <summary>
     /// An instant in UTC; every stored DateTime has Kind Utc.
@@ -66,6 +66,8 @@ namespace XCalendarApp.Common.Timezones
 		//  retrieving specific value
 		//
         public int Year { get { return DateTime.Year; } }
+        public int Month { get { return DateTime.Month; } }
+        public int Day { get { return DateTime.Day; } }
 
 
 		//
@@ -124,12 +126,24 @@ namespace XCalendarApp.Common.Timezones
         {
             return DateTime.ToString(format);
         }
+        public string ToString(string format, IFormatProvider provider)
+        {
+            return DateTime.ToString(format, provider);
+        }
 
 
 
         public string ToRfc3339String()
         {
             return DateTime.ToRfc3339String();
+        }
+
+        /// <summary>
+        /// Reads an RFC 3339 date-time such as 2020-03-05T14:07:09Z; an offset is converted to UTC.
+        /// </summary>
+        public static UtcDateTime FromRfc3339String(string s)
+        {
+            return new UtcDateTime(BraneLin.Apps.Common.Extensions.DateTimeExtensions.FromRfc3339StringToUtc(s));
         }
 
         public AppDateTime ToAppDateTime()

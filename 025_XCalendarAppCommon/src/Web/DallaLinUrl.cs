@@ -1,6 +1,6 @@
 namespace XCalendarApp.Common.Web
 {
-    using XCalendarApp.Common.Platform;
+    using BraneLin.Apps.Common.Platform;
 
     /// <remarks>
     /// NOTE : URL needs to be https://, if not mail links won't work on iOS.

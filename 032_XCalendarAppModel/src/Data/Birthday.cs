@@ -1,6 +1,7 @@
 using XCalendarApp.Common.Extensions;
 using XCalendarApp.Common.Settings;
 using XCalendarApp.Common.Timezones;
+using XCalendarApp.Common.Timezones.DateTimes;
 using XCalendarApp.Model.Settings;
 
 namespace XCalendarApp.Model.Data

@@ -3,6 +3,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using XCalendarApp.Model.Data.SyncResults;
 using XCalendarApp.Model.Settings;
+using PrideTia.Apps.Model.Domain.Accounts;
+using PrideTia.Apps.Model.Settings;
 
 namespace XCalendarApp.Model.Data
 {

@@ -1,5 +1,7 @@
 using System;
 using XCalendarApp.Common.Timezones;
+using XCalendarApp.Common.Timezones.DateTimes;
+using PrideTia.Apps.Model.Domain.Sync;
 
 namespace XCalendarApp.Model.Data
 {

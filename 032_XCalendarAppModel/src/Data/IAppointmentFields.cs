@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using XCalendarApp.Common.Timezones;
+using XCalendarApp.Common.Timezones.DateTimes;
 using XCalendarApp.Model.Recurrences;
 
 namespace XCalendarApp.Model.Data

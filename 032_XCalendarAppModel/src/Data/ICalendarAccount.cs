@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using XCalendarApp.Common.Timezones;
+using XCalendarApp.Common.Timezones.DateTimes;
 using XCalendarApp.Model.Data.SyncResults;
 using XCalendarApp.Model.Updates;
 

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using XCalendarApp.Common.Timezones;
+using XCalendarApp.Common.Timezones.DateTimes;
 using XCalendarApp.Model.Settings;
+using PrideTia.Apps.Model.Domain.Accounts;
 
 namespace XCalendarApp.Model.Data
 {

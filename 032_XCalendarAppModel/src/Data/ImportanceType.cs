@@ -1,5 +1,3 @@
-using XCalendarApp.Common.OsSpecific;
-
 namespace XCalendarApp.Model.Data
 {
     /// <summary>

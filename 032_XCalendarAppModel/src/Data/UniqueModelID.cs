@@ -1,5 +1,6 @@
 using System;
 using XCalendarApp.Common.Timezones;
+using XCalendarApp.Common.Timezones.DateTimes;
 
 namespace XCalendarApp.Model.Data
 {

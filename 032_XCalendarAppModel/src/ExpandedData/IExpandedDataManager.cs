@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using XCalendarApp.Common.Timezones;
+using XCalendarApp.Common.Timezones.DateTimes;
 using XCalendarApp.Model.Data;
 using XCalendarApp.Model.Settings;
 

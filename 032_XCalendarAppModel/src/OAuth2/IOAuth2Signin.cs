@@ -1,3 +1,4 @@
+using BraneLin.Apps.Common.OAuth;
 using System.Threading.Tasks;
 
 namespace XCalendarApp.Model.OAuth2

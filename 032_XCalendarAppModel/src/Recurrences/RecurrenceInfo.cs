@@ -1,6 +1,7 @@
 namespace XCalendarApp.Model.Recurrences
 {
     using XCalendarApp.Common.Timezones;
+    using XCalendarApp.Common.Timezones.DateTimes;
 
     public class RecurrenceInfo
     {
@@ -27,7 +28,7 @@ namespace XCalendarApp.Model.Recurrences
             // A null pattern, a list of dates or an undefined type cannot be expanded here, so
             // they are flagged as unsupported.
             if (recurrencePattern == null || recurrencePattern.PatternType == RecurrencePatternType.DatesList ||
-                recurrencePattern.PatternType == RecurrencePatternType.Undefined)
+                recurrencePattern.PatternType == RecurrencePatternType.Error)
             {
                 RecurrenceSupported = false;
 
@@ -38,7 +39,7 @@ namespace XCalendarApp.Model.Recurrences
                     RecurrenceDescription = "A list of dates";
                 }
 
-                if (recurrencePattern != null && recurrencePattern.PatternType == RecurrencePatternType.Undefined)
+                if (recurrencePattern != null && recurrencePattern.PatternType == RecurrencePatternType.Error)
                 {
                     RecurrenceDescription = "Error";
                 }

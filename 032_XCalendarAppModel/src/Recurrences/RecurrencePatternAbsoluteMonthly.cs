@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
-using XCalendarApp.Common.Collections;
 using XCalendarApp.Common.Settings;
 using XCalendarApp.Common.Timezones;
+using XCalendarApp.Common.Timezones.DateTimes;
 
 namespace XCalendarApp.Model.Recurrences
 {

@@ -5,6 +5,7 @@ using System.Xml.Serialization;
 using XCalendarApp.Common.DateTimes;
 using XCalendarApp.Common.ExceptionHandling;
 using XCalendarApp.Common.Timezones;
+using XCalendarApp.Common.Timezones.DateTimes;
 
 namespace XCalendarApp.Model.Recurrences
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using XCalendarApp.Common.DateTimes;
 using XCalendarApp.Common.Settings;
 using XCalendarApp.Common.Timezones;
+using XCalendarApp.Common.Timezones.DateTimes;
 
 namespace XCalendarApp.Model.Recurrences
 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using XCalendarApp.Common.ExceptionHandling;
 using XCalendarApp.Common.Timezones;
+using XCalendarApp.Common.Timezones.DateTimes;
 
 namespace XCalendarApp.Model.Recurrences
 {

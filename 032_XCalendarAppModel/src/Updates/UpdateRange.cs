@@ -1,5 +1,6 @@
 using XCalendarApp.Common.Localization;
 using XCalendarApp.Common.Timezones;
+using XCalendarApp.Common.Timezones.DateTimes;
 using XCalendarApp.Model.Data;
 
 namespace XCalendarApp.Model.Updates

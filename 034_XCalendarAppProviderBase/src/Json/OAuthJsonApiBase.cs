@@ -134,7 +134,7 @@ namespace XCalendarApp.ProviderBase.Json
                 string requestData = null;
 
                 responseStr = await _scopedWebRequest.Execute(mCancellationToken,
-                    XHttpClientRequirements.None, url, requestType, requestData, 
+                    XHttpClientRequirements.Default, url, requestType, requestData, 
                     requestHeaders: null, postData: null, requestHeaderDictionary: null, credential: null, 
                     useGzipIfRequested: true, forcePreserveCookies: false, postDataEncoding: null);
 

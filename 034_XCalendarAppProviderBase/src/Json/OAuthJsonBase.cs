@@ -11,6 +11,7 @@ using XCalendarApp.Common.Logging;
 using XCalendarApp.Common.Net;
 using XCalendarApp.ProviderBase.Exceptions;
 using XCalendarApp.ProviderBase.OAuth2;
+using PrideTia.Apps.Model.Exceptions;
 
 namespace XCalendarApp.ProviderBase.Json
 {
@@ -109,7 +110,7 @@ namespace XCalendarApp.ProviderBase.Json
                 string contentType = null;
                 if (requestData != null)
                     contentType = "application/json";
-                responseStr = await JsonHttpWebRequest.Execute(mCancellationToken, XHttpClientRequirements.None, url, fullUrl, httpMethod, contentType, requestData, requestHeaders);
+                responseStr = await JsonHttpWebRequest.Execute(mCancellationToken, XHttpClientRequirements.Default, url, fullUrl, httpMethod, contentType, requestData, requestHeaders);
 
                 Logger.LogDebug(Module.Json, "Json Response data: " + responseStr);
 
@@ -156,7 +157,7 @@ namespace XCalendarApp.ProviderBase.Json
                 Logger.LogDebug(Module.Json, "Json Request: " + url);
                 string requestData = null;
 
-                responseStr = await JsonHttpWebRequest.Execute(mCancellationToken, XHttpClientRequirements.None, url, requestType, requestData, null);
+                responseStr = await JsonHttpWebRequest.Execute(mCancellationToken, XHttpClientRequirements.Default, url, requestType, requestData, null);
                 Logger.LogDebug(Module.Json, "Json Response data: " + responseStr);
 
                 retVal = await JsonUtility.DecodeJsonASync<T>(responseStr);

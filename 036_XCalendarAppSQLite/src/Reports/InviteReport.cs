@@ -1,5 +1,6 @@
 using System;
 using XCalendarApp.Common.Timezones;
+using XCalendarApp.Common.Timezones.DateTimes;
 using XCalendarApp.Model.Data;
 
 namespace XCalendarApp.SQLite.Reports

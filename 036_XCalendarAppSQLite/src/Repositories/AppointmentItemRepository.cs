@@ -54,7 +54,7 @@ namespace XCalendarApp.SQLite.Repositories
         public List<AppointmentItemEntity> GetListToSync(Guid accountID, Guid calendarID)
         {
             var query = "SELECT * FROM AppointmentItem WHERE AccountID = ? AND CalendarID = ? AND (SyncOperation <> ? OR ToBeModifiedOrDeletedOccurencesCount > 0)";
-            return this.DbConnection.Query<AppointmentItemEntity>(query, accountID, calendarID, SyncOperation.Default);
+            return this.DbConnection.Query<AppointmentItemEntity>(query, accountID, calendarID, SyncOperation.None);
         }
 
         /// <summary>

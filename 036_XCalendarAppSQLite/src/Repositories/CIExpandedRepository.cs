@@ -44,6 +44,14 @@ namespace XCalendarApp.SQLite.Repositories
             return values.FirstOrDefault();
         }
 
+        /// <summary>
+        /// Each category ID used by an expanded row, once.
+        /// </summary>
+        public List<int> GetUsedCategories()
+        {
+            return DbConnection.QueryScalars<int>("SELECT DISTINCT(CategoryID) FROM CIExpanded_data");
+        }
+
         public override int Insert(CIExpandedDataEntity entity)
         {
             // An end before the start is collapsed to a zero-length item at the start time.

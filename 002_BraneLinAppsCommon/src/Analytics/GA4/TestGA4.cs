@@ -37,7 +37,7 @@ namespace BraneLin.Apps.Common.Analytics.GA4
             var request = XDependencyService.Get<SingleWebRequest>();
             // The secret and app id travel as query parameters; the event goes as a JSON body over
             // TLS 1.2.
-            await request.Post($"https://www.google-analytics.com/mp/collect?api_secret={apiSecret}&firebase_app_id={firebaseId}", jsonData, "application/json", XHttpClientRequirements.Tls_12);
+            await request.Post($"https://www.google-analytics.com/mp/collect?api_secret={apiSecret}&firebase_app_id={firebaseId}", jsonData, "application/json", XHttpClientRequirements.Default);
         }
     }
 }

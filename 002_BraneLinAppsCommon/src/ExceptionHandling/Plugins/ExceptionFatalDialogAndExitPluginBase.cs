@@ -1,7 +1,6 @@
 using BraneLin.Apps.Common.Clipboard;
 using BraneLin.Apps.Common.DependencyServices;
 using BraneLin.Apps.Common.Localization;
-using BraneLin.Apps.Common.UI;
 
 namespace BraneLin.Apps.Common.ExceptionHandling.Plugins
 {

@@ -1,19 +1,20 @@
 using BraneLin.Apps.Common.DependencyServices;
 using BraneLin.Apps.Common.Net.Exceptions;
+using BraneLin.Apps.Common.Net.Types;
 
 namespace BraneLin.Apps.Common.Net.Connectivity;
 
 public static class NetworkConnection
 {
     /// <summary>
-    /// Throws only for NotReachable. Any other status passes.
+    /// Throws only for NoAccess. Any other status passes.
     /// </summary>
     public static void CheckNetworkAvailable()
     {
         var networkConnectivity = XDependencyService.Get<INetworkConnectivity>();
         var networkStatus = networkConnectivity.GetStatus();
 
-        if (networkStatus == NetworkStatus.NotReachable)
+        if (networkStatus == NetworkConnectivityStatus.NoAccess)
         {
             throw new NoNetworkAvailableException();
         }
@@ -24,8 +25,7 @@ public static class NetworkConnection
         var networkConnectivity = XDependencyService.Get<INetworkConnectivity>();
         var networkStatus = networkConnectivity.GetStatus();
 
-        // This relies on the enum order: every status from ReachableViaCarrierDataNetwork upward
-        // counts as internet.
-        return (networkStatus >= NetworkStatus.ReachableViaCarrierDataNetwork);
+        // This relies on the enum order: every status from InternetAccess upward counts as internet.
+        return (networkStatus >= NetworkConnectivityStatus.InternetAccess);
     }
 }

@@ -84,7 +84,7 @@ public class OneHttpClient : IDisposable
         // leaves the process.
         if (NetworkSettings.Instance.HttpsOnly && !uri.Scheme.Equals("https", StringComparison.OrdinalIgnoreCase))
         {
-            throw new Exception(DependencyServices.Get<ILocalizer>().GetString("HttpsOnlyMessage"));
+            throw new Exception(DependencyServices.XDependencyService.Get<ILocalizer>().GetString("HttpsOnlyMessage"));
         }
 
         var httpRequestMessage = new WinHttpRequestMessage()

@@ -3,6 +3,7 @@ using BraneLin.Apps.Common.Logging;
 using BraneLin.Apps.Common.Platform;
 using BraneLin.Apps.Common.Net.Settings;
 using BraneLin.Apps.Common.Net.Types;
+using System.Net.Http;
 using System.Text;
 
 namespace BraneLin.Apps.Common.Net.HttpClients;

@@ -21,7 +21,7 @@ public static class TimeFormatExtensions
             // punctuation.
             string separator = DateTime.Now.ToString("%:", DateTimeFormatInfo.CurrentInfo);
 
-            if (CurrentTimeDisplayFormat == TimeDisplayFormat.Hour24)
+            if (CurrentTimeDisplayFormat == TimeDisplayFormat.Hours24)
             {
                 // e.g. H:mm
                 return "H" + separator + "mm";
@@ -48,7 +48,7 @@ public static class TimeFormatExtensions
     public static string ToTimeFormat(this DateTime dt)
     {
         // Any setting other than Hour24 falls back to the 12-hour form.
-        if (CurrentTimeDisplayFormat != TimeDisplayFormat.Hour24)
+        if (CurrentTimeDisplayFormat != TimeDisplayFormat.Hours24)
         {
             // e.g. h:mm PM
             return
@@ -62,7 +62,7 @@ public static class TimeFormatExtensions
 
     public static string ToTimeFormat(this TimeOnly time)
     {
-        if (CurrentTimeDisplayFormat != TimeDisplayFormat.Hour24)
+        if (CurrentTimeDisplayFormat != TimeDisplayFormat.Hours24)
         {
             // e.g. h:mm PM
             return

@@ -11,4 +11,6 @@ public class CaldavAccountOptions : IAccountOptions
   public bool WriteTimeZones { get; set; } = false;
 
   public bool Ignore507LimitsCheck { get; set; } = false;
+
+  public bool ForceUpdate { get; set; }
 }

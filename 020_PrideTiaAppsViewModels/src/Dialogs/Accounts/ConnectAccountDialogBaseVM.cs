@@ -93,28 +93,28 @@ namespace PrideTia.Apps.ViewModels.Dialogs.Accounts
                     await oauthVM.Init();
                     return oauthVM;
 
-                case AccountAuthorizationMode.OAuth_Wuebby:
+                case AccountAuthorizationMode.OAuthSecure:
                     // Same OAuth dialog as above, with the flag set to true for the Wuebby
                     // variant.
                     var wuebbyOauthVM = new ConnectOAuthAccountDialogVM(accountType, reconnectAccount, true);
                     await wuebbyOauthVM.Init();
                     return wuebbyOauthVM;
 
-                case AccountAuthorizationMode.ExchangeEWS:
+                case AccountAuthorizationMode.Exchange:
                     return new ConnectExchangeAccountDialogVM(reconnectAccount);
 
-                case AccountAuthorizationMode.WebCalFeed:
+                case AccountAuthorizationMode.WebCal:
                     return new ConnectWebCalAccountDialogVM(reconnectAccount, null);
 
-                case AccountAuthorizationMode.CalDav:
+                case AccountAuthorizationMode.CaldavUsernamePassword:
                     // The two flags are askServerUrl and advancedOptionsAllowed; plain CalDav asks
                     // for neither.
                     return new ConnectCaldavAccountDialogVM(accountType, reconnectAccount, false, false);
 
-                case AccountAuthorizationMode.CalDavWithServerUrl:
+                case AccountAuthorizationMode.CaldavUsernamePasswordServer:
                     return new ConnectCaldavAccountDialogVM(accountType, reconnectAccount, true, false);
 
-                case AccountAuthorizationMode.CalDavWithServerUrlAndAdvancedOptions:
+                case AccountAuthorizationMode.CaldavUsernamePasswordServerOptions:
                     return new ConnectCaldavAccountDialogVM(accountType, reconnectAccount, true, true);
 
                 case AccountAuthorizationMode.SingleSignOn:

@@ -93,12 +93,12 @@ namespace PrideTia.Apps.ViewModels.Dialogs.Accounts
                     ServerPlaceholderText = "http(s)://servername:portnumber";
                     break;
 
-                case AccountType.NextCloud:
+                case AccountType.Nextcloud:
                     UserNamePlaceholderText = "username";
                     ServerPlaceholderText = "http(s)://servername:portnumber";
                     break;
 
-                case AccountType.Radicale:
+                case AccountType.Synology:
                     UserNamePlaceholderText = "username";
                     ServerPlaceholderText = "http(s)://servername:portnumber";
                     break;
@@ -107,11 +107,11 @@ namespace PrideTia.Apps.ViewModels.Dialogs.Accounts
                     UserNamePlaceholderText = "username@yahoo.com";
                     break;
 
-                case AccountType.GMXCalDav:
+                case AccountType.GMX:
                     UserNamePlaceholderText = "username@gmx.com";
                     break;
 
-                case AccountType.Mailbox:
+                case AccountType.MailboxOrg:
                     UserNamePlaceholderText = "username@mailbox.org";
                     break;
 
@@ -266,13 +266,13 @@ namespace PrideTia.Apps.ViewModels.Dialogs.Accounts
                         string server = AccountSecurityInfo.ServerUrl;
                         switch (AccountType)
                         {
-                            case AccountType.Radicale:
+                            case AccountType.Synology:
                                 // The user name is part of the default path, which is why trimming
                                 // it must happen first.
                                 server = AutoCompleteUri(server, "https", 5001, "/caldav.php/" + AccountSecurityInfo.UserName);
                                 break;
 
-                            case AccountType.NextCloud:
+                            case AccountType.Nextcloud:
                                 server = AutoCompleteUri(server, "https", 443, "/remote.php/dav/calendars/" + AccountSecurityInfo.UserName);
                                 break;
 
@@ -340,11 +340,11 @@ namespace PrideTia.Apps.ViewModels.Dialogs.Accounts
 
                 // These providers get only the status text, without any help prompt.
                 case AccountType.OwnCloud:
-                case AccountType.NextCloud:
-                case AccountType.Radicale:
+                case AccountType.Nextcloud:
+                case AccountType.Synology:
                     break;
 
-                case AccountType.GMXCalDav:
+                case AccountType.GMX:
                 default:
                     if (ex is AccountAuthorizationException authEx)
                     {

@@ -21,7 +21,7 @@ public class ConnectWebCalAccountDialogVM : ConnectAccountDialogBaseVM
         protected set => SetProperty(ref statusText, value);
     }
 
-    public ConnectWebCalAccountDialogVM(IBaseAccount reconnectAccount, String serverUrl = null) : base(AccountType.Irrelevant, reconnectAccount)
+    public ConnectWebCalAccountDialogVM(IBaseAccount reconnectAccount, String serverUrl = null) : base(AccountType.WebCal, reconnectAccount)
     {
         Title = Localizer.GetString("EnterAccountDetails");
         // A new account starts from the given address, which may be null. A reconnect reuses the

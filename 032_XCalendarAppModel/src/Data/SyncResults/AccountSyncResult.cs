@@ -1,3 +1,5 @@
+using PrideTia.Apps.Model.Domain.Sync;
+
 namespace XCalendarApp.Model.Data.SyncResults
 {
     /// <summary>
@@ -34,7 +36,7 @@ namespace XCalendarApp.Model.Data.SyncResults
             }
         }
 
-        public override void AddError(IAccount account, System.Exception ex, SyncAction action, string actionDetails)
+        public override void AddError(IAccount account, System.Exception ex, SyncAction action, string actionDetails = null)
         {
             base.AddError(account, ex, action, actionDetails);
             // An error added straight to this result also marks the account as failed.

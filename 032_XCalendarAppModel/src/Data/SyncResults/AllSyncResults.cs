@@ -1,3 +1,5 @@
+using PrideTia.Apps.Model.Domain.Sync;
+
 namespace XCalendarApp.Model.Data.SyncResults
 {
     /// <summary>
@@ -7,10 +9,10 @@ namespace XCalendarApp.Model.Data.SyncResults
     {
         public AllSyncResults()
         {
-            AllSyncResultCode = AllSyncResultCode.Succes;
+            AllSyncResultCode = SyncResultCode.Succes;
         }
 
-        public AllSyncResultCode AllSyncResultCode { get; set; }
+        public SyncResultCode AllSyncResultCode { get; set; }
 
         public void AddAccountSyncResult(AccountSyncResult accountSyncResult)
         {
@@ -20,7 +22,7 @@ namespace XCalendarApp.Model.Data.SyncResults
             // counts as an account error.
             if (accountSyncResult.AccountSyncResultCode != 0)
             {
-                AllSyncResultCode = AllSyncResultCode.AccountErrors;
+                AllSyncResultCode = SyncResultCode.AccountErrors;
             }
         }
     }

@@ -59,7 +59,7 @@ namespace XCalendarApp.Model.Data.SyncResults
         /// <summary>
         /// Keeps the message and the full exception text; ex must not be null.
         /// </summary>
-        public virtual void AddError(IAccount account, System.Exception ex, SyncAction action, string actionDetails)
+        public virtual void AddError(IAccount account, System.Exception ex, SyncAction action, string actionDetails = null)
         {
             SyncResultError error = new SyncResultError();
             error.Account = account;

@@ -225,6 +225,15 @@ namespace XCalendarApp.ProviderBase;
 
         #endregion
 
+        #region CalendarCategory
+
+        public List<int> GetUsedCategories(IUnitOfWork unitOfWork)
+        {
+            return unitOfWork.ToCalendarDbContext().CIExpanded.GetUsedCategories();
+        }
+
+        #endregion
+
         #region Appointment Related
 
         /// <summary>

@@ -285,7 +285,7 @@ public class SetupAccountDialogVM : DialogVMBase
 		var e = AccountTypeFormatter.AccountTypeTitle(account.AccountType);
 		try
 		{
-			if (account.AccountType == AccountType.Google || account.AccountType == AccountType.DoNotUse_ICloud)
+			if (account.AccountType == AccountType.Google || account.AccountType == AccountType.iCloud)
 			{
 				// e.g. Google-gmail.com or iCloud-icloud.com (other can be Google-domain.com)
 				var domainPartOfEmail = account.ProviderAccountEMail;

@@ -273,7 +273,7 @@ namespace XCalendarApp.ViewModels.Views.AppointmentView
 
         private string FormatInvitesNotSupported(CalendarVM calendar)
         {
-            if (calendar.AccountType == AccountType.DavCalCloud)
+            if (calendar.AccountType == AccountType.iCloud)
             {
                 return Localizer.GetString("InvitesNotSupportediCloud");
             }

@@ -11,7 +11,7 @@ namespace XCalendarApp.ViewModels.Views.AppointmentView
         /// their label comes from the localizer.
         /// </summary>
         public static DayOfMonthModel Day = new DayOfMonthModel(RecurrenceDayOfWeekType.Day); // Day is not a DayOfWeek, no value
-        public static DayOfMonthModel Weekday = new DayOfMonthModel(RecurrenceDayOfWeekType.WeekDay); // Day is not a DayOfWeek, no value
+        public static DayOfMonthModel Weekday = new DayOfMonthModel(RecurrenceDayOfWeekType.Weekday); // Day is not a DayOfWeek, no value
         public static DayOfMonthModel Weekendday = new DayOfMonthModel(RecurrenceDayOfWeekType.WeekendDay); // Day is not a DayOfWeek, no value
         public static DayOfMonthModel Monday = new DayOfMonthModel(RecurrenceDayOfWeekType.Monday);
         public static DayOfMonthModel Tuesday = new DayOfMonthModel(RecurrenceDayOfWeekType.Tuesday);

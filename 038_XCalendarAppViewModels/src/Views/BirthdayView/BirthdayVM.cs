@@ -113,9 +113,9 @@ public class BirthdayVM : DialogVMBase
             {
                 string? openUrl = account.AccountType switch
                 {
-                    AccountType.iCloud or AccountType.AppleDevice => "https://www.icloud.com/contacts/",
+                    AccountType.iCloud or AccountType.iCloudDevice => "https://www.icloud.com/contacts/",
 
-                    AccountType.Outlook or AccountType.Exchange => "https://outlook.live.com/people/0/",
+                    AccountType.MicrosoftGraph or AccountType.Exchange => "https://outlook.live.com/people/0/",
 
                     _ => null
                 };

@@ -1,6 +1,6 @@
 using XCalendarApp.Model.Data;
 using XCalendarApp.ProviderBase;
-using XCalendarApp.Model.OAuth2;
+using BraneLin.Apps.Common.OAuth;
 
 namespace XCalendarApp.CalDavProvider.CalDav
 {

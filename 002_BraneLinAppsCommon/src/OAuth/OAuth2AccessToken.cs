@@ -1,4 +1,4 @@
-namespace XCalendarApp.Model.OAuth2
+namespace BraneLin.Apps.Common.OAuth
 {
     /// <summary>
     /// Field names follow the OAuth 2.0 token response so it can be deserialized directly.
