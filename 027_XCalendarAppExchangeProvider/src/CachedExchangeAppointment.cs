@@ -15,6 +15,8 @@ using XCalendarApp.Model.Data;
 using XCalendarApp.Model.Recurrences;
 using XCalendarApp.ProviderBase;
 using XCalendarApp.SQLite.DBObjs;
+using CalendarItemType = XCalendarApp.ExchangeProvider.EWS.CalendarItemType;
+using RecurrenceType = XCalendarApp.Model.Data.RecurrenceType;
 
 namespace XCalendarApp.ExchangeProvider
 {

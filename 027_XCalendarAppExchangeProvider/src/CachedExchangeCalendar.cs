@@ -3,6 +3,7 @@ using XCalendarApp.ExchangeProvider.EWS;
 using XCalendarApp.Model.Data;
 using XCalendarApp.ProviderBase;
 using XCalendarApp.SQLite.DBObjs;
+using CalendarItemType = XCalendarApp.ExchangeProvider.EWS.CalendarItemType;
 
 namespace XCalendarApp.ExchangeProvider
 {

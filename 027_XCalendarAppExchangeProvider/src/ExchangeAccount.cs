@@ -26,6 +26,7 @@ using XCalendarApp.Model.Recurrences;
 using XCalendarApp.Model.Settings;
 using XCalendarApp.ProviderBase;
 using XCalendarApp.ProviderBase.Exceptions;
+using CalendarItemType = XCalendarApp.ExchangeProvider.EWS.CalendarItemType;
 
 namespace XCalendarApp.ExchangeProvider;
 public class ExchangeAccount : AccountProviderBase<

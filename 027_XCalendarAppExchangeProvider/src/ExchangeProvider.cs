@@ -26,7 +26,7 @@ namespace XCalendarApp.ExchangeProvider
     /// </summary>
     public class ExchangeAccountFactory : AccountFactoryProviderBase<ExchangeAccount>
     {
-        public override AccountAuthorizationMode AuthorizationMode => AccountAuthorizationMode.Credentials;
+        public override AccountAuthorizationMode AuthorizationMode => AccountAuthorizationMode.Exchange;
 
         /// <summary>
         /// This provider signs in with credentials only, so OAuth sign-in is not supported.
