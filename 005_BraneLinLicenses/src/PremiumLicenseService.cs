@@ -92,7 +92,7 @@ namespace BraneLin.Licenses
 
         private bool IsLicensingEnabled()
         {
-            if (_deviceInfo.GetOSType() == OSType.Mac)
+            if (_deviceInfo.GetOSType() == OSType.MacOS)
                 return false;
             
             return IsLicensingEnabledForLanguage();

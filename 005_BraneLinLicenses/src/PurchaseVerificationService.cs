@@ -86,7 +86,7 @@ namespace BraneLin.Licenses
             {
                 if (!ex.TryHandleHttpRequestException(_exceptionHandler))
                 {
-                    _exceptionHandler.HandleException(ex);
+                    _exceptionHandler.HandleUnexpectedError(ex);
                 }
                 return false;
             }
@@ -103,7 +103,7 @@ namespace BraneLin.Licenses
             switch (_deviceInfo.GetOSType())
             {
                 case OSType.Android:
-                case OSType.Desktop:
+                case OSType.ChromeOS:
                     return $"{_verificationServerBaseUrl}{"/api/VerifyPlayStore"}";
                 case OSType.iOS:
                 case OSType.MacOS:

@@ -78,7 +78,7 @@ namespace XCalendarApp.MicrosoftProvider
 		{
 			// Both null security info and a missing access token fail before any request is made.
 			if (accountSecurityInfo == null || accountSecurityInfo.OAuth2AccessToken == null)
-				throw new AccountAuthorizationException(AccountAuthorizationErrorCode.Unspecified, Localizer.GetString("AuthorizationInformationMissing"));
+				throw new AccountAuthorizationException(AccountAuthorizationErrorCode.Unknown, Localizer.GetString("AuthorizationInformationMissing"));
 
 			var user = await _microsoftApi
 				.GetCurrentUser();

@@ -101,7 +101,7 @@ public class MultiPlatformLicenseService
             case OSType.iOS:
                 storeType = StoreType.iOSApple;
                 break;
-            case OSType.Mac:
+            case OSType.MacOS:
                 storeType = StoreType.macOSApple;
                 break;
             case OSType.Windows:
@@ -170,7 +170,7 @@ public class MultiPlatformLicenseService
                 case OSType.iOS:
                     newInstallation.DeviceType = DeviceType.iOS;
                     break;
-                case OSType.Mac:
+                case OSType.MacOS:
                     newInstallation.DeviceType = DeviceType.macOS;
                     break;
                 case OSType.Windows:

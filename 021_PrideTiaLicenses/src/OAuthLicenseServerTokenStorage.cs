@@ -17,13 +17,13 @@ public class OAuthLicenseServerTokenStorage : IOAuthTokenStorage
 
     private string AccessToken
     {
-        get => _appSettings.GetSetting<string>(AccountManagementAccessTokenKey, "")!;
+        get => _appSettings.GetSetting(AccountManagementAccessTokenKey, "")!;
         set => _appSettings.SetSetting(AccountManagementAccessTokenKey, value);
     }
 
     private string RefreshToken
     {
-        get => _appSettings.GetSetting<string>(AccountManagementRefreshTokenKey, "")!;
+        get => _appSettings.GetSetting(AccountManagementRefreshTokenKey, "")!;
         set => _appSettings.SetSetting(AccountManagementRefreshTokenKey, value);
     }
 

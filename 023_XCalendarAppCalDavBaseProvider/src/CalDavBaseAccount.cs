@@ -116,7 +116,7 @@ namespace XCalendarApp.CalDavBaseProvider
             if (accountSecurityInfo == null)
             {
                 throw new AccountAuthorizationException(
-                    AccountAuthorizationErrorCode.AccountAuthorizationError,
+                    AccountAuthorizationErrorCode.Unknown,
                     Localizer.GetString("AuthorizationInformationMissing"));
             }
 

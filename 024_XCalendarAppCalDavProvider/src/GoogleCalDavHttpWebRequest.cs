@@ -80,7 +80,7 @@ namespace XCalendarApp.CalDavProvider
             {
                 // Any other refresh failure is reported as an authorization problem rather than a
                 // request error.
-                throw new AccountAuthorizationException(AccountAuthorizationErrorCode.AuthorizationFailed, e.Message, e);
+                throw new AccountAuthorizationException(AccountAuthorizationErrorCode.TokenInvalid, e.Message, e);
             }
 
             return await ExecuteRequest(url, httpMethod, contentType, requestContent, false);

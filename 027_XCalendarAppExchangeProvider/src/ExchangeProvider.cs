@@ -64,7 +64,7 @@ namespace XCalendarApp.ExchangeProvider
             // A missing password is reported as an authorization error before any network call is
             // made.
             if (securityInfo == null || string.IsNullOrEmpty(securityInfo.Password))
-                throw new AccountAuthorizationException(AccountAuthorizationErrorCode.NoPasswordAvail, Localizer.GetString("AuthorizationInformationMissing"));
+                throw new AccountAuthorizationException(AccountAuthorizationErrorCode.Unknown, Localizer.GetString("AuthorizationInformationMissing"));
 
             // Autodiscovery runs only when it is enabled and no server url is set yet, so a url
             // given by the user or found earlier is reused.
@@ -355,7 +355,7 @@ namespace XCalendarApp.ExchangeProvider
             if (ex is HttpException httpEx && httpEx.StatusCode.HasValue)
             {
                 if (httpEx.StatusCode.Value == HttpStatusCode.Unauthorized)
-                    throw new AccountAuthorizationException(AccountAuthorizationErrorCode.NoPasswordAvail, httpEx.Message, ex);
+                    throw new AccountAuthorizationException(AccountAuthorizationErrorCode.InvalidUsernameOrPassword, httpEx.Message, ex);
             }
 
             // Since this throws, the code after each catch block only runs when the call itself

@@ -93,7 +93,7 @@ namespace XCalendarApp.FacebookProvider
             // An access token is required before the current-user call can be made.
             if (accountSecurityInfo == null || accountSecurityInfo.OAuth2AccessToken == null)
             {
-                throw new AccountAuthorizationException(AccountAuthorizationErrorCode.AuthorizationFailed, Localizer.GetString("AuthorizationInformationMissing"));
+                throw new AccountAuthorizationException(AccountAuthorizationErrorCode.Unknown, Localizer.GetString("AuthorizationInformationMissing"));
             }
 
             FacebookProvider.ProviderTypes.User user = await this._facebookApi.GetCurrentUser();

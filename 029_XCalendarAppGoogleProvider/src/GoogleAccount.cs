@@ -80,13 +80,13 @@ public class GoogleAccount : AccountProviderBase<
 	protected override async Task<ProviderAccountInfo> CheckProviderAccountInfo(AccountSecurityInfo accountSecurityInfo)
 	{
 		if (accountSecurityInfo == null || accountSecurityInfo.OAuth2AccessToken == null)
-			throw new AccountAuthorizationException(PrideTia.Apps.Model.Exceptions.AccountAuthorizationErrorCode.NoAuthorization, Localizer.GetString("AuthorizationInformationMissing"));
+			throw new AccountAuthorizationException(PrideTia.Apps.Model.Exceptions.AccountAuthorizationErrorCode.Unknown, Localizer.GetString("AuthorizationInformationMissing"));
 
 		// Both the calendar scope and the contacts scope must be granted, because sync reads
 		// events and contacts.
 		string[] scopes = accountSecurityInfo.OAuth2AccessToken.scope.Split(' ');
 		if (!scopes.Contains("https://www.googleapis.com/auth/calendar") || !scopes.Contains("https://www.googleapis.com/auth/contacts"))
-			throw new AccountAuthorizationException(PrideTia.Apps.Model.Exceptions.AccountAuthorizationErrorCode.OAuth2MissingScope, Localizer.GetString("AuthorizationScopeMissing"));
+			throw new AccountAuthorizationException(PrideTia.Apps.Model.Exceptions.AccountAuthorizationErrorCode.ScopeMissing, Localizer.GetString("AuthorizationScopeMissing"));
 
 		User apiUser = await _googleApi.GetCurrentUser();
 		return new ProviderAccountInfo()

@@ -2,8 +2,6 @@ using CalDav.iCalendar;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using XCalendarApp.Model.Event;
-using XCalendarApp.Common.CommonUtils;
 
 namespace XCalendarApp.ICal
 {

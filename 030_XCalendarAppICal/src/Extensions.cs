@@ -22,5 +22,20 @@ namespace XCalendarApp.ICal
                 
             return new TZDateTime(cdt.DateTime, xtz.DallaLinId);
         }
+
+        public static CalendarDateTime ToCalendarDateTime(this TZDateTime tzDateTime, string calendarTimeZoneId)
+        {
+            // All-day values are written as dates, without a zone.
+            if (tzDateTime.TimeZoneId == TZDateTime.TZ_ALLDAY)
+            {
+                return new CalendarDateTime(true, null, tzDateTime.UnspecifiedDateTime);
+            }
+            // Timed values are written as the wall-clock time in the calendar's zone, or in the app
+            // default Olson id when the calendar has none.
+            var timeZoneId = calendarTimeZoneId ?? AppTimeZone.Instance.DefaultTimeZone.DefaultOlsonId;
+            var xtz = TimeZoneHelper.Instance.GetTimeZone(timeZoneId);
+            var local = new TZDateTime(tzDateTime.ToUtcDateTime().Ticks, xtz.DallaLinId);
+            return new CalendarDateTime(false, timeZoneId, local.UnspecifiedDateTime);
+        }
     }
 }

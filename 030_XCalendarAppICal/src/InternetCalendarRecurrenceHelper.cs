@@ -147,7 +147,7 @@ namespace XCalendarApp.ICal
                             // RDATE only sets the frequency when no RRULE came first; a later
                             // RRULE still overrides it because ParseFrequency assigns
                             // unconditionally.
-                            if (this.Frequency == FrequencyType.NotSet)
+                            if (this.Frequency == FrequencyType.Unsupported)
                                 this.Frequency = FrequencyType.RDate;
                             break;
 
@@ -158,7 +158,7 @@ namespace XCalendarApp.ICal
 
                 // Having only EXDATE lines, or an empty list, leaves the frequency unset and is
                 // treated as unsupported.
-                if (this.Frequency == FrequencyType.NotSet)
+                if (this.Frequency == FrequencyType.Unsupported)
                 {
                     //Rule is missing..
                     throw new Exception("Unsupported recurrence info");
@@ -513,7 +513,7 @@ namespace XCalendarApp.ICal
                 recurrencePattern = new RecurrencePatternError();
             }
 
-            // A frequency with no branch here (NotSet or Error from the constructor) or a null
+            // A frequency with no branch here (Unsupported or Error from the constructor) or a null
             // month pattern becomes an error pattern.
             if (recurrencePattern == null)
             {

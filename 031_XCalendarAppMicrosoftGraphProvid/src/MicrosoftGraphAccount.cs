@@ -83,7 +83,7 @@ namespace XCalendarApp.MicrosoftGraphProvider
             // authorization error instead of a request error.
             if (accountSecurityInfo == null || accountSecurityInfo.OAuth2AccessToken == null)
             {
-                throw new AccountAuthorizationException(AccountAuthorizationErrorCode.AccountAuthorizationFailed, Localizer.GetString("AuthorizationInformationMissing"));
+                throw new AccountAuthorizationException(AccountAuthorizationErrorCode.Unknown, Localizer.GetString("AuthorizationInformationMissing"));
             }
 
             User currentUser = await _microsoftApi.GetCurrentUser();

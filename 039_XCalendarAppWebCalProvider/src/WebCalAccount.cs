@@ -81,7 +81,7 @@ namespace XCalendarApp.WebCalProvider
         protected override async Task<ProviderAccountInfo> CheckProviderAccountInfo(AccountSecurityInfo accountSecurityInfo)
         {
             if (accountSecurityInfo == null || string.IsNullOrEmpty(accountSecurityInfo.ServerUrl))
-                throw new AccountAuthorizationException(AccountAuthorizationErrorCode.GenericAuthenticationProblem, Localizer.GetString("AuthorizationInformationMissing"));
+                throw new AccountAuthorizationException(AccountAuthorizationErrorCode.Unknown, Localizer.GetString("AuthorizationInformationMissing"));
 
             if(!CheckWebCalUrl(accountSecurityInfo.ServerUrl))
                 throw new AccountConnectionException(Localizer.GetString("InvalidWebCalAddress"));

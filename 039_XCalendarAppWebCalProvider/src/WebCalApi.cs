@@ -120,7 +120,7 @@ namespace XCalendarApp.WebCalProvider
             if (ex is HttpException httpEx)
             {
                 if (httpEx.HasHttpStatusCode(HttpStatusCode.Unauthorized))
-                    throw new AccountAuthorizationException(AccountAuthorizationErrorCode.GenericAuthenticationProblem, httpEx.ReasonPhrase ?? "Unauthorized (no reason given)", ex);
+                    throw new AccountAuthorizationException(AccountAuthorizationErrorCode.Unknown, httpEx.ReasonPhrase ?? "Unauthorized (no reason given)", ex);
                 responseStr = httpEx.ResponseContent;
             }
 

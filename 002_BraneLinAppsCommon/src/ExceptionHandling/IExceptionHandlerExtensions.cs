@@ -1,4 +1,5 @@
 using System.Runtime.CompilerServices;
+using BraneLin.Apps.Common.Net.Exceptions;
 
 namespace BraneLin.Apps.Common.ExceptionHandling
 {
@@ -31,6 +32,23 @@ namespace BraneLin.Apps.Common.ExceptionHandling
             Exception ex = new Exception(message);
             bool fatal = false;
             handler.HandleUnexpectedError(ex, fatal, caller, filePath, lineNumber);
+        }
+
+        /// <summary>
+        /// Failures of the connection itself (no network, refused, timed out) are expected on a
+        /// phone and are not reported; an error status from the server goes to the handler as a
+        /// non-fatal error. Any other exception is left to the caller (false).
+        /// </summary>
+        public static bool TryHandleHttpRequestException(this Exception ex, IExceptionHandler handler,
+            [CallerMemberName] string caller = null!, [CallerFilePath] string filePath = null!, [CallerLineNumber] int lineNumber = 0)
+        {
+            if (ex is HttpException httpException)
+            {
+                if (httpException.StatusCode != null)
+                    handler.HandleUnexpectedError(ex, false, caller, filePath, lineNumber);
+                return true;
+            }
+            return ex is NoInternetAvailableException || ex is NoNetworkAvailableException || ex is OperationCanceledException;
         }
     }
 }

@@ -12,5 +12,13 @@ public enum AccountAuthorizationErrorCode
   TokenInvalid,
   DigestNotSupported,
   iOS17ExtraPermissionRequired,
-  ScopeMissing
+  ScopeMissing,
+  /// <summary>
+  /// The server turned down the user name and password.
+  /// </summary>
+  InvalidUsernameOrPassword,
+  /// <summary>
+  /// Calendar discovery found no server at the given address.
+  /// </summary>
+  CalDavCalendarDiscoveryDidNotFindServer
 }

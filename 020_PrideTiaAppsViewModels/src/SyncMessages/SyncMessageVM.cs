@@ -14,15 +14,15 @@ public class SyncMessageVM : VMBase
     {
         switch (allSyncResultCode)
         {
-            case SyncResultCode.Ok:
+            case SyncResultCode.Succes:
                 Message = Localizer.GetString("SyncCompleted");
                 break;
-            case SyncResultCode.FailedNoInternet:
+            case SyncResultCode.NoInternet:
                 // The network failure texts are lowercased, unlike the completed and cancelled
                 // texts.
                 Message = Localizer.GetString("NoInternetAvailable").ToLower();
                 break;
-            case SyncResultCode.FailedNoNetwork:
+            case SyncResultCode.NoNetwork:
                 Message = Localizer.GetString("NoNetworkAvailable").ToLower();
                 break;
             case SyncResultCode.Cancelled:

@@ -69,7 +69,7 @@ public class SyncManager
             }
 
             // After an OAuth error, badges and scheduling are skipped.
-            if (result.AllSyncResultCode != SyncResultCode.ERROR_OAUTH)
+            if (result.AllSyncResultCode != SyncResultCode.NeedReauthenticate)
             {
                 await _badgeManager.UpdateBadges();
                 await _scheduleManager.UpdateScheduling(mCancellationTokenSource.Token);

@@ -78,7 +78,7 @@ public class DavGoogleConnection : IConnection
                     throw;
                 }
                 catch (Exception ex) {
-                    throw new AccountAuthorizationException(AccountAuthorizationErrorCode.NeedsReauthorization,
+                    throw new AccountAuthorizationException(AccountAuthorizationErrorCode.TokenInvalid,
                         ex.Message, ex);
                 }
 

@@ -15,8 +15,8 @@ namespace XCalendarApp.Common.Settings
 {
   /// <summary>
   /// Typed calendar settings over the platform IAppSettings store. Values are kept in memory and
-  /// read again by Load; every setter writes the store at once. Application id, first startup and
-  /// time format come from the shared BraneLin services, so both sides see one value.
+  /// read again by Load; every setter writes the store at once. Application id, first startup,
+  /// HttpsOnly and time format come from the shared BraneLin services, so both sides see one value.
   /// </summary>
   public class ApplicationSettings
   {

@@ -105,7 +105,7 @@ namespace XCalendarApp.ProviderBase.Json
             }
             catch (RefreshTokenException ex)
             {
-                throw new AccountAuthorizationException(AccountAuthorizationErrorCode.RefreshTokenError, "Error refresh access token", ex);
+                throw new AccountAuthorizationException(AccountAuthorizationErrorCode.TokenInvalid, "Error refresh access token", ex);
             }
             catch (Exception ex)
             {
@@ -149,7 +149,7 @@ namespace XCalendarApp.ProviderBase.Json
             }
             catch (RefreshTokenException ex)
             {
-                throw new AccountAuthorizationException(AccountAuthorizationErrorCode.RefreshTokenError, "Error refresh access token", ex);
+                throw new AccountAuthorizationException(AccountAuthorizationErrorCode.TokenInvalid, "Error refresh access token", ex);
             }
             catch (Exception ex)
             {
@@ -172,7 +172,7 @@ namespace XCalendarApp.ProviderBase.Json
                 {
                     // Falls back to a fixed text when the server gives no reason phrase.
                     if (httpEx.HasHttpStatusCode(HttpStatusCode.Unauthorized))
-                        return new AccountAuthorizationException(AccountAuthorizationErrorCode.Unauthorized, httpEx.ReasonPhrase ?? "Unauthorized (no reason given)", ex);
+                        return new AccountAuthorizationException(AccountAuthorizationErrorCode.TokenInvalid, httpEx.ReasonPhrase ?? "Unauthorized (no reason given)", ex);
 
                     // Overrides the caller's responseStr with the body carried by the HTTP
                     // exception.
@@ -189,7 +189,7 @@ namespace XCalendarApp.ProviderBase.Json
                 // Unauthorized.
                 var httpAuthFailureEx = ex as HttpAuthenticationFailureException;
                 if (httpAuthFailureEx != null)
-                    return new AccountAuthorizationException(AccountAuthorizationErrorCode.Unauthorized, httpAuthFailureEx.Message);
+                    return new AccountAuthorizationException(AccountAuthorizationErrorCode.TokenInvalid, httpAuthFailureEx.Message);
             }
 
             // Fallback for everything else: the provider message if one was extracted, else the

@@ -185,19 +185,19 @@ public class MainVM : VMBase
             {
                 // A successful sync shows no overall message, but the per-account loop below still
                 // runs.
-                case SyncResultCode.Ok:
+                case SyncResultCode.Succes:
                     break;
-                case SyncResultCode.Failed:
+                case SyncResultCode.GeneralErrors:
                     {
                         Show(new SyncMessageVM(allSyncResults.AllSyncResultCode));
                         break;
                     }
-                case SyncResultCode.PartialFailed:
+                case SyncResultCode.AccountErrors:
                     {
                         // A partial failure shows a dialog only when some account failed with
                         // ErrorVersion; other partial failures show nothing here.
                         bool containError = allSyncResults.SubSyncResults.Any(
-                            (r) => ((AccountSyncResult)r).AccountSyncResultCode == AccountSyncResultCode.ErrorVersion
+                            (r) => ((AccountSyncResult)r).AccountSyncResultCode == AccountSyncResultCode.Errors
                         );
                         if (containError)
                         {
@@ -218,7 +218,7 @@ public class MainVM : VMBase
             // and reach the fatal handler.
             foreach (AccountSyncResult accountSyncResult in allSyncResults.SubSyncResults)
             {
-                if (accountSyncResult.AccountSyncResultCode.Equals(AccountSyncResultCode.NeedReauthenticate))
+                if (accountSyncResult.AccountSyncResultCode.Equals(AccountSyncResultCode.AuthorizationError))
                 {
                     Show(new AccountErrorMessageVM(accountSyncResult.Account));
                 }

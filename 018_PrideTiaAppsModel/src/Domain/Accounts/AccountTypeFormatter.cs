@@ -9,7 +9,7 @@ public static class AccountTypeFormatter
   /// The key is ProviderTitle plus the enum member name, e.g. ProviderTitleGoogle; renaming a
   /// member changes the key.
   /// </summary>
-  public static string AccountTypeTitle(AccountType accountType)
+  public static string AccountTypeTitle(this AccountType accountType)
   {
     return XDependencyService.Get<ILocalizer>().GetString("ProviderTitle" + accountType.ToString());
   }

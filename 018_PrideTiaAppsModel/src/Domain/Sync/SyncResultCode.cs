@@ -10,6 +10,10 @@ namespace PrideTia.Apps.Model.Domain.Sync
     NoInternet,
     AccountErrors,
     Cancelled,
-    GeneralErrors
+    GeneralErrors,
+    /// <summary>
+    /// An account's sign-in is no longer accepted; the user has to connect it again.
+    /// </summary>
+    NeedReauthenticate
   }
 }

@@ -24,7 +24,7 @@ namespace PrideTia.Apps.ViewModels.Dialogs.Accounts
         /// auto-discovery entry.
         /// </summary>
         public List<ServerUrlTypeVM> ServerUrlTypes => serverUrlTypes ??= new List<ServerUrlTypeVM> {
-            new() {Name = Localizer.GetString("UrlAutoDetect"), Value = ServerUrlType.AutoDiscovery},
+            new() {Name = Localizer.GetString("UrlAutoDetect"), Value = ServerUrlType.AutoDetect},
             new()  {Name = Localizer.GetString("UrlFullyQualified"), Value = ServerUrlType.FullyQualified}
         };
 
@@ -68,7 +68,7 @@ namespace PrideTia.Apps.ViewModels.Dialogs.Accounts
             ShowAdvancedButton = advancedOptionsAllowed && reconnectAccount == null;
             // Single throws if the auto-discovery entry is missing or duplicated in
             // ServerUrlTypes.
-            SelectedServerUrlType = ServerUrlTypes.Single(s => s.Value == ServerUrlType.AutoDiscovery);
+            SelectedServerUrlType = ServerUrlTypes.Single(s => s.Value == ServerUrlType.AutoDetect);
 
             Title = Localizer.GetString("EnterAccountDetails");
 

@@ -79,7 +79,7 @@ public class SingleSignOnAccountDialogVM : ConnectAccountDialogBaseVM
             {
                 StatusText = StatusText + Environment.NewLine + Localizer.GetString("SingleSignOnAuthorizationInstructions");
                 
-                if (unauthorizedEx.ErrorCode == AccountAuthorizationErrorCode.Ios17CalendarPermissionRequired)
+                if (unauthorizedEx.ErrorCode == AccountAuthorizationErrorCode.iOS17ExtraPermissionRequired)
                 {
                     ShowExtraPermissionRequirediOS17 = true;
                 }
