@@ -1,7 +1,7 @@
 // Stands in for https://config.example: the remote config files the app reads at start
 // (license_config_android.json for 006 RemoteConfig, startup_message_config_android.json for 007
 // StartupMessageService). Files come from the folder config/ (XCAL_CONFIG_DIR); a test may replace
-// one with PUT https://stubs.test/config/NAME.json (kept in memory until the server stops).
+// one with PUT https://stubs.test/config/NAME.json (kept in memory) and undo that with DELETE.
 using System.Collections.Concurrent;
 
 namespace Stubs.Servers;
@@ -30,6 +30,12 @@ public static class ConfigFiles
         {
             using var reader = new StreamReader(request.Body);
             Replaced[name] = await reader.ReadToEndAsync();
+            return Results.NoContent();
+        }).RequireHost("stubs.test");
+
+        app.MapDelete("/config/{name}.json", (string name) =>
+        {
+            Replaced.TryRemove(name, out _);
             return Results.NoContent();
         }).RequireHost("stubs.test");
     }

@@ -34,7 +34,7 @@ public static class GoogleCalendar
             if (user == null) return error;
             lock (GoogleAccounts.Lock)
             {
-                var items = new JsonArray(user.Calendars.Select(c => (JsonNode)new JsonObject
+                var items = new JsonArray(user.Calendars.Select(c => GoogleCalendar.WithoutNulls(new JsonObject
                 {
                     ["kind"] = "calendar#calendarListEntry",
                     ["etag"] = "\"" + c.Id.GetHashCode().ToString("x", CultureInfo.InvariantCulture) + "\"",
@@ -46,7 +46,7 @@ public static class GoogleCalendar
                     ["accessRole"] = "owner",
                     ["defaultReminders"] = new JsonArray(new JsonObject { ["method"] = "popup", ["minutes"] = 10 }),
                     ["primary"] = c.Primary
-                }).ToArray());
+                })).ToArray());
                 return Json.Answer(new JsonObject { ["kind"] = "calendar#calendarList", ["items"] = items });
             }
         });
@@ -261,7 +261,7 @@ public static class GoogleCalendar
                 var ttl = long.TryParse(Json.Str(watch["params"], "ttl"), out var seconds) ? seconds : 604800;
                 var channel = new Channel { Id = id, ResourceId = Json.NewId(), CalendarId = calendar.Id, Address = address, Expires = DateTime.UtcNow.AddSeconds(ttl) };
                 Channels.Add(channel);
-                return Json.Answer(new JsonObject
+                return Json.Answer(WithoutNulls(new JsonObject
                 {
                     ["kind"] = "api#channel",
                     ["id"] = channel.Id,
@@ -269,7 +269,7 @@ public static class GoogleCalendar
                     ["resourceUri"] = $"https://www.googleapis.com/calendar/v3/calendars/{Uri.EscapeDataString(calendar.Id)}/events?alt=json",
                     ["token"] = Json.Str(watch, "token"),
                     ["expiration"] = new DateTimeOffset(channel.Expires).ToUnixTimeMilliseconds().ToString(CultureInfo.InvariantCulture)
-                });
+                }));
             }
         });
 

@@ -1,4 +1,5 @@
 // Helpers shared by the stand-ins: JSON answers and request bodies (System.Text.Json nodes).
+using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 
@@ -6,9 +7,11 @@ namespace Stubs.Servers;
 
 public static class Json
 {
+    private static readonly JsonSerializerOptions Plain = new() { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
+
     public static IResult Answer(JsonNode node, int status = 200)
     {
-        return Results.Text(node?.ToJsonString() ?? "null", "application/json", null, status);
+        return Results.Text(node?.ToJsonString(Plain) ?? "null", "application/json", null, status);
     }
 
     /// <summary>Reads the request body as a JSON object; null when it is empty or not an object.</summary>

@@ -337,6 +337,40 @@ public static class Mailbox
         Touch(calendar, series);
     }
 
+    /// <summary>
+    /// An invitee's answer (accept, tentativelyAccept, decline); a declined meeting leaves the
+    /// calendar. Returns the refusal message, or null.
+    /// </summary>
+    public static string Respond(MsCalendar calendar, JsonObject ev, JsonObject series, string action)
+    {
+        var response = action.ToLowerInvariant() switch
+        {
+            "accept" => "accepted",
+            "tentativelyaccept" => "tentativelyAccepted",
+            "decline" => "declined",
+            _ => null
+        };
+        if (response == null)
+        {
+            return "Unknown action " + action + ".";
+        }
+        if (ev["isOrganizer"]?.GetValue<bool>() == true)
+        {
+            return "Your request can't be completed. You can't respond to a meeting you organized.";
+        }
+        if (ev["isCancelled"]?.GetValue<bool>() == true)
+        {
+            return "Your request can't be completed. You can't respond to a meeting that's been canceled.";
+        }
+        if (response == "declined")
+        {
+            Delete(calendar, ev, series);
+            return null;
+        }
+        Patch(calendar, ev, series, new JsonObject { ["responseStatus"] = new JsonObject { ["response"] = response, ["time"] = Json.UtcStamp(DateTime.UtcNow) } });
+        return null;
+    }
+
     /// <summary>The occurrences and exceptions of a series that overlap [start, end) (UTC).</summary>
     private static IEnumerable<JsonObject> Instances(MsCalendar calendar, JsonObject series, DateTime start, DateTime end)
     {
@@ -473,6 +507,60 @@ public static class Mailbox
             Deltas[deltaToken] = pending.Next;
         }
         return page;
+    }
+
+    /// <summary>
+    /// One page of a calendar view delta (calendarId set) or of the contacts delta (calendarId null):
+    /// continues a skip token, goes on from a delta token, or starts a full round. status is 200,
+    /// 400 (no window), 404 (no such calendar) or 410 (unknown token: a full round is needed).
+    /// </summary>
+    public static List<JsonObject> DeltaPage(HttpRequest request, MsUser user, string calendarId, string skipToken, string deltaToken,
+        out string nextSkip, out string nextDelta, out int status)
+    {
+        nextSkip = nextDelta = null;
+        status = 200;
+        var size = PageSize(request);
+        if (skipToken != null)
+        {
+            var next = NextPage(skipToken, size, out nextSkip, out nextDelta);
+            status = next == null ? 410 : 200;
+            return next;
+        }
+        MsDelta from;
+        var full = deltaToken == null;
+        if (!full)
+        {
+            from = Delta(deltaToken, user);
+        }
+        else if (calendarId != null)
+        {
+            var start = QueryTime(request, "startDateTime");
+            var end = QueryTime(request, "endDateTime");
+            if (start == null || end == null)
+            {
+                status = 400;
+                return null;
+            }
+            from = new MsDelta { Email = user.Email, CalendarId = calendarId, Start = start.Value, End = end.Value };
+        }
+        else
+        {
+            from = new MsDelta { Email = user.Email };
+        }
+        if (from == null || from.CalendarId != calendarId)
+        {
+            status = 410;
+            return null;
+        }
+        var calendar = calendarId == null ? null : Calendar(user, calendarId);
+        if (calendarId != null && calendar == null)
+        {
+            status = 404;
+            return null;
+        }
+        var items = calendar != null ? Changes(calendar, from.Start, from.End, from.Seq, full) : ContactChanges(user, from.Seq, full);
+        var following = new MsDelta { Email = user.Email, CalendarId = calendarId, Start = from.Start, End = from.End, Seq = _seq };
+        return FirstPage(items, following, size, out nextSkip, out nextDelta);
     }
 
     /// <summary>The state behind a delta token of this user; null when unknown (answer 410).</summary>

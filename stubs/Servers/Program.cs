@@ -30,6 +30,7 @@ app.Use(async (context, next) =>
 });
 
 app.MapGet("/", () => "stand-in servers are running").RequireHost("stubs.test");
+OAuth.Map(app);
 ConfigFiles.Map(app);
 PaymentService.Map(app);
 LicensingService.Map(app);

@@ -1,0 +1,230 @@
+// Stands in for the resource tables of an Android app (the generated R class, resources.arsc and the res/ files
+// packed in the APK). Host hooks:
+//  - RegisterDesigner(typeof(_Microsoft.Android.Resource.Designer.Resource)): reads the nested classes of the C#
+//    class built from aapt's R (Id, Layout, String, Menu, Drawable, Color, Dimension, Style, Styleable, ...) as the
+//    name -> id table; Register(kind, name, id) adds single entries.
+//  - AddResourceDirectory(".../Resources"): records the layout/menu/xml files (by file name) and reads the values
+//    files (strings, colors, dimens, bools, integers) of values/; SetValue(kind, name, value) adds single values.
+// Resources.GetIdentifier/GetString/GetColor..., LayoutInflater.Inflate and MenuInflater.Inflate read these tables.
+using System.Reflection;
+using System.Xml.Linq;
+
+namespace Android.Runtime
+{
+    public static class ResourceIdManager
+    {
+        private static readonly object _lock = new object();
+        private static readonly Dictionary<string, Dictionary<string, int>> _ids = new Dictionary<string, Dictionary<string, int>>();
+        private static readonly Dictionary<int, (string Kind, string Name)> _names = new Dictionary<int, (string, string)>();
+        private static readonly Dictionary<(string, string), string> _files = new Dictionary<(string, string), string>();
+        private static readonly Dictionary<(string, string), string> _values = new Dictionary<(string, string), string>();
+        // Ids given to names no table knows (e.g. @+id/x of a layout whose R was not registered); above aapt's range.
+        private static int _nextFreeId = 0x7f700000;
+
+        /// <summary>The aapt kind for each nested class name of a Xamarin/.NET Android Resource designer class.</summary>
+        private static readonly Dictionary<string, string> _designerKinds = new Dictionary<string, string>
+        {
+            ["Animation"] = "anim", ["Animator"] = "animator", ["Array"] = "array", ["Attribute"] = "attr",
+            ["Boolean"] = "bool", ["Color"] = "color", ["Dimension"] = "dimen", ["Drawable"] = "drawable",
+            ["Font"] = "font", ["Id"] = "id", ["Integer"] = "integer", ["Interpolator"] = "interpolator",
+            ["Layout"] = "layout", ["Menu"] = "menu", ["Mipmap"] = "mipmap", ["Plurals"] = "plurals", ["Raw"] = "raw",
+            ["String"] = "string", ["Style"] = "style", ["Styleable"] = "styleable", ["Xml"] = "xml"
+        };
+
+        static ResourceIdManager()
+        {
+            // The framework names the app's layouts may refer to ("@android:id/text1").
+            Register("id", "android:content", Android.Resource.Id.Content);
+            Register("id", "android:home", Android.Resource.Id.Home);
+            Register("id", "android:text1", Android.Resource.Id.Text1);
+            Register("id", "android:text2", Android.Resource.Id.Text2);
+            Register("layout", "android:simple_dropdown_item_1line", Android.Resource.Layout.SimpleDropDownItem1Line);
+            Register("layout", "android:simple_list_item_2", Android.Resource.Layout.SimpleListItem2);
+            Register("layout", "android:simple_spinner_dropdown_item", Android.Resource.Layout.SimpleSpinnerDropDownItem);
+        }
+
+        /// <summary>Names are kept as the designer writes them: '.' of style names becomes '_'.</summary>
+        private static string Key(string name) => name.Replace('.', '_');
+
+        public static void Register(string kind, string name, int id)
+        {
+            lock (_lock)
+            {
+                if (!_ids.TryGetValue(kind, out var table)) _ids[kind] = table = new Dictionary<string, int>();
+                table[Key(name)] = id;
+                _names[id] = (kind, Key(name));
+            }
+        }
+
+        /// <summary>Reads the int constants/fields of the nested classes of a designer class (int[] styleables are skipped:
+        /// the code reads them from the class itself).</summary>
+        public static void RegisterDesigner(Type resourceClass)
+        {
+            foreach (var nested in resourceClass.GetNestedTypes(BindingFlags.Public))
+            {
+                if (!_designerKinds.TryGetValue(nested.Name, out var kind)) continue;
+                foreach (var field in nested.GetFields(BindingFlags.Public | BindingFlags.Static))
+                {
+                    if (field.FieldType != typeof(int) || kind == "styleable") continue;
+                    Register(kind, field.Name, (int)field.GetValue(null));
+                }
+            }
+        }
+
+        /// <summary>The id of a resource name, 0 when there is none (as Resources.GetIdentifier answers).
+        /// <paramref name="name"/> may carry a "package:" prefix; "android:" looks in the framework table.</summary>
+        public static int GetId(string kind, string name)
+        {
+            if (name.StartsWith("android:", StringComparison.Ordinal) == false && name.Contains(':'))
+                name = name.Substring(name.IndexOf(':') + 1);
+            lock (_lock)
+            {
+                return _ids.TryGetValue(kind, out var table) && table.TryGetValue(Key(name), out var id) ? id : 0;
+            }
+        }
+
+        /// <summary>The id of a name, given a new one if no table has it yet (used for "@+id/name").</summary>
+        public static int GetOrCreateId(string kind, string name)
+        {
+            lock (_lock)
+            {
+                var id = GetId(kind, name);
+                if (id != 0) return id;
+                id = _nextFreeId++;
+                Register(kind, name, id);
+                return id;
+            }
+        }
+
+        public static string GetKind(int id)
+        {
+            lock (_lock) return _names.TryGetValue(id, out var n) ? n.Kind : null;
+        }
+
+        public static string GetName(int id)
+        {
+            lock (_lock) return _names.TryGetValue(id, out var n) ? n.Name : null;
+        }
+
+        /// <summary>Resolves a resource reference as XML writes it ("@string/x", "@+id/x", "@android:id/text1",
+        /// "?attr/x") to its id; 0 when it is none.</summary>
+        public static int ResolveReference(string reference)
+        {
+            if (string.IsNullOrEmpty(reference) || (reference[0] != '@' && reference[0] != '?')) return 0;
+            var create = reference.StartsWith("@+", StringComparison.Ordinal);
+            var body = reference.Substring(create ? 2 : 1);
+            var slash = body.IndexOf('/');
+            if (slash < 0) return 0;
+            var kind = body.Substring(0, slash);
+            var name = body.Substring(slash + 1);
+            var colon = kind.IndexOf(':');
+            if (colon >= 0)
+            {
+                if (kind.Substring(0, colon) == "android") name = "android:" + name;
+                kind = kind.Substring(colon + 1);
+            }
+            return create ? GetOrCreateId(kind, name) : GetId(kind, name);
+        }
+
+        /// <summary>Records the files of an Android resource folder (layout/, menu/, xml/, drawable/... by file name)
+        /// and reads values/*.xml.</summary>
+        public static void AddResourceDirectory(string resDirectory)
+        {
+            foreach (var dir in Directory.GetDirectories(resDirectory))
+            {
+                var kind = Path.GetFileName(dir);
+                if (kind == "values")
+                {
+                    foreach (var file in Directory.GetFiles(dir, "*.xml")) ReadValues(file);
+                    continue;
+                }
+                if (kind.Contains('-')) continue; // qualified folders (values-night, layout-land...) are not chosen here
+                foreach (var file in Directory.GetFiles(dir))
+                {
+                    var name = Path.GetFileName(file);
+                    var dot = name.IndexOf('.');
+                    if (dot > 0) name = name.Substring(0, dot);
+                    lock (_lock) _files[(kind, Key(name))] = file;
+                }
+            }
+        }
+
+        private static void ReadValues(string file)
+        {
+            var root = XDocument.Load(file).Root;
+            if (root == null) return;
+            foreach (var element in root.Elements())
+            {
+                var name = (string)element.Attribute("name");
+                if (name == null) continue;
+                var kind = element.Name.LocalName;
+                if (kind == "item") kind = (string)element.Attribute("type") ?? kind;
+                if (kind == "declare-styleable" || kind == "style" || kind == "attr") continue;
+                if (kind == "string") SetValue(kind, name, UnescapeString(element.Value));
+                else SetValue(kind, name, element.Value.Trim());
+            }
+        }
+
+        /// <summary>aapt's string rules: surrounding quotes are dropped, \n \t \' \" \\ \@ \? are escapes.</summary>
+        private static string UnescapeString(string text)
+        {
+            text = text.Trim();
+            if (text.Length >= 2 && text[0] == '"' && text[text.Length - 1] == '"') text = text.Substring(1, text.Length - 2);
+            var sb = new System.Text.StringBuilder();
+            for (int i = 0; i < text.Length; i++)
+            {
+                if (text[i] == '\\' && i + 1 < text.Length)
+                {
+                    var c = text[++i];
+                    sb.Append(c == 'n' ? '\n' : c == 't' ? '\t' : c);
+                }
+                else sb.Append(text[i]);
+            }
+            return sb.ToString();
+        }
+
+        public static void SetValue(string kind, string name, string value)
+        {
+            lock (_lock) _values[(kind, Key(name))] = value;
+        }
+
+        /// <summary>The value of a resource of the values folder by id, references (@color/x) followed.</summary>
+        public static string GetValue(int id)
+        {
+            string kind, name;
+            lock (_lock)
+            {
+                if (!_names.TryGetValue(id, out var n)) return null;
+                (kind, name) = n;
+            }
+            return GetValue(kind, name);
+        }
+
+        public static string GetValue(string kind, string name)
+        {
+            string value;
+            lock (_lock)
+            {
+                if (!_values.TryGetValue((kind, Key(name)), out value)) return null;
+            }
+            for (int depth = 0; depth < 10 && value != null && value.StartsWith("@", StringComparison.Ordinal); depth++)
+            {
+                var refId = ResolveReference(value);
+                if (refId == 0) break;
+                var next = GetValue(GetKind(refId), GetName(refId));
+                if (next == null) break;
+                value = next;
+            }
+            return value;
+        }
+
+        /// <summary>The path of a layout/menu/xml/drawable file by id, null when none was recorded.</summary>
+        public static string GetFile(int id)
+        {
+            lock (_lock)
+            {
+                return _names.TryGetValue(id, out var n) && _files.TryGetValue(n, out var path) ? path : null;
+            }
+        }
+    }
+}

@@ -1,0 +1,61 @@
+// Stands in for Mono.Android's Java.Lang.Object (the managed peer of a Java object): no JVM here, so the handle is
+// a plain number given out per instance and Dispose only marks the peer released.
+using System.Threading;
+using Android.Runtime;
+
+namespace Java.Lang
+{
+    public class Object : IDisposable
+    {
+        private static long _nextHandle;
+
+        public Object()
+        {
+            Handle = (IntPtr)Interlocked.Increment(ref _nextHandle);
+        }
+
+        public Object(IntPtr handle, JniHandleOwnership transfer)
+        {
+            Handle = handle != IntPtr.Zero ? handle : (IntPtr)Interlocked.Increment(ref _nextHandle);
+        }
+
+        public IntPtr Handle { get; private set; }
+
+        public bool IsDisposed { get; private set; }
+
+        public Class Class => Class.FromType(GetType());
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+
+        protected virtual void Dispose(bool disposing)
+        {
+            IsDisposed = true;
+        }
+
+        public static implicit operator Object(string value) => value == null ? null : new String(value);
+        public static implicit operator Object(int value) => new Boxed(value);
+        public static implicit operator Object(long value) => new Boxed(value);
+        public static implicit operator Object(bool value) => new Boxed(value);
+        public static implicit operator Object(double value) => new Boxed(value);
+        public static implicit operator Object(float value) => new Boxed(value);
+
+        public static explicit operator string(Object value) => value?.ToString();
+        public static explicit operator int(Object value) => Convert.ToInt32(((Boxed)value).Value);
+        public static explicit operator long(Object value) => Convert.ToInt64(((Boxed)value).Value);
+        public static explicit operator bool(Object value) => Convert.ToBoolean(((Boxed)value).Value);
+
+        /// <summary>A value type carried as a Java object (what Java.Lang.Integer, Long, Boolean... are).</summary>
+        internal sealed class Boxed : Object
+        {
+            public Boxed(object value) { Value = value; }
+            public object Value { get; }
+            public override string ToString() => Convert.ToString(Value, System.Globalization.CultureInfo.InvariantCulture);
+            public override bool Equals(object obj) => obj is Boxed b && Equals(Value, b.Value);
+            public override int GetHashCode() => Value?.GetHashCode() ?? 0;
+        }
+    }
+}
