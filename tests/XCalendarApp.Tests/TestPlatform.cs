@@ -103,3 +103,15 @@ public static class TestPlatform
         return XDependencyService._serviceProvider;
     }
 }
+
+public class TestAppLauncher : BraneLin.Apps.Common.Launching.IAppLauncher
+{
+    public List<string> OpenedUrls { get; } = new();
+    public Task OpenUrl(string url) { OpenedUrls.Add(url); return Task.CompletedTask; }
+    public Task<bool> CanOpenUrl(string url) => Task.FromResult(true);
+    public Task OpenMailApp(string to, string subject, string body = "") => Task.CompletedTask;
+    public Task OpenStoreReview() => Task.CompletedTask;
+    public Task ShareLink(string title, string link) => Task.CompletedTask;
+    public Task ShareIcs(string filename, byte[] data) => Task.CompletedTask;
+    public Task OpenNotificationSettings() => Task.CompletedTask;
+}
