@@ -13,7 +13,7 @@ public static class Ext
     public static IServiceCollection AddStartupMessage(this IServiceCollection services, string configUrl)
     {
         services.AddSingleton<StartupMessageOptions>(_ => new StartupMessageOptions() { ConfigUrl = configUrl});
-        services.AddSingleton<IStartupMessageService, StartupMessageService>();
+        services.AddSingleton<PrideTia.Apps.ViewModels.Dialogs.Startup.IStartupMessageService, StartupMessageService>();
         return services;
     }
 }

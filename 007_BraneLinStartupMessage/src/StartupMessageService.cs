@@ -29,7 +29,7 @@ public class StartupMessageService(StartupMessageOptions startupMessageOptions,
     IAppAnalytics appAnalytics,
     ILocalizer localizer,
     IExceptionHandler exceptionHandler,
-    SingleWebRequest singleWebRequest) : IStartupMessageService
+    SingleWebRequest singleWebRequest) : PrideTia.Apps.ViewModels.Dialogs.Startup.IStartupMessageService
 {
     /// <summary>
     /// Settings key under which the id of the last shown message is kept between runs.

@@ -50,16 +50,16 @@ namespace XCalendarApp.MicrosoftProvider
 
                 if (IsMeeting && !IsUserOrganizer)
                 {
-                    return AppointmentSupportedType.CanMeetSupportOnly;//only meeting organizers can modify
+                    return AppointmentSupportedType.Respond;//only meeting organizers can modify
                 }
                 // The public flag and the meeting-only flag are always cleared here, whatever the
                 // calendar reports.
-                AppointmentSupportedType supported = calendar.Supported.Unset(AppointmentSupportedType.IsPublic);
-                supported = supported.Unset(AppointmentSupportedType.CanMeetSupportOnly);
+                AppointmentSupportedType supported = calendar.Supported.Unset(AppointmentSupportedType.RespondByUrl);
+                supported = supported.Unset(AppointmentSupportedType.Respond);
                 if (IsRecurrence)
                 {
                     //modifying recurrences isn't quite supported at this point:
-                    supported = supported.Unset(AppointmentSupportedType.CanRecurrenceSupportOnly);
+                    supported = supported.Unset(AppointmentSupportedType.RecurrencePattern);
                 }
 
                 return supported;
@@ -81,9 +81,9 @@ namespace XCalendarApp.MicrosoftProvider
                 }
                 if (IsMeeting && !IsUserOrganizer)
                 {
-                    return AppointmentSupportedType.CanMeetSupportOnly;//only meeting organizers can modify
+                    return AppointmentSupportedType.Respond;//only meeting organizers can modify
                 }
-                AppointmentSupportedType supported = Calendar.Supported.Unset(AppointmentSupportedType.IsPublic).Unset(AppointmentSupportedType.CanMeetSupportOnly);
+                AppointmentSupportedType supported = Calendar.Supported.Unset(AppointmentSupportedType.RespondByUrl).Unset(AppointmentSupportedType.Respond);
                 return supported;
             }
         }
@@ -141,8 +141,8 @@ namespace XCalendarApp.MicrosoftProvider
 
             // Only "SeriesMaster" counts as recurring. Single instances and exceptions map as
             // non-recurring.
-            appData.RecurrenceType = value.Type == "SeriesMaster" ? RecurrenceType.Recurring : RecurrenceType.NonRecuring;
-            if (appData.RecurrenceType == RecurrenceType.Recurring)
+            appData.RecurrenceType = value.Type == "SeriesMaster" ? RecurrenceType.Series : RecurrenceType.None;
+            if (appData.RecurrenceType == RecurrenceType.Series)
             {
                 RecurrenceInfo info = this.GetRecurrenceInfo(value, appData.StartDateTime);
                 appData.RecurrenceInfo = info;
@@ -150,7 +150,7 @@ namespace XCalendarApp.MicrosoftProvider
 
             // Defaults apply to events with no attendees or no response: the user counts as
             // organizer and the status is Unknown.
-            appData.RsvpStatus = RsvpType.Unknown;
+            appData.RsvpStatus = RsvpType.None;
             appData.IsUserOrganizer = true;
             if (value.Attendees != null && value.Attendees.Count > 0 && value.ResponseStatus != null)
             {
@@ -162,7 +162,7 @@ namespace XCalendarApp.MicrosoftProvider
                 if (value.IsOrganizer)
                 {
                     appData.IsUserOrganizer = true;
-                    appData.RsvpStatus = RsvpType.Accepted;
+                    appData.RsvpStatus = RsvpType.Accept;
                 }
             }
 
@@ -182,7 +182,7 @@ namespace XCalendarApp.MicrosoftProvider
                         {
                             DisplayName = organizer.EmailAddress.Name,
                             EmailAddress = organizer.EmailAddress.Address,
-                            Response = RsvpType.Accepted
+                            Response = RsvpType.Accept
                         };
                 }
 
@@ -247,28 +247,28 @@ namespace XCalendarApp.MicrosoftProvider
         }
 
         /// <summary>
-        /// Unknown or missing response strings map to RsvpType.Unknown. "NotResponded" and "None"
+        /// Unknown or missing response strings map to RsvpType.None. "NotResponded" and "None"
         /// both map to None.
         /// </summary>
         private RsvpType GetRsvpType(ResponseStatus responseStatus)
         {
-            RsvpType rsvpType = RsvpType.Unknown;
+            RsvpType rsvpType = RsvpType.None;
             if (responseStatus != null)
             {
 
                 switch (responseStatus.Response)
                 {
                     case "Accepted":
-                        rsvpType = RsvpType.Accepted;
+                        rsvpType = RsvpType.Accept;
                         break;
                     case "Declined":
-                        rsvpType = RsvpType.Declined;
+                        rsvpType = RsvpType.Decline;
                         break;
                     case "TentativelyAccepted":
                         rsvpType = RsvpType.Tentative;
                         break;
                     case "Organizer":
-                        rsvpType = RsvpType.Accepted;
+                        rsvpType = RsvpType.Accept;
                         break;
                     case "NotResponded":
                         rsvpType = RsvpType.None;

@@ -21,7 +21,7 @@ namespace XCalendarApp.MicrosoftProvider
 
         public override AppointmentSupportedType Supported
         {
-            get { return AppointmentSupportedType.CanEditAppointmentDetails | AppointmentSupportedType.CanModifyCategory; }
+            get { return AppointmentSupportedType.Edit | AppointmentSupportedType.CategoryColor; }
         }
 
 

@@ -1,7 +1,6 @@
 using BraneLin.Apps.Common;
 using BraneLin.Apps.Common.ExceptionHandling;
 using BraneLin.Apps.Common.Scopes.ContextAccessor;
-using PrideTia.Apps.Model.Configuration;
 using PrideTia.Apps.Model.Domain.Accounts;
 using PrideTia.Apps.Model.Exceptions;
 using PrideTia.Apps.Model.Settings;
@@ -395,7 +394,7 @@ namespace XCalendarApp.MicrosoftProvider
 				// Send event response
 				await _microsoftApi.RespondToEvent(appointment.ProviderItem.Id, appointment.RsvpStatus, appointment.ProviderItem.ResponseRequested ?? true);
 
-				if (appointment.RsvpStatus != RsvpType.DeclinedMeeting)
+				if (appointment.RsvpStatus != RsvpType.Decline)
                 {
 					// Receive event by requesting again
 					newEvent = await _microsoftApi.GetEvent(appointment.ProviderItem.Id);

@@ -1,5 +1,4 @@
 using BraneLin.Apps.Common.DependencyServices;
-using PrideTia.Apps.Model.Configuration;
 using PrideTia.Apps.Model.Domain.Accounts;
 using XCalendarApp.ProviderBase;
 using BraneLin.Apps.Common.OAuth;

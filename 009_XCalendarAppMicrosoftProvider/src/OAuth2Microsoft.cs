@@ -78,7 +78,7 @@ namespace XCalendarApp.MicrosoftProvider
             if (urlParam.Contains(ACCESS_TOKEN))
             {
                 var authoriztionCode = urlParam.Get(ACCESS_TOKEN);
-                Logger.LogDebug(Module.Authorization, "Authorization code received");
+                Logger.LogDebug(Module.Account, "Authorization code received");
                 return await GetAccessToken(authoriztionCode);
             }
             else if (urlParam.Contains(ERROR_KEY))

@@ -1,5 +1,4 @@
 using System.Net;
-using BraneLin.Apps.Common.Exceptions;
 using BraneLin.Apps.Common.Logging;
 using BraneLin.Apps.Common.Net.WebRequests;
 using BraneLin.Apps.Common.OAuth;
@@ -44,7 +43,7 @@ namespace XCalendarApp.MicrosoftProvider
             if (urlParam.Contains(ACCESS_TOKEN))
             {
                 var code = urlParam.Get(ACCESS_TOKEN);
-                Logger.LogDebug(Module.XCalApp, "Authorization code received");
+                Logger.LogDebug(Module.Account, "Authorization code received");
                 var result = await GetAccessToken(code);
                 return result;
             }

@@ -1,10 +1,8 @@
 #nullable enable
 
 using System.IO.IsolatedStorage;
-using PrideTia.Apps.ViewModels.Apps;
 using PrideTia.Apps.ViewModels.Settings;
 using Microsoft.Extensions.DependencyInjection;
-using PrideTia.Apps.ViewModels.Widget;
 
 namespace PrideTia.Apps.ViewModels
 {

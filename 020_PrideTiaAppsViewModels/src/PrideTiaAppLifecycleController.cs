@@ -7,18 +7,13 @@ using System.Threading.Tasks;
 using BraneLin.Apps.Common;
 using BraneLin.Apps.Common.Analytics;
 using BraneLin.Apps.Common.Apps;
-using BraneLin.Apps.Common.DataAccess;
 using BraneLin.Apps.Common.DependencyServices;
 using BraneLin.Apps.Common.ExceptionHandling;
 using BraneLin.Apps.Common.Launching;
 using BraneLin.Apps.Common.Localization;
 using BraneLin.Apps.Common.Logging;
 using BraneLin.Apps.Common.Mediator;
-using BraneLin.Apps.Common.Navigation;
-using BraneLin.Apps.Common.Notifications;
 using BraneLin.Apps.Common.Platform;
-using BraneLin.Apps.Common.Theming;
-using BraneLin.Apps.Common.Themes;
 using BraneLin.Apps.Common.Threading;
 using BraneLin.Licenses;
 using BraneLin.Licenses.Config;
@@ -114,7 +109,7 @@ namespace PrideTia.Apps.ViewModels
 							_launchMessages.AddMessage("CalendarApplication.Init");
 						}
 
-						Logger.LogInfo(Module.XXX, "Application start");
+						Logger.LogInfo(Module.Startup, "Application start");
 						// Set only on success; after an exception the flag stays false, so a later
 						// call repeats the whole setup including the container build.
 						_onStartupDone = true;
@@ -132,7 +127,7 @@ namespace PrideTia.Apps.ViewModels
 				throw new Exception("No DI available");
 			}
 
-			Logger.LogDebug(Module.XXX, msg);
+			Logger.LogDebug(Module.Startup, msg);
 		}
 
 		private void FixDivergentCultures()
@@ -201,7 +196,7 @@ namespace PrideTia.Apps.ViewModels
 
 		public async Task AfterShowMain(Uri? xUri)
 		{
-			Logger.LogDebug(Module.XXX, "AfterShowMain()");
+			Logger.LogDebug(Module.Startup, "AfterShowMain()");
 
 			// Only the first call runs the startup chain; later calls only route the URI.
 			if (!_afterShowMainDone)
@@ -358,7 +353,7 @@ namespace PrideTia.Apps.ViewModels
 		{
 			if(uri != null && uri?.Scheme != null)
 			{  
-            	Logger.LogDebug(Module.XXX, "OpenStartupIntent: " + uri.ToString());
+            	Logger.LogDebug(Module.Startup, "OpenStartupIntent: " + uri.ToString());
 
 				if (uri.Scheme.ToLower() == _applicationInfo.AppUriScheme)
 				{

@@ -55,7 +55,7 @@ namespace XCalendarApp.ApplicationControl
                 _applicationSettings.CaldavBackgroundSyncIntervalInMinutes = 480;
                 _applicationSettings.ICloudBackgroundSyncIntervalInMinutes = 480;
                 _applicationSettings.WebcalBackgroundSyncIntervalInMinutes = 1440;
-                _applicationSettings.ColorPalette = ColorPaletteType.ColorBlind;
+                _applicationSettings.ColorPalette = ColorPaletteType.Modern;
                 _applicationSettings.ShowUnansweredInvites = true;
                 _applicationSettings.UseNewCaldavAccountId = true;
 

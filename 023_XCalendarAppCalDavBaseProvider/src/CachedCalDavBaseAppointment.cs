@@ -37,16 +37,16 @@ namespace XCalendarApp.CalDavBaseProvider
                 // Invitees of someone else's meeting may only send their reply, so Update is the
                 // only action offered.
                 if (IsMeeting && !IsUserOrganizer)
-                    return AppointmentSupportedType.Update;
+                    return AppointmentSupportedType.Respond;
 
                 // Reminder and Update are always taken out of the calendar's supported set for the
                 // series itself.
-                var enabled = calDavCalendar.Supported.Unset(AppointmentSupportedType.Reminder).Unset(AppointmentSupportedType.Update);
+                var enabled = calDavCalendar.Supported.Unset(AppointmentSupportedType.Reminder).Unset(AppointmentSupportedType.Respond);
 
                 // A recurring series cannot be dragged or resized as a whole; that stays possible
                 // only on single occurrences.
                 if (IsRecurrence)
-                    enabled = enabled.Unset(AppointmentSupportedType.Move | AppointmentSupportedType.Resize);
+                    enabled = enabled.Unset(AppointmentSupportedType.StartEndDateTime | AppointmentSupportedType.StartEndDateTime);
 
                 return enabled;
             }
@@ -60,9 +60,9 @@ namespace XCalendarApp.CalDavBaseProvider
                     return AppointmentSupportedType.None;
 
                 if (IsMeeting && !IsUserOrganizer)
-                    return AppointmentSupportedType.Update;
+                    return AppointmentSupportedType.Respond;
 
-                return Calendar.Supported.Unset(AppointmentSupportedType.Reminder).Unset(AppointmentSupportedType.Update);
+                return Calendar.Supported.Unset(AppointmentSupportedType.Reminder).Unset(AppointmentSupportedType.Respond);
             }
         }
 
@@ -92,9 +92,9 @@ namespace XCalendarApp.CalDavBaseProvider
             cachedAppointmentFields.Description = calDavAppointment.Description;
 
             // Any recurrence rule at all marks the event as a recurring master.
-            cachedAppointmentFields.RecurrenceType = value.Recurrences.Count > 0 ? RecurrenceType.RecurringEventOrMaster : RecurrenceType.NonRecurring;
+            cachedAppointmentFields.RecurrenceType = value.Recurrences.Count > 0 ? RecurrenceType.Series : RecurrenceType.None;
 
-            if (cachedAppointmentFields.RecurrenceType == RecurrenceType.RecurringEventOrMaster)
+            if (cachedAppointmentFields.RecurrenceType == RecurrenceType.Series)
             {
                 var info = GetRecurrenceInfo(value, cachedAppointmentFields.StartDateTime);
                 cachedAppointmentFields.RecurrenceInfo = info;
@@ -155,7 +155,7 @@ namespace XCalendarApp.CalDavBaseProvider
 
             // A category ID that the settings no longer recognise is dropped rather than kept as a
             // dangling reference.
-            if (categoryId != null && Settings.Category.IsValidAppointmentCategory(categoryId.Value))
+            if (categoryId != null && BraneLin.Apps.Common.DependencyServices.XDependencyService.Get<Model.Settings.Categories>().IsValidAppointmentCategory(categoryId.Value))
             {
                 cachedAppointmentFields.AppointmentCategoryID = categoryId;
             }
@@ -210,7 +210,7 @@ namespace XCalendarApp.CalDavBaseProvider
         /// </summary>
         private RsvpType GetRsvpType(string participationStatus)
         {
-            RsvpType result = RsvpType.NotAttending;
+            RsvpType result = RsvpType.NotReplied;
 
             switch (participationStatus)
             {
@@ -224,7 +224,7 @@ namespace XCalendarApp.CalDavBaseProvider
                     result = RsvpType.Decline;
                     break;
                 case "NEEDS-ACTION":
-                    result = RsvpType.NotAttending;
+                    result = RsvpType.NotReplied;
                     break;
             }
 

@@ -4,6 +4,7 @@ using System.Net;
 using System.Threading;
 using System.Linq;
 using System.Threading.Tasks;
+using XCalendarApp.Model;
 using XCalendarApp.Model.Data;
 using XCalendarApp.Model.Data.SyncResults;
 using XCalendarApp.Model.Recurrences;
@@ -13,7 +14,6 @@ using XCalendarApp.ProviderBase.Exceptions;
 using XCalendarApp.SQLite;
 using XCalendarApp.ICal;
 using XCalendarApp.Common;
-using XCalendarApp.Common.Localization;
 using XCalendarApp.Common.Net;
 using XCalendarApp.Common.Extensions;
 
@@ -27,18 +27,13 @@ using CardDav.vCard;
 using PrideTia.Apps.Model.Domain.Accounts;
 using PrideTia.Apps.Model.Exceptions;
 using PrideTia.Apps.Model.Settings;
+using BraneLin.Apps.Common.Mediator;
+using XCalendarApp.Model.ExpandedData;
+using XCalendarApp.Common.Timezones;
+using XCalendarApp.Common.Settings;
 
 namespace XCalendarApp.CalDavBaseProvider
 {
-    /// <summary>
-    /// How the calendar list is found: AutoDetect asks the server for all calendars, FullyQualified
-    /// treats the server URL itself as the single calendar.
-    /// </summary>
-    public enum ServerUrlType
-    {
-        AutoDetect,
-        FullyQualified,
-    }
     /// <summary>
     /// Shared sync logic for servers speaking the standard calendar and address-book protocols;
     /// subclasses supply the connection and the two server URLs.
@@ -63,6 +58,12 @@ namespace XCalendarApp.CalDavBaseProvider
         /// </summary>
         private CalDavServer cachedDavServer;
 
+        /// <summary>
+        /// The connection of the current sync or security scope, set by CreateSyncScope and
+        /// CreateSecurityScope.
+        /// </summary>
+        private IConnection davConnection;
+
         #region CalDavClient
 
         /// <summary>
@@ -73,7 +74,7 @@ namespace XCalendarApp.CalDavBaseProvider
         {
             if (cachedDavServer == null)
             {
-                IConnection newConnection = GetDavConnection(mCancellationToken, accountSecurityInfo);
+                IConnection newConnection = davConnection;
                 cachedDavServer = await CalDavServer.Create(GetCalDavServerUrl(accountSecurityInfo), newConnection);
             }
 
@@ -81,16 +82,32 @@ namespace XCalendarApp.CalDavBaseProvider
         }
 
         /// <summary>
-        /// Unlike the calendar client, this is not cached: every call opens a new connection.
+        /// Unlike the calendar client, this is not cached: every call creates a new server object
+        /// over the scope's connection.
         /// </summary>
         private async Task<CardDavServer> GetCardDavClient(AccountSecurityInfo accountSecurityInfo)
         {
-            IConnection newConnection = GetDavConnection(mCancellationToken, accountSecurityInfo);
+            IConnection newConnection = davConnection;
             return await CardDavServer.Create(GetCardDavServerUrl(accountSecurityInfo), newConnection);
         }
 
-        protected abstract IConnection GetDavConnection(
-            CancellationToken cancellationToken, AccountSecurityInfo accountSecurityInfo);
+        /// <summary>
+        /// The connection is resolved from the scope after the base contexts are set, so it is
+        /// bound to that scope's cancellation and credentials.
+        /// </summary>
+        protected abstract IConnection GetDavConnection(IServiceProvider scope);
+
+        protected override async Task CreateSyncScope(IServiceProvider scope)
+        {
+            await base.CreateSyncScope(scope);
+            davConnection = GetDavConnection(scope);
+        }
+
+        protected override async Task CreateSecurityScope(IServiceProvider scope, AccountSecurityInfo accountSecurityInfo)
+        {
+            await base.CreateSecurityScope(scope, accountSecurityInfo);
+            davConnection = GetDavConnection(scope);
+        }
 
         protected abstract String GetCalDavServerUrl(AccountSecurityInfo accountSecurityInfo);
 
@@ -98,7 +115,9 @@ namespace XCalendarApp.CalDavBaseProvider
 
         #endregion
 
-        public CalDavBaseAccount()
+        public CalDavBaseAccount(IServiceProvider serviceProvider, IStorageManager<TCachedCalDavBaseCalendar, CalendarProperties, CachedCalDavBaseAppointment, Event, CachedCalDavBaseContact, VCard> storageManager,
+            IExpandedDataManager expandedDataManager, IMediator mediator, IXTimeZoneHelper xTimeZoneHelper, Categories categories, ApplicationSettings applicationSettings)
+            : base(serviceProvider, storageManager, expandedDataManager, mediator, xTimeZoneHelper, categories, applicationSettings)
         {
             // Birthday import from contacts is off by default, so the contacts sync below does
             // nothing unless a subclass turns this on.
@@ -262,7 +281,7 @@ namespace XCalendarApp.CalDavBaseProvider
                 if (lastCtag != currentCtag)
                 {
                     List<(string, string)> allEtags = await calDavCalendar.GetAllETags();
-                    using (UnitOfWork unitOfWork = new UnitOfWork())
+                    using (IUnitOfWork unitOfWork = GetUnitOfWork())
                     {
                         // Local items without an HRef were never stored on the server and are left
                         // out of both the change and the delete check.
@@ -345,9 +364,9 @@ namespace XCalendarApp.CalDavBaseProvider
         /// </summary>
         private void UpdateCalendarSyncToken(TCachedCalDavBaseCalendar cachedCalDavBaseCalendar, String syncToken)
         {
-            using (UnitOfWork unitOfWork = new UnitOfWork())
+            using (IUnitOfWork unitOfWork = GetUnitOfWork())
             {
-                using (Transaction transaction = unitOfWork.StartTransaction())
+                using (ITransaction transaction = unitOfWork.StartTransaction())
                 {
                     cachedCalDavBaseCalendar.SyncState = syncToken;
                     mStorageManager.UpdateCalendar(transaction, cachedCalDavBaseCalendar);
@@ -358,9 +377,9 @@ namespace XCalendarApp.CalDavBaseProvider
 
         private void ProcessEvents(TCachedCalDavBaseCalendar cachedCalDavBaseCalendar, SyncResult syncResult, List<EventAndModifications> addUpdateEvents, List<string> deletedHrefs, string syncToken)
         {
-            using (UnitOfWork unitOfWork = new UnitOfWork())
+            using (IUnitOfWork unitOfWork = GetUnitOfWork())
             {
-                using (Transaction transaction = unitOfWork.StartTransaction())
+                using (ITransaction transaction = unitOfWork.StartTransaction())
                 {
                     // Deletions run before adds and updates in the same transaction.
                     foreach (string hRef in deletedHrefs)
@@ -475,9 +494,9 @@ namespace XCalendarApp.CalDavBaseProvider
 
         private void UpdateContactsSyncToken(String syncToken)
         {
-            using (UnitOfWork unitOfWork = new UnitOfWork())
+            using (IUnitOfWork unitOfWork = GetUnitOfWork())
             {
-                using (Transaction transaction = unitOfWork.StartTransaction())
+                using (ITransaction transaction = unitOfWork.StartTransaction())
                 {
                     UpdateLastContactsSyncState(transaction, syncToken);
                     transaction.Commit();
@@ -487,9 +506,9 @@ namespace XCalendarApp.CalDavBaseProvider
 
         private void ProcessContacts(SyncResult syncResult, List<VCard> addUpdateContacts, List<string> deletedHrefs, string syncToken)
         {
-            using (UnitOfWork unitOfWork = new UnitOfWork())
+            using (IUnitOfWork unitOfWork = GetUnitOfWork())
             {
-                using (Transaction transaction = unitOfWork.StartTransaction())
+                using (ITransaction transaction = unitOfWork.StartTransaction())
                 {
                     foreach (string hRef in deletedHrefs)
                     {

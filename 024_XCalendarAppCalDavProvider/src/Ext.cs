@@ -1,5 +1,4 @@
 using PrideTia.Apps.Model.Domain.Accounts;
-using XCalendarApp.Model.Accounts;
 
 namespace XCalendarApp.CalDavProvider;
 

@@ -1,4 +1,3 @@
-using BraneLin.Apps.Common.BaseClasses;
 using BraneLin.Apps.Common.ExceptionHandling;
 using BraneLin.Apps.Common.Extensions;
 using BraneLin.Apps.Common.Logging;
@@ -14,7 +13,6 @@ using XCalendarApp.ExchangeProvider.EWS;
 using XCalendarApp.Model.Data;
 using XCalendarApp.Model.Recurrences;
 using XCalendarApp.ProviderBase;
-using XCalendarApp.SQLite.DBObjs;
 using CalendarItemType = XCalendarApp.ExchangeProvider.EWS.CalendarItemType;
 using RecurrenceType = XCalendarApp.Model.Data.RecurrenceType;
 
@@ -41,18 +39,18 @@ namespace XCalendarApp.ExchangeProvider
 				// For an invitee's meeting, only the location stays editable; every calendar-level
 				// capability is dropped.
 				if (IsMeeting && !IsUserOrganizer)
-					return AppointmentSupportedType.LocationEditable;
+					return AppointmentSupportedType.Respond;
 
 				// Inviting and location editing are always removed for organizers and
 				// non-meetings, whatever the calendar supports.
-				AppointmentSupportedType ret = Calendar.Supported.Unset(AppointmentSupportedType.InviteToMeeting);
-				ret = ret.Unset(AppointmentSupportedType.LocationEditable);
+				AppointmentSupportedType ret = Calendar.Supported.Unset(AppointmentSupportedType.RespondByUrl);
+				ret = ret.Unset(AppointmentSupportedType.Respond);
 
 				if (IsRecurrence)
 				{
 					// Series masters cannot use EditAll, so edits go through individual
 					// occurrences.
-					ret = ret.Unset(AppointmentSupportedType.EditAll);
+					ret = ret.Unset(AppointmentSupportedType.Edit);
 				}
 				return ret;
 			}
@@ -68,10 +66,10 @@ namespace XCalendarApp.ExchangeProvider
 					return AppointmentSupportedType.None;
 
 				if (IsMeeting && !IsUserOrganizer)
-					return AppointmentSupportedType.LocationEditable;
+					return AppointmentSupportedType.Respond;
 
 				// Same mask as Enabled, except EditAll is kept, since occurrences are not masters.
-				AppointmentSupportedType ret = ((Calendar.Supported).Unset(AppointmentSupportedType.InviteToMeeting)).Unset(AppointmentSupportedType.LocationEditable);
+				AppointmentSupportedType ret = ((Calendar.Supported).Unset(AppointmentSupportedType.RespondByUrl)).Unset(AppointmentSupportedType.Respond);
 
 				return ret;
 			}
@@ -188,26 +186,26 @@ namespace XCalendarApp.ExchangeProvider
 				{
 					case ResponseTypeType.Accept:
 						{
-							fields.RsvpStatus = RsvpType.Yes;
+							fields.RsvpStatus = RsvpType.Accept;
 						}
 						break;
 					case ResponseTypeType.Tentative:
-						fields.RsvpStatus = RsvpType.Maybe;
+						fields.RsvpStatus = RsvpType.Tentative;
 						break;
 					case ResponseTypeType.Decline:
-						fields.RsvpStatus = RsvpType.No;
+						fields.RsvpStatus = RsvpType.Decline;
 						break;
 					case ResponseTypeType.NoResponseReceived:
-						fields.RsvpStatus = RsvpType.NoResponse;
+						fields.RsvpStatus = RsvpType.NotReplied;
 						break;
 					case ResponseTypeType.Organizer:
-						fields.RsvpStatus = RsvpType.Yes;
+						fields.RsvpStatus = RsvpType.Accept;
 						break;
 					// Unknown counts as Yes here, matching the IsUserOrganizer rule below that
 					// treats Unknown as the organizer.
 					case ResponseTypeType.Unknown:
 						{
-							fields.RsvpStatus = RsvpType.Yes;
+							fields.RsvpStatus = RsvpType.Accept;
 						}
 						break;
 				}
@@ -239,7 +237,7 @@ namespace XCalendarApp.ExchangeProvider
 					{
 						DisplayName = organizer.Name,
 						EmailAddress = organizer.EmailAddress,
-						Response = RsvpType.Yes
+						Response = RsvpType.Accept
 					};
 				}
 
@@ -263,17 +261,17 @@ namespace XCalendarApp.ExchangeProvider
 				// the recurrence pattern.
 				case CalendarItemTypeType.Exception:
 					{
-						fields.RecurrenceType = RecurrenceType.Occurrence;
+						fields.RecurrenceType = RecurrenceType.Occurence;
 					}
 					break;
 				case CalendarItemTypeType.Occurrence:
 					{
-						fields.RecurrenceType = RecurrenceType.Occurrence;
+						fields.RecurrenceType = RecurrenceType.Occurence;
 					}
 					break;
 				case CalendarItemTypeType.RecurringMaster:
 					{
-						fields.RecurrenceType = RecurrenceType.Master;
+						fields.RecurrenceType = RecurrenceType.Series;
 					}
 					break;
 				case CalendarItemTypeType.Single:
@@ -286,7 +284,7 @@ namespace XCalendarApp.ExchangeProvider
 					throw ExceptionCreator.CreateNotImplementedException();
 			}
 
-			if (fields.RecurrenceType == RecurrenceType.Master)
+			if (fields.RecurrenceType == RecurrenceType.Series)
 			{
 				var recurrenceInfo = GetRecurrenceInfo(value, fields.StartDateTime);
 				fields.RecurrenceInfo = recurrenceInfo;
@@ -330,17 +328,17 @@ namespace XCalendarApp.ExchangeProvider
 			switch (responseType)
 			{
 				case ResponseTypeType.Accept:
-					rsvpType = RsvpType.Yes; break;
+					rsvpType = RsvpType.Accept; break;
 				case ResponseTypeType.Tentative:
-					rsvpType = RsvpType.Maybe; break;
+					rsvpType = RsvpType.Tentative; break;
 				case ResponseTypeType.Decline:
-					rsvpType = RsvpType.No; break;
+					rsvpType = RsvpType.Decline; break;
 				case ResponseTypeType.Unknown:
 					rsvpType = RsvpType.None; break;
 				case ResponseTypeType.NoResponseReceived:
-					rsvpType = RsvpType.NoResponse; break;
+					rsvpType = RsvpType.NotReplied; break;
 				case ResponseTypeType.Organizer:
-					rsvpType = RsvpType.Yes; break;
+					rsvpType = RsvpType.Accept; break;
 			}
 
 			return rsvpType;

@@ -2,7 +2,6 @@ using BraneLin.Apps.Common.Web;
 using XCalendarApp.ExchangeProvider.EWS;
 using XCalendarApp.Model.Data;
 using XCalendarApp.ProviderBase;
-using XCalendarApp.SQLite.DBObjs;
 using CalendarItemType = XCalendarApp.ExchangeProvider.EWS.CalendarItemType;
 
 namespace XCalendarApp.ExchangeProvider
@@ -28,8 +27,8 @@ namespace XCalendarApp.ExchangeProvider
 		public override AppointmentSupportedType Supported
 		{
 			get {
-				return AppointmentSupportedType.InviteMeetingVenue | AppointmentSupportedType.ExchangeMeeting_Organizer
-					   | AppointmentSupportedType.IgnoreReminder | AppointmentSupportedType.AllDay;
+				return AppointmentSupportedType.Location | AppointmentSupportedType.Invitees
+					   | AppointmentSupportedType.Reminder | AppointmentSupportedType.WholeDay;
 			}
 		}
 

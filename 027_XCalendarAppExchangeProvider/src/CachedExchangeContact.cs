@@ -1,5 +1,5 @@
 using XCalendarApp.ExchangeProvider.EWS;
-using XCalendarApp.SQLite.DBObjs;
+using XCalendarApp.ProviderBase;
 
 namespace XCalendarApp.ExchangeProvider
 {

@@ -1,6 +1,5 @@
 using XCalendarApp.ExchangeProvider.EWS;
 using XCalendarApp.ProviderBase;
-using XCalendarApp.SQLite.DBObjs;
 
 namespace XCalendarApp.ExchangeProvider
 {

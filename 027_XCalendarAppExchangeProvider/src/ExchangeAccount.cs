@@ -577,7 +577,7 @@ public class ExchangeAccount : AccountProviderBase<
             var myresponse = ResponseTypeType.NoResponseReceived;
             switch (appointment.RsvpStatus)
             {
-                case RsvpType.Accepted:
+                case RsvpType.Accept:
                     myresponse = ResponseTypeType.Accept;
                     break;
 
@@ -585,7 +585,7 @@ public class ExchangeAccount : AccountProviderBase<
                     myresponse = ResponseTypeType.Tentative;
                     break;
 
-                case RsvpType.Declined:
+                case RsvpType.Decline:
                     myresponse = ResponseTypeType.Decline;
                     break;
             };
@@ -915,7 +915,7 @@ public class ExchangeAccount : AccountProviderBase<
             ItemType? item = null;
             switch (appointment.RsvpStatus)
             {
-                case RsvpType.Accepted:
+                case RsvpType.Accept:
                     item = new AcceptItemType
                     {
                         SensitivitySpecified = true,
@@ -933,7 +933,7 @@ public class ExchangeAccount : AccountProviderBase<
                     };
                     break;
 
-                case RsvpType.Declined:
+                case RsvpType.Decline:
                     item = new DeclineItemType
                     {
                         SensitivitySpecified = true,

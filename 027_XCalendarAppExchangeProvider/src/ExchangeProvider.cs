@@ -360,7 +360,7 @@ namespace XCalendarApp.ExchangeProvider
 
             // Since this throws, the code after each catch block only runs when the call itself
             // succeeded, so the response message is set by then.
-            throw new AccountRequestException(GetExceptionMessage(ex), url: _ewsClient.Url, request: FormatAsXml(requestData), innerException: ex);
+            throw new AccountRequestException(GetExceptionMessage(ex), requestUrl: _ewsClient.Url, requestData: FormatAsXml(requestData), innerException: ex);
         }
 
         /// <summary>
@@ -437,7 +437,7 @@ namespace XCalendarApp.ExchangeProvider
                 }
 
                 // Handle all other errors
-                var exception = new AccountRequestException(responseMessage.MessageText, url: _ewsClient.Url, request: FormatAsXml(requestData), response: FormatAsXml(responseMessage));
+                var exception = new AccountRequestException(responseMessage.MessageText, requestUrl: _ewsClient.Url, requestData: FormatAsXml(requestData), responseData: FormatAsXml(responseMessage));
                 // The raw response code is attached so handlers can inspect it without parsing the
                 // message text.
                 exception.Data.Add("ResponseCode", responseMessage.ResponseCode);

@@ -1,8 +1,6 @@
 using BraneLin.Apps.Common.Scopes.ContextAccessor;
 using Microsoft.Extensions.DependencyInjection;
-using XCalendarApp.Common.Enums;
 using XCalendarApp.ExchangeProvider.EWS;
-using XCalendarApp.ProviderBase.Objects;
 using XCalendarApp.SQLite;
 
 namespace XCalendarApp.ExchangeProvider

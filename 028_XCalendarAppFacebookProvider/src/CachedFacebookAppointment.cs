@@ -18,7 +18,7 @@ namespace XCalendarApp.FacebookProvider
     /// </summary>
     public class CachedFacebookAppointment : CachedAppointment<Event>
     {
-        public override AppointmentSupportedType Enabled => AppointmentSupportedType.EventDatesTimes;
+        public override AppointmentSupportedType Enabled => AppointmentSupportedType.StartEndDateTime;
 
         protected override AppointmentSupportedType OccurrenceEnabled => AppointmentSupportedType.None;
 
@@ -65,16 +65,16 @@ namespace XCalendarApp.FacebookProvider
             switch (value.RsvpStatus)
             {
                 case RSVPstatus.attending:
-                    fieldValues.RsvpStatus = RsvpType.Accepted;
+                    fieldValues.RsvpStatus = RsvpType.Accept;
                     break;
                 case RSVPstatus.declined:
-                    fieldValues.RsvpStatus = RsvpType.Declined;
+                    fieldValues.RsvpStatus = RsvpType.Decline;
                     break;
                 case RSVPstatus.maybe:
                     fieldValues.RsvpStatus = RsvpType.Tentative;
                     break;
                 case RSVPstatus.not_replied:
-                    fieldValues.RsvpStatus = RsvpType.NoResponseReceived;
+                    fieldValues.RsvpStatus = RsvpType.NotReplied;
                     break;
             }
             fieldValues.IsMeeting = true;
@@ -97,8 +97,8 @@ namespace XCalendarApp.FacebookProvider
 
             // Any list of event times, even one with a single entry, makes this a patterned
             // recurrence. A null list counts as none.
-            fieldValues.RecurrenceType = value.event_times?.Count > 0 ? RecurrenceType.Pattern : RecurrenceType.None;
-            if (fieldValues.RecurrenceType == RecurrenceType.Pattern)
+            fieldValues.RecurrenceType = value.event_times?.Count > 0 ? RecurrenceType.Series : RecurrenceType.None;
+            if (fieldValues.RecurrenceType == RecurrenceType.Series)
             {
                 RecurrenceInfo recInfo = new RecurrenceInfo(Localizer.GetString("EventScheduledXTimes", value.event_times.Count), fieldValues.EndDateTime);
                 fieldValues.RecurrenceInfo = recInfo;

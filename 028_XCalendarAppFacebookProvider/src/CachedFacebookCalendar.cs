@@ -11,8 +11,8 @@ namespace XCalendarApp.FacebookProvider
     {
         public override bool IsAddAllowed => false;
         public override int? DefaultReminderMinutesBeforeStart => null;
-        public override AppointmentSupportedType Supported => AppointmentSupportedType.SubjectCategoriesReminder | AppointmentSupportedType.EventLocation | AppointmentSupportedType.EventDatesTimes |
-                AppointmentSupportedType.UrlEnabled | AppointmentSupportedType.IsMeetingField | AppointmentSupportedType.ShowAsAvailability;
+        public override AppointmentSupportedType Supported => AppointmentSupportedType.Subject | AppointmentSupportedType.Location | AppointmentSupportedType.StartEndDateTime |
+                AppointmentSupportedType.RespondByUrl | AppointmentSupportedType.Invitees | AppointmentSupportedType.BusyStatus;
 
         public override bool HasChanged(string lastProviderCalendarItem)
         {

@@ -1,7 +1,5 @@
 using Microsoft.Extensions.DependencyInjection;
 using PrideTia.Apps.Model.Domain.Accounts;
-using PrideTia.Apps.Model.WebServices;
-using PrideTia.Apps.Model.WebServices.HttpClients;
 using XCalendarApp.Model;
 using XCalendarApp.Model.Settings;
 using XCalendarApp.ProviderBase;
@@ -14,25 +12,15 @@ using XCalendarApp.Common;
 using XCalendarApp.Common.Timezones;
 using XCalendarApp.Model.Data.SyncResults;
 using BraneLin.Apps.Common;
-using XCalendarApp.Common.OAuth2;
-using PrideTia.Apps.Model.WebServices.WSCalling;
 using System.Net.Http;
-using BraneLin.Apps.Common.DependencyServices.DependencyInjections;
 using XCalendarApp.Common.CalendarPushNotifications;
-using PrideTia.Apps.Model.Domain.Calendars;
 using BraneLin.Apps.Common.Mediator;
-using PrideTia.Apps.Model.Exceptions.WebServices;
 using XCalendarApp.Common.Settings;
-using PrideTia.Apps.Model.Data.SyncResults;
-using XCalendarApp.Common.Data.UnitOfWork;
 using System.Linq.Expressions;
-using XCalendarApp.Common.FormattedAppointments;
-using XCalendarApp.Common.DynamicCategory;
 using XCalendarApp.Common.DependencyServices;
 using BraneLin.Apps.Common.OAuth;
 using BraneLin.Apps.Common.ExceptionHandling;
 using PrideTia.Apps.Model.Domain;
-using PrideTia.Apps.Model.Domain.UserSettings;
 using XCalendarApp.ProviderBase.OAuth2;
 
 namespace XCalendarApp.FacebookProvider

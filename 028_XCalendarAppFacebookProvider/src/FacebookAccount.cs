@@ -23,8 +23,6 @@ using PrideTia.Apps.Model.Exceptions;
 using BraneLin.Apps.Common.ExceptionHandling;
 using BraneLin.Apps.Common.OAuth;
 using BraneLin.Apps.Common;
-using PrideTia.Apps.Model.Exceptions.WebServices;
-using XCalendarApp.Common.Data.UnitOfWork;
 using PrideTia.Apps.Model.Domain.Accounts;
 using System.Text;
 using Microsoft.Extensions.DependencyInjection;
@@ -131,7 +129,7 @@ namespace XCalendarApp.FacebookProvider
         /// </summary>
         protected override bool IsSyncReceiveCalendarAllowed(CachedFacebookCalendar calendar, SyncReason syncReason)
         {
-            if (syncReason == SyncReason.Scheduled)
+            if (syncReason == SyncReason.BackgroundInterval)
             {
                 if (WithinMinutes(calendar.LastReceiveAttempt, MINUTES_MUST_PASS))
                 {
@@ -271,7 +269,7 @@ namespace XCalendarApp.FacebookProvider
         protected override async Task SubscribeAccountNotificationsProvider()
         {
             // The subscription ID returned here is not kept.
-            Guid guidId = await this.SubscribeAccountNotificationsToCalendarPushNotificationServer(base.mCancellationToken);
+            Guid guidId = await new NotificationServerClient().RegisterSubscription(base.mCancellationToken, (byte)AccountType, ProviderAccountID);
         }
     }
 }

@@ -2,25 +2,19 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using BraneLin.Apps.Common;
-using BraneLin.Apps.Common.Entities;
 using BraneLin.Apps.Common.Logging;
 using BraneLin.Apps.Common.Net;
 using BraneLin.Apps.Common.Net.Exceptions;
 using BraneLin.Apps.Common.Net.Types;
 using BraneLin.Apps.Common.Net.WebRequests;
 using PrideTia.Apps.Model.Exceptions;
-using PrideTia.Apps.Model.Types;
 using XCalendarApp.Common.Extensions;
 using XCalendarApp.Common.Json;
-using XCalendarApp.Common.Utilities;
-using XCalendarApp.Entities;
 using XCalendarApp.FacebookProvider.ProviderTypes;
 using XCalendarApp.ProviderBase;
-using XCalendarApp.ProviderBase.AppointmentSyncing;
 using XCalendarApp.ProviderBase.Json;
 using BraneLin.Apps.Common.Scopes.Contexts;
 using BraneLin.Apps.Common.Scopes;
-using Constants = BraneLin.Apps.Common.Constants;
 using BraneLin.Apps.Common.Scopes.ContextAccessor;
 
 namespace XCalendarApp.FacebookProvider

@@ -112,7 +112,7 @@ namespace XCalendarApp.FacebookProvider
                     // also writes 0 on failure; "3600" gives 3600 and "abc" gives 0.
                     int.TryParse(urlParam.Get(EXPIRES_IN), out expiresIn);
                 }
-                Logger.LogDebug(Module.FacebookProvider, "Access token received, expires in: " + expiresIn);
+                Logger.LogDebug(Module.Account, "Access token received, expires in: " + expiresIn);
                 return new OAuth2AccessToken
                 {
                     access_token = accessToken,

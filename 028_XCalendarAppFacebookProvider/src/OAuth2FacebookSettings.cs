@@ -1,6 +1,5 @@
 using BraneLin.Apps.Common;
 using BraneLin.Apps.Common.ExceptionHandling;
-using BraneLin.Apps.Common.Net.WebClients;
 using BraneLin.Apps.Common.OAuth;
 namespace XCalendarApp.FacebookProvider
 {

@@ -4,13 +4,10 @@ using System.Threading.Tasks;
 using BraneLin.Apps.Common;
 using BraneLin.Apps.Common.Logging;
 using BraneLin.Apps.Common.Net;
-using BraneLin.Apps.Common.Net.Encoding;
-using BraneLin.Apps.Common.Net.WebClients;
 using BraneLin.Apps.Common.Net.WebRequests;
 using BraneLin.Apps.Common.OAuth;
 using BraneLin.Apps.Common.Web;
 using BraneLin.Apps.Common.Net.Types;
-using Constants = BraneLin.Apps.Common.Constants;
 
 namespace XCalendarApp.FacebookProvider
 {
@@ -59,7 +56,7 @@ namespace XCalendarApp.FacebookProvider
 					int.TryParse(param.Get(EXPIRES_IN), CultureInfo.InvariantCulture, out expires_in);
 				}
 
-				Logger.LogDebug(Module.WebServices, "Access token received, expires in: " + expires_in);
+				Logger.LogDebug(Module.Account, "Access token received, expires in: " + expires_in);
 
 
 				return new OAuth2AccessToken()

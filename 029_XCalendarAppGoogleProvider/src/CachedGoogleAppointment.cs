@@ -34,20 +34,20 @@ namespace XCalendarApp.GoogleProvider
                 // calendar allows.
                 if (IsMeeting && !IsUserOrganizer)
                 {
-                    return AppointmentSupportedType.Forward;
+                    return AppointmentSupportedType.Respond;
                 }
 
                 // Forwarding is never offered for events the user organizes or that are not
                 // meetings.
                 AppointmentSupportedType effectiveCalendarSupported = googCalendar.Supported
-                    .Unset(AppointmentSupportedType.OccurrenceForward)
-                    .Unset(AppointmentSupportedType.Forward);
+                    .Unset(AppointmentSupportedType.RespondByUrl)
+                    .Unset(AppointmentSupportedType.Respond);
 
                 // Recurring series cannot be moved or resized as a whole; occurrences keep the
                 // calendar's full support through OccurrenceEnabled.
                 if (IsRecurrence)
                 {
-                    effectiveCalendarSupported = effectiveCalendarSupported.Unset(AppointmentSupportedType.Move | AppointmentSupportedType.Resize);
+                    effectiveCalendarSupported = effectiveCalendarSupported.Unset(AppointmentSupportedType.StartEndDateTime | AppointmentSupportedType.StartEndDateTime);
                 }
 
                 return effectiveCalendarSupported;
@@ -64,11 +64,11 @@ namespace XCalendarApp.GoogleProvider
                 }
                 if (IsMeeting && !IsUserOrganizer)
                 {
-                    return AppointmentSupportedType.Forward;
+                    return AppointmentSupportedType.Respond;
                 }
                 return this.Calendar.Supported
-                    .Unset(AppointmentSupportedType.OccurrenceForward)
-                    .Unset(AppointmentSupportedType.Forward);
+                    .Unset(AppointmentSupportedType.RespondByUrl)
+                    .Unset(AppointmentSupportedType.Respond);
             }
         }
 
@@ -114,8 +114,8 @@ namespace XCalendarApp.GoogleProvider
             }
             fv.ReminderMinutesBeforeStart = reminderInMinutes;
 
-            fv.RecurrenceType = (value.recurrence != null && value.recurrence.Count > 0) ? RecurrenceType.Recurrence : RecurrenceType.None;
-            if (fv.RecurrenceType == RecurrenceType.Recurrence)
+            fv.RecurrenceType = (value.recurrence != null && value.recurrence.Count > 0) ? RecurrenceType.Series : RecurrenceType.None;
+            if (fv.RecurrenceType == RecurrenceType.Series)
             {
                 RecurrenceInfo recurrenceInfo = GetRecurrenceInfo(value, fv.StartDateTime);
                 fv.RecurrenceInfo = recurrenceInfo;
@@ -159,7 +159,7 @@ namespace XCalendarApp.GoogleProvider
                     {
                         DisplayName = organizer.displayName,
                         EmailAddress = organizer.email,
-                        Response = RsvpType.Accepted
+                        Response = RsvpType.Accept
                     };
                 }
 
@@ -186,16 +186,16 @@ namespace XCalendarApp.GoogleProvider
             switch (responseStatus)
             {
                 case "needsAction":
-                    meetingResponse = RsvpType.RequestNotResponded;
+                    meetingResponse = RsvpType.NotReplied;
                     break;
                 case "accepted":
-                    meetingResponse = RsvpType.Accepted;
+                    meetingResponse = RsvpType.Accept;
                     break;
                 case "tentative":
                     meetingResponse = RsvpType.Tentative;
                     break;
                 case "declined":
-                    meetingResponse = RsvpType.Declined;
+                    meetingResponse = RsvpType.Decline;
                     break;
             }
             return meetingResponse;
@@ -452,13 +452,13 @@ namespace XCalendarApp.GoogleProvider
                     // RequestNotResponded and None leave responseStatus null.
                     switch (fields.RsvpStatus)
                     {
-                        case RsvpType.Accepted:
+                        case RsvpType.Accept:
                             responseStatus = "accepted";
                             break;
                         case RsvpType.Tentative:
                             responseStatus = "tentative";
                             break;
-                        case RsvpType.Declined:
+                        case RsvpType.Decline:
                             responseStatus = "declined";
                             break;
                     }

@@ -1,7 +1,5 @@
 using System;
 using BraneLin.Apps.Common.Extensions;
-using XCalendarApp.Common.Extensions;
-using PrideTia.Apps.Extensions;
 using XCalendarApp.GoogleProvider.ProviderTypes;
 using XCalendarApp.Model.Data;
 using XCalendarApp.ProviderBase;
@@ -33,17 +31,17 @@ namespace XCalendarApp.GoogleProvider
         {
             get
             {
-                return AppointmentSupportedType.AllDay
-                       | AppointmentSupportedType.Attendee
+                return AppointmentSupportedType.WholeDay
+                       | AppointmentSupportedType.Invitees
                        | AppointmentSupportedType.BusyStatus
-                       | AppointmentSupportedType.Color
+                       | AppointmentSupportedType.CategoryColor
                        | AppointmentSupportedType.Location
                        | AppointmentSupportedType.Reminder
                        | AppointmentSupportedType.Subject
                        | AppointmentSupportedType.Visibility
-                       | AppointmentSupportedType.Online
-                       | AppointmentSupportedType.RecurrenceGoogle
-                       | AppointmentSupportedType.OpenInBrowser;
+                       | AppointmentSupportedType.MeetingUrl
+                       | AppointmentSupportedType.RecurrencePattern
+                       | AppointmentSupportedType.RespondByUrl;
             }
         }
 

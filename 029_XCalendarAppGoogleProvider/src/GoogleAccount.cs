@@ -23,6 +23,7 @@ using XCalendarApp.Model.Settings;
 using XCalendarApp.ProviderBase;
 using XCalendarApp.ProviderBase.Exceptions;
 using XCalendarApp.ProviderBase.OAuth2;
+using Calendar = XCalendarApp.GoogleProvider.ProviderTypes.Calendar;
 
 namespace XCalendarApp.GoogleProvider;
 

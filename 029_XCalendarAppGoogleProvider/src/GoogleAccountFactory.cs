@@ -1,7 +1,6 @@
 namespace XCalendarApp.GoogleProvider {
   using PrideTia.Apps.Model.Domain.Accounts;
   using BraneLin.Apps.Common.OAuth;
-  using XCalendarApp.Model.Accounts;
   using XCalendarApp.ProviderBase;
   using BraneLin.Apps.Common.DependencyServices;
 

@@ -18,6 +18,7 @@ namespace XCalendarApp.GoogleProvider {
   using BraneLin.Apps.Common.Net.Exceptions;
   using BraneLin.Apps.Common.Net.Types;
   using BraneLin.Apps.Common.Extensions;
+  using Calendar = XCalendarApp.GoogleProvider.ProviderTypes.Calendar;
 
   public class GoogleApi : OAuthJsonApiBase {
     protected override string BaseApiUrl => "https://www.googleapis.com/calendar/v3";

@@ -53,7 +53,7 @@ namespace XCalendarApp.GoogleProvider
             if (urlParam.Contains(ACCESS_TOKEN))
             {
                 var code = urlParam.Get(ACCESS_TOKEN);
-                Logger.LogDebug(Module.Provider, "Authorization code received");
+                Logger.LogDebug(Module.Account, "Authorization code received");
                 return await GetAccessToken(code);
             }
 

@@ -17,6 +17,7 @@ using XCalendarApp.Model.Data;
 using XCalendarApp.Model.Recurrences;
 using XCalendarApp.Model.Settings;
 using XCalendarApp.ProviderBase;
+using ProviderTypes = XCalendarApp.MicrosoftProvider.ProviderTypes;
 
 namespace XCalendarApp.MicrosoftGraphProvider
 {
@@ -29,17 +30,17 @@ namespace XCalendarApp.MicrosoftGraphProvider
             get
             {
                 var cachedMicrosoftCalendar = Calendar as CachedMicrosoftCalendar;
-                if (!cachedMicrosoftCalendar.IsWritable) { return AppointmentSupportedType.Unsupported; }
+                if (!cachedMicrosoftCalendar.IsWritable) { return AppointmentSupportedType.None; }
 
-                if (IsMeeting && !IsUserOrganizer) { return AppointmentSupportedType.DeleteOnly; }
+                if (IsMeeting && !IsUserOrganizer) { return AppointmentSupportedType.Respond; }
 
                 var supported = cachedMicrosoftCalendar.Supported
-                    .Unset(AppointmentSupportedType.ModifyInvitees)
-                    .Unset(AppointmentSupportedType.DeleteOnly);
+                    .Unset(AppointmentSupportedType.RespondByUrl)
+                    .Unset(AppointmentSupportedType.Respond);
 
                 if (IsRecurrence)
                 {
-                    supported = supported.Unset(AppointmentSupportedType.Reschedule | AppointmentSupportedType.Modify);
+                    supported = supported.Unset(AppointmentSupportedType.StartEndDateTime | AppointmentSupportedType.Edit);
                 }
 
                 return supported;
@@ -50,12 +51,12 @@ namespace XCalendarApp.MicrosoftGraphProvider
         {
             get
             {
-                if (!(Calendar as CachedMicrosoftCalendar).IsWritable) { return AppointmentSupportedType.Unsupported; }
-                if (IsMeeting && !IsUserOrganizer) { return AppointmentSupportedType.DeleteOnly; }
+                if (!(Calendar as CachedMicrosoftCalendar).IsWritable) { return AppointmentSupportedType.None; }
+                if (IsMeeting && !IsUserOrganizer) { return AppointmentSupportedType.Respond; }
 
                 return Calendar.Supported
-                    .Unset(AppointmentSupportedType.ModifyInvitees)
-                    .Unset(AppointmentSupportedType.DeleteOnly);
+                    .Unset(AppointmentSupportedType.RespondByUrl)
+                    .Unset(AppointmentSupportedType.Respond);
             }
         }
 
@@ -119,7 +120,7 @@ namespace XCalendarApp.MicrosoftGraphProvider
 
             // Only "seriesMaster" counts as a series; single events, occurrences and exceptions
             // all map to Single.
-            fields.RecurrenceType = value.Type == "seriesMaster" ? RecurrenceType.Series : RecurrenceType.Single;
+            fields.RecurrenceType = value.Type == "seriesMaster" ? RecurrenceType.Series : RecurrenceType.None;
 
             if (fields.RecurrenceType == RecurrenceType.Series)
             {
@@ -143,7 +144,7 @@ namespace XCalendarApp.MicrosoftGraphProvider
                 if (value.IsOrganizer)
                 {
                     fields.IsUserOrganizer = true;
-                    fields.RsvpStatus = RsvpType.Accepted;
+                    fields.RsvpStatus = RsvpType.Accept;
                 }
             }
 
@@ -163,7 +164,7 @@ namespace XCalendarApp.MicrosoftGraphProvider
                     {
                         DisplayName = organizer.EmailAddress.Name,
                         EmailAddress = organizer.EmailAddress.Address,
-                        Response = RsvpType.Accepted
+                        Response = RsvpType.Accept
                     };
                 }
 
@@ -210,7 +211,7 @@ namespace XCalendarApp.MicrosoftGraphProvider
                     int catId;
                     if (int.TryParse(catString, CultureInfo.InvariantCulture, out catId))
                     {
-                        var settings = DependencyServices.XDependencyService.Get<Categories>();
+                        var settings = BraneLin.Apps.Common.DependencyServices.XDependencyService.Get<Categories>();
                         if (settings.IsValidAppointmentCategory(catId))
                         {
                             return catId;
@@ -234,13 +235,13 @@ namespace XCalendarApp.MicrosoftGraphProvider
             {
                 switch (responseStatus.Response)
                 {
-                    case "accepted": rsvpType = RsvpType.Accepted; break;
-                    case "declined": rsvpType = RsvpType.Declined; break;
+                    case "accepted": rsvpType = RsvpType.Accept; break;
+                    case "declined": rsvpType = RsvpType.Decline; break;
                     case "tentativelyAccepted":
-                        rsvpType = RsvpType.TentativelyAccepted; break;
-                    case "organizer": rsvpType = RsvpType.Accepted; break;
-                    case "notResponded": rsvpType = RsvpType.NotResponded; break;
-                    case "none": rsvpType = RsvpType.NotResponded; break;
+                        rsvpType = RsvpType.Tentative; break;
+                    case "organizer": rsvpType = RsvpType.Accept; break;
+                    case "notResponded": rsvpType = RsvpType.NotReplied; break;
+                    case "none": rsvpType = RsvpType.NotReplied; break;
                 }
             }
 
@@ -381,9 +382,9 @@ namespace XCalendarApp.MicrosoftGraphProvider
             }
         }
 
-        private static ProviderTypes.ItemBody CreateBody(IAppointmentFields fields)
+        private static ProviderTypes.Body CreateBody(IAppointmentFields fields)
         {
-            return new ProviderTypes.ItemBody()
+            return new ProviderTypes.Body()
             {
                 ContentType = "text",
                 Content = fields.Description,

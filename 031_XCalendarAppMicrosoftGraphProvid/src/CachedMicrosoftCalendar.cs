@@ -1,6 +1,7 @@
 using BraneLin.Apps.Common.Extensions;
 using XCalendarApp.Model.Data;
 using XCalendarApp.ProviderBase;
+using ProviderTypes = XCalendarApp.MicrosoftProvider.ProviderTypes;
 
 namespace XCalendarApp.MicrosoftGraphProvider
 {
@@ -31,12 +32,12 @@ namespace XCalendarApp.MicrosoftGraphProvider
         {
             get
             {
-                return AppointmentSupportedType.Reschedule |
-                    AppointmentSupportedType.Modify |
-                    AppointmentSupportedType.Recurrence |
+                return AppointmentSupportedType.StartEndDateTime |
+                    AppointmentSupportedType.Edit |
+                    AppointmentSupportedType.RecurrencePattern |
                     AppointmentSupportedType.Invitees |
-                    AppointmentSupportedType.DeleteOnly |
-                    AppointmentSupportedType.Categories |
+                    AppointmentSupportedType.Respond |
+                    AppointmentSupportedType.CategoryColor |
                     AppointmentSupportedType.Share;
             }
         }

@@ -4,24 +4,21 @@ using System.Globalization;
 using System.Linq;
 using XCalendarApp.Model.Data;
 using XCalendarApp.ProviderBase;
+using ProviderTypes = XCalendarApp.MicrosoftProvider.ProviderTypes;
 
 namespace XCalendarApp.MicrosoftGraphProvider
 {
     public class CachedMicrosoftContact : CachedContact<ProviderTypes.Contact>
     {
         public override string DisplayName => ProviderItem.DisplayName;
-        public override bool HasBirthDate => string.IsNullOrEmpty(ProviderItem.Birthday) == false;
+        public override bool HasBirthDate => ProviderItem.Birthday != null;
 
         /// <summary>
-        /// Parses the birthday text and converts it to UTC, using the current culture since the
-        /// format provider is null.
+        /// A local birthday is converted to UTC; UTC and unspecified values stay as they are.
         /// </summary>
         DateTime GetUtcBirthDate()
         {
-            return DateTime.Parse(
-                ProviderItem.Birthday,
-                null,
-                DateTimeStyles.AdjustToUniversal);
+            return ProviderItem.Birthday.Value.Kind == DateTimeKind.Local ? ProviderItem.Birthday.Value.ToUniversalTime() : ProviderItem.Birthday.Value;
         }
 
         public override int BirthDateMonth {

@@ -1,4 +1,5 @@
 using XCalendarApp.ProviderBase;
+using ProviderTypes = XCalendarApp.MicrosoftProvider.ProviderTypes;
 
 namespace XCalendarApp.MicrosoftGraphProvider
 {

@@ -2,6 +2,7 @@ using System;
 using BraneLin.Apps.Common.Diagnostics;
 using XCalendarApp.Common.Timezones.DateTimes;
 using XCalendarApp.Common.TimeZones;
+using ProviderTypes = XCalendarApp.MicrosoftProvider.ProviderTypes;
 
 namespace XCalendarApp.MicrosoftGraphProvider
 {

@@ -3,7 +3,6 @@ using BraneLin.Apps.Common.Mediator;
 using BraneLin.Apps.Common.OAuth;
 using BraneLin.Apps.Common.Scopes.ContextAccessor;
 using Microsoft.Extensions.DependencyInjection;
-using PrideTia.Apps.Model.AppMediator;
 using PrideTia.Apps.Model.Domain.Accounts;
 using PrideTia.Apps.Model.Exceptions;
 using PrideTia.Apps.Model.Settings;
@@ -22,16 +21,16 @@ using XCalendarApp.Model.Data.SyncResults;
 using XCalendarApp.Model.ExpandedData;
 using XCalendarApp.Model.Recurrences;
 using XCalendarApp.Model.Settings;
-using XCalendarApp.MicrosoftGraphProvider.ProviderTypes;
+using XCalendarApp.MicrosoftProvider.ProviderTypes;
 using XCalendarApp.ProviderBase;
 using XCalendarApp.ProviderBase.Exceptions;
 using XCalendarApp.ProviderBase.OAuth2;
-using Calendar = XCalendarApp.MicrosoftGraphProvider.ProviderTypes.Calendar;
-using CreateSubscriptionRequest = XCalendarApp.MicrosoftGraphProvider.ProviderTypes.CreateSubscriptionRequest;
-using Event = XCalendarApp.MicrosoftGraphProvider.ProviderTypes.Event;
-using Subscription = XCalendarApp.MicrosoftGraphProvider.ProviderTypes.Subscription;
-using UpdateSubscriptionRequest = XCalendarApp.MicrosoftGraphProvider.ProviderTypes.UpdateSubscriptionRequest;
-using User = XCalendarApp.MicrosoftGraphProvider.ProviderTypes.User;
+using Calendar = XCalendarApp.MicrosoftProvider.ProviderTypes.Calendar;
+using CreateSubscriptionRequest = XCalendarApp.MicrosoftProvider.ProviderTypes.CreateSubscriptionRequest;
+using Event = XCalendarApp.MicrosoftProvider.ProviderTypes.Event;
+using Subscription = XCalendarApp.MicrosoftProvider.ProviderTypes.Subscription;
+using UpdateSubscriptionRequest = XCalendarApp.MicrosoftProvider.ProviderTypes.UpdateSubscriptionRequest;
+using User = XCalendarApp.MicrosoftProvider.ProviderTypes.User;
 
 namespace XCalendarApp.MicrosoftGraphProvider
 {
@@ -222,9 +221,9 @@ namespace XCalendarApp.MicrosoftGraphProvider
                 deltaLink = syncList.DeltaLink ?? deltaLink;
                 nextLink = syncList.NextLink;
 
-                if (syncList.Value?.Count > 0)
+                if (syncList.value?.Count > 0)
                 {
-                    changeCount = syncList.Value.Count;
+                    changeCount = syncList.value.Count;
                     totalChangeCount += changeCount;
                     LogSync("Response change count: " + changeCount, cachedMicrosoftCalendar, null);
 
@@ -235,8 +234,8 @@ namespace XCalendarApp.MicrosoftGraphProvider
                             // Occurrences that belong to a series are split off so the plain
                             // events, including any series master, are stored in this page before
                             // occurrences are attached to their master.
-                            List<Event> events = syncList.Value.Where(ev => string.IsNullOrEmpty(ev.SeriesMasterId)).ToList();
-                            List<Event> eventsWithSeriesMaster = syncList.Value.Where(ev => !string.IsNullOrEmpty(ev.SeriesMasterId)).ToList();
+                            List<Event> events = syncList.value.Where(ev => string.IsNullOrEmpty(ev.SeriesMasterId)).ToList();
+                            List<Event> eventsWithSeriesMaster = syncList.value.Where(ev => !string.IsNullOrEmpty(ev.SeriesMasterId)).ToList();
 
                             foreach (Event ev in events)
                             {
@@ -360,9 +359,9 @@ namespace XCalendarApp.MicrosoftGraphProvider
                 deltaLink = syncList.DeltaLink ?? deltaLink;
                 nextLink = syncList.NextLink;
 
-                if (syncList.Value?.Count > 0)
+                if (syncList.value?.Count > 0)
                 {
-                    changeCount = syncList.Value.Count;
+                    changeCount = syncList.value.Count;
                     totalChangeCount += changeCount;
                     LogSync("Contacts Sync Response change count: " + changeCount);
 
@@ -370,7 +369,7 @@ namespace XCalendarApp.MicrosoftGraphProvider
                     {
                         using (ITransaction transaction = unitOfWork.StartTransaction())
                         {
-                            foreach (Contact contact in syncList.Value)
+                            foreach (Contact contact in syncList.value)
                             {
                                 if (!contact.IsDeleted())
                                 {
@@ -434,7 +433,7 @@ namespace XCalendarApp.MicrosoftGraphProvider
                     // When the server does not say whether a response is requested, one is sent
                     // with the reply.
                     await _microsoftApi.RespondToEvent(appointment.ProviderItem!.Id, appointment.RsvpStatus, appointment.ProviderItem!.ResponseRequested ?? true);
-                    if (appointment.RsvpStatus != RsvpType.Declined)
+                    if (appointment.RsvpStatus != RsvpType.Decline)
                     {
                         return await _microsoftApi.GetEvent(appointment.ProviderItem.Id);
                     }
@@ -657,7 +656,7 @@ namespace XCalendarApp.MicrosoftGraphProvider
                 LatestSupportedTlsVersion = "v1_2"
             };
 
-            XCalendarApp.MicrosoftGraphProvider.ProviderTypes.Subscription response = await _microsoftApi.CreateSubscription(createSubscriptionRequest);
+            XCalendarApp.MicrosoftProvider.ProviderTypes.Subscription response = await _microsoftApi.CreateSubscription(createSubscriptionRequest);
             // The id of the new subscription; the subscribe path ignores it and finds the
             // subscription again by URL on later runs.
             return response.Id!;

@@ -1,6 +1,6 @@
 using BraneLin.Apps.Common.OAuth;
 using XCalendarApp.ProviderBase;
-using XCalendarApp.MicrosoftGraphProvider.ProviderTypes;
+using XCalendarApp.MicrosoftProvider.ProviderTypes;
 using BraneLin.Apps.Common.DependencyServices;
 using PrideTia.Apps.Model.Domain.Accounts;
 

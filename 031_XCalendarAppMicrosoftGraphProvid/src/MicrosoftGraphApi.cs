@@ -1,5 +1,5 @@
 using XCalendarApp.ProviderBase.Json;
-using XCalendarApp.MicrosoftGraphProvider.ProviderTypes;
+using XCalendarApp.MicrosoftProvider.ProviderTypes;
 using BraneLin.Apps.Common.Scopes.ContextAccessor;
 using BraneLin.Apps.Common.Scopes.Contexts;
 using BraneLin.Apps.Common.Net.WebRequests;
@@ -12,7 +12,7 @@ using BraneLin.Apps.Common.Extensions;
 using System.Net;
 using XCalendarApp.Model.Data;
 using BraneLin.Apps.Common.Net.Exceptions;
-using XCalendarApp.Common.Exceptions;
+using ProviderTypes = XCalendarApp.MicrosoftProvider.ProviderTypes;
 
 namespace XCalendarApp.MicrosoftGraphProvider;
 
@@ -39,7 +39,7 @@ public class MicrosoftGraphApi : OAuthJsonApiBase
         string query = $"/me/calendars?$top={maxCalendars}&$select=id,name,changeKey,canEdit";
 
         var response = await RequestMicrosoftData<CalendarsResponse>(query);
-        return response.Value;
+        return response.value;
     }
 
     /// <summary>
@@ -97,13 +97,13 @@ public class MicrosoftGraphApi : OAuthJsonApiBase
         // request.
         switch (rsvpType)
         {
-            case RsvpType.Yes:
+            case RsvpType.Accept:
                 endpoint = "accept";
                 break;
-            case RsvpType.Maybe:
+            case RsvpType.Tentative:
                 endpoint = "tentativelyaccept";
                 break;
-            case RsvpType.No:
+            case RsvpType.Decline:
                 endpoint = "decline";
                 break;
             default:

@@ -1,5 +1,5 @@
 using XCalendarApp.Common.Timezones.DateTimes;
-using XCalendarApp.MicrosoftGraphProvider.ProviderTypes;
+using XCalendarApp.MicrosoftProvider.ProviderTypes;
 using XCalendarApp.Common.TimeZones;
 using BraneLin.Apps.Common.ExceptionHandling;
 using XCalendarApp.Model.Recurrences;

@@ -124,7 +124,7 @@ namespace XCalendarApp.MicrosoftGraphProvider
             if (param.Contains(ACCESS_TOKEN))
             {
                 string code = param.Get(ACCESS_TOKEN);
-                Logger.LogDebug(Module.OAuth2Authentication, "Authorization code received");
+                Logger.LogDebug(Module.Account, "Authorization code received");
                 return await GetAccessToken(code);
             }
             else if (param.Contains(ERROR_KEY))

@@ -1,5 +1,4 @@
-using XCalendarApp.Common.ProviderTypes;
-using XCalendarApp.MicrosoftGraphProvider.ProviderTypes;
+using XCalendarApp.MicrosoftProvider.ProviderTypes;
 using BraneLin.Apps.Common.Extensions;
 
 namespace XCalendarApp.MicrosoftGraphProvider;

@@ -1,10 +1,8 @@
-using BraneLin.Apps.Common.Commands;
 using Microsoft.Extensions.DependencyInjection;
-using PrideTia.Apps.Model.Core.Calendars;
-using PrideTia.Apps.Model.Core.Contacts;
 using XCalendarApp.Common;
 using XCalendarApp.ProviderBase;
 using XCalendarApp.SQLite;
+using ProviderTypes = XCalendarApp.MicrosoftProvider.ProviderTypes;
 
 namespace XCalendarApp.MicrosoftGraphProvider;
 

@@ -63,5 +63,10 @@ namespace XCalendarApp.Model
         BackgroundInterval,
         BackgroundNotification,
         UserTaskAddUpdateDelete,
+        /// <summary>
+        /// Refreshes the calendar data a widget shows; the calendar list, contacts and
+        /// subscriptions are left for other syncs.
+        /// </summary>
+        WidgetRefresh,
     }
 }

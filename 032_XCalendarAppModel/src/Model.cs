@@ -22,6 +22,7 @@ using XCalendarApp.Model.Data;
 using XCalendarApp.Model.Data.SyncResults;
 using XCalendarApp.Model.Updates;
 using XCalendarApp.Model.DebugData;
+using BraneLin.Apps.Common.DependencyServices;
 using PrideTia.Apps.Model.Domain.Sync;
 using Localizer = XCalendarApp.Common.Localizer;
 using Module = XCalendarApp.Common.Logging.Module;
@@ -603,6 +604,16 @@ namespace XCalendarApp.Model
         OnCalendarColorChanged();
         OnModelUpdated(UpdateRange.All);
       }
+    }
+
+    /// <summary>
+    /// Stores the birthday colour through Categories, which also writes it to the settings.
+    /// </summary>
+    public void SetBirthdayColorID(int colorID)
+    {
+      XDependencyService.Get<Categories>().SetBirthdayColorID(colorID);
+      OnCalendarColorChanged();
+      OnModelUpdated(UpdateRange.All);
     }
 
     public void SetSyncBirthdays(Guid accountID, bool syncBirthdays)

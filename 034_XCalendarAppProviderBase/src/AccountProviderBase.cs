@@ -14,7 +14,7 @@ using XCalendarApp.Common.Timezones.DateTimes;
 using System.Runtime.CompilerServices;
 using XCalendarApp.SQLite;
 using XCalendarApp.SQLite.Entities;
-using XCalendarApp.Common.Net;
+using BraneLin.Apps.Common.Net.Connectivity;
 using XCalendarApp.Common.Settings;
 using System.Threading;
 using XCalendarApp.Common.Logging;
@@ -27,6 +27,7 @@ using XCalendarApp.Common.Notifications;
 using XCalendarApp.Common.DependencyServices;
 using XCalendarApp.Common.Responsiveness;
 using XCalendarApp.Common.Extensions;
+using XCalendarApp.Common.CalendarPushNotifications;
 using PrideTia.Apps.Model.Domain.Accounts;
 using PrideTia.Apps.Model.Domain.Sync;
 using PrideTia.Apps.Model.Exceptions;
@@ -514,7 +515,7 @@ namespace XCalendarApp.ProviderBase
                 {
                     // Either Edit or EditLimited permits the change. The debug data is attached to
                     // the exception to identify the item.
-                    if (!existingAppointment.Enabled.IsSet(AppointmentSupportedType.Edit) && !existingAppointment.Enabled.IsSet(AppointmentSupportedType.EditLimited))
+                    if (!existingAppointment.Enabled.IsSet(AppointmentSupportedType.Edit) && !existingAppointment.Enabled.IsSet(AppointmentSupportedType.Respond))
                     {
                         string debugData = _mediator.Send<DebugAppointmentDataQuery, string>(new DebugAppointmentDataQuery(uniqueModelID));
                         throw new ArgumentException("No edit of appointment allowed") { Data = { { "AppointmentDebugData", debugData } } };
@@ -531,7 +532,7 @@ namespace XCalendarApp.ProviderBase
                 else
                 {
                     var existingOccurence = existingAppointment.GetOccurrence(uniqueModelID.InstanceID.Value);
-                    if (!existingOccurence.Enabled.IsSet(AppointmentSupportedType.Edit) && !existingOccurence.Enabled.IsSet(AppointmentSupportedType.EditLimited))
+                    if (!existingOccurence.Enabled.IsSet(AppointmentSupportedType.Edit) && !existingOccurence.Enabled.IsSet(AppointmentSupportedType.Respond))
                     {
                         string debugData = _mediator.Send<DebugAppointmentDataQuery, string>(new DebugAppointmentDataQuery(uniqueModelID));
                         throw new ArgumentException("No edit of appointment occurrence allowed") { Data = { { "AppointmentDebugData", debugData } } };
@@ -657,7 +658,7 @@ namespace XCalendarApp.ProviderBase
 
             LogSync("Start");
             using (var scope = _serviceProvider.CreateScope())
-            using (Logger.LogTime(Module.Sync, "Sync " + AccountDescription))
+            using (Logger.LogTime(Module.Synchronisation, "Sync " + AccountDescription))
             {
                 try
                 {
@@ -674,7 +675,7 @@ namespace XCalendarApp.ProviderBase
                         SyncResult syncResult;
                         // The calendar list is refreshed only for a full sync: not for a single
                         // calendar, a background sync or a widget refresh.
-                        if (syncParam.CalendarToSync == null && syncParam.SyncReason != SyncReason.Background && syncParam.SyncReason != SyncReason.WidgetRefresh)
+                        if (syncParam.CalendarToSync == null && syncParam.SyncReason != SyncReason.BackgroundInterval && syncParam.SyncReason != SyncReason.WidgetRefresh)
                         {
                             syncResult = await SyncCalendarList();
                             accountSyncResult.AddSubResult(syncResult);
@@ -962,7 +963,7 @@ namespace XCalendarApp.ProviderBase
             var newProviderItem = await SyncSendAppointmentAddToProvider(appointment);
             appointment.ProviderItem = newProviderItem;
             appointment.SyncOperation = SyncOperation.None;
-            appointment.SyncStatus = AppointmentSyncStatus.Ok;
+            appointment.SyncStatus = AppointmentSyncStatus.None;
             appointment.SyncStatusMessage = null;
             appointment.mAddedOrUpdatedFieldValues = null;
 
@@ -980,7 +981,7 @@ namespace XCalendarApp.ProviderBase
             var newProviderItem = await SyncSendAppointmentUpdateToProvider(appointment);
             appointment.ProviderItem = newProviderItem;
             appointment.SyncOperation = SyncOperation.None;
-            appointment.SyncStatus = AppointmentSyncStatus.Ok;
+            appointment.SyncStatus = AppointmentSyncStatus.None;
             appointment.SyncStatusMessage = null;
             appointment.mAddedOrUpdatedFieldValues = null;
 
@@ -1108,7 +1109,7 @@ namespace XCalendarApp.ProviderBase
         }
         protected virtual bool IsSyncReceiveCalendarAllowed(TCachedCalendar calendar, SyncReason syncReason)
         {
-            if (syncReason == SyncReason.Background)
+            if (syncReason == SyncReason.BackgroundInterval)
             {
                 // Only background syncs are throttled. A null interval skips every background
                 // receive. Otherwise the receive is skipped when the last attempt lies inside the
@@ -1204,7 +1205,7 @@ namespace XCalendarApp.ProviderBase
 
         protected virtual bool IsSyncReceiveContactsAllowed(SyncReason syncReason)
         {
-            if (syncReason == SyncReason.Background)
+            if (syncReason == SyncReason.BackgroundInterval)
             {
                 if (BackgroundSyncIntervalInMinutes == null || WithinMinutes(LastContactsReceiveAttempt, (int)BackgroundSyncIntervalInMinutes))
                 {
@@ -1785,7 +1786,7 @@ namespace XCalendarApp.ProviderBase
             logMsg += msg;
             // Counts are appended as (Added,Updated,Deleted), for example " (2,1,0)".
             if (syncResult != null) logMsg += string.Format(" ({0},{1},{2})", syncResult.Added, syncResult.Updated, syncResult.Deleted);
-            Logger.LogDebug(Module.CIUpdateSource, logMsg);
+            Logger.LogDebug(Module.Synchronisation, logMsg);
         }
 
         public void ResetHistory()

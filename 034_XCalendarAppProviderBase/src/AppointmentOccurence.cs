@@ -202,7 +202,7 @@ namespace XCalendarApp.ProviderBase
         public RecurrenceType RecurrenceType
         {
             // Always Occurrence, whatever the parent reports.
-            get { return RecurrenceType.Occurrence; }
+            get { return RecurrenceType.Occurence; }
         }
         /// <summary>
         /// If the type is not RecurrenceType.None than this will contain the recurrence series ID

@@ -109,7 +109,7 @@ namespace XCalendarApp.ProviderBase
             }
         }
 
-        public bool IsRecurrence => CurrentFieldValues.RecurrenceType != RecurrenceType.Simple;
+        public bool IsRecurrence => CurrentFieldValues.RecurrenceType != RecurrenceType.None;
         #endregion
 
         protected abstract CachedAppointmentFields MapToAppointmentFieldValues(T value);
@@ -264,7 +264,7 @@ namespace XCalendarApp.ProviderBase
 
             // An open-ended series with no known end is treated as running until
             // TZDateTime.MaxValue, so it overlaps every later range.
-            if(this.RecurrenceType == RecurrenceType.Recurring)
+            if(this.RecurrenceType == RecurrenceType.Series)
             {
                 endDate = this.RecurrenceEndDate ?? TZDateTime.MaxValue;
             }
@@ -291,13 +291,13 @@ namespace XCalendarApp.ProviderBase
             TZDateTime? endDateTime = null;            
             switch (RecurrenceType)
             {
-                case RecurrenceType.Simple:
+                case RecurrenceType.None:
                     endDateTime = EndDateTime;
                     break;
-                case RecurrenceType.Ended:
+                case RecurrenceType.Occurence:
                     endDateTime = EndDateTime;
                     break;
-                case RecurrenceType.Recurring:
+                case RecurrenceType.Series:
                     // Recurring series are judged by the series end, which may be null if the end
                     // date has not been computed or the series has no end.
                     endDateTime = RecurrenceEndDate;                    
@@ -320,7 +320,7 @@ namespace XCalendarApp.ProviderBase
         }
 
         #region IAppointment
-        public CalendarItemType CalendarItemType => CalendarItemType.Appointment;
+        public virtual CalendarItemType CalendarItemType => CalendarItemType.Appointment;
         public string Subject => CurrentFieldValues.Subject;
         public string Location => CurrentFieldValues.Location;
         public TZDateTime StartDateTime => this.CurrentFieldValues.StartDateTime;
@@ -367,7 +367,7 @@ namespace XCalendarApp.ProviderBase
             // item, so the fields are mapped on first read.
             this.ProviderItem = providerAppointmentItem;
             this.SyncOperation = SyncOperation.None;
-            this.SyncStatus = AppointmentSyncStatus.Completed;
+            this.SyncStatus = AppointmentSyncStatus.None;
             this.SyncStatusMessage = null;
         }
 
@@ -380,7 +380,7 @@ namespace XCalendarApp.ProviderBase
             // SyncOperation is Create.
             this.mAddedOrUpdatedFieldValues = new CachedAppointmentFields(newAppointmentFields);
             this.SyncOperation = SyncOperation.ToBeAdded;
-            this.SyncStatus = AppointmentSyncStatus.Completed;
+            this.SyncStatus = AppointmentSyncStatus.None;
             this.SyncStatusMessage = null;
         }
 

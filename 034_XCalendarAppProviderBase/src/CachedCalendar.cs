@@ -45,7 +45,7 @@ namespace XCalendarApp.ProviderBase
             {
                 // An empty or null zone ID falls back to the app's default time zone rather than
                 // failing the lookup.
-                return string.IsNullOrEmpty(this.TimeZoneId) ? Common.Timezones.AppTimeZone.Instance.DefaultTimeZone : TimeZoneHelper.Instance.GetTimeZone(this.TimeZoneId);
+                return string.IsNullOrEmpty(this.TimeZoneId) ? Common.Timezones.DateTimes.AppTimeZone.Instance.DefaultTimeZone : TimeZoneHelper.Instance.GetTimeZone(this.TimeZoneId);
             }
         }
         

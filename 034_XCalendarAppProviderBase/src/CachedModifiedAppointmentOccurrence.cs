@@ -61,7 +61,7 @@ namespace XCalendarApp.ProviderBase
 
         public RecurrenceType RecurrenceType
         {
-            get { return RecurrenceType.Modified; }
+            get { return RecurrenceType.Occurence; }
         }
 
         public CalendarItemType CalendarItemType

@@ -25,7 +25,7 @@ namespace XCalendarApp.ProviderBase
         {
             // Passing the current UTC time as the lower bound drops invites that have already
             // passed.
-            return GetInvites(RsvpType.NotResponded, viewSettings, UtcDateTime.Now);
+            return GetInvites(RsvpType.NotReplied, viewSettings, UtcDateTime.Now);
         }
 
         /// <summary>
@@ -40,7 +40,7 @@ namespace XCalendarApp.ProviderBase
             var now = AppDateTime.Now;
 
             // can't filter by date here because some events are timezoneless (all-day for example)
-            return GetInvites(RsvpType.Accepted, viewSettings, null).Where(i => (i.RsvpStatus != RsvpType.NotResponded) || (i.AppEndDateTime < now)).ToList();
+            return GetInvites(RsvpType.Accept, viewSettings, null).Where(i => (i.RsvpStatus != RsvpType.NotReplied) || (i.AppEndDateTime < now)).ToList();
         }
 
         /// <summary>
@@ -97,7 +97,7 @@ namespace XCalendarApp.ProviderBase
             {
                 // This count applies no category or date filter, so it can differ from the length
                 // of GetUnanswered.
-                return uow.AppointmentItems.GetCount(RsvpType.NotResponded);
+                return uow.AppointmentItems.GetCount(RsvpType.NotReplied);
             }
         }
     }

@@ -10,14 +10,14 @@ internal class QuerySettings(ApplicationSettings applicationSettings)
 {
     private readonly ApplicationSettings _applicationSettings = applicationSettings;
 
-    private List<RsvpType> QueryRsvpStatusNoUnanswered { get; } = [RsvpType.Accepted, RsvpType.Declined, RsvpType.Tentative];
-    private List<RsvpType> QueryRsvpStatusWithUnanswered { get; } = [RsvpType.Accepted, RsvpType.Declined, RsvpType.Tentative, RsvpType.NotResponded];
+    private List<RsvpType> QueryRsvpStatusNoUnanswered { get; } = [RsvpType.None, RsvpType.Accept, RsvpType.Decline, RsvpType.Tentative];
+    private List<RsvpType> QueryRsvpStatusWithUnanswered { get; } = [RsvpType.None, RsvpType.Accept, RsvpType.Decline, RsvpType.Tentative, RsvpType.NotReplied];
 
     public List<RsvpType> QueryRsvpStatus
     {
         get
         {
-            // NotResponded is included only when ShowUnansweredInvites is true. Both lists are
+            // NotReplied is included only when ShowUnansweredInvites is true. Both lists are
             // built once and handed out as they are, so callers must not change them.
             if (_applicationSettings.ShowUnansweredInvites == false)
             { return QueryRsvpStatusNoUnanswered; }

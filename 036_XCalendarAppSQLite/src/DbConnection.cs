@@ -26,7 +26,7 @@ namespace XCalendarApp.SQLite
             var deviceInfo = XDependencyService.Get<IDeviceInfo>();
 
             //UWP does not support readonly
-            if (readOnly && deviceInfo.GetOSType() != OSType.UWP)
+            if (readOnly && deviceInfo.GetOSType() != OSType.Windows)
             {
                 flag = flag | SQLiteOpenFlags.ReadOnly;
             }
@@ -43,12 +43,12 @@ namespace XCalendarApp.SQLite
             SqlConnection = new SQLiteConnection(databasePath, flag, true);
             // Waits up to five seconds on a locked database before failing.
             SqlConnection.BusyTimeout = TimeSpan.FromSeconds(5);
-            Logger logger = Logger.GetLogger();
-            if ((logger.ModulesToLog & (int)Module.SqlTrace) > 0)
+            XLogger logger = Logger.GetLogger();
+            if ((logger.ModulesToLog & (int)Module.SqlQuery) > 0)
             {
                 SqlConnection.Trace = true;
             }
-            Logger.LogDebug(Module.CalenderSql, "Start unitOfWork: " + databasePath );
+            Logger.LogDebug(Module.SqlUnitOfWork, "Start unitOfWork: " + databasePath );
         }
         public List<T> Query<T>(string query, params object[] args) where T : new()
         {
@@ -77,7 +77,7 @@ namespace XCalendarApp.SQLite
         {
             if (SqlConnection != null)
             {
-                Logger.LogDebug(Module.CalenderSql, "Dispose unitOfWork");
+                Logger.LogDebug(Module.SqlUnitOfWork, "Dispose unitOfWork");
                 SqlConnection.Close();
                 SqlConnection = null;
             }

@@ -14,7 +14,7 @@ namespace XCalendarApp.SQLite
 
         public DbContext(Database database, bool readOnly, bool create, string? caller)
         {
-            SqlIntelliTrace.AddInfo( BraneLin.Apps.Common.ExceptionHandling.IntelliAction.Start, caller);
+            SqlIntelliTrace.AddInfo( BraneLin.Apps.Common.ExceptionHandling.IntelliAction.Starting, caller);
             this.caller = caller;
             _connection = new DbConnection(database, readOnly, create);
         }
@@ -31,10 +31,10 @@ namespace XCalendarApp.SQLite
         /// </summary>
         public void Dispose()
         {
-            SqlIntelliTrace.AddInfo(BraneLin.Apps.Common.ExceptionHandling.IntelliAction.Stop, caller);
+            SqlIntelliTrace.AddInfo(BraneLin.Apps.Common.ExceptionHandling.IntelliAction.Ended, caller);
             if (_connection != null)
             {
-                Logger.LogDebug(Module.CalenderSql, "Dispose unitOfWork");
+                Logger.LogDebug(Module.SqlUnitOfWork, "Dispose unitOfWork");
                 _connection.Dispose();
 
                 _connection = null;

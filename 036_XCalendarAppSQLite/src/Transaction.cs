@@ -68,7 +68,7 @@ namespace XCalendarApp.SQLite
         {
             try
             {
-                Logger.LogDebug(Module.SqlSpeed, "Commit transaction");
+                Logger.LogDebug(Module.SqlTransaction, "Commit transaction");
                 connection.Commit();
                 connection = null;
             }
@@ -82,7 +82,7 @@ namespace XCalendarApp.SQLite
         {
             try
             {
-                Logger.LogDebug(Module.SqlSpeed, "Rollback transaction");
+                Logger.LogDebug(Module.SqlTransaction, "Rollback transaction");
                 connection.Rollback();
                 connection = null;
             }

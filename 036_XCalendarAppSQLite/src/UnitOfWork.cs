@@ -23,7 +23,7 @@ namespace XCalendarApp.SQLite
        /// </summary>
        public UnitOfWork(CalendarDatabase database, bool readOnly = false, bool create = false, [CallerMemberName] string? caller = null)
         {
-            SqlIntelliTrace.AddInfo(BraneLin.Apps.Common.ExceptionHandling.IntelliAction.Start, caller);
+            SqlIntelliTrace.AddInfo(BraneLin.Apps.Common.ExceptionHandling.IntelliAction.Starting, caller);
             this.caller = caller;
             _dbContext = new CalendarDbContext(database, readOnly, create, caller);
         }
@@ -56,10 +56,10 @@ namespace XCalendarApp.SQLite
         /// </summary>
         public void Dispose()
         {
-            SqlIntelliTrace.AddInfo(BraneLin.Apps.Common.ExceptionHandling.IntelliAction.Stop, caller);
+            SqlIntelliTrace.AddInfo(BraneLin.Apps.Common.ExceptionHandling.IntelliAction.Ended, caller);
             if (_dbContext != null)
             {
-                Logger.LogDebug(Module.CalenderSql, "Dispose unitOfWork");
+                Logger.LogDebug(Module.SqlUnitOfWork, "Dispose unitOfWork");
                 _dbContext.Dispose();
 
                 _dbContext = null;

@@ -15,8 +15,8 @@ public class CachedTaskAppCalendar : CachedCalendar<CalendarDto, CachedTaskAppAp
     public override int? DefaultReminderMinutesBeforeStart => null;
 
     public override AppointmentSupportedType Supported =>
-        AppointmentSupportedType.Single | AppointmentSupportedType.Occurrence | AppointmentSupportedType.Meeting |
-        AppointmentSupportedType.AndroidReminders | AppointmentSupportedType.iOSReminders;
+        AppointmentSupportedType.Single | AppointmentSupportedType.Occurrence | AppointmentSupportedType.Invitees |
+        AppointmentSupportedType.Reminder | AppointmentSupportedType.Reminder;
 
     /// <summary>
     /// Only a rename counts as a change, because the account name is the only field the calendar

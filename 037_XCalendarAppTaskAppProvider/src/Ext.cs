@@ -1,4 +1,5 @@
 using Microsoft.Extensions.DependencyInjection;
+using PrideTia.Apps.EventStore.Reader;
 using XCalendarApp.SQLite;
 using XCalendarApp.TaskAppProvider.Dto;
 
@@ -15,6 +16,9 @@ public static class Ext
                                       CachedTaskAppContacts, CachedTaskAppContact, string,
                                       TaskAppAppointmentDbData>();
         services.AddTransient<TaskAppAccount>();
+        // Reads the One Task app's event store; the platform registers the IEventStoreLocator
+        // that gives the store's database file.
+        services.AddSingleton<ITaskAppEventStoreReader, TaskAppEventStoreReader>();
         return services;
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using BraneLin.Apps.Common.DependencyInjection;
 using BraneLin.Apps.Common.OAuth;
 using PrideTia.Apps.Model.Domain.Accounts;
 using XCalendarApp.ProviderBase;

@@ -1,6 +1,5 @@
 using CalDav.iCalendar;
 using BraneLin.Apps.Common.Apps;
-using BraneLin.Apps.Common.Commands;
 using BraneLin.Apps.Common.DependencyServices;
 using BraneLin.Apps.Common.Drawing;
 using BraneLin.Apps.Common.ExceptionHandling;
@@ -12,14 +11,12 @@ using BraneLin.Apps.Common.Threading;
 using BraneLin.Licenses;
 using Microsoft.Extensions.DependencyInjection;
 using PrideTia.Apps.Common;
-using PrideTia.Apps.Model.Common;
 using PrideTia.Apps.Model.Domain.Accounts;
 using PrideTia.Apps.ViewModels;
 using PrideTia.Apps.ViewModels.Dialogs;
 using PrideTia.Apps.ViewModels.Dialogs.Accounts;
 using PrideTia.Apps.ViewModels.Dialogs.License;
 using PrideTia.Apps.ViewModels.Interfaces;
-using PrideTia.Apps.ViewModels.Utils;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
@@ -34,7 +31,6 @@ using XCalendarApp.ICal;
 using XCalendarApp.Model;
 using XCalendarApp.Model.Data;
 using XCalendarApp.Model.Data.SyncResults;
-using XCalendarApp.Model.Events;
 using XCalendarApp.Model.Settings;
 using XCalendarApp.Queries.Model;
 using XCalendarApp.QueryHandlers;
@@ -44,7 +40,6 @@ using XCalendarApp.ViewModels.Dialogs.Settings;
 using XCalendarApp.ViewModels.Dialogs.Startup;
 using XCalendarApp.ViewModels.Main;
 using XCalendarApp.ViewModels.Themes;
-using XCalendarApp.ViewModels.Tutorial;
 using XCalendarApp.ViewModels.Views;
 using XCalendarApp.ViewModels.Views.AppointmentView;
 using XCalendarApp.ViewModels.Views.BirthdayView;
@@ -77,9 +72,9 @@ public abstract class CalendarAppLifecycleController : PrideTiaAppLifecycleContr
             switch (osType)
             {
                 case OSType.Android:
-                case OSType.GordianSphere:
+                case OSType.ChromeOS:
                     return "https://feedback.calendarapp.example/android/ideas";
-                case OSType.Ios:
+                case OSType.iOS:
                     return "https://feedback.calendarapp.example/ios/ideas";
                 case OSType.MacOS:
                     return "https://feedback.calendarapp.example/macos/ideas";
@@ -93,9 +88,9 @@ public abstract class CalendarAppLifecycleController : PrideTiaAppLifecycleContr
             switch (osType)
             {
                 case OSType.Android:
-                case OSType.GordianSphere:
+                case OSType.ChromeOS:
                     return "support.android@calendarapp.example";
-                case OSType.Ios:
+                case OSType.iOS:
                     return "support.ios@calendarapp.example";
                 case OSType.MacOS:
                     return "support.macos@calendarapp.example";
@@ -163,7 +158,7 @@ public abstract class CalendarAppLifecycleController : PrideTiaAppLifecycleContr
                     if (!_applicationSettings.HasDeletedGoogleDeprecatedContacts)
                     {
                         _applicationSettings.HasDeletedGoogleDeprecatedContacts = true;
-                        foreach (ICalendarAccount account in _mediator.Send(new GetAccountsQuery()))
+                        foreach (ICalendarAccount account in _mediator.Send<GetAccountsQuery, List<IAccount>>(new GetAccountsQuery()))
                             if (account.AccountType == AccountType.Google)
                                 account.DeleteContactsForAccount();
                     }
@@ -243,7 +238,7 @@ public abstract class CalendarAppLifecycleController : PrideTiaAppLifecycleContr
     {
         // A background sync may start without the UI, so startup setup and account loading are
         // done here first.
-        OnStartup();
+        OnStartup(nameof(RunSyncInBackground));
 
         // Returns null rather than syncing when the database is missing or invalid; callers must
         // handle a null result.
@@ -251,11 +246,11 @@ public abstract class CalendarAppLifecycleController : PrideTiaAppLifecycleContr
             return null; // when migration failed there is no database
 
         await LoadAccounts(new TimeoutLogger());
-        Logger.LogDebug(Module.SyncManager,"SyncTask Synchronise");
+        Logger.LogDebug(Module.Synchronisation,"SyncTask Synchronise");
         SyncParam syncParam = CreateBackgroundSyncParam(accountProviderID, calendarProviderID);
         AllSyncResults syncResults = await XDependencyService.Get<SyncManager>().Sync(syncParam);
         if (syncResults != null)
-            Logger.LogDebug(Module.SyncManager, "SyncTask AllSyncResult: " + syncResults.AllSyncResultCode);
+            Logger.LogDebug(Module.Synchronisation, "SyncTask AllSyncResult: " + syncResults.AllSyncResultCode);
 
         return syncResults;
     }
@@ -268,12 +263,12 @@ public abstract class CalendarAppLifecycleController : PrideTiaAppLifecycleContr
     {
         SyncParam syncParam;
         if (accountProviderID == null)
-            syncParam = new SyncParam(SyncReason.Background);
+            syncParam = new SyncParam(SyncReason.BackgroundInterval);
         else
         {
-            syncParam = new SyncParam(SyncReason.AccountSync);
+            syncParam = new SyncParam(SyncReason.BackgroundNotification);
 
-            foreach (ICalendarAccount account in _mediator.Send(new GetCalendarAccountsQuery()))
+            foreach (ICalendarAccount account in _mediator.Send<GetCalendarAccountsQuery, List<ICalendarAccount>>(new GetCalendarAccountsQuery()))
                 if (account.ProviderAccountID == accountProviderID)
                 {
                     syncParam.AccountToSync = account;
@@ -296,7 +291,7 @@ public abstract class CalendarAppLifecycleController : PrideTiaAppLifecycleContr
 
     protected override async Task CheckNoAccountsDialog()
     {
-        if (_mediator.Send(new GetAccountsQuery()).Count == 0)
+        if (_mediator.Send<GetAccountsQuery, List<IAccount>>(new GetAccountsQuery()).Count == 0)
         {
             ChooseAccountDialogVM dialog = await ChooseAccountDialogVM.Create();
             await _navigationManager.ShowAndWait(dialog);
@@ -307,14 +302,14 @@ public abstract class CalendarAppLifecycleController : PrideTiaAppLifecycleContr
 
     protected override async Task CheckDeprecatedMSAccounts()
     {
-        if (_mediator.Send(new GetAccountsQuery()).Any(a => a.AccountType == AccountType.Microsoft))
+        if (_mediator.Send<GetAccountsQuery, List<IAccount>>(new GetAccountsQuery()).Any(a => a.AccountType == AccountType.Microsoft))
         {
             ApplicationSettings settings = ApplicationSettings.Instance;
             // The counter is stored in the settings and raised on every check, so the dialog shows
             // on every sixth check: counts 6, 12, 18 and so on.
             if (++settings.ShowMSDeprecatedAPI % 6 == 0)
             {
-                MessageBoxDialogVM dialog = new MessageBoxDialogVM(Localizer.GetString("MicrosoftAccountDeprecatedDescription"), Localizer.GetString("MicrosoftAccountDeprecatedTitle"), Localizer.GetString("btnLearnMore"), Localizer.GetString("btnClose"), () => { VMBase.OpenUrl(DallaLinUrl.FaqUpgradeMicrosoftApi); });
+                MessageBoxDialogVM dialog = new MessageBoxDialogVM(Localizer.GetString("MicrosoftAccountDeprecatedDescription"), Localizer.GetString("MicrosoftAccountDeprecatedTitle"), Localizer.GetString("btnLearnMore"), Localizer.GetString("btnClose"), () => { VMBase.OpenUrl(DallaLinUrl.FaqUrl); });
                 await _navigationManager.ShowAndWait(dialog);
             }
         }
@@ -328,7 +323,7 @@ public abstract class CalendarAppLifecycleController : PrideTiaAppLifecycleContr
 
         if (uri != null && uri.Scheme is not null)
         {
-            Logger.LogDebug(Module.SyncManager, "OpenStartupIntent: " + uri.ToString());
+            Logger.LogDebug(Module.Synchronisation, "OpenStartupIntent: " + uri.ToString());
             String id;
             // The scheme is compared in lower case, while the local path is matched exactly.
             switch (uri.Scheme.ToLower())
@@ -407,7 +402,7 @@ public abstract class CalendarAppLifecycleController : PrideTiaAppLifecycleContr
 
     private void OnOpenAppointment(UniqueModelID uniqueModelId)
     {
-        var iCalendarItem = _mediator.Send(new GetCalendarItemQuery() { UniqueModelID = uniqueModelId });
+        var iCalendarItem = _mediator.Send<GetCalendarItemQuery, ICalendarItem>(new GetCalendarItemQuery() { UniqueModelID = uniqueModelId });
         if (iCalendarItem != null)
         {
             // Stays null for deadlines and unknown types, so no dialog is shown for them.
@@ -420,7 +415,7 @@ public abstract class CalendarAppLifecycleController : PrideTiaAppLifecycleContr
                 case CalendarItemType.Birthday:
                     dialog = new BirthdayVM((Birthday)iCalendarItem);
                     break;
-                case CalendarItemType.Deadline:
+                case CalendarItemType.Task:
                     // A deadline opens its URL in the launcher instead of a dialog.
                     string url = ((IAppointmentFields)(IAppointment)iCalendarItem).Url;
                     XDependencyService.Get<IAppLauncher>().OpenUrl(url);
@@ -468,9 +463,9 @@ public abstract class CalendarAppLifecycleController : PrideTiaAppLifecycleContr
     public override Task ActivateApp()
     {
         // Only the first OneDrive account is synced when the app resumes.
-        IAccount? onedriveAccount = _mediator.Send(new GetAccountsQuery()).FirstOrDefault(a => a.AccountType == AccountType.TaskApp);
+        IAccount? onedriveAccount = _mediator.Send<GetAccountsQuery, List<IAccount>>(new GetAccountsQuery()).FirstOrDefault(a => a.AccountType == AccountType.TaskApp);
         if (onedriveAccount != null)
-            XDependencyService.Get<SyncManager>().StartSync(new SyncParam(SyncReason.Resume) { AccountToSync = onedriveAccount });
+            XDependencyService.Get<SyncManager>().StartSync(new SyncParam(SyncReason.UserTaskAddUpdateDelete) { AccountToSync = onedriveAccount });
 
         return base.ActivateApp();
     }

@@ -3,7 +3,6 @@ using BraneLin.Apps.Common.ExceptionHandling;
 using XCalendarApp.Common;
 using XCalendarApp.Common.Timezones.DateTimes;
 using XCalendarApp.Model.Data;
-using XCalendarApp.Model.Exceptions;
 using XCalendarApp.Model.Recurrences;
 using XCalendarApp.ProviderBase;
 using XCalendarApp.ICal;
@@ -35,10 +34,10 @@ namespace XCalendarApp.WebCalProvider
             appointmentFieldValues.IsAllDay = appointmentFieldValues.StartDateTime.TimeZoneId == 0 && appointmentFieldValues.EndDateTime.TimeZoneId == 0;
             
             // recurrences
-            appointmentFieldValues.RecurrenceType = value.Recurrences != null && value.Recurrences.Count > 0 ? RecurrenceType.Recurring : RecurrenceType.Never;
+            appointmentFieldValues.RecurrenceType = value.Recurrences != null && value.Recurrences.Count > 0 ? RecurrenceType.Series : RecurrenceType.None;
             // Recurrence info is built only when the event carries at least one recurrence rule; a
             // null or empty list maps to a one-off appointment.
-            if (appointmentFieldValues.RecurrenceType == RecurrenceType.Recurring)
+            if (appointmentFieldValues.RecurrenceType == RecurrenceType.Series)
                 appointmentFieldValues.RecurrenceInfo = GetRecurrenceInfo(value, appointmentFieldValues.StartDateTime);
 
             // The feed is read-only and has no meeting data here, so meeting, organizer, link and
@@ -47,7 +46,7 @@ namespace XCalendarApp.WebCalProvider
             appointmentFieldValues.MeetingUrl = null;
             appointmentFieldValues.IsUserOrganizer = false;
             appointmentFieldValues.Url = null;
-            appointmentFieldValues.RsvpStatus = RsvpType.Undefined;
+            appointmentFieldValues.RsvpStatus = RsvpType.None;
             
             return appointmentFieldValues;
         }

@@ -15,7 +15,7 @@ namespace XCalendarApp.WebCalProvider
 
         public override int? DefaultReminderMinutesBeforeStart => null;
 
-        public override AppointmentSupportedType Supported => AppointmentSupportedType.ReadOnly | AppointmentSupportedType.Reminder | AppointmentSupportedType.Recurrence | AppointmentSupportedType.SendReminderEmail;
+        public override AppointmentSupportedType Supported => AppointmentSupportedType.None | AppointmentSupportedType.Reminder | AppointmentSupportedType.RecurrencePattern | AppointmentSupportedType.Reminder;
 
         /// <summary>
         /// Only the X-WR-CALNAME value is compared, so other feed-level changes do not mark the

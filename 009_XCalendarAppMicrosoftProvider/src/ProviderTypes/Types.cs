@@ -50,6 +50,12 @@ namespace XCalendarApp.MicrosoftProvider.ProviderTypes
 		/// DateTime.MinValue instead of null.
 		/// </summary>
 		public DateTime LastModifiedDateTime { get; set; }
+
+        /// <summary>
+        /// Set by Graph delta replies on contacts that were removed.
+        /// </summary>
+        [JsonProperty(PropertyName = "@removed")]
+        public object Removed { get; set; }
 	}
 
     public class CreateSubscriptionResponse
@@ -144,6 +150,12 @@ namespace XCalendarApp.MicrosoftProvider.ProviderTypes
         public string iCalUId { get; set; }
         public string WebLink { get; set; }
         public OnlineMeeting OnlineMeeting { get; set; }
+
+        /// <summary>
+        /// Set by Graph delta replies on events that were removed.
+        /// </summary>
+        [JsonProperty(PropertyName = "@removed")]
+        public object Removed { get; set; }
 
         /// <summary>
         /// Both start and end use this event's own all-day flag and original time zone.
@@ -463,5 +475,8 @@ namespace XCalendarApp.MicrosoftProvider.ProviderTypes
         public string Id { get; set; }
         public string EmailAddress { get; set; }
         public string DisplayName { get; set; }
+        // Graph names the address mail; userPrincipalName is the sign-in name.
+        public string Mail { get; set; }
+        public string UserPrincipalName { get; set; }
     }
 }

@@ -2,6 +2,7 @@ using System.Globalization;
 using BraneLin.Apps.Common.Apps;
 using BraneLin.Apps.Common.DateTimes;
 using BraneLin.Apps.Common.DependencyServices;
+using TimeDisplayFormat = BraneLin.Apps.Common.Types.TimeDisplayFormat;
 
 namespace PrideTia.Apps.ViewModels.Extensions;
 
@@ -21,9 +22,9 @@ public static class TimeFormatExtensions {
          // culture's time separator.
          var colon = DateTime.Now.ToString("%:", DateTimeFormatInfo.CurrentInfo);
 
-         // Every setting other than Time24H gives 12-hour time with only the designator's first
+         // Every setting other than Hours24 gives 12-hour time with only the designator's first
          // letter. In en-US, 14:05 becomes "2:05p" after lowercasing.
-         return CurrentTimeDisplayFormat != TimeDisplayFormat.Time24H ? ("h" + colon + "mmt") : ("H" + colon + "mm");
+         return CurrentTimeDisplayFormat != TimeDisplayFormat.Hours24 ? ("h" + colon + "mmt") : ("H" + colon + "mm");
       }
    }
 
@@ -37,6 +38,6 @@ public static class TimeFormatExtensions {
 
    public static string ToTimeFormat(this DateTime dt) {
       // Dots are stripped from the designator only, so "p.m." becomes "pm".
-      return CurrentTimeDisplayFormat == TimeDisplayFormat.Time24H ? dt.ToString("H:mm") : dt.ToString("h:mm") + dt.ToString(" tt").Replace(".", "");
+      return CurrentTimeDisplayFormat == TimeDisplayFormat.Hours24 ? dt.ToString("H:mm") : dt.ToString("h:mm") + dt.ToString(" tt").Replace(".", "");
    }
 }

@@ -1,6 +1,5 @@
 using BraneLin.Apps.Common.Analytics;
 using BraneLin.Apps.Common.DependencyServices;
-using BraneLin.Apps.Common.XamarinControls;
 using PrideTia.Apps.ViewModels.Interfaces;
 
 namespace PrideTia.Apps.ViewModels.Util

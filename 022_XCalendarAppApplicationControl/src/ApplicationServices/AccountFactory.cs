@@ -71,9 +71,9 @@ public class AccountFactory : IAccountFactory
                     AccountType.OwnCloud,
                 };
                 break;
-            // Android and watchOS share one list.
+            // Android and ChromeOS share one list.
             case OSType.Android:
-            case OSType.watchOS:
+            case OSType.ChromeOS:
                 accountTypes = new List<AccountType>()
                 {
                     AccountType.Google,
@@ -110,7 +110,7 @@ public class AccountFactory : IAccountFactory
                     AccountType.OwnCloud,
                 };
                 break;
-            case OSType.macOS:
+            case OSType.MacOS:
                 accountTypes = new List<AccountType>()
                 {
                     AccountType.iCloudDevice,
@@ -199,7 +199,7 @@ public class AccountFactory : IAccountFactory
                         case OSType.iOS:
                             className = "XCalendarApp.EventKitProvider.EventKitAccountFactory,XCalendarApp.EventKitProvider.iOS";
                             break;
-                        case OSType.macOS:
+                        case OSType.MacOS:
                             className = "XCalendarApp.EventKitProvider.EventKitAccountFactory,XCalendarApp.EventKitProvider.Mac";
                             break;
                     }

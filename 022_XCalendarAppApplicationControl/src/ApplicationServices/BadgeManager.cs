@@ -39,13 +39,13 @@ public class BadgeManager
     {
         try
         {
-            Logger.LogDebug(Module.Core, $"Start {nameof(UpdateBadges)}");
+            Logger.LogDebug(Module.Model, $"Start {nameof(UpdateBadges)}");
 
             var unansweredInvitesQuery = new InvitesUnansweredCountQuery();
             var unansweredInvitesCount = _mediator.Send<InvitesUnansweredCountQuery, int>(unansweredInvitesQuery);
             _xBadgeManager.SetBadgeCount(unansweredInvitesCount);
 
-            Logger.LogDebug(Module.Core, $"End {nameof(UpdateBadges)}");
+            Logger.LogDebug(Module.Model, $"End {nameof(UpdateBadges)}");
         }
         catch (Exception ex)
         {

@@ -52,7 +52,7 @@ public class ScheduleManager
 #pragma warning restore S2139
     }
 
-    public async Task UpdateScheduling(CancellationToken cancellationToken)
+    public async Task UpdateScheduling(CancellationToken cancellationToken = default)
     {
         await _xBackgroundTaskRunner.RunSchedulingTask(cancellationToken);
     }
@@ -65,7 +65,7 @@ public class ScheduleManager
     {
         try
         {
-            Logger.LogDebug(Module.Core, "Start Widget/Notification scheduling");
+            Logger.LogDebug(Module.Scheduling, "Start Widget/Notification scheduling");
 
             try
             {
@@ -110,7 +110,7 @@ public class ScheduleManager
             }
 #pragma warning restore S2139
             
-            Logger.LogDebug(Module.Core, "End scheduling");
+            Logger.LogDebug(Module.Scheduling, "End scheduling");
         }
 #pragma warning disable S2139
         catch (Exception ex)

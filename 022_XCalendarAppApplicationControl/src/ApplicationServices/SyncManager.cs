@@ -5,6 +5,7 @@ using BraneLin.Apps.Common.ExceptionHandling;
 using PrideTia.Apps.Model.Domain.Sync;
 using XCalendarApp.ApplicationControl.BackgroundTasks.Interfaces;
 using XCalendarApp.ApplicationControl.Data;
+using SyncFinishedEventArgs = XCalendarApp.ApplicationControl.Data.SyncFinishedEventArgs;
 using XCalendarApp.Model;
 using XCalendarApp.Model.Data.SyncResults;
 

@@ -13,7 +13,7 @@ namespace XCalendarApp.ApplicationControl.Extensions
 		/// Reminder = start minus ReminderMinutesBeforeStart. A 9:00 start with 15 minutes gives
 		/// 8:45. Returns null when there is no reminder or the start time is invalid.
 		/// </summary>
-		public static Common.Timezones.UtcDateTime? ReminderTime(this ICalendarItem ci)
+		public static Common.Timezones.DateTimes.UtcDateTime? ReminderTime(this ICalendarItem ci)
 		{
 			if (ci.ReminderMinutesBeforeStart.HasValue)
 			{

@@ -22,14 +22,14 @@ namespace XCalendarApp.ApplicationControl.Payment
 		{
 			try
 			{
-				DallaLinAnalytics.TrackEvent(AnalyticsEventCategory.Payment, AnalyticsEventAction.StartBuyProcess, productId);
+				DallaLinAnalytics.TrackEvent(AnalyticsEventCategory.Payments, AnalyticsEventAction.UIStartBuy, productId);
 
 				BuyResult result = await paymentHelper.Value.BuyFeature(productId);
 
-				if (result.Status == BuyStatus.PurchasedInCurrentAppExecution || result.Status == BuyStatus.PurchasedInPreviousAppExecution)
+				if (result.Status == BuyStatus.Succeeded || result.Status == BuyStatus.AlreadyPurchased)
 				{
 					// Log premium payment transactions only the first time.
-					if (result.Status == BuyStatus.PurchasedInCurrentAppExecution)
+					if (result.Status == BuyStatus.Succeeded)
 					{
 						// The price is queried after the purchase only to fill the analytics event
 						// and transaction.
@@ -37,26 +37,26 @@ namespace XCalendarApp.ApplicationControl.Payment
 						var price = p.Price;
 						// Analytics takes an integer value, so the price goes in hundredths: 2.99
 						// becomes 299.
-						DallaLinAnalytics.TrackEvent(AnalyticsEventCategory.Payment, AnalyticsEventAction.FinishBuyProcess, productId, (int)(price * 100));
+						DallaLinAnalytics.TrackEvent(AnalyticsEventCategory.Payments, AnalyticsEventAction.UIBought, productId, (int)(price * 100));
 						DallaLinAnalytics.TrackTransaction ("" + result.TransactionId, productId, price, "EUR");			
 					}
 
-					if (result.Status == BuyStatus.PurchasedInPreviousAppExecution)
+					if (result.Status == BuyStatus.AlreadyPurchased)
 					{
-						DallaLinAnalytics.TrackEvent(AnalyticsEventCategory.Payment, AnalyticsEventAction.RestoredPremiumVersion, productId);			
+						DallaLinAnalytics.TrackEvent(AnalyticsEventCategory.Payments, AnalyticsEventAction.UIAlreadyPurchased, productId);			
 					}
 
 					Common.Settings.ApplicationSettings.Instance.PremiumPurchased = true;
 					return true;
 				}
 				
-				DallaLinAnalytics.TrackEvent(AnalyticsEventCategory.Payment, AnalyticsEventAction.NoPremiumPaymentProcessed, productId);
+				DallaLinAnalytics.TrackEvent(AnalyticsEventCategory.Payments, AnalyticsEventAction.UINotBought, productId);
 				return false;
 			}
 			catch
 			{
 				// this handles the case where user aborted the payment
-				DallaLinAnalytics.TrackEvent(AnalyticsEventCategory.Payment, AnalyticsEventAction.FailedBuyProcess);
+				DallaLinAnalytics.TrackEvent(AnalyticsEventCategory.Payments, AnalyticsEventAction.ErrorBuyingFeature);
 				throw;
 			}
 		}

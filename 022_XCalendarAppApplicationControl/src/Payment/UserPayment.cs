@@ -1,7 +1,8 @@
 using System;
 using System.Collections.Generic;
+using XCalendarApp.Common;
 using XCalendarApp.Common.Settings;
-using XCalendarApp.Common.Platform;
+using BraneLin.Apps.Common.Platform;
 using XCalendarApp.Common.Regions;
 
 namespace XCalendarApp.ApplicationControl.Payment
@@ -190,7 +191,7 @@ namespace XCalendarApp.ApplicationControl.Payment
 
 		private static bool IsWindowsPhoneUser()
 		{
-            return DeviceInfo.FormFactor == FormFactorType.Phone;
+            return DeviceInfo.FormFactor == FormFactorType.Small;
 		}
 		
 		/// <summary>

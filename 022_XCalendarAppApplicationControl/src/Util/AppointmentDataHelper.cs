@@ -50,7 +50,7 @@ public class AppointmentDataHelper
 			Subject = "",
 			Location = "",
 			Description = "",
-			RecurrenceType = RecurrenceType.NonRecurring
+			RecurrenceType = RecurrenceType.None
 		};
 	}
 
@@ -70,7 +70,7 @@ public class AppointmentDataHelper
 			Subject = vEvent.Summary,
 			Location = vEvent.Location,
 			Description = vEvent.Description,
-			RecurrenceType = RecurrenceType.NonRecurring
+			RecurrenceType = RecurrenceType.None
 		};
 	}
 
@@ -148,21 +148,21 @@ public class AppointmentDataHelper
 
 		// Anonymous is carried over only when the original has it; the flags below are always set
 		// on the copy.
-		if (appointment.Enabled.IsSet(AppointmentSupportedType.Anonymous))
+		if (appointment.Enabled.IsSet(AppointmentSupportedType.Visibility))
 		{
-			data.Enabled = data.Enabled.Set(AppointmentSupportedType.Anonymous);
+			data.Enabled = data.Enabled.Set(AppointmentSupportedType.Visibility);
 		}
 
-		data.Enabled = data.Enabled.Set(AppointmentSupportedType.ChangeMeetingOrganizer);
-		data.Enabled = data.Enabled.Set(AppointmentSupportedType.Create);
+		data.Enabled = data.Enabled.Set(AppointmentSupportedType.Invitees);
+		data.Enabled = data.Enabled.Set(AppointmentSupportedType.Edit);
 		data.Enabled = data.Enabled.Set(AppointmentSupportedType.Delete);
 		data.Enabled = data.Enabled.Set(AppointmentSupportedType.Description);
-		data.Enabled = data.Enabled.Set(AppointmentSupportedType.DeclineAttendees);
-		data.Enabled = data.Enabled.Set(AppointmentSupportedType.EditInvitees);
-		data.Enabled = data.Enabled.Set(AppointmentSupportedType.HideAttendees);
+		data.Enabled = data.Enabled.Set(AppointmentSupportedType.Invitees);
+		data.Enabled = data.Enabled.Set(AppointmentSupportedType.Invitees);
+		data.Enabled = data.Enabled.Set(AppointmentSupportedType.Invitees);
 		data.Enabled = data.Enabled.Set(AppointmentSupportedType.Location);
 		data.Enabled = data.Enabled.Set(AppointmentSupportedType.MeetingUrl);
-		data.Enabled = data.Enabled.Set(AppointmentSupportedType.ProposeNewTime);
+		data.Enabled = data.Enabled.Set(AppointmentSupportedType.StartEndDateTime);
 
 		return data;
 	}

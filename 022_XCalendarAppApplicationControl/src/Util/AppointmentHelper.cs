@@ -23,7 +23,7 @@ public class AppointmentHelper
 		UniqueModelID createdAppointmentId;
 		// The model is updated before the sync starts, so the sync sees the new appointment.
 		_model.AddAppointment(calendar, appointment, out createdAppointmentId);
-		SyncParam syncParam = new(SyncReason.AppointmentChanged)
+		SyncParam syncParam = new(SyncReason.UserAction)
 		{
 			CalendarToSync = calendar
 		};
@@ -35,7 +35,7 @@ public class AppointmentHelper
 	{
 		_model.UpdateAppointment(uniqueModelID, appointment, null);
 
-		SyncParam syncParam = new(SyncReason.AppointmentChanged)
+		SyncParam syncParam = new(SyncReason.UserAction)
 		{
 			CalendarToSync = calendar
 		};

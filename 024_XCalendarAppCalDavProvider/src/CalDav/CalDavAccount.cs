@@ -36,7 +36,7 @@ public class CalDavAccount : CalDavBasicConnectionBaseAccount<CachedCalDavBaseCa
 
     private static readonly CaldavAccountOptions _default = new CaldavAccountOptions
     {
-        ServerUrlType = ServerUrlType.UseWellKnown,
+        ServerUrlType = ServerUrlType.AutoDetect,
         WriteTimeZones = false
     };
 

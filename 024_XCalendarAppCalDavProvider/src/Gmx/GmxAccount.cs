@@ -27,7 +27,7 @@ public class GmxAccount : CalDavBasicConnectionBaseAccount<CachedCalDavBaseCalen
     /// </summary>
     private static readonly CaldavAccountOptions _default = new CaldavAccountOptions
     {
-        ServerUrlType = ServerUrlType.UseWellKnown,
+        ServerUrlType = ServerUrlType.AutoDetect,
         WriteTimeZones = false
     };
 

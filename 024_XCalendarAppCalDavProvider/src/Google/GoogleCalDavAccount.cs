@@ -32,7 +32,7 @@ public class GoogleCalDavAccount : CalDavBaseAccount<CachedCalDavBaseCalendar>
 {
     private static readonly CaldavAccountOptions _default = new CaldavAccountOptions
     {
-        ServerUrlType = ServerUrlType.UseWellKnown,
+        ServerUrlType = ServerUrlType.AutoDetect,
         WriteTimeZones = false
     };
 

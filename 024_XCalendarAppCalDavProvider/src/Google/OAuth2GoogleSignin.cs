@@ -45,7 +45,7 @@ public class OAuth2GoogleSignin : OAuth2SigninBase
             // Takes everything after the first "code=", so any parameters that follow remain in
             // the code.
             string authorizationCode = url.Substring(url.IndexOf(ACCESS_TOKEN, StringComparison.Ordinal) + ACCESS_TOKEN.Length);
-            Logger.LogDebug(BraneLin.Apps.Common.Logging.Module.Accounts, "Authorization code received");
+            Logger.LogDebug(BraneLin.Apps.Common.Logging.Module.Account, "Authorization code received");
 
             return await GetAccessToken(authorizationCode);
         }

@@ -24,12 +24,12 @@ namespace XCalendarApp.CalDavProvider.ICloud;
 public class ICloudAccount : CalDavBasicConnectionBaseAccount<CachedCalDavBaseCalendar>
 {
     /// <summary>
-    /// Shared fixed options: discovery through the well-known address, and no time zone definitions
+    /// Shared fixed options: calendars discovered from the server address, and no time zone definitions
     /// written into events.
     /// </summary>
     private static readonly CaldavAccountOptions _default = new CaldavAccountOptions
     {
-        ServerUrlType = ServerUrlType.UseWellKnown,
+        ServerUrlType = ServerUrlType.AutoDetect,
         WriteTimeZones = false
     };
 

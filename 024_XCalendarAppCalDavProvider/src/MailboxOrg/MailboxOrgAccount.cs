@@ -20,7 +20,7 @@ public class MailboxOrgAccount : CalDavBasicConnectionBaseAccount<CachedCalDavBa
     /// </summary>
     private static CaldavAccountOptions _default = new CaldavAccountOptions
     {
-        ServerUrlType = ServerUrlType.Custom,
+        ServerUrlType = ServerUrlType.AutoDetect,
         WriteTimeZones = false
     };
 

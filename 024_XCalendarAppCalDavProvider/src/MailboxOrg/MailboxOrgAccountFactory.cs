@@ -1,6 +1,5 @@
 using PrideTia.Apps.Model.Domain.Accounts;
 using XCalendarApp.CalDavProvider.CalDav;
-using XCalendarApp.Model.Accounts;
 
 namespace XCalendarApp.CalDavProvider.MailboxOrg;
 

@@ -18,7 +18,7 @@ public class NextcloudAccount : CalDavBasicConnectionBaseAccount<CachedCalDavBas
     /// </summary>
     private static CaldavAccountOptions _default = new CaldavAccountOptions
     {
-        ServerUrlType = ServerUrlType.Custom,
+        ServerUrlType = ServerUrlType.AutoDetect,
         WriteTimeZones = false,
         Ignore507LimitsCheck = true          // Nextcloud
     };

@@ -17,7 +17,7 @@ public class OwnCloudAccount : CalDavBasicConnectionBaseAccount<CachedCalDavBase
     /// </summary>
     private static CaldavAccountOptions _default = new CaldavAccountOptions
     {
-        ServerUrlType = ServerUrlType.Custom,
+        ServerUrlType = ServerUrlType.AutoDetect,
         WriteTimeZones = false
     };
 

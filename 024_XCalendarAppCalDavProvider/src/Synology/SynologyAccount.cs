@@ -17,7 +17,7 @@ public class SynologyAccount : CalDavBasicConnectionBaseAccount<CachedCalDavBase
     /// </summary>
     private static CaldavAccountOptions _default = new CaldavAccountOptions
     {
-        ServerUrlType = ServerUrlType.Custom,
+        ServerUrlType = ServerUrlType.AutoDetect,
         WriteTimeZones = true
     };
 

@@ -1,7 +1,6 @@
 using PrideTia.Apps.Model.Domain.Accounts;
 using PrideTia.Apps.Model.Settings;
 using XCalendarApp.CalDavProvider.CalDav;
-using XCalendarApp.Model.Accounts;
 using XCalendarApp.ProviderBase;
 using XCalendarApp.ProviderBase.Context;
 using BraneLin.Apps.Common.Mediator;

@@ -18,7 +18,7 @@ public class YahooAccount : CalDavBasicConnectionBaseAccount<YahooCalendar>
     /// </summary>
     private static CaldavAccountOptions _default = new CaldavAccountOptions
     {
-        ServerUrlType = ServerUrlType.Custom,
+        ServerUrlType = ServerUrlType.AutoDetect,
         WriteTimeZones = false
     };
 

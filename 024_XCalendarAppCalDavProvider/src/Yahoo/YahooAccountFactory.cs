@@ -1,7 +1,6 @@
 using PrideTia.Apps.Model.Domain.Accounts;
 using PrideTia.Apps.Model.Settings;
 using XCalendarApp.CalDavProvider.CalDav;
-using XCalendarApp.Model.Accounts;
 
 namespace XCalendarApp.CalDavProvider.Yahoo;
 

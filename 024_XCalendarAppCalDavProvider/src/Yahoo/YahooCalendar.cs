@@ -1,6 +1,5 @@
 using XCalendarApp.CalDavBaseProvider;
 using XCalendarApp.Model.Data;
-using XCalendarApp.SQLite.Attributes;
 
 namespace XCalendarApp.CalDavProvider.Yahoo;
 public class YahooCalendar : CachedCalDavBaseCalendarNoInvitees

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using XCalendarApp.Entities;
 
 namespace XCalendarApp.FacebookProvider.ProviderTypes
 {

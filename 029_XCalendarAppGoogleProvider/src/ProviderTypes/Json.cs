@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using System.Text.Json;
-using static XCalendarApp.GoogleProvider.GoogleCBase;
 
 namespace XCalendarApp.GoogleProvider.ProviderTypes
 {

@@ -33,5 +33,13 @@ namespace XCalendarApp.Model.Data
         MeetingUrl = 32768,        // Shows a meeting url link at the top of appointment detail
 
         Emoji = 65536,
+
+        // Provider capabilities the views do not show yet
+        BusyStatus = 131072,       // Free/busy state (show as)
+        Visibility = 262144,       // Public or private
+        Share = 524288,
+        Pin = 1048576,
+        Single = 2097152,
+        Occurrence = 4194304,
     }
 }

@@ -6,6 +6,10 @@ namespace XCalendarApp.Model.Data
     public enum CalendarItemType
     {
         Appointment = 1,
-        Birthday = 2
+        Birthday = 2,
+        /// <summary>
+        /// An open task with a due date, read from the task app; it opens through its Url.
+        /// </summary>
+        Task = 3
     }
 }

@@ -11,7 +11,7 @@ namespace XCalendarApp.Model.Data
     /// <summary>
     /// Account at a provider, which can be created, loaded and synced.
     /// </summary>
-    public interface IAccount
+    public interface IAccount : IBaseAccount
     {
         Guid AccountID { get; }
 

@@ -24,6 +24,14 @@ namespace XCalendarApp.Model.Settings
             ExcludedCategories = new ObservableCollection<int>();
         }
 
+        /// <summary>
+        /// New settings that exclude no category.
+        /// </summary>
+        public static ViewSettings Empty()
+        {
+            return new ViewSettings();
+        }
+
         public bool IsChecked(int categoryID)
         {
             // Categories are visible unless listed, so an empty list shows every category.

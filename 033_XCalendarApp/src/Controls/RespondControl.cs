@@ -41,12 +41,12 @@ namespace Controls
 		public RespondControl(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
 			// Created from XML, the control starts with no segment selected.
-			Initialize(context, RsvpType.NoStatus);
+			Initialize(context, RsvpType.None);
 		}
 
 		public RespondControl(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle)
 		{
-			Initialize(context, RsvpType.NoStatus);
+			Initialize(context, RsvpType.None);
 		}
 
 		public Color RespondBackgroundColor {
@@ -74,9 +74,9 @@ namespace Controls
 				rsvpStatus = value;
 				// Only the display changes here; Click is not raised. NoStatus or any other value
 				// leaves all three unselected.
-				btnAccept.IsSelected = value == RsvpType.Accepted;
+				btnAccept.IsSelected = value == RsvpType.Accept;
 				btnTentative.IsSelected = value == RsvpType.Tentative;
-				btnDecline.IsSelected = value == RsvpType.Declined;
+				btnDecline.IsSelected = value == RsvpType.Decline;
 			}
 		}
 
@@ -128,14 +128,14 @@ namespace Controls
                 btnDecline.IsSelected = sender == btnDecline;
 
                 // NoStatus is reported only if the sender is none of the three buttons.
-                var rsvpType = RsvpType.NoStatus;
+                var rsvpType = RsvpType.None;
 
                 if (btnAccept.IsSelected)
-                    rsvpType = RsvpType.Accepted;
+                    rsvpType = RsvpType.Accept;
                 if (btnTentative.IsSelected)
                     rsvpType = RsvpType.Tentative;
                 if (btnDecline.IsSelected)
-                    rsvpType = RsvpType.Declined;
+                    rsvpType = RsvpType.Decline;
 
                 Click?.Invoke(rsvpType);
             }

@@ -50,7 +50,7 @@ namespace XCalendarApp.ProviderBase.Json
 
         protected Task<T> GetData<T>(string baseApiUrl, string param, Dictionary<string, string> requestHeaders = null) where T : new()
         {
-            return ExecuteRequest<T>(baseApiUrl, param, HttpMethod.GET, null, requestHeaders);
+            return ExecuteRequest<T>(baseApiUrl, param, HttpMethod.Get, null, requestHeaders);
         }
 
         /// <summary>
@@ -58,7 +58,7 @@ namespace XCalendarApp.ProviderBase.Json
         /// </summary>
         protected async Task<T> ExecuteGetLink<T>(string url, Dictionary<string, string> requestHeaders) where T : new()
         {
-            return await this.ExecuteRequest<T>(url, "", HttpMethod.GET, null, requestHeaders);
+            return await this.ExecuteRequest<T>(url, "", HttpMethod.Get, null, requestHeaders);
         }
 
         /// <summary>
@@ -67,19 +67,19 @@ namespace XCalendarApp.ProviderBase.Json
         protected async Task<TResult> PostData<TResult, TRequest>(string param, TRequest requestData, Dictionary<string, string> requestHeaders = null) where TResult : new() where TRequest : new()
         {
             string json = await JsonUtility.EncodeJsonASync(requestData);
-            return await ExecuteRequest<TResult>(BaseApiUrl, param, HttpMethod.POST, json, requestHeaders);
+            return await ExecuteRequest<TResult>(BaseApiUrl, param, HttpMethod.Post, json, requestHeaders);
         }
 
         protected async Task<TResult> PutData<TResult, TRequest>(string param, TRequest requestData, Dictionary<string, string> requestHeaders = null) where TResult : new() where TRequest : new()
         {
             string json = await JsonUtility.EncodeJsonASync(requestData);
-            return await ExecuteRequest<TResult>(BaseApiUrl, param, HttpMethod.PUT, json, requestHeaders);
+            return await ExecuteRequest<TResult>(BaseApiUrl, param, HttpMethod.Put, json, requestHeaders);
         }
 
         protected async Task<TResult> PatchData<TResult, TRequest>(string param, TRequest requestData, Dictionary<string, string> requestHeaders = null) where TResult : new() where TRequest : new()
         {
             string json = await JsonUtility.EncodeJsonASync(requestData);
-            return await ExecuteRequest<TResult>(BaseApiUrl, param, HttpMethod.PATCH, json, requestHeaders);
+            return await ExecuteRequest<TResult>(BaseApiUrl, param, HttpMethod.Patch, json, requestHeaders);
         }
 
         /// <summary>
@@ -87,7 +87,7 @@ namespace XCalendarApp.ProviderBase.Json
         /// </summary>
         protected Task<object> DeleteData(string param)
         {
-            return ExecuteRequest<object>(BaseApiUrl, param, HttpMethod.DELETE, null);
+            return ExecuteRequest<object>(BaseApiUrl, param, HttpMethod.Delete, null);
         }
 
         protected async Task<T> ExecuteRequest<T>(string baseApiUrl, string param, HttpMethod httpMethod, string requestData, Dictionary<string, string> requestHeaders = null) where T : new()
@@ -116,7 +116,7 @@ namespace XCalendarApp.ProviderBase.Json
 
         protected Task<T> GetDataRaw<T>(string url) where T : new()
         {
-            return ExecuteRequestRaw<T>(url, HttpMethod.GET);
+            return ExecuteRequestRaw<T>(url, HttpMethod.Get);
         }
 
 
@@ -129,17 +129,15 @@ namespace XCalendarApp.ProviderBase.Json
             string responseStr = null;
             try
             {
-                Logger.LogDebug(Module.WebRequest, "Json Request: " + url);
+                Logger.LogDebug(Module.Network, "Json Request: " + url);
 
                 string requestData = null;
 
                 responseStr = await _scopedWebRequest.Execute(mCancellationToken,
-                    XHttpClientRequirements.Default, url, requestType, requestData, 
-                    requestHeaders: null, postData: null, requestHeaderDictionary: null, credential: null, 
-                    useGzipIfRequested: true, forcePreserveCookies: false, postDataEncoding: null);
+                    XHttpClientRequirements.Default, url, requestType, requestData);
 
                 // Full response bodies go to the debug log, so this can be large.
-                Logger.LogDebug(Module.WebRequest, "Json Response data: " + responseStr);
+                Logger.LogDebug(Module.Network, "Json Response data: " + responseStr);
 
                 return await JsonUtility.DecodeJsonASync<T>(responseStr);
             }

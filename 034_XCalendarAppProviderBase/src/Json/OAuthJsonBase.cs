@@ -3,7 +3,6 @@ using System.Collections.Generic;
 #if DEBUG
 #endif
 using System.Net;
-using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using XCalendarApp.Common.Json;
@@ -36,12 +35,12 @@ namespace XCalendarApp.ProviderBase.Json
 
         protected Task<T> GetData<T>(string baseApiUrl, string param, bool refreshAllowed = true, Dictionary<string, string> requestHeaders = null) where T : new()
         {
-            return ExecuteRequest<T>(baseApiUrl, param, HttpMethod.GET, null, refreshAllowed, requestHeaders);
+            return ExecuteRequest<T>(baseApiUrl, param, HttpMethod.Get, null, refreshAllowed, requestHeaders);
         }
 
         protected Task<T> GetDataRaw<T>(string url) where T : new()
         {
-            return ExecuteRequestRaw<T>(url, HttpMethod.GET);
+            return ExecuteRequestRaw<T>(url, HttpMethod.Get);
         }
 
         protected async Task<TResult> PostData<TResult, TRequest>(string baseApiUrl, string param, TRequest requestData, bool refreshAllowed = true, Dictionary<string, string> requestHeaders = null)
@@ -49,7 +48,7 @@ namespace XCalendarApp.ProviderBase.Json
             where TRequest : new()
         {
             var requestDataString = await JsonUtility.EncodeJsonASync(requestData);
-            return await ExecuteRequest<TResult>(BaseApiUrl, param, HttpMethod.POST, requestDataString, refreshAllowed, requestHeaders);
+            return await ExecuteRequest<TResult>(BaseApiUrl, param, HttpMethod.Post, requestDataString, refreshAllowed, requestHeaders);
         }
 
         protected async Task<TResult> PutData<TResult, TRequest>(string baseApiUrl, string param, TRequest requestData, bool refreshAllowed = true, Dictionary<string, string> requestHeaders = null)
@@ -57,7 +56,7 @@ namespace XCalendarApp.ProviderBase.Json
             where TRequest : new()
         {
             var requestDataString = await JsonUtility.EncodeJsonASync(requestData);
-            return await ExecuteRequest<TResult>(BaseApiUrl, param, HttpMethod.PUT, requestDataString, refreshAllowed, requestHeaders);
+            return await ExecuteRequest<TResult>(BaseApiUrl, param, HttpMethod.Put, requestDataString, refreshAllowed, requestHeaders);
         }
 
         protected async Task<TResult> PatchData<TResult, TRequest>(string baseApiUrl, string param, TRequest requestData, bool refreshAllowed = true, Dictionary<string, string> requestHeaders = null)
@@ -65,12 +64,12 @@ namespace XCalendarApp.ProviderBase.Json
             where TRequest : new()
         {
             var requestDataString = await JsonUtility.EncodeJsonASync(requestData);
-            return await ExecuteRequest<TResult>(BaseApiUrl, param, HttpMethod.PATCH, requestDataString, refreshAllowed, requestHeaders);
+            return await ExecuteRequest<TResult>(BaseApiUrl, param, HttpMethod.Patch, requestDataString, refreshAllowed, requestHeaders);
         }
 
         protected Task<object> DeleteData(string baseApiUrl, string param, bool refreshAllowed = true)
         {
-            return ExecuteRequest<object>(BaseApiUrl, param, HttpMethod.DELETE, null, refreshAllowed, null);
+            return ExecuteRequest<object>(BaseApiUrl, param, HttpMethod.Delete, null, refreshAllowed, null);
         }
 
         protected virtual async Task<T> ExecuteRequest<T>(string baseApiUrl, string param,
@@ -105,14 +104,14 @@ namespace XCalendarApp.ProviderBase.Json
             string responseStr = null;
             try
             {
-                Logger.LogDebug(Module.Json, "Json Request: " + logUrl);
-                Logger.LogDebug(Module.Json, "Json Request data: " + requestData);
+                Logger.LogDebug(Module.Network, "Json Request: " + logUrl);
+                Logger.LogDebug(Module.Network, "Json Request data: " + requestData);
                 string contentType = null;
                 if (requestData != null)
                     contentType = "application/json";
                 responseStr = await JsonHttpWebRequest.Execute(mCancellationToken, XHttpClientRequirements.Default, url, fullUrl, httpMethod, contentType, requestData, requestHeaders);
 
-                Logger.LogDebug(Module.Json, "Json Response data: " + responseStr);
+                Logger.LogDebug(Module.Network, "Json Response data: " + responseStr);
 
                 retVal = await JsonUtility.DecodeJsonASync<T>(responseStr);
             }
@@ -145,7 +144,7 @@ namespace XCalendarApp.ProviderBase.Json
 
         protected async Task<T> ExecuteGetLink<T>(string url, Dictionary<string, string> requestHeaders) where T : new()
         {
-            return await ExecuteRequest<T>(url, "", HttpMethod.GET, null, true, requestHeaders);
+            return await ExecuteRequest<T>(url, "", HttpMethod.Get, null, true, requestHeaders);
         }
 
         private async Task<T> ExecuteRequestRaw<T>(string url, HttpMethod requestType) where T : new()
@@ -154,11 +153,11 @@ namespace XCalendarApp.ProviderBase.Json
             string responseStr = null;
             try
             {
-                Logger.LogDebug(Module.Json, "Json Request: " + url);
+                Logger.LogDebug(Module.Network, "Json Request: " + url);
                 string requestData = null;
 
                 responseStr = await JsonHttpWebRequest.Execute(mCancellationToken, XHttpClientRequirements.Default, url, requestType, requestData, null);
-                Logger.LogDebug(Module.Json, "Json Response data: " + responseStr);
+                Logger.LogDebug(Module.Network, "Json Response data: " + responseStr);
 
                 retVal = await JsonUtility.DecodeJsonASync<T>(responseStr);
             }

@@ -85,7 +85,7 @@ namespace XCalendarApp.ProviderBase.OAuth2
                      ClientId, RedirectUri, authorizationCode, ScopesString);
             }
 
-            string responseStr = await JsonHttpWebRequest.Execute(mCancellationToken, XHttpClientRequirements.Default, GetAccessTokenUrl, HttpMethod.POST, "application/x-www-form-urlencoded", requestData);
+            string responseStr = await JsonHttpWebRequest.Execute(mCancellationToken, XHttpClientRequirements.Default, GetAccessTokenUrl, HttpMethod.Post, "application/x-www-form-urlencoded", requestData);
             // The decoded response replaces the stored token outright, unlike a refresh, which
             // merges fields.
             mOAuth2AccessToken = await JsonUtility.DecodeJsonASync<OAuth2AccessToken>(responseStr);
@@ -113,7 +113,7 @@ namespace XCalendarApp.ProviderBase.OAuth2
                 s = string.Format("client_id={0}&refresh_token={1}&grant_type=refresh_token", ClientId, mOAuth2AccessToken.refresh_token);
             }
 
-            string responseStr = await JsonHttpWebRequest.Execute(mCancellationToken, XHttpClientRequirements.Default, GetAccessTokenUrl, HttpMethod.POST, "application/x-www-form-urlencoded", s);
+            string responseStr = await JsonHttpWebRequest.Execute(mCancellationToken, XHttpClientRequirements.Default, GetAccessTokenUrl, HttpMethod.Post, "application/x-www-form-urlencoded", s);
 
             OAuth2AccessToken newToken = await JsonUtility.DecodeJsonASync<OAuth2AccessToken>(responseStr);
 

@@ -1,5 +1,4 @@
 using BraneLin.Apps.Common.Timezones;
-using XCalendarApp.Common.GraphApi.Dto.Calendars;
 using XCalendarApp.ProviderBase;
 
 namespace XCalendarApp.TaskAppProvider.Dto;

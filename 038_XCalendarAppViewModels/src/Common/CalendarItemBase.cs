@@ -6,10 +6,8 @@ using BraneLin.Apps.Common.ExceptionHandling;
 using PrideTia.Apps.ViewModels.Interfaces;
 using XCalendarApp.Common.Timezones.DateTimes;
 using XCalendarApp.Model.Data;
-using XCalendarApp.ViewModels.Dialogs.Calendar;
 using XCalendarApp.ViewModels.Themes;
 using XCalendarApp.ViewModels.Views;
-using XCalendarApp.ViewModels.Helpers;
 
 namespace XCalendarApp.ViewModels.Common;
 

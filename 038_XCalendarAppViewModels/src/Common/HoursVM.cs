@@ -22,11 +22,11 @@ public class HoursVM
 
 	public static string[] Hours()
 	{
-		// Every form factor other than desktop gets the short labels.
-		bool isSmallDevice = DeviceInfo.FormFactor != FormFactorType.Desktop;
+		// Every form factor other than the large one gets the short labels.
+		bool isSmallDevice = DeviceInfo.FormFactor != FormFactorType.Large;
 
 		// if User wants the format of 24 hours then return 24hour array
-		if (ApplicationSettings.Instance.TimeDisplayFormat == TimeDisplayFormat.Format24H)
+		if (ApplicationSettings.Instance.TimeDisplayFormat == TimeDisplayFormat.Hours24)
 		{
 			if (isSmallDevice)
 			{

@@ -17,6 +17,8 @@ public interface IWeekCalendarItemLocation
 
     RsvpType RsvpStatus { get; set; }
 
+    CalendarItemType CalendarItemType { get; }
+
     /// <summary>
     /// StartDay plus NumberOfDays must not run past day 6.
     /// </summary>

@@ -1,5 +1,4 @@
 using PrideTia.Apps.ViewModels.Dialogs;
-using PrideTia.Apps.ViewModels.MenuItems;
 using XCalendarApp.Common.Timezones;
 using XCalendarApp.Common.TimeZones;
 

@@ -1,6 +1,4 @@
-using PrideTia.Apps.ViewModels.MenuItems;
 using XCalendarApp.Common.Timezones;
-using PrideTia.Apps.ViewModels.ListItemInterfaces;
 using BraneLin.Apps.Common.DependencyServices;
 using PrideTia.Apps.ViewModels.Interfaces;
 

@@ -1,4 +1,3 @@
-using XCalendarApp.Common.Formatting.DateTimes;
 using XCalendarApp.Model.Data;
 
 namespace XCalendarApp.ViewModels.Extensions;
@@ -38,7 +37,7 @@ internal static class ICalendarItemExtensions
 
         // To-dos show a single time, their start.
         if (dataCalendarItem.CalendarItemType ==
-            XCalendarApp.Model.Data.CalendarItemType.Todo)
+            XCalendarApp.Model.Data.CalendarItemType.Task)
             return $"{dayStartDateTime.ToTimeFormatH()} {locationStr}";
 
         // Timed entries show a start-end range, then the location.

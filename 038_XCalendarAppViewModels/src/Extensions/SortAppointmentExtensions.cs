@@ -66,7 +66,7 @@ internal static class SortAppointmentExtensions
         XCalendarApp.Model.Data.CalendarItemType calendarItemType,
         XCalendarApp.Common.Timezones.DateTimes.AppDateTime startDateTime)
     {
-        if ((calendarItemType == XCalendarApp.Model.Data.CalendarItemType.Todo) &&
+        if ((calendarItemType == XCalendarApp.Model.Data.CalendarItemType.Task) &&
             (startDateTime.Date == startDateTime))
             return startDateTime.AddDays(1).AddSeconds(-1);
 

@@ -23,6 +23,7 @@ using XCalendarApp.ViewModels.Views;
 using XCalendarApp.Model;
 using XCalendarApp.Model.Settings;
 using XCalendarApp.ApplicationControl.Data;
+using SyncFinishedEventArgs = XCalendarApp.ApplicationControl.Data.SyncFinishedEventArgs;
 using PrideTia.Apps.Model.Domain.Sync;
 using XCalendarApp.Model.Data.SyncResults;
 using PrideTia.Apps.Common;
@@ -244,7 +245,7 @@ public class MainVM : VMBase
     public ContentViewType? StartupContentViewType
     {
         // Null means no fixed startup view, so the last used view is shown instead.
-        get { return (ContentViewType?)_settings.GetSetting<int?>("StartupContentViewType", null); }
+        get { return (ContentViewType?)_settings.GetSetting("StartupContentViewType", (int?)null); }
         set { _settings.SetSetting("StartupContentViewType", (int?)value); }
     }
 
@@ -276,8 +277,8 @@ public class MainVM : VMBase
             ContentViewType.Month => new MonthsVM(CurrentDate),
             ContentViewType.Week => WeekViewSettings.Instance.DefaultWeekViewType switch
             {
-                WeekViewType.Simple => new Views.WeekView.WeeksVM(CurrentDate),
-                WeekViewType.Expanded or WeekViewType.Businessday => new Views.WeekView2.WeeksVM(CurrentDate),
+                WeekViewType.Columns8 => new Views.WeekView.WeeksVM(CurrentDate),
+                WeekViewType.RowsWithSubColumns or WeekViewType.ColumnsWithSubRows => new Views.WeekView2.WeeksVM(CurrentDate),
                 var type => throw new NotImplementedException($"Unknown weekviewtype {type}"),
             },
             ContentViewType.Day => new DaysVM(CurrentDate),

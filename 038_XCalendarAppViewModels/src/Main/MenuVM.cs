@@ -145,7 +145,7 @@ public class MenuVM : VMBase
             }
         });
 
-        filterChecked = _settings.GetSetting<bool>("FilterChecked", false);
+        filterChecked = _settings.GetSetting("FilterChecked", false);
     }
 
     private void ApplicationMessages_PropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -289,7 +289,7 @@ public class MenuVM : VMBase
 
     public void OnSyncCommand()
     {
-        XDependencyService.Get<SyncManager>().StartSync(new SyncParam(SyncReason.Manual));
+        XDependencyService.Get<SyncManager>().StartSync(new SyncParam(SyncReason.UserRefresh));
     }
 
     public void OnAccountsCommand()

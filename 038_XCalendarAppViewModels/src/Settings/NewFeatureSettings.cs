@@ -25,7 +25,6 @@ namespace XCalendarApp.ViewModels.Settings
                 switch (_deviceInfo.GetOSType())
                 {
                     case OSType.Windows:
-                    case OSType.WPF:
                         return "ShareICS";
                     case OSType.Android:
                         return "ShareICS";

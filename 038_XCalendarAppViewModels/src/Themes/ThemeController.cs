@@ -72,8 +72,8 @@ namespace XCalendarApp.ViewModels.Themes
             chromeBackgroundColor = _settings.GetSetting("ChromeBackgroundColor", Color.White);
             chromeBackgroundColorTransparant = _settings.GetSetting("ChromeBackgroundColorTransparant", false);
             signalColor = _settings.GetSetting("SignalColor", Color.Red);
-            // Day lines default on only for watch form factors.
-            showDayLines = _settings.GetSetting("ShowDayLines", DeviceInfo.FormFactor == FormFactorType.Watch);
+            // Day lines default on only for small form factors.
+            showDayLines = _settings.GetSetting("ShowDayLines", DeviceInfo.FormFactor == FormFactorType.Small);
         }
 
         public ApplicationThemeType ApplicationThemeType

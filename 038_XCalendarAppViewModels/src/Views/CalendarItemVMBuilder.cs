@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using CalDav.iCalendar;
 using BraneLin.Apps.Common.ExceptionHandling;
-using BraneLin.Apps.Common.Tasks;
 using XCalendarApp.ApplicationControl.Data;
 using XCalendarApp.ApplicationControl.Extensions;
 using XCalendarApp.ApplicationControl.Util;
@@ -68,7 +67,7 @@ namespace XCalendarApp.ViewModels.Views
 
         public async Task<IVM> Create(UniqueModelID calendarItemModelId)
         {
-            var existingCalendarItem = await Mediator.SendAsync(new GetCalendarItemAsyncQuery {UniqueModelID = calendarItemModelId});
+            var existingCalendarItem = await Mediator.SendAsync<GetCalendarItemAsyncQuery, ICalendarItem>(new GetCalendarItemAsyncQuery {UniqueModelID = calendarItemModelId});
             if (existingCalendarItem != null)
             {
                 switch (existingCalendarItem.CalendarItemType)
@@ -77,7 +76,7 @@ namespace XCalendarApp.ViewModels.Views
                         var appointment = (IAppointment) existingCalendarItem;
                         // A recurring appointment first asks whether to edit one occurrence or the
                         // series, and the current dialog stays open for that question.
-                        if (appointment.RecurrenceType == RecurrenceType.AppointmentRecurrence)
+                        if (appointment.RecurrenceType == RecurrenceType.Occurence)
                             return new AskAppointmentRecurrenceTypeVM(appointment);
                         CloseDialog();
                         return new AppointmentVM(appointment);

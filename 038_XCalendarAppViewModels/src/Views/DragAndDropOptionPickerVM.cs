@@ -7,7 +7,6 @@ using XCalendarApp.ApplicationControl.Commands.Appointment;
 using XCalendarApp.ApplicationControl.Util;
 using XCalendarApp.Common.Timezones.DateTimes;
 using XCalendarApp.Model.Data;
-using XCalendarApp.Model.Query;
 using XCalendarApp.Queries.Model;
 
 namespace XCalendarApp.ViewModels.Views
@@ -164,7 +163,7 @@ namespace XCalendarApp.ViewModels.Views
                     return;
                 }
 
-                var vm = Create(appointment.RecurrenceType != RecurrenceType.Never);
+                var vm = Create(appointment.RecurrenceType != RecurrenceType.None);
                 
                 vm.ActionChosen += async (cancelled, chosenOption, t) =>
                 {
@@ -204,7 +203,7 @@ namespace XCalendarApp.ViewModels.Views
                     return;
                 }
 
-                var vm = Create(appointment.RecurrenceType != RecurrenceType.Never, targetHour, appointment.StartDateTime.Minute);
+                var vm = Create(appointment.RecurrenceType != RecurrenceType.None, targetHour, appointment.StartDateTime.Minute);
                 
                 vm.ActionChosen += async (cancelled, chosenOption, chosenTime) =>
                 {
@@ -240,7 +239,7 @@ namespace XCalendarApp.ViewModels.Views
                     return;
                 }
 
-                var vm = Create(appointment.RecurrenceType != RecurrenceType.Never);
+                var vm = Create(appointment.RecurrenceType != RecurrenceType.None);
                 
                 vm.ActionChosen += async (cancelled, chosenOption, t) =>
                 {
@@ -284,7 +283,7 @@ namespace XCalendarApp.ViewModels.Views
                 return null;
             }
 
-            if (calendarItem.CalendarItemType == CalendarItemType.Todo)
+            if (calendarItem.CalendarItemType == CalendarItemType.Task)
             {
                 await Alert.ShowError(Localizer.GetString("DragDropTaskNotAllowed"));
 
@@ -297,8 +296,8 @@ namespace XCalendarApp.ViewModels.Views
             
             // Both the calendar and the item must allow modification; either one failing makes the
             // item read-only for dragging.
-            if (!appointment.Calendar.Supported.IsSet(AppointmentSupportedType.IsModifiable) ||
-                !appointment.Enabled.IsSet(AppointmentSupportedType.Modify))
+            if (!appointment.Calendar.Supported.IsSet(AppointmentSupportedType.Edit) ||
+                !appointment.Enabled.IsSet(AppointmentSupportedType.Edit))
             {
                 await Alert.ShowError(Localizer.GetString("DragDropReadOnlyNotAllowed",
                     appointment.ReadOnlyReason));

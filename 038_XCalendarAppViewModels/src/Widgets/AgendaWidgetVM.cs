@@ -6,7 +6,6 @@ using XCalendarApp.Common;
 using XCalendarApp.Common.Settings;
 using XCalendarApp.Common.Timezones.DateTimes;
 using XCalendarApp.Model.Data;
-using XCalendarApp.Model.Extensions;
 using XCalendarApp.Model.Settings;
 using XCalendarApp.Queries;
 using XCalendarApp.Queries.CalendarItems;
@@ -209,12 +208,12 @@ public class AgendaWidgetVM
         var viewSettings = ViewSettings.Empty();
         if (_applicationSettings.HideBirthdaysOnWidget)
         {
-            viewSettings.ExcludedCategories.Add(Category.Birthday);
+            viewSettings.ExcludedCategories.Add(Category.BirthdayCategoryID);
         }
         // Within a day, all-day items come first, birthdays last among them, and timed items
         // follow by start time. The first line of each day group depends on this order.
         List<ICalendarItem> dataCalendarItems = _mediator
-            .Send(new CalendarItemsQuery(dayStartDate, dayEndDate, viewSettings, true))
+            .Send<CalendarItemsQuery, List<ICalendarItem>>(new CalendarItemsQuery(dayStartDate, dayEndDate, viewSettings, true))
             .OrderBy(ua => ua.AppStartDateTime.Date)
             .ThenByDescending(ua => ua.IsAllDay)
             .ThenBy(ua => ua.IsBirthday())

@@ -55,10 +55,10 @@ public class MonthWidgetVM: MonthsVM
         var viewSettings = ViewSettings.Empty();
         if (ApplicationSettings.Instance.HideBirthdaysOnWidget)
         {
-            viewSettings.ExcludedCategories.Add(Category.Birthday);
+            viewSettings.ExcludedCategories.Add(Category.BirthdayCategoryID);
         }
         
-        var result = Mediator.Send(new CalendarItemsByDateRangeQuery(weekStartDate, weekEndDate, viewSettings, true));
+        var result = Mediator.Send<CalendarItemsByDateRangeQuery, List<ICalendarItem>>(new CalendarItemsByDateRangeQuery(weekStartDate, weekEndDate, viewSettings, true));
         return result;
     }
 

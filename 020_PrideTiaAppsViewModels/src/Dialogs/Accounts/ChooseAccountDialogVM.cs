@@ -28,7 +28,7 @@ namespace PrideTia.Apps.ViewModels.Dialogs.Accounts
         public async static Task<ChooseAccountDialogVM> Create()
         {
             var availableAccountTypesQuery = new AvailableAccountTypesQuery();
-            var accounts = await Mediator.SendAsync(availableAccountTypesQuery);
+            var accounts = await Mediator.SendAsync<AvailableAccountTypesQuery, List<AccountType>>(availableAccountTypesQuery);
             return new ChooseAccountDialogVM(accounts);
         }
 

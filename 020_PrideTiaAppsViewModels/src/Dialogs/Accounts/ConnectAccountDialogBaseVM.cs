@@ -56,7 +56,7 @@ namespace PrideTia.Apps.ViewModels.Dialogs.Accounts
             }
         }
 
-        protected async Task CreateOrReconnectAccount(AccountSecurityInfo accountSecurityInfo, IAccountOptions accountOptions)
+        protected async Task CreateOrReconnectAccount(AccountSecurityInfo accountSecurityInfo, IAccountOptions accountOptions = null)
         {
             // Resolved on each call rather than cached, so the registered implementation is looked
             // up at the moment of connecting.
@@ -84,7 +84,7 @@ namespace PrideTia.Apps.ViewModels.Dialogs.Accounts
         public static async Task<DialogVMBase> CreateConnectAccountDialogVM(AccountType accountType, IBaseAccount reconnectAccount)
         {
             var accountAuthorizationModeQuery = new AccountAuthorizationModeQuery(accountType);
-            var accountAuthorizationMode = await Mediator.SendAsync(accountAuthorizationModeQuery);
+            var accountAuthorizationMode = await Mediator.SendAsync<AccountAuthorizationModeQuery, AccountAuthorizationMode>(accountAuthorizationModeQuery);
 
             switch (accountAuthorizationMode)
             {

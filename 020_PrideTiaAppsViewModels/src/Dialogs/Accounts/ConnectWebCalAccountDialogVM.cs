@@ -1,4 +1,5 @@
 using BraneLin.Apps.Common.Localization;
+using BraneLin.Apps.Common.ExceptionHandling;
 using BraneLin.Apps.Common.Logging;
 using PrideTia.Apps.Model.Domain.Accounts;
 using PrideTia.Apps.Model.Exceptions;

@@ -36,12 +36,12 @@ public class ContactUsDialogVM : DialogVMBase
     public void OnMailCommand()
     {
         string subject;
-        // TV uses the Android subject line. Any OS type not listed here throws, so a new platform
+        // ChromeOS uses the Android subject line. Any OS type not listed here throws, so a new platform
         // needs its own case before the mail button works on it.
         switch (_deviceInfo.GetOSType())
         {
             case OSType.Android:
-            case OSType.TV:
+            case OSType.ChromeOS:
                 subject = _applicationInfo.ApplicationName + " Android support question";
                 break;
 
@@ -49,7 +49,7 @@ public class ContactUsDialogVM : DialogVMBase
                 subject = _applicationInfo.ApplicationName + " iOS support question";
                 break;
 
-            case OSType.macOS:
+            case OSType.MacOS:
                 subject = _applicationInfo.ApplicationName + " macOS support question";
                 break;
 

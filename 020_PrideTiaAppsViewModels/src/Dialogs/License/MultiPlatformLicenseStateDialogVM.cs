@@ -246,7 +246,7 @@ namespace PrideTia.Apps.ViewModels.Dialogs.License
             }
             catch (Exception ex)
             {
-                ex.HandleUnexpectedError();
+                GlobalExceptionHandler.HandleUnexpectedError(ex);
             }
             finally
             {
@@ -287,7 +287,7 @@ namespace PrideTia.Apps.ViewModels.Dialogs.License
 			{
 				StoreErrorVisible = true;
 				StoreErrorText = e.Message;
-				e.HandleUnexpectedError();
+				GlobalExceptionHandler.HandleUnexpectedError(e);
 			}
 		}
 
@@ -349,7 +349,7 @@ namespace PrideTia.Apps.ViewModels.Dialogs.License
 			{
 				AccountInfoErrorVisible = true;
 				AccountInfoErrorText = e.Message;
-				e.HandleUnexpectedError();
+				GlobalExceptionHandler.HandleUnexpectedError(e);
 			}
 
 			try
@@ -367,7 +367,7 @@ namespace PrideTia.Apps.ViewModels.Dialogs.License
 			catch (Exception e)
 			{
 				await Alert.ShowError(e.Message);
-				e.HandleUnexpectedError();
+				GlobalExceptionHandler.HandleUnexpectedError(e);
 			}
 
 			//License Info
@@ -394,7 +394,7 @@ namespace PrideTia.Apps.ViewModels.Dialogs.License
             {
 	            AccountLicenseErrorVisible = true;
 	            AccountLicenseErrorText = e.Message;
-	            e.HandleUnexpectedError();
+	            GlobalExceptionHandler.HandleUnexpectedError(e);
             }
 
             try
@@ -425,7 +425,7 @@ namespace PrideTia.Apps.ViewModels.Dialogs.License
             {
 	            InstallationErrorVisible = true;
 	            InstallationErrorText = e.Message;
-	            e.HandleUnexpectedError();
+	            GlobalExceptionHandler.HandleUnexpectedError(e);
             }
 
         }
@@ -468,7 +468,7 @@ namespace PrideTia.Apps.ViewModels.Dialogs.License
             catch (Exception ex)
             {
                 await Alert.ShowError(ex.Message);
-                ex.HandleUnexpectedError();
+                GlobalExceptionHandler.HandleUnexpectedError(ex);
             }
             finally
             {
@@ -490,7 +490,7 @@ namespace PrideTia.Apps.ViewModels.Dialogs.License
             }
             catch (Exception e)
             {
-                e.HandleUnexpectedError();
+                GlobalExceptionHandler.HandleUnexpectedError(e);
             }
             finally
             {
@@ -512,7 +512,7 @@ namespace PrideTia.Apps.ViewModels.Dialogs.License
 	        catch (Exception ex)
 	        {
 		        await Alert.ShowError(ex.Message);
-		        ex.HandleUnexpectedError();
+		        GlobalExceptionHandler.HandleUnexpectedError(ex);
 	        }
 	        finally
 	        {
@@ -531,7 +531,7 @@ namespace PrideTia.Apps.ViewModels.Dialogs.License
 	        catch (Exception ex)
 	        {
 		        await Alert.ShowError(ex.Message);
-		        ex.HandleUnexpectedError();
+		        GlobalExceptionHandler.HandleUnexpectedError(ex);
 	        }
 	        finally
 	        {

@@ -84,7 +84,7 @@ public class PurchasePremiumDialogVM : DialogVMBase
 		}
 		catch (Exception e)
 		{
-			e.HandleUnexpectedError();
+			GlobalExceptionHandler.HandleUnexpectedError(e);
 			AlertText = Localizer.GetString("ErrorLoadingPremiumProduct", e.Message);
 		}
 		finally
@@ -100,9 +100,9 @@ public class PurchasePremiumDialogVM : DialogVMBase
 			IsBusy = true;
 
 			var result = await _premiumLicenseService.PurchasePremium();
-			// AlreadyHasLicense and Restored count as success, because the user holds premium
+			// AlreadyOwned and Restored count as success, because the user holds premium
 			// either way.
-			if (result == PremiumPurchaseResult.Success || result == PremiumPurchaseResult.AlreadyHasLicense || result == PremiumPurchaseResult.Restored)
+			if (result == PremiumPurchaseResult.Purchased || result == PremiumPurchaseResult.AlreadyOwned || result == PremiumPurchaseResult.Restored)
 			{
 				AlertText = "";
 				ButtonGoPremiumVisible = false;
@@ -110,7 +110,7 @@ public class PurchasePremiumDialogVM : DialogVMBase
 			}
             else
             {
-	            if (result == PremiumPurchaseResult.CancelledByUser)
+	            if (result == PremiumPurchaseResult.UserCancelled)
 	            {
 	                // A user cancel is not an error, so only the previous alert is cleared.
 	                AlertText = "";
@@ -132,7 +132,7 @@ public class PurchasePremiumDialogVM : DialogVMBase
         }
         catch (Exception e)
         {
-	        e.HandleUnexpectedError();
+	        GlobalExceptionHandler.HandleUnexpectedError(e);
             AlertText = Localizer.GetString("ErrorPurchasingPremiumProduct", e.Message);
         }
         finally
@@ -162,7 +162,7 @@ public class PurchasePremiumDialogVM : DialogVMBase
 		}
 		catch (Exception e)
 		{
-			e.HandleUnexpectedError();
+			GlobalExceptionHandler.HandleUnexpectedError(e);
 			AlertText = Localizer.GetString("ErrorRestoringPremiumProduct", e.Message);
 		}
 		finally

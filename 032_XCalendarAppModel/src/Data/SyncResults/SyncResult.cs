@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using XCalendarApp.Common.Extensions;
 using XCalendarApp.Model.Updates;
+using PrideTia.Apps.Model.Extensions;
 
 namespace XCalendarApp.Model.Data.SyncResults
 {
@@ -10,7 +11,7 @@ namespace XCalendarApp.Model.Data.SyncResults
     /// </summary>
     public class SyncResult
     {
-        public List<SyncResultError> Errors { get; private set; } = new List<SyncResultError>();
+        public List<PrideTia.Apps.Model.Domain.Sync.SyncResultError> Errors { get; private set; } = new List<PrideTia.Apps.Model.Domain.Sync.SyncResultError>();
 
         public UpdateRange UpdateRange { get; set; } = new UpdateRange();
 
@@ -42,11 +43,11 @@ namespace XCalendarApp.Model.Data.SyncResults
         /// <summary>
         /// New list on each read: own errors first, then those of all sub results, depth first.
         /// </summary>
-        public virtual IList<SyncResultError> AllErrors
+        public virtual IList<PrideTia.Apps.Model.Domain.Sync.SyncResultError> AllErrors
         {
             get
             {
-                var list = new List<SyncResultError>();
+                var list = new List<PrideTia.Apps.Model.Domain.Sync.SyncResultError>();
                 list.AddRange(Errors);
                 foreach (var r in SubSyncResults)
                 {
@@ -61,11 +62,11 @@ namespace XCalendarApp.Model.Data.SyncResults
         /// </summary>
         public virtual void AddError(IAccount account, System.Exception ex, SyncAction action, string actionDetails = null)
         {
-            SyncResultError error = new SyncResultError();
-            error.Account = account;
+            PrideTia.Apps.Model.Domain.Sync.SyncResultError error = new PrideTia.Apps.Model.Domain.Sync.SyncResultError();
+            error.AccountInfo = account?.ToAccountInfo();
             error.ErrorMessage = ex.Message;
             error.Details = ex.FormatFullException();
-            error.Action = action;
+            error.Action = action.ToString();
             error.ActionDetails = actionDetails;
 
             Errors.Add(error);

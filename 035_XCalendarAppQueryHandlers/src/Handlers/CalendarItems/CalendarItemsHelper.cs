@@ -209,7 +209,7 @@ namespace XCalendarApp.QueryHandlers.Handlers.CalendarItems
             {
                 var emoji = _applicationSettings.BirthdayEmoji;
                 // Contact-type items are the entries shown as birthdays.
-                foreach (var item in listExpanded.Where(e => e.CalendarItemType == CalendarItemType.Contact))
+                foreach (var item in listExpanded.Where(e => e.CalendarItemType == CalendarItemType.Birthday))
                 {
                     item.Subject = $"{emoji} {item.Subject}";
                 }
@@ -219,7 +219,7 @@ namespace XCalendarApp.QueryHandlers.Handlers.CalendarItems
         private void AddTaskEmoji(List<CIExpandedDataEntity> listExpanded)
         {
             string emoji = NeoSmart.Unicode.Emoji.BallotBoxWithCheck.Sequence.AsString;
-            foreach (var item in listExpanded.Where(e => e.CalendarItemType == CalendarItemType.TaskItem))
+            foreach (var item in listExpanded.Where(e => e.CalendarItemType == CalendarItemType.Task))
             {
                 item.Subject = $"{emoji} {item.Subject}";
             }

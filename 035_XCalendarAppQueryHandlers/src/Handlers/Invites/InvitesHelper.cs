@@ -25,7 +25,7 @@ public class InvitesHelper(CalendarDatabase database)
             "AND EndDateTimeUtcTicks > ? ";
         // Accepted works as a marker meaning every status except Accepted; any other value selects
         // exactly that status.
-        if (rsvpStatus != RsvpType.Accepted)
+        if (rsvpStatus != RsvpType.Accept)
         {
             sql += " AND RsvpStatus = ?";
         }

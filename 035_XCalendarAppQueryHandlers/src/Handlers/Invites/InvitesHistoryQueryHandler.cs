@@ -20,7 +20,7 @@ internal class InvitesHistoryQueryHandler(ViewSettings viewSettings, InvitesHelp
     public List<InviteDataView> Handle(InvitesHistoryQuery request)
     {
         var now = AppDateTime.Now;
-        return _invitesHelper.GetInvites(RsvpType.Accepted, _viewSettings, null)
-            .Where(i => (i.RsvpStatus != RsvpType.NotResponded) || (i.AppEndDateTime < now)).ToList();
+        return _invitesHelper.GetInvites(RsvpType.Accept, _viewSettings, null)
+            .Where(i => (i.RsvpStatus != RsvpType.NotReplied) || (i.AppEndDateTime < now)).ToList();
     }
 }

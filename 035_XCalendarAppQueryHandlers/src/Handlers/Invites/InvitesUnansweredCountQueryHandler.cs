@@ -18,7 +18,7 @@ internal class InvitesUnansweredCountQueryHandler(CalendarDatabase database) : I
     {
         using (var connection = new DbConnection(_database))
         {
-            var rsvpStatus = RsvpType.NotResponded;
+            var rsvpStatus = RsvpType.NotReplied;
             var sql =
                 "SELECT COUNT(*) FROM AppointmentItem WHERE EndDateTimeUtcTicks > ? AND RsvpStatus = ? AND CalendarID IN (SELECT c.CalendarID FROM Calendar c WHERE c.Display = 1)";
             return connection.ExecuteScalar<int>(sql, UtcDateTime.Now.Ticks, (int)rsvpStatus);

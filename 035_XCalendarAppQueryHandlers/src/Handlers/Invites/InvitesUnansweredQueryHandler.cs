@@ -15,6 +15,6 @@ internal class InvitesUnansweredQueryHandler(ViewSettings viewSettings, InvitesH
     public List<InviteDataView> Handle(InvitesUnansweredQuery request)
     {
         // Only NotResponded invites that have not ended yet.
-        return _invitesHelper.GetInvites(RsvpType.NotResponded, _viewSettings, UtcDateTime.Now);
+        return _invitesHelper.GetInvites(RsvpType.NotReplied, _viewSettings, UtcDateTime.Now);
     }
 }

@@ -358,8 +358,8 @@ namespace XCalendarApp.ProviderBase;
                 Subject = appointment.Subject,
                 Location = appointment.Location,
                 OrganizerName = appointment.Organizer?.DisplayName ?? appointment.Organizer?.EmailAddress,
-                RespondUrl = (!appointment.Enabled.IsSet(AppointmentSupportedType.CanEditMyResponse) && !appointment.Enabled.IsSet(AppointmentSupportedType.CanRespond)) ? null : appointment.Url,
-                RsvpStatus = (appointment.Enabled.IsSet(AppointmentSupportedType.CanEditMyResponse) || appointment.Enabled.IsSet(AppointmentSupportedType.CanRespond)) ? appointment.RsvpStatus : RsvpType.NotResponded, // in a way to not mislead..
+                RespondUrl = (!appointment.Enabled.IsSet(AppointmentSupportedType.Respond) && !appointment.Enabled.IsSet(AppointmentSupportedType.RespondByUrl)) ? null : appointment.Url,
+                RsvpStatus = (appointment.Enabled.IsSet(AppointmentSupportedType.Respond) || appointment.Enabled.IsSet(AppointmentSupportedType.RespondByUrl)) ? appointment.RsvpStatus : RsvpType.NotReplied, // in a way to not mislead..
                 IsRecurrence = appointment.IsRecurrence,
             };
             // Everything that is not a queryable column is packed into one XML blob; adding a

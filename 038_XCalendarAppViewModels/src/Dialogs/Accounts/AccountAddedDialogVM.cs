@@ -3,7 +3,6 @@ using System.Text;
 using BraneLin.Apps.Common.DependencyServices;
 using BraneLin.Apps.Common.ExceptionHandling;
 using BraneLin.Licenses;
-using PrideTia.Apps.Model.Topics;
 using PrideTia.Apps.ViewModels.Dialogs;
 using PrideTia.Apps.ViewModels.Dialogs.Accounts;
 using PrideTia.Apps.ViewModels.Dialogs.License;

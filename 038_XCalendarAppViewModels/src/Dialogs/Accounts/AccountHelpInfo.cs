@@ -1,6 +1,5 @@
 using System;
 using PrideTia.Apps.Model.Domain.Accounts;
-using PrideTia.Apps.Model.Topics;
 using PrideTia.Apps.ViewModels;
 using PrideTia.Apps.ViewModels.Dialogs.Accounts;
 

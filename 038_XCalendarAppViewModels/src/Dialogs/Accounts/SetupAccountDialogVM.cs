@@ -7,7 +7,6 @@ using BraneLin.Apps.Common.ExceptionHandling;
 using BraneLin.Apps.Common.Logging;
 using PrideTia.Apps.Model.Domain.Accounts;
 using PrideTia.Apps.Model.Extensions;
-using PrideTia.Apps.Model.Topics;
 using PrideTia.Apps.ViewModels;
 using PrideTia.Apps.ViewModels.Common;
 using PrideTia.Apps.ViewModels.Dialogs;
@@ -17,7 +16,6 @@ using XCalendarApp.ApplicationControl.Commands.Settings;
 using XCalendarApp.Common.Analytics;
 using XCalendarApp.Model;
 using XCalendarApp.Model.Data;
-using XCalendarApp.Queries.Accounts;
 
 namespace XCalendarApp.ViewModels.Dialogs.Accounts;
 
@@ -272,7 +270,7 @@ public class SetupAccountDialogVM : DialogVMBase
 		{
 			// If adding fails, the error is logged and shown and the flow ends without analytics,
 			// sync or the added dialog.
-			this.Mediator.Send(new AddNewAccountCommand() { Account = this.account });
+			Mediator.Send(new AddNewAccountCommand() { Account = this.account });
 		}
 		catch (Exception ex)
 		{
@@ -302,14 +300,14 @@ public class SetupAccountDialogVM : DialogVMBase
 
 		// log account added event
 		DallaLinAnalytics.TrackEvent(
-			AnalyticsEventCategory.Settings,
-			AnalyticsEventAction.Add,
+			AnalyticsEventCategory.UserInterface,
+			AnalyticsEventAction.UIAddAccount,
 			e
 			);
 
 		// The sync starts before the added dialog is shown, so it runs while the user reads it.
 		XDependencyService.Get<XCalendarApp.ApplicationControl.ApplicationServices.SyncManager>().StartSync(
-					new XCalendarApp.Model.SyncParam(SyncReason.OnManualSync)
+					new XCalendarApp.Model.SyncParam(SyncReason.UserRefresh)
 					{
 						AccountToSync = account
 					});
@@ -324,7 +322,7 @@ public class SetupAccountDialogVM : DialogVMBase
 		{
 			// T-1380 re-sync to make sure appointments or birthdays with wrong sync setting get removed, or additional appointments are retrieved
 			XDependencyService.Get<XCalendarApp.ApplicationControl.ApplicationServices.SyncManager>().StartSync(
-					new XCalendarApp.Model.SyncParam(SyncReason.OnManualSync)
+					new XCalendarApp.Model.SyncParam(SyncReason.UserRefresh)
 					{
 						AccountToSync = account
 					});

@@ -58,7 +58,7 @@ public class VMCreateOrReconnectAccount : IVMCreateOrReconnectAccount
 			await ((IAccount)reconnectAccount).UpdateSecurityInfo(accountSecurityInfo);
 
 			// force a complete sync
-			_syncManager.StartSync(new SyncParam(SyncReason.OnManualSync)
+			_syncManager.StartSync(new SyncParam(SyncReason.UserRefresh)
 			{
 				AccountToSync = (IAccount)reconnectAccount
 			});

@@ -8,7 +8,7 @@ using BraneLin.Apps.Common.Mediator;
 using PrideTia.Apps.ViewModels.Dialogs;
 using XCalendarApp.Common.Timezones;
 using XCalendarApp.Common.Timezones.DateTimes;
-using XCalendarApp.ICal.Extensions;
+using static XCalendarApp.ICal.Extensions;
 using XCalendarApp.Model;
 using XCalendarApp.Model.Data;
 using XCalendarApp.Queries.Debug;

@@ -21,15 +21,15 @@ namespace XCalendarApp.ViewModels.Dialogs.Settings
 			Title = Localizer.GetString("SelectTheme");
 
 			// On iOS the light theme uses a darker grey background than on other platforms.
-			var isIOS = XDependencyService.Get<IDeviceInfo>().GetOSType() == OSType.IOS;
+			var isIOS = XDependencyService.Get<IDeviceInfo>().GetOSType() == OSType.iOS;
 			var isThemeLight = XDependencyService.Get<IApplicationThemes>().GetCurrentSystemTheme() == ApplicationThemeType.Light;
 
 			var lightTheme = new ThemeVM
 			{
 				OnSelect = onSelect,
 				BackgroundPicture = BackgroundPictureType.None,
-				HeaderText = ColorBlackWhite.DarkText,
-				ChromeText = ColorBlackWhite.DarkText,
+				HeaderText = ColorBlackWhite.Black,
+				ChromeText = ColorBlackWhite.Black,
 				BackgroundColor = isIOS ? Color.Gainsboro : Color.WhiteSmoke,
 				ChromeBackgroundColorTransparant = false,
 				ChromeBackgroundColor = Color.White
@@ -39,8 +39,8 @@ namespace XCalendarApp.ViewModels.Dialogs.Settings
 			{
 				OnSelect = onSelect,
 				BackgroundPicture = BackgroundPictureType.None,
-				HeaderText = ColorBlackWhite.LightText,
-				ChromeText = ColorBlackWhite.LightText,
+				HeaderText = ColorBlackWhite.White,
+				ChromeText = ColorBlackWhite.White,
 				BackgroundColor = XColors.DarkThemeBlackSecondary,
 				ChromeBackgroundColorTransparant = false,
 				ChromeBackgroundColor = XColors.DarkThemeBlack
@@ -56,8 +56,8 @@ namespace XCalendarApp.ViewModels.Dialogs.Settings
 				{
 					OnSelect = onSelect,
 					BackgroundPicture = BackgroundPictureType.None,
-					HeaderText = ColorBlackWhite.LightText,
-					ChromeText = ColorBlackWhite.DarkText,
+					HeaderText = ColorBlackWhite.White,
+					ChromeText = ColorBlackWhite.Black,
 					BackgroundColor = Color.DodgerBlue,
 					ChromeBackgroundColorTransparant = false,
 					ChromeBackgroundColor = Color.White
@@ -66,8 +66,8 @@ namespace XCalendarApp.ViewModels.Dialogs.Settings
 				{
 					OnSelect = onSelect,
 					BackgroundPicture = BackgroundPictureType.CherryBlossom,
-					HeaderText = ColorBlackWhite.DarkText,
-					ChromeText = ColorBlackWhite.DarkText,
+					HeaderText = ColorBlackWhite.Black,
+					ChromeText = ColorBlackWhite.Black,
 					BackgroundColor = Color.White,
 					ChromeBackgroundColorTransparant = true,
 					ChromeBackgroundColor = Color.WhiteSmoke
@@ -76,8 +76,8 @@ namespace XCalendarApp.ViewModels.Dialogs.Settings
 				{
 					OnSelect = onSelect,
 					BackgroundPicture = BackgroundPictureType.Water,
-					HeaderText = ColorBlackWhite.LightText,
-					ChromeText = ColorBlackWhite.DarkText,
+					HeaderText = ColorBlackWhite.White,
+					ChromeText = ColorBlackWhite.Black,
 					BackgroundColor = Color.White,
 					ChromeBackgroundColorTransparant = true,
 					ChromeBackgroundColor = Color.LightGray
@@ -86,8 +86,8 @@ namespace XCalendarApp.ViewModels.Dialogs.Settings
 				{
 					OnSelect = onSelect,
 					BackgroundPicture = BackgroundPictureType.Surfer,
-					HeaderText = ColorBlackWhite.LightText,
-					ChromeText = ColorBlackWhite.DarkText,
+					HeaderText = ColorBlackWhite.White,
+					ChromeText = ColorBlackWhite.Black,
 					BackgroundColor = Color.White,
 					ChromeBackgroundColorTransparant = true,
 					ChromeBackgroundColor = Color.White
@@ -96,8 +96,8 @@ namespace XCalendarApp.ViewModels.Dialogs.Settings
 				{
 					OnSelect = onSelect,
 					BackgroundPicture = BackgroundPictureType.Frog,
-					HeaderText = ColorBlackWhite.LightText,
-					ChromeText = ColorBlackWhite.DarkText,
+					HeaderText = ColorBlackWhite.White,
+					ChromeText = ColorBlackWhite.Black,
 					BackgroundColor = Color.White,
 					ChromeBackgroundColorTransparant = true,
 					ChromeBackgroundColor = Color.LightGray
@@ -106,8 +106,8 @@ namespace XCalendarApp.ViewModels.Dialogs.Settings
 				{
 					OnSelect = onSelect,
 					BackgroundPicture = BackgroundPictureType.Dandelions,
-					HeaderText = ColorBlackWhite.LightText,
-					ChromeText = ColorBlackWhite.DarkText,
+					HeaderText = ColorBlackWhite.White,
+					ChromeText = ColorBlackWhite.Black,
 					BackgroundColor = Color.White,
 					ChromeBackgroundColorTransparant = true,
 					ChromeBackgroundColor = Color.LightGray
@@ -116,8 +116,8 @@ namespace XCalendarApp.ViewModels.Dialogs.Settings
 				{
 					OnSelect = onSelect,
 					BackgroundPicture = BackgroundPictureType.Impala,
-					HeaderText = ColorBlackWhite.LightText,
-					ChromeText = ColorBlackWhite.DarkText,
+					HeaderText = ColorBlackWhite.White,
+					ChromeText = ColorBlackWhite.Black,
 					BackgroundColor = Color.White,
 					ChromeBackgroundColorTransparant = true,
 					ChromeBackgroundColor = Color.Cornsilk
@@ -126,8 +126,8 @@ namespace XCalendarApp.ViewModels.Dialogs.Settings
 				{
 					OnSelect = onSelect,
 					BackgroundPicture = BackgroundPictureType.Autumn,
-					HeaderText = ColorBlackWhite.LightText,
-					ChromeText = ColorBlackWhite.DarkText,
+					HeaderText = ColorBlackWhite.White,
+					ChromeText = ColorBlackWhite.Black,
 					BackgroundColor = Color.White,
 					ChromeBackgroundColorTransparant = true,
 					ChromeBackgroundColor = Color.LightGray
@@ -136,8 +136,8 @@ namespace XCalendarApp.ViewModels.Dialogs.Settings
 				{
 					OnSelect = onSelect,
 					BackgroundPicture = BackgroundPictureType.Glitter,
-					HeaderText = ColorBlackWhite.LightText,
-					ChromeText = ColorBlackWhite.LightText,
+					HeaderText = ColorBlackWhite.White,
+					ChromeText = ColorBlackWhite.White,
 					BackgroundColor = Color.White,
 					ChromeBackgroundColorTransparant = true,
 					ChromeBackgroundColor = Color.DarkGray
@@ -146,8 +146,8 @@ namespace XCalendarApp.ViewModels.Dialogs.Settings
 				{
 					OnSelect = onSelect,
 					BackgroundPicture = BackgroundPictureType.Clock,
-					HeaderText = ColorBlackWhite.LightText,
-					ChromeText = ColorBlackWhite.LightText,
+					HeaderText = ColorBlackWhite.White,
+					ChromeText = ColorBlackWhite.White,
 					BackgroundColor = Color.White,
 					ChromeBackgroundColorTransparant = true,
 					ChromeBackgroundColor = Color.Gray
@@ -156,8 +156,8 @@ namespace XCalendarApp.ViewModels.Dialogs.Settings
 				{
 					OnSelect = onSelect,
 					BackgroundPicture = BackgroundPictureType.Bridge,
-					HeaderText = ColorBlackWhite.LightText,
-					ChromeText = ColorBlackWhite.DarkText,
+					HeaderText = ColorBlackWhite.White,
+					ChromeText = ColorBlackWhite.Black,
 					BackgroundColor = Color.White,
 					ChromeBackgroundColorTransparant = true,
 					ChromeBackgroundColor = Color.White

@@ -1,7 +1,6 @@
 using BraneLin.Apps.Common;
 using BraneLin.Apps.Common.DependencyServices;
 using BraneLin.Apps.Common.Drawing;
-using XCalendarApp.Common.Themes;
 using XCalendarApp.Common.Timezones.DateTimes;
 using XCalendarApp.ViewModels.Widgets;
 using PrideTia.Apps.ViewModels;

@@ -1,20 +1,15 @@
 using XCalendarApp.ApplicationControl.Commands.Settings;
-using XCalendarApp.ApplicationControl.Queries.Settings;
-using XCalendarApp.ApplicationControl.QueryHandlers.Settings;
 using XCalendarApp.Common.Settings;
 using XCalendarApp.Model;
 using XCalendarApp.ViewModels.Common;
-using PrideTia.Apps.Model.Files;
 using PrideTia.Apps.ViewModels;
 using PrideTia.Apps.ViewModels.Dialogs;
 using PrideTia.Apps.ViewModels.Dialogs.License;
-using PrideTia.Apps.ViewModels.Files;
 using BraneLin.Apps.Common;
 using BraneLin.Apps.Common.DependencyServices;
 using BraneLin.Licenses;
 using System.Collections.Generic;
 using System.Linq;
-using BraneLin.Apps.Common.Mime;
 using System.Text;
 using XCalendarApp.ApplicationControl.ApplicationServices;
 
@@ -107,7 +102,7 @@ namespace XCalendarApp.ViewModels.Dialogs.Settings
                     // Reads back the stored value, so the immediate sync fires only when the
                     // interval actually became zero.
                     if (settings.BackgroundSyncIntervalInMinutes == 0)
-                        XDependencyService.Get<SyncManager>().StartSync(new SyncParam(SyncReason.SynchroniseNow));
+                        XDependencyService.Get<SyncManager>().StartSync(new SyncParam(SyncReason.UserRefresh));
                 }
             }
         }

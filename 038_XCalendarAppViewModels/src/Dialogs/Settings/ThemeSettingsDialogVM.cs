@@ -7,9 +7,7 @@ using PrideTia.Apps.ViewModels.Dialogs;
 using PrideTia.Apps.ViewModels.Themes;
 using XCalendarApp.ApplicationControl.ApplicationServices;
 using XCalendarApp.Common.Settings;
-using XCalendarApp.Model.Common;
 using XCalendarApp.ViewModels.Common;
-using XCalendarApp.ViewModels.Dialogs.Common;
 using XCalendarApp.ViewModels.Main;
 using XCalendarApp.ViewModels.Themes;
 
@@ -27,21 +25,21 @@ namespace XCalendarApp.ViewModels.Dialogs.Settings
         /// </summary>
         public List<ApplicationThemeVM> ApplicationThemes =
         [
-            new () {Value = ApplicationThemeType.DarkMode},
-            new () {Value = ApplicationThemeType.LightMode},
-            new () {Value = ApplicationThemeType.UseDeviceSetting},
+            new () {Value = ApplicationThemeType.Dark},
+            new () {Value = ApplicationThemeType.Light},
+            new () {Value = ApplicationThemeType.System},
         ];
 
         public List<DarkLightColorVM> DarkLightColors =
         [
-            new () {Value = ColorBlackWhite.Dark},
-            new () {Value = ColorBlackWhite.Light},
+            new () {Value = ColorBlackWhite.Black},
+            new () {Value = ColorBlackWhite.White},
         ];
 
         public List<ColorPaletteVM> ColorPalettes =
         [
-            new () { Value = ColorPaletteType.Custom },
-            new () { Value = ColorPaletteType.Palette1 },
+            new () { Value = ColorPaletteType.Classic },
+            new () { Value = ColorPaletteType.Modern },
         ];
 
         private bool resetContentViewEnabled = true;

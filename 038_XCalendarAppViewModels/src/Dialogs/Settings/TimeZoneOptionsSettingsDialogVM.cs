@@ -4,7 +4,6 @@ using XCalendarApp.ApplicationControl.ApplicationServices;
 using XCalendarApp.Common.Settings;
 using XCalendarApp.Common.Timezones.DateTimes;
 using XCalendarApp.ViewModels.Common;
-using XCalendarApp.ViewModels.Dialogs.Common;
 
 namespace XCalendarApp.ViewModels.Dialogs.Settings
 {

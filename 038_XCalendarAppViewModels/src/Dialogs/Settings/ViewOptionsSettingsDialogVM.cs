@@ -111,8 +111,8 @@ namespace XCalendarApp.ViewModels.Dialogs.Settings
 				if (timeFormats == null)
 				{
 					var _timeFormats = new List<TimeFormatVM>();
-					_timeFormats.Add(new TimeFormatVM { Name = Localizer.GetString("TimeFormat24"), Value = TimeDisplayFormat.Hour24 });
-					_timeFormats.Add(new TimeFormatVM { Name = Localizer.GetString("TimeFormatAmPm"), Value = TimeDisplayFormat.AmPm });
+					_timeFormats.Add(new TimeFormatVM { Name = Localizer.GetString("TimeFormat24"), Value = TimeDisplayFormat.Hours24 });
+					_timeFormats.Add(new TimeFormatVM { Name = Localizer.GetString("TimeFormatAmPm"), Value = TimeDisplayFormat.Hours12AmPm });
 					timeFormats = _timeFormats;
 				}
 				return timeFormats;

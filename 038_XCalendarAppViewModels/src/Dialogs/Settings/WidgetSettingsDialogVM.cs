@@ -47,7 +47,7 @@ namespace XCalendarApp.ViewModels.Dialogs.Settings
 
 			// Accounts are ordered by account type title. Only calendars with Display set are
 			// offered, so hidden calendars keep their widget flag unchanged.
-			var accounts = Mediator.Send<GetAccountsQuery, List<IAccount>>(new GetAccountsQuery());
+			var accounts = Mediator.Send<GetCalendarAccountsQuery, List<ICalendarAccount>>(new GetCalendarAccountsQuery());
 			this.Accounts = accounts.OrderBy(a => a.AccountType.AccountTypeTitle()).Select(a =>
 							new WidgetSettingsAccountVM()
 							{

@@ -3,7 +3,6 @@ using BraneLin.Apps.Common.ApplicationThemes;
 using BraneLin.Apps.Common.DependencyServices;
 using BraneLin.Apps.Common.Drawing;
 using BraneLin.Apps.Common.ExceptionHandling;
-using BraneLin.Apps.Common.Globalization;
 using BraneLin.Licenses;
 using NeoSmart.Unicode;
 using PrideTia.Apps.ViewModels;
@@ -91,7 +90,7 @@ namespace XCalendarApp.ViewModels.Views.AppointmentView
         /// suggestions load. An empty text or disabled suggestions clears the list without
         /// querying. At most 4 suggestions are requested.
         /// </summary>
-        public  async void SetSubject (string newText) { try { this.Subject = newText; if (newText.Length == 0 || !XCalendarApp.Common.Settings.ApplicationSettings.Instance.Suggestions) { this.SubjectSuggestions = new List <string> (); } else { var suggestions = await Mediator.SendAsync <SubjectSuggestionsQuery, List <string>> (new SubjectSuggestionsQuery (newText, 4)); this.SubjectSuggestions = suggestions; } } catch (System.Exception e) { e.HandleUnexpectedError (); } }
+        public  async void SetSubject (string newText) { try { this.Subject = newText; if (newText.Length == 0 || !XCalendarApp.Common.Settings.ApplicationSettings.Instance.Suggestions) { this.SubjectSuggestions = new List <string> (); } else { var suggestions = await Mediator.SendAsync <SubjectSuggestionsQuery, List <string>> (new SubjectSuggestionsQuery (newText, 4)); this.SubjectSuggestions = suggestions; } } catch (System.Exception e) { GlobalExceptionHandler.HandleUnexpectedError(e); } }
 
         public  string                                  Description           { get; set; }
 
@@ -116,7 +115,7 @@ namespace XCalendarApp.ViewModels.Views.AppointmentView
         /// Same pattern as SetSubject. Storing the location also updates the location button
         /// visibility through the setter.
         /// </summary>
-        public  async void SetLocation (string newText) { try { this.Location = newText; if (newText.Length == 0 || !XCalendarApp.Common.Settings.ApplicationSettings.Instance.Suggestions) { this.LocationSuggestions = new List <string> (); } else { var suggestions = await Mediator.SendAsync <LocationSuggestionsQuery, List <string>> (new LocationSuggestionsQuery (newText, 4)); this.LocationSuggestions = suggestions; } } catch (System.Exception e) { e.HandleUnexpectedError (); } }
+        public  async void SetLocation (string newText) { try { this.Location = newText; if (newText.Length == 0 || !XCalendarApp.Common.Settings.ApplicationSettings.Instance.Suggestions) { this.LocationSuggestions = new List <string> (); } else { var suggestions = await Mediator.SendAsync <LocationSuggestionsQuery, List <string>> (new LocationSuggestionsQuery (newText, 4)); this.LocationSuggestions = suggestions; } } catch (System.Exception e) { GlobalExceptionHandler.HandleUnexpectedError(e); } }
 
         public  string                                  Url                   { get; set; }
         public  RsvpType                                RsvpStatus            { get; private set; }
@@ -352,14 +351,14 @@ namespace XCalendarApp.ViewModels.Views.AppointmentView
             AppointmentSupportedType   enabled   = AppointmentSupportedType.Edit |
                                                    AppointmentSupportedType.Subject |
                                                    AppointmentSupportedType.StartEndDateTime |
-                                                   AppointmentSupportedType.AllDay |
+                                                   AppointmentSupportedType.WholeDay |
                                                    AppointmentSupportedType.CategoryColor |
-                                                   AppointmentSupportedType.Recurrence |
+                                                   AppointmentSupportedType.RecurrencePattern |
                                                    AppointmentSupportedType.Location |
                                                    AppointmentSupportedType.Reminder |
                                                    AppointmentSupportedType.Description |
                                                    AppointmentSupportedType.Invitees |
-                                                   AppointmentSupportedType.HasEmojiInSubject;
+                                                   AppointmentSupportedType.Emoji;
 
             SetSupportedAndEnabled (calendar.Calendar.Supported, enabled);
 
@@ -382,10 +381,10 @@ namespace XCalendarApp.ViewModels.Views.AppointmentView
                                                                                                                   // appointment. An existing one stays in its
                                                                                                                   // calendar.
                                                                                                                   IsCalendarEnabled = IsNew;
-                                                                                                                  IsAllDayEnabled = value.IsEnabled (AppointmentSupportedType.AllDay);
+                                                                                                                  IsAllDayEnabled = value.IsEnabled (AppointmentSupportedType.WholeDay);
                                                                                                                   IsCategoryColorEnabled = value.IsEnabled (AppointmentSupportedType.CategoryColor);
                                                                                                                   IsStartEndDateTimeEnabled = value.IsEnabled (AppointmentSupportedType.StartEndDateTime);
-                                                                                                                  IsRecurrencyEnabled = value.IsEnabled (AppointmentSupportedType.Recurrence);
+                                                                                                                  IsRecurrencyEnabled = value.IsEnabled (AppointmentSupportedType.RecurrencePattern);
                                                                                                                   IsLocationEnabled = value.IsEnabled (AppointmentSupportedType.Location);
                                                                                                                   // The meeting URL is never editable here. It is only
                                                                                                                   // shown and opened.
@@ -393,16 +392,16 @@ namespace XCalendarApp.ViewModels.Views.AppointmentView
                                                                                                                   IsReminderEnabled = value.IsEnabled (AppointmentSupportedType.Reminder);
                                                                                                                   IsDescriptionEnabled = value.IsEnabled (AppointmentSupportedType.Description);
                                                                                                                   IsInviteesEnabled = value.IsEnabled (AppointmentSupportedType.Invitees);
-                                                                                                                  IsResponseEnabled = value.IsEnabled (AppointmentSupportedType.Response);
-                                                                                                                  IsResponseByUrlEnabled = value.IsEnabled (AppointmentSupportedType.ResponseByUrl);
+                                                                                                                  IsResponseEnabled = value.IsEnabled (AppointmentSupportedType.Respond);
+                                                                                                                  IsResponseByUrlEnabled = value.IsEnabled (AppointmentSupportedType.RespondByUrl);
 
                                                                                                                   // EmojiPickerVisible also controls how the Subject
                                                                                                                   // setter splits off the emoji. For that reason
                                                                                                                   // Subject is always assigned after this in the load
                                                                                                                   // methods.
-                                                                                                                  EmojiPickerVisible = value.IsEnabled (AppointmentSupportedType.HasEmojiInSubject) && XCalendarApp.Common.Settings.ApplicationSettings.Instance.EnableEmojis;
+                                                                                                                  EmojiPickerVisible = value.IsEnabled (AppointmentSupportedType.Emoji) && XCalendarApp.Common.Settings.ApplicationSettings.Instance.EnableEmojis;
                                                                                                                   SubjectVisible = value.IsSupported (AppointmentSupportedType.Subject);
-                                                                                                                  AllDayVisible = value.IsSupported (AppointmentSupportedType.AllDay) && value.IsEnabled (AppointmentSupportedType.AllDay);
+                                                                                                                  AllDayVisible = value.IsSupported (AppointmentSupportedType.WholeDay) && value.IsEnabled (AppointmentSupportedType.WholeDay);
                                                                                                                   CategoryColorVisible = SelectedCalendar != null;
                                                                                                                   StartEndDateTimeVisible = value.IsSupported (AppointmentSupportedType.StartEndDateTime);
                                                                                                                   // A field that cannot be edited stays visible when
@@ -519,23 +518,23 @@ namespace XCalendarApp.ViewModels.Views.AppointmentView
                 AppointmentSupportedType AddNewAppointmentSupported = AppointmentSupportedType.Edit |
                                                                       AppointmentSupportedType.Subject |
                                                                       AppointmentSupportedType.StartEndDateTime |
-                                                                      AppointmentSupportedType.AllDay |
+                                                                      AppointmentSupportedType.WholeDay |
                                                                       AppointmentSupportedType.Location |
                                                                       AppointmentSupportedType.Reminder |
                                                                       AppointmentSupportedType.Description |
-                                                                      AppointmentSupportedType.HasEmojiInSubject;
+                                                                      AppointmentSupportedType.Emoji;
 
                 AppointmentSupportedType AddNewAppointmentEnabled   = AppointmentSupportedType.Edit |
                                                                       AppointmentSupportedType.Subject |
                                                                       AppointmentSupportedType.CategoryColor |
                                                                       AppointmentSupportedType.StartEndDateTime |
-                                                                      AppointmentSupportedType.AllDay |
+                                                                      AppointmentSupportedType.WholeDay |
                                                                       AppointmentSupportedType.Location |
                                                                       AppointmentSupportedType.Reminder |
                                                                       AppointmentSupportedType.Description;
 
 
-                SetSupportedAndEnabled (AddNewAppointmentSupported, AddNewAppointmentEnabled | AppointmentSupportedType.HasEmojiInSubject);
+                SetSupportedAndEnabled (AddNewAppointmentSupported, AddNewAppointmentEnabled | AppointmentSupportedType.Emoji);
             }
 
             // Assigned after the emoji flag is known, so a leading emoji is split off correctly.
@@ -544,7 +543,7 @@ namespace XCalendarApp.ViewModels.Views.AppointmentView
             IsOccurrence = false;
 
             // A template that already carries a recurrence pattern opens with it pre-filled.
-            if (a.RecurrenceType == RecurrenceType.Pattern)
+            if (a.RecurrenceType == RecurrenceType.Series)
             {
                 Recurrency = new AppointmentRecurrencyVM(this, a);
             }
@@ -596,7 +595,7 @@ namespace XCalendarApp.ViewModels.Views.AppointmentView
             Subject = a.Subject;
 
             // An exception is a single changed occurrence of a series.
-            IsOccurrence = a.RecurrenceType == RecurrenceType.Exception;
+            IsOccurrence = a.RecurrenceType == RecurrenceType.Occurence;
 
             Recurrency = new AppointmentRecurrencyVM (this, a);
 
@@ -706,7 +705,7 @@ namespace XCalendarApp.ViewModels.Views.AppointmentView
 
                 // A yearly interval other than 1 is only allowed when the calendar supports that
                 // pattern.
-                if (Recurrency.TimeSpanSelectedItem == TimespanModel.Years && Recurrency.TimeSpanNumber != 1 && !SelectedCalendar.Calendar.Supported.HasFlag (AppointmentSupportedType.CalendarRecurrenceYearlySinglepattern))
+                if (Recurrency.TimeSpanSelectedItem == TimespanModel.Years && Recurrency.TimeSpanNumber != 1 && !SelectedCalendar.Calendar.Supported.HasFlag (AppointmentSupportedType.RecurrencePatternMultipleYears))
                 {
                     await Alert.ShowWarning(Localizer.GetString("InvalidYearPatternExchange"));
                     return null;
@@ -833,7 +832,7 @@ namespace XCalendarApp.ViewModels.Views.AppointmentView
         /// </summary>
         public void OnRespondCommand(RsvpType rsvpType)
         {
-            if (rsvpType == RsvpType.Accepted || rsvpType == RsvpType.Tentative || rsvpType == RsvpType.Declined)
+            if (rsvpType == RsvpType.Accept || rsvpType == RsvpType.Tentative || rsvpType == RsvpType.Decline)
             {
                 RespondToInvitation(rsvpType);
             }
@@ -874,7 +873,7 @@ namespace XCalendarApp.ViewModels.Views.AppointmentView
             }
             catch (Exception ex)
             {
-                ex.HandleUnexpectedErrorFatal();
+                GlobalExceptionHandler.HandleUnexpectedErrorFatal(ex);
             }
         }
 

@@ -11,6 +11,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Text;
 using XCalendarApp.ApplicationControl.Data;
+using XCalendarApp.Common.Mailing;
 using XCalendarApp.Model.Data;
 using XCalendarApp.Queries.Model;
 using XCalendarApp.ViewModels.Common;
@@ -123,7 +124,7 @@ namespace XCalendarApp.ViewModels.Views.AppointmentView
             /// always marks its row valid.
             /// </summary>
             public ContactControlVM(string emailAddress)
-                : this("", emailAddress.Trim(), RsvpType.NeedsAction, null)
+                : this("", emailAddress.Trim(), RsvpType.NotReplied, null)
             {
                 Title = Localizer.GetString("AddByEmailAddress", emailAddress);
                 IsValidEMailAddress = EMail.IsValidEMail(emailAddress.Trim());
@@ -168,7 +169,7 @@ namespace XCalendarApp.ViewModels.Views.AppointmentView
             appointment = appointmentVM;
             appointment.CalendarChanged += Appointment_CalendarChanged;
             this.OrganizerVisibility = false;
-            Organizer = new ContactControlVM("", "", RsvpType.Unknown, null);
+            Organizer = new ContactControlVM("", "", RsvpType.None, null);
             Participants = new ObservableCollection<ContactControlVM>();
             Participants.CollectionChanged += Participants_CollectionChanged;
 
@@ -182,8 +183,8 @@ namespace XCalendarApp.ViewModels.Views.AppointmentView
             if (a.Organizer != null)
             {
                 Organizer = a.Organizer != null
-                            ? new ContactControlVM(a.Organizer.DisplayName, a.Organizer.EmailAddress, RsvpType.Unknown, null)
-                            : new ContactControlVM("", "", RsvpType.Unknown, null);
+                            ? new ContactControlVM(a.Organizer.DisplayName, a.Organizer.EmailAddress, RsvpType.None, null)
+                            : new ContactControlVM("", "", RsvpType.None, null);
             }
 
             // The organizer is shown only for meetings the user was invited to, not for ones the
@@ -199,7 +200,7 @@ namespace XCalendarApp.ViewModels.Views.AppointmentView
                 {
                     // Invitees can be deleted only when the user organizes and the calendar can
                     // send invites. Otherwise the rows are read-only.
-                    bool editable = a.IsUserOrganizer && a.Calendar.Supported.IsSet(AppointmentSupportedType.CanSendAndReceiveInvites);
+                    bool editable = a.IsUserOrganizer && a.Calendar.Supported.IsSet(AppointmentSupportedType.Invitees);
                     Action<ContactControlVM>? deleteAction = editable ? c => OnDeleteParticipantCommand(c) : null;
                     Participants.Add(new ContactControlVM(invitee.DisplayName, invitee.EmailAddress, invitee.Response, deleteAction));
                 }
@@ -239,7 +240,7 @@ namespace XCalendarApp.ViewModels.Views.AppointmentView
         {
             if (appointment.SelectedCalendar != null)
             {
-                if (appointment.SelectedCalendar.Calendar.Supported.IsSet(AppointmentSupportedType.CanSendAndReceiveInvites))
+                if (appointment.SelectedCalendar.Calendar.Supported.IsSet(AppointmentSupportedType.Invitees))
                 {
 
                     if (appointment.IsInviteesEnabled)
@@ -346,7 +347,7 @@ namespace XCalendarApp.ViewModels.Views.AppointmentView
                     List<MeetingPerson> contacts = await Mediator.SendAsync<SearchMeetingContactsQuery, List<MeetingPerson>>(query);
                     foreach (var member in contacts)
                     {
-                        autoSuggestBoxItems.Add(new ContactControlVM(member.DisplayName, member.EmailAddress, RsvpType.NeedsAction, null));
+                        autoSuggestBoxItems.Add(new ContactControlVM(member.DisplayName, member.EmailAddress, RsvpType.NotReplied, null));
                     }
                 }
                 this.Suggestions = autoSuggestBoxItems;
@@ -365,7 +366,7 @@ namespace XCalendarApp.ViewModels.Views.AppointmentView
         {
             if (!String.IsNullOrEmpty(email))
             {
-                ContactControlVM item = new ContactControlVM(displayName, email, RsvpType.NeedsAction, null);
+                ContactControlVM item = new ContactControlVM(displayName, email, RsvpType.NotReplied, null);
                 OnSuggestionChosenCommand(item);
             }
         }
@@ -381,7 +382,7 @@ namespace XCalendarApp.ViewModels.Views.AppointmentView
                     if (this.Participants.Any(p => p.EmailAddress.ToLower() == contact.EmailAddress.ToLower()) == false)
                     {
                         Action<ContactControlVM> deleteAction = c => OnDeleteParticipantCommand(c);
-                        var participantControl = new ContactControlVM(contact.DisplayName, contact.EmailAddress, RsvpType.NeedsAction, deleteAction);
+                        var participantControl = new ContactControlVM(contact.DisplayName, contact.EmailAddress, RsvpType.NotReplied, deleteAction);
                         // New participants go to the top of the list, ahead of the ones already
                         // loaded.
                         this.Participants.Insert(0, participantControl);

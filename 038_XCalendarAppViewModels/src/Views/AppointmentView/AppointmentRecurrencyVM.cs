@@ -67,8 +67,8 @@ public class AppointmentRecurrencyVM : BindableBase
         isRecurrencyVisibility = isRecurrencyChecked && !appointmentVM.IsOccurrence;
         // The pattern editor is shown only for a series master whose stored pattern this view can
         // represent. Occurrences and unsupported patterns keep it hidden.
-        recurrencyPatternVisibility = modelAppointment.IsRecurrence && !(modelAppointment.RecurrenceType == RecurrenceType.Occurrence) && modelAppointment.RecurrenceInfo != null && modelAppointment.RecurrenceInfo.RecurrenceSupported;
-        descriptionVisibility = modelAppointment.IsRecurrence && !(modelAppointment.RecurrenceType == RecurrenceType.Occurrence) && modelAppointment.RecurrenceInfo != null && !string.IsNullOrEmpty(modelAppointment.RecurrenceInfo.RecurrenceDescription);
+        recurrencyPatternVisibility = modelAppointment.IsRecurrence && !(modelAppointment.RecurrenceType == RecurrenceType.Occurence) && modelAppointment.RecurrenceInfo != null && modelAppointment.RecurrenceInfo.RecurrenceSupported;
+        descriptionVisibility = modelAppointment.IsRecurrence && !(modelAppointment.RecurrenceType == RecurrenceType.Occurence) && modelAppointment.RecurrenceInfo != null && !string.IsNullOrEmpty(modelAppointment.RecurrenceInfo.RecurrenceDescription);
 
         SetDefaultValues(modelAppointment.StartDateTime.UnspecifiedDateTime);
 
@@ -167,12 +167,12 @@ public class AppointmentRecurrencyVM : BindableBase
 
         // Switching to a calendar without recurrence support unchecks recurrence. Through the
         // setter this also hides the pattern section.
-        if (!appointmentVM.SelectedCalendar.Calendar.Supported.IsSet(AppointmentSupportedType.Recurrency))
+        if (!appointmentVM.SelectedCalendar.Calendar.Supported.IsSet(AppointmentSupportedType.RecurrencePattern))
         {
             IsRecurrencyChecked = false;
         }
 
-        RecurrencyPatternEnabled = appointmentVM.IsNew && appointmentVM.SelectedCalendar.Calendar.Supported.IsSet(AppointmentSupportedType.Recurrency);
+        RecurrencyPatternEnabled = appointmentVM.IsNew && appointmentVM.SelectedCalendar.Calendar.Supported.IsSet(AppointmentSupportedType.RecurrencePattern);
     }
 
     private bool isRecurrencyChecked;
@@ -622,7 +622,7 @@ public class AppointmentRecurrencyVM : BindableBase
         // only when IsNew.
         if (appointmentVM.IsNew)
         {
-            saveAppointmentData.RecurrenceType = isRecurrencyChecked ? RecurrenceType.Pattern : RecurrenceType.None;
+            saveAppointmentData.RecurrenceType = isRecurrencyChecked ? RecurrenceType.Series : RecurrenceType.None;
 
             if (!isRecurrencyChecked)
             {
@@ -738,11 +738,11 @@ public class TimespanModel
                 return Days;
             case RecurrencePatternType.Weekly:
                 return Weeks;
-            case RecurrencePatternType.MonthlyAbsolute:
-            case RecurrencePatternType.MonthlyRelative:
+            case RecurrencePatternType.AbsoluteMonthly:
+            case RecurrencePatternType.RelativeMonthly:
                 return Months;
-            case RecurrencePatternType.YearlyAbsolute:
-            case RecurrencePatternType.YearlyRelative:
+            case RecurrencePatternType.AbsoluteYearly:
+            case RecurrencePatternType.RelativeYearly:
                 return Years;
             default:
                 // Unknown pattern types fall back to Weeks.

@@ -1,6 +1,5 @@
 using System.Collections.Specialized;
 using System.Text.RegularExpressions;
-using BraneLin.Apps.Common.ComponentModel;
 using BraneLin.Apps.Common.DependencyServices;
 using BraneLin.Apps.Common.Drawing;
 using BraneLin.Apps.Common.ExceptionHandling;
@@ -114,8 +113,8 @@ namespace XCalendarApp.ViewModels.Views.AppointmentView
         {
             // A new appointment or a single occurrence cannot be copied, even when editing is
             // allowed.
-            IsCopyEnabled = supportedAndEnabled.IsEnabled(AppointmentSupportedType.AddModify) && !Details.IsNew && !Details.IsOccurrence;
-            IsSaveEnabled = supportedAndEnabled.IsEnabled(AppointmentSupportedType.AddModify);
+            IsCopyEnabled = supportedAndEnabled.IsEnabled(AppointmentSupportedType.Edit) && !Details.IsNew && !Details.IsOccurrence;
+            IsSaveEnabled = supportedAndEnabled.IsEnabled(AppointmentSupportedType.Edit);
             IsDeleteEnabled = supportedAndEnabled.IsEnabled(AppointmentSupportedType.Delete);
 
             CopyButtonVisible = IsCopyEnabled;
@@ -145,7 +144,7 @@ namespace XCalendarApp.ViewModels.Views.AppointmentView
             // supports a response.
             if (!Details.IsNew)
             {
-                if (Details.SupportedAndEnabled.IsEnabled(AppointmentSupportedType.AddModify))
+                if (Details.SupportedAndEnabled.IsEnabled(AppointmentSupportedType.Edit))
                     Title = Localizer.GetString("titleEditAppointment");
 
                 else if (Details.ResponseByUrlButtonVisible)
@@ -208,7 +207,7 @@ namespace XCalendarApp.ViewModels.Views.AppointmentView
             }
             catch (Exception ex)
             {
-                ex.HandleUnexpectedErrorFatal("OnSaveCommand");
+                GlobalExceptionHandler.HandleUnexpectedErrorFatal(ex, "OnSaveCommand");
             }
         }
 
@@ -285,7 +284,7 @@ namespace XCalendarApp.ViewModels.Views.AppointmentView
             }
             catch (Exception ex)
             {
-                ex.HandleUnexpectedErrorFatal("OnShareCommand");
+                GlobalExceptionHandler.HandleUnexpectedErrorFatal(ex, "OnShareCommand");
             }
         }
 
@@ -323,7 +322,7 @@ namespace XCalendarApp.ViewModels.Views.AppointmentView
             }
             catch (Exception ex)
             {
-                ex.HandleUnexpectedErrorFatal("OnDeleteCommand");
+                GlobalExceptionHandler.HandleUnexpectedErrorFatal(ex, "OnDeleteCommand");
             }
         }
 
@@ -363,7 +362,7 @@ namespace XCalendarApp.ViewModels.Views.AppointmentView
             catch (Exception ex)
             {
                 // Unlike the other commands, a copy failure is reported as non-fatal.
-                ex.HandleUnexpectedError("OnCopyCommand");
+                GlobalExceptionHandler.HandleUnexpectedError(ex, "OnCopyCommand");
             }
         }
 

@@ -2,7 +2,6 @@ using BraneLin.Apps.Common.DependencyServices;
 using BraneLin.Apps.Common.Threading;
 using PrideTia.Apps.ViewModels;
 using XCalendarApp.Common.Timezones.DateTimes;
-using XCalendarApp.Common.Types;
 using XCalendarApp.Model;
 using XCalendarApp.Model.Updates;
 using XCalendarApp.ViewModels.Main;

@@ -14,7 +14,7 @@ public class DatePickerMonthVM : ContentViewPageBase
 {    
     public override AppDate Date => FirstDayOfMonth;
 
-    public AppDate FirstDayOfMonth { get; set; } = null!;
+    public AppDate FirstDayOfMonth { get; set; }
 
     /// <summary>
     /// These two dates bound the visible grid, from the start of the first week to seven days after

@@ -20,6 +20,7 @@ public class DatePickerMonthWeekCalendarItemVM : IWeekCalendarItemLocation
     public Color Color { get; set; } 
 
     public RsvpType RsvpStatus { get; set; }
+    public CalendarItemType CalendarItemType { get; set; }
 
     public short StartDay { get; set; }
 

@@ -4,7 +4,6 @@ using PrideTia.Apps.ViewModels;
 using XCalendarApp.Common.Extensions;
 using XCalendarApp.Common.Settings;
 using XCalendarApp.Common.Timezones.DateTimes;
-using XCalendarApp.Common.Types;
 using XCalendarApp.Model;
 using XCalendarApp.Model.Data;
 using XCalendarApp.Model.Updates;
@@ -284,7 +283,9 @@ public class DatePickerMonthsVM : ContentViewPagesBase<DatePickerMonthVM>
 
                 Color = Colors.CategoryColors.GetColor(item.CategoryID),
 
-                RsvpStatus = item.RsvpStatus
+                RsvpStatus = item.RsvpStatus,
+
+                CalendarItemType = item.CalendarItemType
             };
 
             // this is the 12 am to 12 am case where we want to only show the start day and not the end day.

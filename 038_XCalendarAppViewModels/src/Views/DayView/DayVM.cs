@@ -73,14 +73,14 @@ public class DayVM : ContentViewPageBase
     {
         var builder = new CalendarItemVMBuilder();
         // An all-day appointment starting at this day's midnight.
-        builder.ShowNewAppointment(isAllDay: true, Date.ToAppDateTime());
+        builder.ShowNewAppointment(isWholeDay: true, Date.ToAppDateTime());
     }
 
     public void OnClickHourCommand(int hour)
     {
         var builder = new CalendarItemVMBuilder();
         // Starts at the clicked hour of this day; hour 14 gives 14:00.
-        builder.ShowNewAppointment(isAllDay: false, Date.ToAppDateTime().AddHours(hour));
+        builder.ShowNewAppointment(isWholeDay: false, Date.ToAppDateTime().AddHours(hour));
     }
 
     public static Color HeaderTextColor

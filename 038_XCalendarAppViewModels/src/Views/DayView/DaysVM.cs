@@ -1,7 +1,6 @@
 using BraneLin.Apps.Common.Threading;
 using PrideTia.Apps.ViewModels;
 using PrideTia.Apps.ViewModels.Common;
-using XCalendarApp.Common.Globalization;
 using XCalendarApp.Common.Settings;
 using XCalendarApp.Common.Timezones.DateTimes;
 using XCalendarApp.Model.Data;
@@ -111,7 +110,7 @@ public class DaysVM : ContentViewPagesBase<DayVM>
         var collectionPathPropsVMs = new List<DayViewCalendarItemVM>();
 
         // First fetch all the ICalendarItems
-        var calendarItems = Mediator.Send(new CalendarItemsByDateRangeQuery(dayStartDate, dayEndDate)).
+        var calendarItems = Mediator.Send<CalendarItemsByDateRangeQuery, List<ICalendarItem>>(new CalendarItemsByDateRangeQuery(dayStartDate, dayEndDate)).
             OrderBy(a => a.AppStartDateTime).
             ThenByDescending(a => a.AppEndDateTime).
             ToList();

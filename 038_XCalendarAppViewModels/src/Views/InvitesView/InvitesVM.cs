@@ -128,14 +128,14 @@ public class InvitesVM : VMBase, IMainContentView, IVM
                 List<InviteDataView> data;
                 if( IsNew )
                 {
-                    data = Mediator.Send( new InvitesUnansweredQuery() );
+                    data = Mediator.Send<InvitesUnansweredQuery, List<InviteDataView>>( new InvitesUnansweredQuery() );
                     // Open invites are listed soonest first. Past ones (line 135) are listed most
                     // recent first.
                     data = data.OrderBy( i => i.AppStartDateTime ).ToList();
                 }
                 else
                 {
-                    data = Mediator.Send( new InvitesHistoryQuery() );
+                    data = Mediator.Send<InvitesHistoryQuery, List<InviteDataView>>( new InvitesHistoryQuery() );
                     data = data.OrderByDescending( i => i.AppStartDateTime ).ToList();
                 }
 
@@ -168,7 +168,7 @@ public class InvitesVM : VMBase, IMainContentView, IVM
                 Organizer = item.OrganizerName,
                 AppStartDateTime = item.AppStartDateTime,
                 AppEndDateTime = item.AppEndDateTime,
-                IsDeclineEnabled = item.RsvpStatus != RsvpType.Declined,
+                IsDeclineEnabled = item.RsvpStatus != RsvpType.Decline,
                 Url = item.RespondUrl,
                 RsvpStatus = item.RsvpStatus
             };

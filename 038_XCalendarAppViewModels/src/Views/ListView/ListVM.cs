@@ -10,7 +10,6 @@ using System.Collections.Specialized;
 using System.Linq;
 using System.Text;
 using XCalendarApp.Common.Timezones.DateTimes;
-using XCalendarApp.Main;
 using XCalendarApp.Model;
 using XCalendarApp.Model.Data;
 using XCalendarApp.Model.Updates;
@@ -219,7 +218,7 @@ namespace XCalendarApp.ViewModels.Views.ListView
             // Ordering by start and then by longest first keeps, within a day, earlier events
             // first and longer ones ahead of shorter ones that start at the same time.
             var items =
-                Mediator.Send(new CalendarItemsByDateRangeQuery(dtStart, dtEnd)).OrderBy(a => a.AppStartDateTime)
+                Mediator.Send<CalendarItemsByDateRangeQuery, List<ICalendarItem>>(new CalendarItemsByDateRangeQuery(dtStart, dtEnd)).OrderBy(a => a.AppStartDateTime)
                 .ThenByDescending(a => a.AppEndDateTime)
                 .ToList();
 

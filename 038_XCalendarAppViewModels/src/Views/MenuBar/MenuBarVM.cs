@@ -6,7 +6,7 @@ using BraneLin.Apps.Common.Timers;
 using BraneLin.Apps.Common.Threading;
 using PrideTia.Apps.ViewModels.Dialogs;
 using PrideTia.Apps.ViewModels.Interfaces;
-using PrideTia.Apps.ViewModels.VMBase;
+using PrideTia.Apps.ViewModels;
 using XCalendarApp.Common.Timezones.DateTimes;
 using XCalendarApp.ViewModels.Dialogs.Settings;
 using XCalendarApp.ViewModels.Views.MenuBar.List;

@@ -7,7 +7,6 @@ using XCalendarApp.ViewModels.Common;
 using XCalendarApp.ViewModels.Extensions;
 using XCalendarApp.ViewModels.Main;
 using XCalendarApp.ViewModels.Themes;
-using XCalendarApp.ViewModels.ToolbarActions;
 using XCalendarApp.ViewModels.Views.ContentView;
 using Color = BraneLin.Apps.Common.Drawing.Color;
 

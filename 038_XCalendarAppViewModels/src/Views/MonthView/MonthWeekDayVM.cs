@@ -4,7 +4,7 @@ using BraneLin.Apps.Common.Drawing;
 using BraneLin.Apps.Common.DependencyServices;
 using PrideTia.Apps.ViewModels.Dialogs;
 using PrideTia.Apps.ViewModels.Interfaces;
-using PrideTia.Apps.ViewModels.VMBase;
+using static PrideTia.Apps.ViewModels.VMBase;
 using XCalendarApp.ViewModels.Themes;
 using XCalendarApp.ViewModels.Widgets;
 using XCalendarApp.Common.Timezones.DateTimes;

@@ -3,8 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using BraneLin.Apps.Common.Platform;
 using BraneLin.Apps.Common.Threading;
-using PrideTia.Apps.ViewModels.VMBase;
-using XCalendarApp.ApplicationControl.Hosting;
+using static PrideTia.Apps.ViewModels.VMBase;
 using XCalendarApp.Common;
 using XCalendarApp.Common.Settings;
 using XCalendarApp.Common.Timezones.DateTimes;
@@ -32,9 +31,9 @@ public class MonthsVM : ContentViewPagesBase<MonthVM>
     public MonthsVM(AppDate initialDate)
         : base(initialDate)
     {
-        // Start times are prefixed to item text only on desktop, where the week rows are wide
+        // Start times are prefixed to item text only on the large form factor, where the week rows are wide
         // enough.
-        ShowTimesInMonthWeekViews = DeviceInfo.FormFactor == FormFactorType.Desktop;
+        ShowTimesInMonthWeekViews = DeviceInfo.FormFactor == FormFactorType.Large;
     }
 
     protected override int PositionCount => ApplicationDates.TotalMonthCount;
@@ -66,7 +65,7 @@ public class MonthsVM : ContentViewPagesBase<MonthVM>
         {
             FirstDayOfMonth = dt,
             MonthName = dt.Year == AppDate.Today.Year ? dt.ToString("MMMM") : dt.ToString("MMM yyyy"),
-            WeekHeaderDescription = DeviceInfo.FormFactor == FormFactorType.Phone ? WeekHeaderDescription.WeekHeaderShortDescription : WeekHeaderDescription.WeekHeaderLongDescription,
+            WeekHeaderDescription = DeviceInfo.FormFactor == FormFactorType.Small ? WeekHeaderDescription.WeekHeaderShortDescription : WeekHeaderDescription.WeekHeaderLongDescription,
             Weeks = null
         };
 

@@ -20,7 +20,6 @@ using XCalendarApp.Model;
 using XCalendarApp.Model.Data;
 using XCalendarApp.Model.Settings;
 using XCalendarApp.Model.Updates;
-using XCalendarApp.QueryHandlers.CalendarItems;
 using XCalendarApp.Queries.CalendarItems;
 
 namespace XCalendarApp.ViewModels.Views.SearchView;
@@ -233,7 +232,7 @@ public class SearchVM : VMBase, IMainContentView
 
 				dateTimeString += " - " + GetDayString(endDate);
 			}
-			else if (calendarItem.CalendarItemType != CalendarItemType.Todo && !calendarItem.IsAllDay)
+			else if (calendarItem.CalendarItemType != CalendarItemType.Task && !calendarItem.IsAllDay)
 			{
 				dateTimeString += " " + calendarItem.AppStartDateTime.ToTimeFormatH();
 			}

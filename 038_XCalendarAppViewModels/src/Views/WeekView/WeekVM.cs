@@ -1,7 +1,7 @@
 using System.Runtime.CompilerServices;
 
 using BraneLin.Apps.Common.Drawing;
-using PrideTia.Apps.ViewModels.VMBase;
+using static PrideTia.Apps.ViewModels.VMBase;
 using XCalendarApp.Common.Settings;
 using XCalendarApp.Common.Timezones.DateTimes;
 using XCalendarApp.ViewModels.Common;

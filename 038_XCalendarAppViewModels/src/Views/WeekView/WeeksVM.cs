@@ -5,7 +5,7 @@ using XCalendarApp.Common.Settings;
 using XCalendarApp.ViewModels.Main;
 using PrideTia.Apps.ViewModels.Common;
 using XCalendarApp.ViewModels.Views.ContentView;
-using PrideTia.Apps.ViewModels.VMBase;
+using static PrideTia.Apps.ViewModels.VMBase;
 using BraneLin.Apps.Common.Platform;
 using XCalendarApp.Model.Updates;
 using System.Collections.Generic;
@@ -204,7 +204,7 @@ public class WeeksVM : ContentViewPagesBase<WeekVM>
         // is the order passed to DayCalendarItemLocationCalculator.
         var calendarItems = PrideTia.Apps.ViewModels.VMBase.Mediator.Send<CalendarItemsByDateRangeQuery, List<ICalendarItem>>(new CalendarItemsByDateRangeQuery(dayStartDate, dayEndDate)).Where(a => a.IsAllDay == false).OrderBy(a => a.AppStartDateTime).ThenByDescending(a => a.AppEndDateTime).ToList();
 
-        bool isIcsfxPhone = DeviceInfo.FormFactor == FormFactorType.Phone;
+        bool isIcsfxPhone = DeviceInfo.FormFactor == FormFactorType.Small;
 
         foreach (ICalendarItem hourCalendarItem in calendarItems)
         {

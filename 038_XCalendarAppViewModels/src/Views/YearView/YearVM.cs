@@ -1,5 +1,5 @@
 using BraneLin.Apps.Common.Drawing;
-using PrideTia.Apps.ViewModels.VMBase;
+using static PrideTia.Apps.ViewModels.VMBase;
 using XCalendarApp.Common.Settings;
 using XCalendarApp.Common.Timezones.DateTimes;
 using XCalendarApp.ViewModels.Common;

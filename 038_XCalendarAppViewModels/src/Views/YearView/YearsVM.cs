@@ -1,11 +1,9 @@
 using BraneLin.Apps.Common.Diagnostics;
 using BraneLin.Apps.Common.Threading;
-using PrideTia.Apps.ViewModels.Commands;
 using XCalendarApp.Common.DateTimes;
 using XCalendarApp.Common.Extensions;
 using XCalendarApp.Common.Settings;
 using XCalendarApp.Common.Timezones.DateTimes;
-using XCalendarApp.Common.Util;
 using XCalendarApp.Model.Updates;
 using XCalendarApp.ViewModels.Colors;
 using XCalendarApp.ViewModels.Common;

@@ -8,7 +8,7 @@ namespace XCalendarApp.CalDavProvider.CalDav
     /// Base factory for CalDAV accounts; these accounts sign in without OAuth2, so the OAuth2
     /// sign-in entry point throws NotSupportedException.
     /// </summary>
-    public abstract class CalDavBaseAccountFactory<T> : AccountFactoryProviderBase<T> where T : class, ICalendarAccount, new()
+    public abstract class CalDavBaseAccountFactory<T> : AccountFactoryProviderBase<T> where T : class, ICalendarAccount
     {
         public override IOAuth2Signin OAuth2Signin
         {
@@ -20,7 +20,7 @@ namespace XCalendarApp.CalDavProvider.CalDav
 
         protected sealed override T New()
         {
-            return new T();
+            return base.New();
         }
     }
 }

@@ -1,10 +1,7 @@
 using BraneLin.Apps.Common.ExceptionHandling;
-using BraneLin.Apps.Common.Threading.Async;
 using PrideTia.Apps.ViewModels.Interfaces;
 using PrideTia.Apps.ViewModels.Common;
-using XCalendarApp.ApplicationControl.Commands.CalendarItem;
 using XCalendarApp.Common;
-using XCalendarApp.Common.Helpers;
 using XCalendarApp.Common.Settings;
 using XCalendarApp.Common.Timezones.DateTimes;
 using XCalendarApp.Model.Updates;
@@ -17,7 +14,6 @@ using PrideTia.Apps.Model;
 using XCalendarApp.Model;
 using XCalendarApp.Model.Data;
 using XCalendarApp.Model.Settings;
-using XCalendarApp.ViewModels.Services;
 using XCalendarApp.ViewModels.Views.ContentView;
 using BraneLin.Apps.Common.Drawing;
 using XCalendarApp.ViewModels.Colors;
@@ -36,6 +32,11 @@ public class FilterMonthsVM :ContentViewPagesBase<FilterMonthVM>
         selectedDate = initialDate;        
         showWeekNumbers = ApplicationSettings.Instance.ShowWeekNumbers;
     }
+
+    /// <summary>
+    /// This view model is never used as a main content view, so asking for its view type throws.
+    /// </summary>
+    public override Main.ContentViewType CurrentView => throw new NotSupportedException();
 
     protected override int PositionCount => ApplicationDates.TotalMonthCount;
 
@@ -215,7 +216,7 @@ public class FilterMonthsVM :ContentViewPagesBase<FilterMonthVM>
     {
         List<FilterMonthWeekCalendarItemVM> calendarItems = new List<FilterMonthWeekCalendarItemVM>();
 
-        List<ICalendarItem> items = Mediator.Send(new CalendarItemsByDateRangeQuery(weekStartDate, weekEndDate, (ViewSettings?)null, false ) );
+        List<ICalendarItem> items = Mediator.Send<CalendarItemsByDateRangeQuery, List<ICalendarItem>>(new CalendarItemsByDateRangeQuery(weekStartDate, weekEndDate, (ViewSettings?)null, false ) );
         foreach( ICalendarItem item in items )
         {                
             FilterMonthWeekCalendarItemVM itemVm = new FilterMonthWeekCalendarItemVM()
@@ -224,7 +225,8 @@ public class FilterMonthsVM :ContentViewPagesBase<FilterMonthVM>
                 AppStartDateTime = item.AppStartDateTime,
                 AppEndDateTime = item.AppEndDateTime,
                 Color = CategoryColors.GetColor( item.CategoryID ),
-                RsvpStatus = item.RsvpStatus
+                RsvpStatus = item.RsvpStatus,
+                CalendarItemType = item.CalendarItemType
             };
 
             // An item that ends early on the next day and lasts under 8 hours is cut off at
@@ -293,6 +295,7 @@ public class FilterMonthWeekCalendarItemVM : IWeekCalendarItemLocation
     public AppDateTime AppEndDateTime { get; set; }
     public Color Color { get; set; }
     public RsvpType RsvpStatus { get; set; }
+    public CalendarItemType CalendarItemType { get; set; }
 
     #region IWeekCalendarItemLocation
 

@@ -4,9 +4,7 @@ using XCalendarApp.Common.Timezones.DateTimes;
 using XCalendarApp.ViewModels.Colors;
 using XCalendarApp.ViewModels.Common;
 using XCalendarApp.ViewModels.Themes;
-using XCalendarApp.ViewModels.Views.WeekView.Weeks;
 using XCalendarApp.ViewModels.Views.ContentView;
-using XCalendarApp.Main;
 
 namespace XCalendarApp.ViewModels.Views.ListView.Months
 {

@@ -1,5 +1,4 @@
 using BraneLin.Apps.Common.Drawing;
-using XCalendarApp.Common.Images;
 using XCalendarApp.Common.Timezones.DateTimes;
 using XCalendarApp.Model.Data;
 using XCalendarApp.ViewModels.Common;
@@ -16,6 +15,7 @@ namespace XCalendarApp.ViewModels.Views.ListView.Months
         public AppDateTime AppEndDateTime { get; set; }
         public Color Color { get; set; }
         public RsvpType RsvpStatus { get; set; }
+        public CalendarItemType CalendarItemType { get; set; }
 
         public short StartDay { get; set; }
         public short NumberOfDays { get; set; }

@@ -2,7 +2,6 @@ using BraneLin.Apps.Common.Drawing;
 using System;
 using XCalendarApp.Common.Settings;
 using XCalendarApp.Common.Timezones.DateTimes;
-using XCalendarApp.Main;
 using XCalendarApp.ViewModels.Main;
 using XCalendarApp.ViewModels.Themes;
 

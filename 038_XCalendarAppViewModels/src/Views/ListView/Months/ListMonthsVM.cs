@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using XCalendarApp.Common.Settings;
 using XCalendarApp.Common.Timezones.DateTimes;
-using XCalendarApp.Main;
 using XCalendarApp.Model;
 using XCalendarApp.Model.Data;
 using XCalendarApp.Model.Updates;
@@ -30,6 +29,8 @@ namespace XCalendarApp.ViewModels.Views.ListView.Months
         }
 
         #region Content View
+
+        public override ContentViewType CurrentView => ContentViewType.List;
 
         protected override int PositionCount => ApplicationDates.TotalMonthCount;
 
@@ -191,7 +192,7 @@ namespace XCalendarApp.ViewModels.Views.ListView.Months
                         var itemLocationCalculator = new WeekCalendarItemLocationCalculator();
                         // Called for its effect of setting StartDay, NumberOfDays and Row on each
                         // item; the return values are not used.
-                        var maxRecs = itemLocationCalculator.Calculate(
+                        itemLocationCalculator.Calculate(
                             new List<IWeekCalendarItemLocation>(items), 
                             firstDayOfWeekDate, 
                             firstDayOfWeekNextDate,
@@ -207,7 +208,7 @@ namespace XCalendarApp.ViewModels.Views.ListView.Months
         {
             var items = new List<ListMonthWeekCalendarItemVM>();
 
-            var calendarItems = Mediator.Send(new CalendarItemsByDateRangeQuery(weekStartDate, weekEndDate)).ToList();
+            var calendarItems = Mediator.Send<CalendarItemsByDateRangeQuery, List<ICalendarItem>>(new CalendarItemsByDateRangeQuery(weekStartDate, weekEndDate)).ToList();
             foreach (var calendarItem in calendarItems)
             {
                 var viewModel = new ListMonthWeekCalendarItemVM()
@@ -217,6 +218,7 @@ namespace XCalendarApp.ViewModels.Views.ListView.Months
                     AppEndDateTime = calendarItem.AppEndDateTime,
                     Color = CategoryColors.GetColor(calendarItem.CategoryID),
                     RsvpStatus = calendarItem.RsvpStatus,
+                    CalendarItemType = calendarItem.CalendarItemType,
                 };
 
                 // An item that runs into the next day for under 8 hours, e.g. 22:00 to 02:00, is

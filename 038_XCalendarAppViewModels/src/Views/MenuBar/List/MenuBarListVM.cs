@@ -3,7 +3,6 @@ using BraneLin.Apps.Common;
 using BraneLin.Apps.Common.DependencyServices;
 using BraneLin.Apps.Common.Drawing;
 using BraneLin.Apps.Common.ExceptionHandling;
-using PrideTia.Apps.ViewModels.Controls;
 using PrideTia.Apps.ViewModels.Dialogs;
 using XCalendarApp.Common.Settings;
 using XCalendarApp.Common.Timezones.DateTimes;

@@ -24,6 +24,7 @@ namespace XCalendarApp.ViewModels.Views.MenuBar.Months
         public short Row { get; set; }
 
         public RsvpType RsvpStatus {  get; set; }
+        public CalendarItemType CalendarItemType { get; set; }
 
         public UniqueModelID UniqueModelID { get; set; }
     }

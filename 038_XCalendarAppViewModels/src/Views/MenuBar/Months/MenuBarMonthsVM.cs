@@ -29,6 +29,11 @@ namespace XCalendarApp.ViewModels.Views.MenuBar.Months
             this.menuBarVM = menuBarVM;
         }
 
+        /// <summary>
+        /// This view model is never used as a main content view, so asking for its view type throws.
+        /// </summary>
+        public override Main.ContentViewType CurrentView => throw new NotSupportedException();
+
         protected override int PositionCount
         {
             get { return ApplicationDates.TotalMonthCount; }
@@ -187,7 +192,8 @@ namespace XCalendarApp.ViewModels.Views.MenuBar.Months
                     AppStartDateTime = item.AppStartDateTime,
                     AppEndDateTime = item.AppEndDateTime,
                     Color = XCalendarApp.ViewModels.Colors.CategoryColors.GetColor(item.CategoryID),
-                    RsvpStatus = item.RsvpStatus
+                    RsvpStatus = item.RsvpStatus,
+                    CalendarItemType = item.CalendarItemType
                 };
                 // An item that ends on the next day but lasts under 8 hours is clipped to
                 // midnight, so a 22:00 to 02:00 appointment draws only on its start day.

@@ -4,7 +4,7 @@ using BraneLin.Apps.Common.ExceptionHandling;
 using NeoSmart.Unicode;
 using PrideTia.Apps.ViewModels;
 using PrideTia.Apps.ViewModels.Dialogs;
-using PrideTia.Apps.ViewModels.VMBase;
+using static PrideTia.Apps.ViewModels.VMBase;
 using System;
 using System.Collections.Generic;
 using System.Linq;

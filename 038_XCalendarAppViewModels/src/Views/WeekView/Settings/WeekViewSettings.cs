@@ -23,9 +23,9 @@ public class WeekViewSettings
 
     public WeekViewType DefaultWeekViewType
     {
-        // When nothing is stored, this is Type_1 on macOS and Type_3 elsewhere. The setter stores
+        // When nothing is stored, this is Columns8 on macOS and ColumnsWithSubRows elsewhere. The setter stores
         // the enum as an int.
-        get => _settings.GetSetting(nameof(DefaultWeekViewType), DeviceInfo.GetOSType() == OSType.MacOS ? WeekViewType.Type_1 : WeekViewType.Type_3);
+        get => _settings.GetSetting(nameof(DefaultWeekViewType), DeviceInfo.GetOSType() == OSType.MacOS ? WeekViewType.Columns8 : WeekViewType.ColumnsWithSubRows);
         set => _settings.SetSetting(nameof(DefaultWeekViewType), (int)value);
     }
 

@@ -127,7 +127,7 @@ namespace XCalendarApp.Native.Droid.BackgroundTasks
             // Work started without a caller's parameters syncs as Background.
             if (mRunningSyncParam == null)
             {
-                mRunningSyncParam = new SyncParam(SyncReason.Background);
+                mRunningSyncParam = new SyncParam(SyncReason.BackgroundInterval);
             }
 
             return await XDependencyService.Get<SyncManager>()._SyncEx(mRunningSyncParam);

@@ -1,5 +1,6 @@
 using System;
 using XCalendarApp.Model.Settings;
+using PrideTia.Apps.Model.Domain.Accounts;
 
 namespace XCalendarApp.Native.Droid.Util
 {

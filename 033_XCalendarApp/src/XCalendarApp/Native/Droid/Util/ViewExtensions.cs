@@ -4,6 +4,7 @@ using Android.Views;
 using Android.Widget;
 using AndroidX.RecyclerView.Widget;
 using XCalendarApp.Model.Settings;
+using PrideTia.Apps.Model.Domain.Accounts;
 
 namespace XCalendarApp.Native.Droid.Util
 {

@@ -15,7 +15,7 @@ namespace XCalendarApp.Native.Droid.Views
         {
             var retVal = xColor.ToPlatformColor();
 
-            if ((rsvpStatus == RsvpType.Tentative) || (rsvpStatus == RsvpType.NotResponded))
+            if ((rsvpStatus == RsvpType.Tentative) || (rsvpStatus == RsvpType.NotReplied))
                 maxAlpha = 128;
 
             if (maxAlpha != null && xColor.A > maxAlpha)

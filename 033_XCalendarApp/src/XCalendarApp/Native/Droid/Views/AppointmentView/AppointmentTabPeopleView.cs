@@ -116,11 +116,11 @@ namespace XCalendarApp.Native.Droid.Views.AppointmentView
 
                 switch (item.Response)
                 {
-                    case RsvpType.Accepted:
+                    case RsvpType.Accept:
                         result = Resource.Drawable.ic_baseline_check_24px;
                         break;
 
-                    case RsvpType.Declined:
+                    case RsvpType.Decline:
                         result = Resource.Drawable.ic_baseline_close_24px;
                         break;
 
@@ -143,11 +143,11 @@ namespace XCalendarApp.Native.Droid.Views.AppointmentView
                 var color = ColorHelper.GetTertiaryTextColor();
                 switch (item.Response)
                 {
-                    case RsvpType.Accepted:
+                    case RsvpType.Accept:
                         color = AppointmentPeopleVM.ColorAccepted.ToPlatformColor();
                         break;
 
-                    case RsvpType.Declined:
+                    case RsvpType.Decline:
                         color = AppointmentPeopleVM.ColorDeclined.ToPlatformColor();
                         break;
                 }
