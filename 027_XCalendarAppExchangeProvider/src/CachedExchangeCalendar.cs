@@ -27,7 +27,7 @@ namespace XCalendarApp.ExchangeProvider
 		public override AppointmentSupportedType Supported
 		{
 			get {
-				return AppointmentSupportedType.Location | AppointmentSupportedType.Invitees
+				return AppointmentSupportedTypeDefaults.Supported | AppointmentSupportedType.Location | AppointmentSupportedType.Invitees
 					   | AppointmentSupportedType.Reminder | AppointmentSupportedType.WholeDay;
 			}
 		}

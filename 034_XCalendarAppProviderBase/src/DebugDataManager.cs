@@ -1,38 +1,31 @@
 namespace XCalendarApp.ProviderBase
 {
     using System;
+    using BraneLin.Apps.Common.DependencyServices;
+    using BraneLin.Apps.Common.Mediator;
     using Model.Data;
     using Model.DebugData;
-    using SQLite;
+    using Queries.Debug;
 
     /// <summary>
-    /// Each call opens its own unit of work, returning stored debug text for one appointment,
-    /// calendar or account.
+    /// Returns stored debug text for one appointment, calendar or account through the debug
+    /// queries.
     /// </summary>
     public class DebugDataManager : IDebugDataManager
     {
         public string GetAppointmentDebugData(UniqueModelID uniqueModelId)
         {
-            using (var unitOfWork = new UnitOfWork(false, false, "GetAppointmentDebugData"))
-            {
-                return unitOfWork.AppointmentItems.GetDebugData(uniqueModelId.ID);
-            }
+            return XDependencyService.Get<IMediator>().Send<DebugAppointmentDataQuery, string>(new DebugAppointmentDataQuery(uniqueModelId));
         }
 
         public string GetCalendarDebugData(Guid calendarID)
         {
-            using (var unitOfWork = new UnitOfWork(false, false, "GetCalendarDebugData"))
-            {
-                return unitOfWork.Calendars.GetDebugData(calendarID);
-            }
+            return XDependencyService.Get<IMediator>().Send<DebugCalendarDataQuery, string>(new DebugCalendarDataQuery(calendarID));
         }
 
         public string GetAccountDebugData(Guid accountID)
         {
-            using (var unitOfWork = new UnitOfWork(false, false, "GetAccountDebugData"))
-            {
-                return unitOfWork.Accounts.GetDebugData(accountID);
-            }
+            return XDependencyService.Get<IMediator>().Send<DebugAccountDataQuery, string>(new DebugAccountDataQuery(accountID));
         }
     }
 }

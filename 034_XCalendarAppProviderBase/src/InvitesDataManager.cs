@@ -2,11 +2,14 @@ namespace XCalendarApp.ProviderBase
 {
     using System.Collections.Generic;
     using System.Linq;
-    using SQLite;
+    using BraneLin.Apps.Common.DependencyServices;
+    using BraneLin.Apps.Common.Mediator;
     using XCalendarApp.Model.Data;
     using XCalendarApp.Model.InvitesData;
     using XCalendarApp.Model.Settings;
-    using XCalendarApp.SQLite.Reports;
+    using XCalendarApp.Queries.Invites;
+    using XCalendarApp.Queries.Views;
+    using XCalendarApp.QueryHandlers.Handlers.Invites;
     using XCalendarApp.Common.Timezones;
     using XCalendarApp.Common.Timezones.DateTimes;
 
@@ -52,15 +55,8 @@ namespace XCalendarApp.ProviderBase
         /// <returns>List&lt;IInviteData&gt;.</returns>
         private List<IInviteData> GetInvites(RsvpType rsvpStatus, ViewSettings viewSettings, UtcDateTime? dtFrom)
         {
-            using (var uow = new SQLite.UnitOfWork(readOnly: true, loggerCallerMemberName: "GetInvites"))
-            {
-                // The excluded categories are copied to a list before they go to the query; a null
-                // dtFrom means no date bound.
-                List<InviteReport> invites = uow.AppointmentItems.GetInvitesList(rsvpStatus, viewSettings.ExcludedCategories.ToList(), dtFrom);
-
-                // The conversion runs while the unit of work is still open, before it is disposed.
-                return Appointments2Invites(invites);
-            }
+            // A null dtFrom means no date bound.
+            return Appointments2Invites(XDependencyService.Get<InvitesHelper>().GetInvites(rsvpStatus, viewSettings, dtFrom));
         }
 
         /// <summary>
@@ -68,13 +64,12 @@ namespace XCalendarApp.ProviderBase
         /// </summary>
         /// <param name="appointments">The appointments.</param>
         /// <returns>List&lt;IInviteData&gt;.</returns>
-        private List<IInviteData> Appointments2Invites(List<InviteReport> appointments)
+        private List<IInviteData> Appointments2Invites(List<InviteDataView> appointments)
         {
-            // The appointment item ID becomes the invite's UniqueModelID as a string; every other
-            // field is copied unchanged.
+            // Every field is copied unchanged.
             return appointments.Select(a => new InviteData
             {
-                UniqueModelID = new UniqueModelID(a.AppointmentItemID.ToString()),
+                UniqueModelID = a.UniqueModelID,
                 CategoryID = a.CategoryID,
                 IsRecurrence = a.IsRecurrence,
                 Location = a.Location,
@@ -93,12 +88,9 @@ namespace XCalendarApp.ProviderBase
         /// <returns>System.Int32.</returns>
         public int GetUnansweredCount()
         {
-            using (var uow = new SQLite.UnitOfWork(readOnly: true, loggerCallerMemberName: "GetUnansweredCount"))
-            {
-                // This count applies no category or date filter, so it can differ from the length
-                // of GetUnanswered.
-                return uow.AppointmentItems.GetCount(RsvpType.NotReplied);
-            }
+            // This count applies no category filter, so it can differ from the length of
+            // GetUnanswered.
+            return XDependencyService.Get<IMediator>().Send<InvitesUnansweredCountQuery, int>(new InvitesUnansweredCountQuery());
         }
     }
 }

@@ -237,10 +237,10 @@ namespace Android.Content.Res
             if (name == null) return null;
             var android = name.StartsWith("android:", StringComparison.Ordinal);
             var local = android ? name.Substring(8) : name;
+            if (_set is XmlAttributeSet xml) return android ? xml.GetAndroid(local) : xml.GetApp(local);
             for (int i = 0; i < _set.AttributeCount; i++)
             {
-                var attrName = _set.GetAttributeName(i);
-                if (attrName == local && (_set is not XmlAttributeSet xml || (xml.GetAndroid(local) != null) == android)) return _set.GetAttributeValue(i);
+                if (_set.GetAttributeName(i) == local) return _set.GetAttributeValue(i);
             }
             return null;
         }

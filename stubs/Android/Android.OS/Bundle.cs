@@ -26,3 +26,14 @@ namespace Android.OS
         public override string ToString() => "Bundle[" + string.Join(", ", _values.Select(kv => kv.Key + "=" + kv.Value)) + "]";
     }
 }
+
+namespace Android.OS
+{
+    public interface IBinder
+    {
+    }
+
+    public interface IParcelable
+    {
+    }
+}

@@ -18,6 +18,7 @@ namespace Android.Runtime
         private static readonly Dictionary<int, (string Kind, string Name)> _names = new Dictionary<int, (string, string)>();
         private static readonly Dictionary<(string, string), string> _files = new Dictionary<(string, string), string>();
         private static readonly Dictionary<(string, string), string> _values = new Dictionary<(string, string), string>();
+        private static readonly Dictionary<string, (string Parent, Dictionary<string, string> Items)> _styles = new Dictionary<string, (string, Dictionary<string, string>)>();
         // Ids given to names no table knows (e.g. @+id/x of a layout whose R was not registered); above aapt's range.
         private static int _nextFreeId = 0x7f700000;
 
@@ -41,6 +42,28 @@ namespace Android.Runtime
             Register("layout", "android:simple_dropdown_item_1line", Android.Resource.Layout.SimpleDropDownItem1Line);
             Register("layout", "android:simple_list_item_2", Android.Resource.Layout.SimpleListItem2);
             Register("layout", "android:simple_spinner_dropdown_item", Android.Resource.Layout.SimpleSpinnerDropDownItem);
+            Register("attr", "android:colorBackground", Android.Resource.Attribute.ColorBackground);
+            Register("attr", "android:selectableItemBackground", Android.Resource.Attribute.SelectableItemBackground);
+            Register("attr", "android:state_checked", Android.Resource.Attribute.StateChecked);
+            Register("attr", "android:textAppearanceListItemSecondary", Android.Resource.Attribute.TextAppearanceListItemSecondary);
+            Register("attr", "android:textColorPrimary", Android.Resource.Attribute.TextColorPrimary);
+            Register("attr", "android:textColorSecondary", Android.Resource.Attribute.TextColorSecondary);
+            Register("attr", "android:textColorTertiary", Android.Resource.Attribute.TextColorTertiary);
+            Register("style", "android:TextAppearance", Android.Resource.Style.TextAppearance);
+            Register("style", "android:TextAppearance.Large", Android.Resource.Style.TextAppearanceLarge);
+            Register("style", "android:TextAppearance.Small", Android.Resource.Style.TextAppearanceSmall);
+            Register("drawable", "android:list_selector_background", 0x01080062);
+            // Framework colours (the light theme's defaults) with their framework ids.
+            foreach (var (name, id, value) in new[]
+            {
+                ("primary_text_light", 0x01060003, "#de000000"), ("secondary_text_light", 0x01060007, "#8a000000"),
+                ("tertiary_text_light", 0x01060011, "#61000000"), ("background_light", 0x0106000f, "#ffffffff"),
+                ("white", 0x0106000b, "#ffffffff"), ("black", 0x0106000c, "#ff000000"), ("transparent", 0x0106000d, "#00000000")
+            })
+            {
+                Register("color", "android:" + name, id);
+                SetValue("color", "android:" + name, value);
+            }
         }
 
         /// <summary>Names are kept as the designer writes them: '.' of style names becomes '_'.</summary>
@@ -159,7 +182,14 @@ namespace Android.Runtime
                 if (name == null) continue;
                 var kind = element.Name.LocalName;
                 if (kind == "item") kind = (string)element.Attribute("type") ?? kind;
-                if (kind == "declare-styleable" || kind == "style" || kind == "attr") continue;
+                if (kind == "style")
+                {
+                    var items = element.Elements("item").Where(i => i.Attribute("name") != null)
+                        .ToDictionary(i => (string)i.Attribute("name"), i => i.Value.Trim());
+                    lock (_lock) _styles[Key(name)] = ((string)element.Attribute("parent"), items);
+                    continue;
+                }
+                if (kind == "declare-styleable" || kind == "attr") continue;
                 if (kind == "string") SetValue(kind, name, UnescapeString(element.Value));
                 else SetValue(kind, name, element.Value.Trim());
             }
@@ -216,6 +246,37 @@ namespace Android.Runtime
                 value = next;
             }
             return value;
+        }
+
+        /// <summary>The value of an attribute in a style or its parents (parent="..." or the dotted-name prefix);
+        /// attribute names as the style writes them ("android:textColorPrimary", "colorPrimary").</summary>
+        public static string GetStyleItem(string style, string attribute)
+        {
+            lock (_lock)
+            {
+                for (int depth = 0; depth < 20 && style != null; depth++)
+                {
+                    style = Key(style);
+                    if (!_styles.TryGetValue(style, out var entry))
+                    {
+                        var cut = style.LastIndexOf('_');
+                        style = cut > 0 ? style.Substring(0, cut) : null;
+                        continue;
+                    }
+                    if (entry.Items.TryGetValue(attribute, out var value)) return value;
+                    if (entry.Parent != null)
+                    {
+                        var parent = entry.Parent;
+                        style = parent.StartsWith("@", StringComparison.Ordinal) ? parent.Substring(parent.IndexOf('/') + 1) : parent;
+                    }
+                    else
+                    {
+                        var cut = style.LastIndexOf('_');
+                        style = cut > 0 ? style.Substring(0, cut) : null;
+                    }
+                }
+                return null;
+            }
         }
 
         /// <summary>The path of a layout/menu/xml/drawable file by id, null when none was recorded.</summary>

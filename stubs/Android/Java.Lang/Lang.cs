@@ -63,3 +63,11 @@ namespace Java.Lang
         void Run();
     }
 }
+
+namespace Java.Lang
+{
+    public class IllegalStateException : Throwable
+    {
+        public IllegalStateException(string message) : base(message) { }
+    }
+}

@@ -359,7 +359,7 @@ namespace XCalendarApp.ProviderBase;
                 Location = appointment.Location,
                 OrganizerName = appointment.Organizer?.DisplayName ?? appointment.Organizer?.EmailAddress,
                 RespondUrl = (!appointment.Enabled.IsSet(AppointmentSupportedType.Respond) && !appointment.Enabled.IsSet(AppointmentSupportedType.RespondByUrl)) ? null : appointment.Url,
-                RsvpStatus = (appointment.Enabled.IsSet(AppointmentSupportedType.Respond) || appointment.Enabled.IsSet(AppointmentSupportedType.RespondByUrl)) ? appointment.RsvpStatus : RsvpType.NotReplied, // in a way to not mislead..
+                RsvpStatus = (appointment.Enabled.IsSet(AppointmentSupportedType.Respond) || appointment.Enabled.IsSet(AppointmentSupportedType.RespondByUrl)) ? appointment.RsvpStatus : RsvpType.None, // in a way to not mislead..
                 IsRecurrence = appointment.IsRecurrence,
             };
             // Everything that is not a queryable column is packed into one XML blob; adding a
