@@ -17,7 +17,7 @@ DAV_PASSWORD=test
 HOSTS="config.example payment-service.example identity.licensing-service.example api.licensing-service.example
 account.licensing-service.example www.pushserver.example webcal.test accounts.google.com www.googleapis.com
 content-people.googleapis.com people.googleapis.com login.microsoftonline.com graph.microsoft.com
-outlook.office.com stubs.test dav.test"
+outlook.office.com stubs.test dav.test exchange.test autodiscover.exchange.test"
 
 # Prints the pid in FILE when that process is still running with WORD in its command line.
 running() {

@@ -1,6 +1,6 @@
 // Stands in for the outside servers the app talks to that can't be had here (config files, payment
-// verification, licensing, push registration, WebCal files, Google, Microsoft identity + Graph and
-// Outlook REST). One program answers for all of their host names, which /etc/hosts points at this
+// verification, licensing, push registration, WebCal files, Google, Microsoft identity + Graph,
+// Outlook REST, Exchange EWS and Autodiscover). One program answers for all of their host names, which /etc/hosts points at this
 // machine: HTTPS on 443 (certificate from stubs/servers.sh's own CA) and HTTP on 80.
 // Test-only control endpoints live on the host name stubs.test.
 using System.Net;
@@ -42,5 +42,6 @@ GooglePeople.Map(app);
 MicrosoftIdentity.Map(app);
 MicrosoftGraph.Map(app);
 OutlookRest.Map(app);
+Ews.Map(app);
 
 app.Run();

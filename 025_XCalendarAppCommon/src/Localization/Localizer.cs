@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using XCalendarApp.Common.DependencyServices;
+using BraneLin.Apps.Common.Localization;
 
 namespace XCalendarApp.Common.Localization
 {
@@ -9,8 +10,8 @@ namespace XCalendarApp.Common.Localization
         /// <summary>
         /// Resolved on first use, after the dependency service is set up.
         /// </summary>
-        private static Lazy<IXLocalization> _localizer = new Lazy<IXLocalization>(() => XDependencyService.Get<IXLocalization>());
-        private static IXLocalization localizer => _localizer.Value;
+        private static Lazy<ILocalization> _localizer = new Lazy<ILocalization>(() => XDependencyService.Get<ILocalization>());
+        private static ILocalization localizer => _localizer.Value;
 
         public static string GetString(string identifier, params object[] parameters)
         {
