@@ -21,7 +21,7 @@ namespace XCalendarApp.MicrosoftProvider
 
         public override AppointmentSupportedType Supported
         {
-            get { return AppointmentSupportedType.Edit | AppointmentSupportedType.CategoryColor; }
+            get { return AppointmentSupportedType.Edit | AppointmentSupportedType.CategoryColor | AppointmentSupportedType.Delete | AppointmentSupportedType.Subject | AppointmentSupportedType.Description | AppointmentSupportedType.StartEndDateTime | AppointmentSupportedType.WholeDay | AppointmentSupportedType.Location | AppointmentSupportedType.Reminder | AppointmentSupportedType.Invitees; }
         }
 
 

@@ -6,7 +6,9 @@ using BraneLin.Apps.Common.Net.Settings;
 using BraneLin.Apps.Common.Threading;
 using XCalendarApp.ApplicationControl.ApplicationServices;
 using XCalendarApp.Model;
+using XCalendarApp.Model.ExpandedData;
 using XCalendarApp.Common.Settings;
+using XCalendarApp.ProviderBase;
 using XCalendarApp.Queries;
 using XCalendarApp.Queries.Model;
 using XCalendarApp.SQLite;
@@ -69,6 +71,11 @@ namespace XCalendarApp.ApplicationControl
             // receives the settings as they stand.
             XDependencyService.Get<CalendarDatabase>().Migrate(_applicationSettings);
             launchMessages.AddMessage("CreateDatabaseStructure");
+
+            // The model reads expanded items, invites and debug data through these managers once
+            // the database exists.
+            _model.Init(XDependencyService.Get<IExpandedDataManager>(), new InvitesDataManager(), new DebugDataManager());
+            launchMessages.AddMessage("mModel.Init");
         }
 
         /// <summary>

@@ -31,7 +31,8 @@ namespace XCalendarApp.GoogleProvider
         {
             get
             {
-                return AppointmentSupportedType.WholeDay
+                return AppointmentSupportedType.Edit | AppointmentSupportedType.Delete | AppointmentSupportedType.StartEndDateTime | AppointmentSupportedType.Description
+                       | AppointmentSupportedType.WholeDay
                        | AppointmentSupportedType.Invitees
                        | AppointmentSupportedType.BusyStatus
                        | AppointmentSupportedType.CategoryColor

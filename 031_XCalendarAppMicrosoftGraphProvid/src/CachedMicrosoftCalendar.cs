@@ -32,7 +32,8 @@ namespace XCalendarApp.MicrosoftGraphProvider
         {
             get
             {
-                return AppointmentSupportedType.StartEndDateTime |
+                return AppointmentSupportedType.Delete | AppointmentSupportedType.Subject | AppointmentSupportedType.Description | AppointmentSupportedType.Location | AppointmentSupportedType.Reminder | AppointmentSupportedType.WholeDay |
+                    AppointmentSupportedType.StartEndDateTime |
                     AppointmentSupportedType.Edit |
                     AppointmentSupportedType.RecurrencePattern |
                     AppointmentSupportedType.Invitees |

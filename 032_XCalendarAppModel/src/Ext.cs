@@ -14,7 +14,8 @@ namespace XCalendarApp.Model;
 public static class Ext {
     public static IServiceCollection AddModels(this IServiceCollection services) {
         services.AddPrideTiaModel();
-        services.AddSingleton<ViewSettings>();
+        // The query handlers filter with the model's view settings, which the filter dialog changes.
+        services.AddSingleton<ViewSettings>(sp => sp.GetRequiredService<IModel>().ViewSettings);
         services.AddSingleton<FavoriteEmojiSettings>();
         services.AddSingleton<Categories>();
         services.AddSingleton<IModel, Model>();

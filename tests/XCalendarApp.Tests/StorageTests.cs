@@ -1,5 +1,6 @@
 using BraneLin.Apps.Common.Files;
 using BraneLin.Apps.Common.Mediator;
+using BraneLin.Apps.Common.Settings;
 using Microsoft.Extensions.DependencyInjection;
 using PrideTia.Apps.Model.Domain.Accounts;
 using PrideTia.Apps.Model.Settings;
@@ -106,6 +107,31 @@ public class StorageTests : IDisposable
         Assert.Equal(5, occurrences.Count);
         Assert.All(occurrences, o => Assert.Equal("Stand-up", o.Subject));
         Assert.Equal(Enumerable.Range(0, 5).Select(i => first.AddDays(i)), occurrences.Select(o => o.AppStartDateTime.ToAppDate()).OrderBy(d => d));
+    }
+
+    [Fact]
+    public async Task CategoryFilter_HidesTheExcludedCategory_FromTheViewsAndSearch()
+    {
+        var account = await CreateAccount();
+        var day = AppDate.Today.AddDays(2);
+        foreach (var (subject, category) in new[] { ("Work meeting", 3), ("Football", 5) })
+        {
+            account.AddAppointment(account.Calendars.Single(), new CachedAppointmentFields
+            {
+                Subject = subject,
+                StartDateTime = new TZDateTime(day.Year, day.Month, day.Day, 10, 0, 0),
+                EndDateTime = new TZDateTime(day.Year, day.Month, day.Day, 11, 0, 0),
+                RecurrenceType = RecurrenceType.None,
+                AppointmentCategoryID = category,
+            }, out _);
+        }
+
+        // As the filter dialog does (038 FilterVM): untick a category in the model's view settings.
+        _services.GetRequiredService<IModel>().ViewSettings.SetState(3, false);
+
+        Assert.Equal("Football", Assert.Single(ItemsOn(day, day.AddDays(1))).Subject);
+        Assert.Empty(Search("meeting"));
+        Assert.Equal("3", _services.GetRequiredService<IAppSettings>().GetSetting(nameof(ApplicationSettings.ExcludedCategories), ""));
     }
 
     private async Task<TestAccount> CreateAccount()

@@ -138,6 +138,8 @@ namespace Android.Content.Res
             return new BitmapDrawable(this, new Bitmap(id, 0, 0));
         }
 
+        public Theme NewTheme() => new Theme(this);
+
         public class NotFoundException : Exception
         {
             public NotFoundException(string message) : base(message) { }

@@ -24,6 +24,9 @@ namespace Android.Content
         /// <summary>Host hook: the intents given to SendBroadcast, in order.</summary>
         public static List<Intent> SentBroadcasts { get; } = new List<Intent>();
 
+        /// <summary>Host hook: the intents given to StartService, in order.</summary>
+        public static List<Intent> StartedServices { get; } = new List<Intent>();
+
         /// <summary>Host hook: the app's data folder (FilesDir is its "files" subfolder).</summary>
         public static string DataDirectory { get; set; } = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "android-host", "data");
 
@@ -86,6 +89,12 @@ namespace Android.Content
         public virtual void StartActivity(Intent intent)
         {
             lock (StartedActivities) StartedActivities.Add(intent);
+        }
+
+        public virtual ComponentName StartService(Intent service)
+        {
+            lock (StartedServices) StartedServices.Add(service);
+            return service.Component;
         }
 
         public virtual void SendBroadcast(Intent intent)

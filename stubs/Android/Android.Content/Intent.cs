@@ -83,6 +83,19 @@ namespace Android.Content
         public long GetLongExtra(string name, long defaultValue) => _extras.TryGetValue(name, out var v) && v is long l ? l : defaultValue;
         public bool HasExtra(string name) => _extras.ContainsKey(name);
 
+        /// <summary>A copy of this intent whose missing action, data and type come from <paramref name="other"/>, with
+        /// its extras added (Android's fillIn with no flags).</summary>
+        public Intent FillIn(Intent other)
+        {
+            var copy = (Intent)MemberwiseClone();
+            copy._extrasCopy(this);
+            copy.Action ??= other.Action;
+            copy.Data ??= other.Data;
+            copy.Type ??= other.Type;
+            foreach (var extra in other._extras) copy._extras[extra.Key] = extra.Value;
+            return copy;
+        }
+
         public static Intent CreateChooser(Intent target, string title)
         {
             var chooser = new Intent(ActionChooser);
@@ -143,7 +156,5 @@ namespace Android.Content
         public bool Enabled { get; set; }
         public bool Exported { get; set; }
         public string Label { get; set; }
-        public string Name { get; set; }
-        public string Permission { get; set; }
     }
 }

@@ -237,6 +237,7 @@ namespace Android.Views
                 if (child.Visibility == ViewStates.Gone) continue;
                 var (ml, mt, mr, mb) = Margins(child);
                 var gravity = (child.LayoutParameters as Android.Widget.FrameLayout.LayoutParams)?.Gravity ?? GravityFlags.NoGravity;
+                if (gravity == (GravityFlags)(-1)) gravity = GravityFlags.NoGravity;
                 var width = child.MeasuredWidth;
                 var height = child.MeasuredHeight;
                 var innerWidth = r - l - PaddingLeft - PaddingRight;
