@@ -26,6 +26,8 @@ using XCalendarApp.Model.Recurrences;
 using XCalendarApp.Model.Settings;
 using XCalendarApp.ProviderBase;
 using XCalendarApp.Queries.CalendarItems;
+using XCalendarApp.Queries.Invites;
+using XCalendarApp.Queries.Views;
 using XCalendarApp.QueryHandlers;
 using XCalendarApp.SQLite;
 using XCalendarApp.WebCalProvider;
@@ -125,13 +127,61 @@ public class CalDavTests : IDisposable
             EndDateTime = new TZDateTime(tomorrow.Year, tomorrow.Month, tomorrow.Day, 15, 0, 0),
             RecurrenceType = RecurrenceType.None,
         };
-        account.AddAppointment(calendar, fields, out _);
+        account.AddAppointment(calendar, fields, out var modelId);
         await Sync(account);
 
         var onServer = Dav(HttpMethod.Get, _calendarUrl);
         Assert.Contains("SUMMARY:Made in the app", onServer);
         Assert.Contains("SUMMARY:Made on the server", onServer);
         Assert.Equal(2, ItemsOn(tomorrow, tomorrow.AddDays(2)).Count);
+
+        // A local change and then a local delete reach the server too.
+        fields.Subject = "Changed in the app";
+        account.UpdateAppointment(modelId, fields);
+        await Sync(account);
+        onServer = Dav(HttpMethod.Get, _calendarUrl);
+        Assert.Contains("SUMMARY:Changed in the app", onServer);
+        Assert.DoesNotContain("SUMMARY:Made in the app", onServer);
+
+        account.DeleteAppointment(modelId);
+        await Sync(account);
+        Assert.DoesNotContain("SUMMARY:Changed in the app", Dav(HttpMethod.Get, _calendarUrl));
+        Assert.Equal("Made on the server", Assert.Single(ItemsOn(tomorrow, tomorrow.AddDays(2))).Subject);
+    }
+
+    [Fact]
+    public async Task CalDavInvitation_IsUnanswered_AndTheAcceptanceReachesTheServer()
+    {
+        var day = AppDate.Today.AddDays(2);
+        var uid = Guid.NewGuid().ToString();
+        // The account's own address is its user name (CheckProviderAccountInfo), which the sync
+        // stamps on every event as AccountEmail; that is how the user's ATTENDEE entry is found.
+        Dav(HttpMethod.Put, _calendarUrl + uid + ".ics", "text/calendar", Ics(
+            "BEGIN:VEVENT", "UID:" + uid, "DTSTAMP:20250101T000000Z",
+            $"DTSTART:{day.Year:0000}{day.Month:00}{day.Day:00}T090000Z",
+            $"DTEND:{day.Year:0000}{day.Month:00}{day.Day:00}T100000Z",
+            "SUMMARY:Planning", "ORGANIZER;CN=Olga Organizer:mailto:olga@example.org",
+            "ATTENDEE;CN=Olga Organizer;PARTSTAT=ACCEPTED:mailto:olga@example.org",
+            "ATTENDEE;PARTSTAT=NEEDS-ACTION;RSVP=TRUE:mailto:" + DavUser, "END:VEVENT"));
+
+        var account = await Connect<CalDavAccount>(new CalDavAccountFactory());
+        await Sync(account);
+        var invite = Assert.Single(_mediator.Send<InvitesUnansweredQuery, List<InviteDataView>>(new InvitesUnansweredQuery()));
+        Assert.Equal("Planning", invite.Subject);
+        var invitation = account.GetAppointmentByModelId(invite.UniqueModelID);
+        Assert.False(invitation.IsUserOrganizer);
+        Assert.Equal(RsvpType.NotReplied, invitation.RsvpStatus);
+
+        // As 022 SetAppointmentReplyStatusCommand does through Model.SetAppointmentStatus; the
+        // next sync puts the answer on the server.
+        account.SetAppointmentStatus(invitation.UniqueModelID, invitation, RsvpType.Accept);
+        await Sync(account);
+
+        Assert.Empty(_mediator.Send<InvitesUnansweredQuery, List<InviteDataView>>(new InvitesUnansweredQuery()));
+        var onServer = Dav(HttpMethod.Get, _calendarUrl + uid + ".ics").Replace("\r\n ", "");
+        var attendee = Assert.Single(onServer.Split("\r\n"), l => l.StartsWith("ATTENDEE") && l.EndsWith(":mailto:" + DavUser));
+        Assert.Contains("PARTSTAT=ACCEPTED", attendee);
+        Assert.Contains("ORGANIZER;CN=Olga Organizer:mailto:olga@example.org", onServer);
     }
 
     [Fact]

@@ -1,7 +1,7 @@
 using System;
 using System.Net;
 using System.Text;
-using XCalendarApp.Common.Net;
+using BraneLin.Apps.Common.Net.Exceptions;
 
 namespace XCalendarApp.ProviderBase.Exceptions
 {

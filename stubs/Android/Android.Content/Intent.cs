@@ -31,7 +31,7 @@ namespace Android.Content
         public const string ExtraText = "android.intent.extra.TEXT";
         public const string ExtraTitle = "android.intent.extra.TITLE";
 
-        private readonly Dictionary<string, object> _extras = new Dictionary<string, object>();
+        private Dictionary<string, object> _extras = new Dictionary<string, object>();
 
         public Intent() { }
 
@@ -66,7 +66,7 @@ namespace Android.Content
 
         public Intent SetAction(string action) { Action = action; return this; }
 
-        public Intent SetData(Android.Net.Uri data) { Data = data; return this; }
+        public Intent SetData(Android.Net.Uri uri) { Data = uri; return this; }
 
         public Intent SetType(string type) { Type = type; return this; }
 
@@ -77,18 +77,23 @@ namespace Android.Content
         public Intent PutExtra(string name, int value) { _extras[name] = value; return this; }
         public Intent PutExtra(string name, long value) { _extras[name] = value; return this; }
         public Intent PutExtra(string name, Android.OS.IParcelable value) { _extras[name] = value; return this; }
+        public Intent PutExtra(string name, int[] value) { _extras[name] = value; return this; }
+        public Intent PutExtra(string name, Android.OS.Bundle value) { _extras[name] = value; return this; }
 
         public string GetStringExtra(string name) => _extras.TryGetValue(name, out var v) ? v as string : null;
         public bool GetBooleanExtra(string name, bool defaultValue) => _extras.TryGetValue(name, out var v) && v is bool b ? b : defaultValue;
         public long GetLongExtra(string name, long defaultValue) => _extras.TryGetValue(name, out var v) && v is long l ? l : defaultValue;
         public bool HasExtra(string name) => _extras.ContainsKey(name);
+        public int[] GetIntArrayExtra(string name) => _extras.TryGetValue(name, out var v) ? v as int[] : null;
+        public Android.OS.Bundle GetBundleExtra(string name) => _extras.TryGetValue(name, out var v) ? v as Android.OS.Bundle : null;
+        public int GetIntExtra(string name, int defaultValue) => _extras.TryGetValue(name, out var v) && v is int i ? i : defaultValue;
 
         /// <summary>A copy of this intent whose missing action, data and type come from <paramref name="other"/>, with
         /// its extras added (Android's fillIn with no flags).</summary>
         public Intent FillIn(Intent other)
         {
             var copy = (Intent)MemberwiseClone();
-            copy._extrasCopy(this);
+            copy._extras = new Dictionary<string, object>(_extras);
             copy.Action ??= other.Action;
             copy.Data ??= other.Data;
             copy.Type ??= other.Type;
