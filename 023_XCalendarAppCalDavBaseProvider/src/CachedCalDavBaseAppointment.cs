@@ -34,19 +34,19 @@ namespace XCalendarApp.CalDavBaseProvider
                 if (!calDavCalendar.IsWritable)
                     return AppointmentSupportedType.None;
 
-                // Invitees of someone else's meeting may only send their reply, so Update is the
+                // Invitees of someone else's meeting may only send their reply, so Respond is the
                 // only action offered.
                 if (IsMeeting && !IsUserOrganizer)
                     return AppointmentSupportedType.Respond;
 
-                // Reminder and Update are always taken out of the calendar's supported set for the
+                // Reminder and Respond are always taken out of the calendar's supported set for the
                 // series itself.
                 var enabled = calDavCalendar.Supported.Unset(AppointmentSupportedType.Reminder).Unset(AppointmentSupportedType.Respond);
 
                 // A recurring series cannot be dragged or resized as a whole; that stays possible
                 // only on single occurrences.
                 if (IsRecurrence)
-                    enabled = enabled.Unset(AppointmentSupportedType.StartEndDateTime | AppointmentSupportedType.StartEndDateTime);
+                    enabled = enabled.Unset(AppointmentSupportedType.StartEndDateTime);
 
                 return enabled;
             }
@@ -206,7 +206,7 @@ namespace XCalendarApp.CalDavBaseProvider
 
 
         /// <summary>
-        /// Unknown or null statuses fall back to NotAttending, the same as NEEDS-ACTION.
+        /// Unknown or null statuses fall back to NotReplied, the same as NEEDS-ACTION.
         /// </summary>
         private RsvpType GetRsvpType(string participationStatus)
         {

@@ -34,7 +34,8 @@ namespace XCalendarApp.ProviderBase
             T account = New();
 
             // Force update remote information, to achieve e-mail address.
-            accountOptions.ForceUpdate = true;
+            if (accountOptions != null)
+                accountOptions.ForceUpdate = true;
 
             // Account is returned only after Create completes; a failing Create propagates and
             // nothing is returned.

@@ -323,7 +323,7 @@ public abstract class CalendarAppLifecycleController : PrideTiaAppLifecycleContr
 
         if (uri != null && uri.Scheme is not null)
         {
-            Logger.LogDebug(Module.Synchronisation, "OpenStartupIntent: " + uri.ToString());
+            Logger.LogDebug(Module.Startup, "OpenStartupIntent: " + uri.ToString());
             String id;
             // The scheme is compared in lower case, while the local path is matched exactly.
             switch (uri.Scheme.ToLower())

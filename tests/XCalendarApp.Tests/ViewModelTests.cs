@@ -19,22 +19,42 @@ using BraneLin.Licenses;
 using BraneLin.StartupMessage;
 using Microsoft.Extensions.DependencyInjection;
 using Plugin.InAppBilling;
+using PrideTia.Apps.Model.Domain.Accounts;
+using PrideTia.Apps.Model.Settings;
 using PrideTia.Apps.ViewModels;
+using PrideTia.Apps.ViewModels.Dialogs.Accounts;
 using PrideTia.Apps.ViewModels.Interfaces;
 using XCalendarApp.ApplicationControl;
-using XCalendarApp.ApplicationControl.BackgroundTasks.Interfaces;
 using XCalendarApp.ApplicationControl.ApplicationServices;
+using XCalendarApp.ApplicationControl.BackgroundTasks.Interfaces;
+using XCalendarApp.ApplicationControl.Commands.Appointment;
+using XCalendarApp.ApplicationControl.Data;
 using XCalendarApp.Common;
 using XCalendarApp.Common.Localization;
 using XCalendarApp.Common.Notifications;
+using XCalendarApp.Common.Settings;
 using XCalendarApp.Common.Timezones;
+using XCalendarApp.Common.Timezones.DateTimes;
 using XCalendarApp.Model;
 using XCalendarApp.Model.Data;
 using XCalendarApp.Model.Data.SyncResults;
+using XCalendarApp.Model.ExpandedData;
+using XCalendarApp.Model.Settings;
+using XCalendarApp.ProviderBase;
+using XCalendarApp.Queries.CalendarItems;
+using XCalendarApp.Queries.Model;
 using XCalendarApp.QueryHandlers;
 using XCalendarApp.SQLite;
 using XCalendarApp.ViewModels;
+using XCalendarApp.ViewModels.Dialogs.Accounts;
+using XCalendarApp.ViewModels.Dialogs.Settings;
 using XCalendarApp.ViewModels.Main;
+using XCalendarApp.ViewModels.Views.AppointmentView;
+using XCalendarApp.ViewModels.Views.DayView;
+using XCalendarApp.ViewModels.Views.ListView;
+using XCalendarApp.ViewModels.Views.MonthView;
+using XCalendarApp.ViewModels.Views.SearchView;
+using XCalendarApp.ViewModels.Views.YearView;
 using Xunit;
 
 namespace XCalendarApp.Tests;
@@ -53,11 +73,16 @@ public class ViewModelTests : IDisposable
     {
         _app = new TestAppLifecycleController(_folder);
         _app.OnStartup("test");
+        // As the main screen does after it is shown (020 AfterShowMain).
+        _app.LoadAccounts(new TimeoutLogger()).GetAwaiter().GetResult();
     }
 
     public void Dispose()
     {
         Directory.Delete(_folder, true);
+        // Errors the app only reports (async void commands, background work) fail the test too.
+        var errors = TestExceptionPlugin.Take();
+        Assert.True(errors.Count == 0, string.Join(Environment.NewLine, errors));
     }
 
     private static T Get<T>() where T : class => XDependencyService.Get<T>();
@@ -93,6 +118,286 @@ public class ViewModelTests : IDisposable
 
         Assert.True(failures.Count == 0, string.Join(Environment.NewLine, failures));
     }
+
+    [Fact]
+    public void Menu_SwitchesViews_AndTheViewsFollowTheDate()
+    {
+        var main = new MainVM();
+
+        // First start: the month view.
+        main.OnShowStartupViewCommand();
+        var months = Assert.IsType<MonthsVM>(Navigator.Shown.Last());
+        Assert.True(main.Menu.NavMonthChecked);
+
+        // A swipe to the next month moves the current date; the day view opens on it.
+        var position = months.GetPagePosition(AppDate.Today);
+        var nextMonth = months.GetDate(position + 1);
+        months.OnCurrentPositionChangedCommand(position + 1);
+        main.Menu.OnShowDayViewCommand();
+        var days = Assert.IsType<DaysVM>(Navigator.Shown.Last());
+        Assert.Equal(nextMonth, days.InitialDate);
+        Assert.True(main.Menu.NavDayChecked);
+        Assert.False(main.Menu.NavMonthChecked);
+
+        // Week (the Android default week view), year and list views.
+        main.Menu.OnShowWeekViewCommand();
+        Assert.IsType<XCalendarApp.ViewModels.Views.WeekView2.WeeksVM>(Navigator.Shown.Last());
+        Assert.True(main.Menu.NavWeekChecked);
+        main.Menu.OnShowYearViewCommand();
+        Assert.IsType<YearsVM>(Navigator.Shown.Last());
+        main.Menu.OnShowListViewCommand();
+        Assert.IsType<ListVM>(Navigator.Shown.Last());
+
+        // Today asks the current view to scroll back to today.
+        main.Menu.OnShowDayViewCommand();
+        days = Assert.IsType<DaysVM>(Navigator.Shown.Last());
+        AppDate? scrolledTo = null;
+        days.ScrollToDateRequested += d => scrolledTo = d;
+        main.OnTodayCommand();
+        Assert.Equal(AppDate.Today, scrolledTo);
+
+        // The next start shows the view used last.
+        new MainVM().OnShowStartupViewCommand();
+        Assert.IsType<DaysVM>(Navigator.Shown.Last());
+    }
+
+    [Fact]
+    public async Task Filter_HidesACategory_FromTheViewsAndTheQueries()
+    {
+        var account = await AddAccount("anna");
+        var day = AppDate.Today.AddDays(2);
+        AddAppointment(account, "Yoga", day, 18);
+
+        var main = new MainVM();
+        main.OnFilterCommand();
+        var filter = Assert.IsType<FilterVM>(Navigator.Shown.Last());
+        var item = Assert.Single(filter.Items);
+        Assert.True(item.IsChecked);
+        Assert.Contains("Home", item.Names);
+
+        item.OnFilterCommand(false);
+
+        Assert.Contains(item.CategoryID, Get<ViewSettings>().ExcludedCategories);
+        Assert.Empty(ItemsOn(day));
+        Assert.False(new FilterVM().Items.Single().IsChecked);
+
+        item.OnFilterCommand(true);
+        Assert.Equal("Yoga", Assert.Single(ItemsOn(day)).Subject);
+    }
+
+    [Fact]
+    public async Task Search_FindsSubjectAndLocation_InTheFutureOrThePast()
+    {
+        var account = await AddAccount("anna");
+        AddAppointment(account, "Piano lesson", AppDate.Today.AddDays(3), 16, location: "Music school");
+        AddAppointment(account, "Old piano recital", AppDate.Today.AddDays(-3), 19);
+        await Get<IXBackgroundTaskRunner>().WaitForLastSyncFinished();
+
+        var main = new MainVM();
+        main.Menu.OnShowSearchViewCommand();
+        var search = Assert.IsType<SearchVM>(Navigator.Shown.Last());
+
+        search.SearchText = "piano";
+        await Eventually(() => search.Results?.Count == 1);
+        Assert.Equal("Piano lesson", search.Results.Single().Text);
+        Assert.Equal("Music school", search.Results.Single().Location);
+
+        search.Future = false;
+        await Eventually(() => search.Results?.SingleOrDefault()?.Text == "Old piano recital");
+
+        search.SearchText = "school";
+        search.Future = true;
+        await Eventually(() => search.Results?.SingleOrDefault()?.Text == "Piano lesson");
+
+        search.SearchText = "violin";
+        await Eventually(() => search.Results?.Count == 0 && !string.IsNullOrEmpty(search.ResultsText));
+    }
+
+    [Fact]
+    public async Task AddAccount_OffersTheAccountTypes_AndAWebCalFeedReachesSetup()
+    {
+        var main = new MainVM();
+
+        // Accounts menu with no account yet: add one. The test launcher can open One Task, so
+        // its account type comes last.
+        main.Menu.OnAccountsCommand();
+        var choose = await ChooseAccountDialogVM.Create();
+        Assert.Equal(
+            new[] { AccountType.Google, AccountType.MicrosoftGraph, AccountType.iCloud, AccountType.Exchange, AccountType.CalDAV, AccountType.WebCal,
+                AccountType.Yahoo, AccountType.GMX, AccountType.MailboxOrg, AccountType.Nextcloud, AccountType.Synology, AccountType.OwnCloud, AccountType.TaskApp },
+            choose.Accounts.Select(a => a.AccountType));
+
+        // Each offered type has its provider's connect dialog (the OAuth ones prepare their
+        // sign-in first). One Task's single sign-on dialog connects as soon as it exists, so it
+        // is left out here.
+        foreach (var type in choose.Accounts.Select(a => a.AccountType).Where(t => t != AccountType.TaskApp))
+        {
+            Assert.NotNull(await ConnectAccountDialogBaseVM.CreateConnectAccountDialogVM(type, null));
+        }
+
+        choose.Accounts.Single(a => a.AccountType == AccountType.WebCal).OnSelectCommand();
+        var connect = await Eventually(() => Navigator.Last<ConnectWebCalAccountDialogVM>());
+        connect.OnConnectCommand("https://webcal.test/holidays.ics");
+
+        // The dialog shows an error text when connecting fails; otherwise setup follows.
+        await Eventually(() => Navigator.Last<SetupAccountDialogVM>() != null || !string.IsNullOrEmpty(connect.StatusText));
+        Assert.True(string.IsNullOrEmpty(connect.StatusText), connect.StatusText);
+        var setup = Navigator.Last<SetupAccountDialogVM>();
+        var calendar = Assert.Single(setup.Calendars);
+        Assert.True(calendar.Display);
+    }
+
+    [Fact]
+    public async Task AppointmentDialog_SavesARecurringAppointmentWithReminder_AndDeletesTheSeries()
+    {
+        var account = await AddAccount("anna");
+        var main = new MainVM();
+        var day = AppDate.Today.AddDays(1);
+
+        // A tap on 10:00 of tomorrow in the day view opens a new appointment.
+        var days = new DaysVM(day);
+        days.GetPage(days.GetPagePosition(day)).OnClickHourCommand(10);
+        var dialog = await Eventually(() => Navigator.Last<AppointmentVM>());
+        Assert.True(dialog.Details.IsNew);
+        Assert.Equal("Home", dialog.Details.SelectedCalendar.CalendarName);
+        Assert.Equal(new DateTime(day.Year, day.Month, day.Day, 10, 0, 0), dialog.Details.AppointmentStartDateTimeVM);
+
+        dialog.Details.SetSubject("Physio");
+        dialog.Details.ReminderSelected = dialog.Details.ReminderOptions.Single(o => o.Minutes == 30);
+        dialog.Details.Recurrency.IsRecurrencyChecked = true;
+        dialog.Details.Recurrency.TimeSpanSelectedItem = TimespanModel.Days;
+        dialog.Details.Recurrency.TimeSpanNumber = 1;
+        dialog.Details.Recurrency.RecurrencyEndSelectedItem = RecurrencyEndModel.AfterXInstances;
+        dialog.Details.Recurrency.NumberOfRepititions = 3;
+        var closed = Navigator.ClosedDialogs;
+        dialog.OnSaveCommand();
+        await Eventually(() => Navigator.ClosedDialogs > closed);
+
+        // Three daily occurrences, each with the reminder, sent to the account's server by the
+        // sync the save started.
+        var occurrences = Enumerable.Range(0, 3).Select(i => Assert.Single(ItemsOn(day.AddDays(i)))).ToList();
+        Assert.All(occurrences, o => Assert.Equal("Physio", o.Subject));
+        Assert.All(occurrences, o => Assert.Equal(30, o.ReminderMinutesBeforeStart));
+        Assert.Empty(ItemsOn(day.AddDays(3)));
+        await Eventually(() => MemoryAccount.Server.Values.Any(f => f.Subject == "Physio"));
+
+        // The day view shows it; a tap asks occurrence or series; the series opens and is deleted.
+        days = new DaysVM(day);
+        var page = days.GetPage(days.GetPagePosition(day));
+        var shown = await Eventually(() => page.HourCalendarItems?.SingleOrDefault());
+        Assert.EndsWith("Physio", shown.Text);
+        shown.OnSelectCommand();
+        var ask = await Eventually(() => Navigator.Last<AskAppointmentRecurrenceTypeVM>());
+        var before = Navigator.Shown.Count;
+        ask.OnOpenSeriesCommand();
+        var series = await Eventually(() => Navigator.Shown.Skip(before).OfType<AppointmentVM>().FirstOrDefault());
+        Assert.False(series.Details.IsNew);
+        Assert.Equal("Physio", series.Details.Subject);
+        Assert.True(series.Details.Recurrency.IsRecurrencyChecked);
+
+        series.OnDeleteCommand();
+        await Eventually(() => Enumerable.Range(0, 3).All(i => ItemsOn(day.AddDays(i)).Count == 0));
+        await Eventually(() => !MemoryAccount.Server.Values.Any(f => f.Subject == "Physio"));
+    }
+
+    [Fact]
+    public async Task RemindersSettings_WritesTheDefaultReminder_ThatANewAppointmentGets()
+    {
+        await AddAccount("anna");
+        var main = new MainVM();
+        main.Menu.OnSettingsCommand();
+        Assert.IsType<OptionsSettingsDialogVM>(Navigator.Shown.Last());
+
+        var settings = new RemindersSettingsDialogVM();
+        Assert.Equal(15, settings.SelectedDefaultReminderTime.Minutes);
+        settings.SelectedDefaultReminderTime = settings.DefaultReminderTimes.Single(t => t.Minutes == 60);
+
+        Assert.Equal(60, Get<ApplicationSettings>().DefaultAppointmentReminderInMinutes);
+        Assert.Equal(60, new RemindersSettingsDialogVM().SelectedDefaultReminderTime.Minutes);
+        main.OnAddAppointmentCommand();
+        var dialog = await Eventually(() => Navigator.Last<AppointmentVM>());
+        Assert.Equal(60, dialog.Details.ReminderSelected.Minutes);
+    }
+
+    [Fact]
+    public async Task MenuSync_ReachesEveryAccount_AndSchedulesTheReminders()
+    {
+        var anna = await AddAccount("anna");
+        var bert = await AddAccount("bert");
+        var main = new MainVM();
+        AddAppointment(anna, "Team lunch", AppDate.Today.AddDays(1), 12, reminder: 15);
+        AddAppointment(bert, "Dentist", AppDate.Today.AddDays(5), 9, reminder: 60);
+        AddAppointment(bert, "No reminder", AppDate.Today.AddDays(2), 9);
+        AddAppointment(bert, "Too far", AppDate.Today.AddDays(40), 9, reminder: 15);
+        await Get<IXBackgroundTaskRunner>().WaitForLastSyncFinished();
+        anna.SyncedCalendars.Clear();
+        bert.SyncedCalendars.Clear();
+        var scheduler = (TestReminderNotificationScheduler)Get<IXReminderNotificationScheduler>();
+
+        main.Menu.OnSyncCommand();
+
+        await Get<IXBackgroundTaskRunner>().WaitForLastSyncFinished();
+        Assert.Equal(new[] { "Home" }, anna.SyncedCalendars);
+        Assert.Equal(new[] { "Home" }, bert.SyncedCalendars);
+
+        // After the sync the reminders of the next 32 days are scheduled, earliest first.
+        Assert.Equal(new[] { "Team lunch", "Dentist" }, scheduler.Scheduled.Select(i => i.Subject));
+        Assert.Equal(new[] { "Team lunch", "Dentist" },
+            Get<ScheduleManager>().GetNotificationReminderAppointments(UtcDateTime.Now).Select(i => i.Subject));
+        Assert.Equal(0, ((TestBadgeManager)Get<IXBadgeManager>()).Count);
+    }
+
+    /// <summary>
+    /// An account created and set up as the connect dialogs end (038 VMCreateOrReconnectAccount:
+    /// create, then SetupAccountDialogVM, whose Done adds it).
+    /// </summary>
+    private async Task<MemoryAccount> AddAccount(string user)
+    {
+        var account = Get<MemoryAccount>();
+        await account.Create(new AccountSecurityInfo { UserName = user }, new AccountOptionsBase());
+        var setup = new SetupAccountDialogVM(account, isNewAccount: true);
+        setup.OnFinishCommand();
+        await Eventually(() => Get<IMediator>().Send<GetAccountsQuery, List<IAccount>>(new GetAccountsQuery()).Contains(account));
+        await Eventually(() => Navigator.Last<AccountAddedDialogVM>());
+        await Get<IXBackgroundTaskRunner>().WaitForLastSyncFinished();
+        return account;
+    }
+
+    private static void AddAppointment(MemoryAccount account, string subject, AppDate day, int hour, string location = null, int? reminder = null)
+    {
+        Get<IMediator>().Send<SaveAppointmentCommand, UniqueModelID>(new SaveAppointmentCommand
+        {
+            Appointment = new SaveAppointmentData
+            {
+                Calendar = account.Calendars.Single(),
+                Subject = subject,
+                Location = location,
+                StartDateTime = new TZDateTime(day.Year, day.Month, day.Day, hour, 0, 0),
+                EndDateTime = new TZDateTime(day.Year, day.Month, day.Day, hour + 1, 0, 0),
+                ReminderMinutesBeforeStart = reminder,
+                RecurrenceType = RecurrenceType.None,
+            }
+        });
+    }
+
+    private static List<ICalendarItem> ItemsOn(AppDate day) =>
+        Get<IMediator>().Send<CalendarItemsByDateRangeQuery, List<ICalendarItem>>(new CalendarItemsByDateRangeQuery(day, day.AddDays(1)));
+
+    /// <summary>
+    /// Waits for work the view models start without awaiting it (async void commands, background
+    /// loads).
+    /// </summary>
+    private static async Task<T> Eventually<T>(Func<T> value)
+    {
+        for (var i = 0; i < 200; i++)
+        {
+            var result = value();
+            if (result is bool b ? b : result != null)
+                return result;
+            await Task.Delay(25);
+        }
+        throw new TimeoutException("Condition not reached");
+    }
 }
 
 /// <summary>
@@ -110,8 +415,10 @@ public class TestAppLifecycleController(string folder) : CalendarAppLifecycleCon
         services.AddCalendarCommonServices();
         services.AddSingleton<IAppSettings, TestAppSettings>();
         services.AddSingleton<ILogWriter, TestLogWriter>();
+        services.AddSingleton<XCalendarApp.Common.Logging.IXLogger, TestXLogger>();
         services.AddSingleton<IDeviceInfo, TestDeviceInfo>();
         services.AddSingleton<INetworkConnectivity, TestNetworkConnectivity>();
+        services.AddSingleton<XCalendarApp.Common.Net.IXNetworkConnectivity, TestXNetworkConnectivity>();
         services.AddSingleton<IHttpMessageHandlerFactory, TestHttpMessageHandlerFactory>();
         services.AddSingleton<IFileHelper>(new TestFileHelper(folder));
         services.AddSingleton<IXTimeZoneHelper, TestTimeZoneHelper>();
@@ -146,6 +453,9 @@ public class TestAppLifecycleController(string folder) : CalendarAppLifecycleCon
         services.AddSingleton<IXAlertService, TestAlertService>();
         services.AddSingleton<ITextInputDialog, TestAlertService>();
         services.AddStartupMessage("https://127.0.0.1:1/startup_message.json");
+        // The tests' own provider (below), registered as a provider registers its account.
+        services.AddSqlStorageManager<MemoryCalendar, TestCalendarItem, MemoryAppointment, MemoryEvent, TestContacts, TestContact, string, MemoryAppointmentDbData>();
+        services.AddTransient<MemoryAccount>();
     }
 }
 
@@ -157,7 +467,7 @@ public class TestNavigationManager : INavigationManager
     public List<IVM> Shown { get; } = new();
     public int ClosedDialogs { get; private set; }
 
-    public T Last<T>() => Shown.OfType<T>().LastOrDefault();
+    public T Last<T>() { lock (Shown) return Shown.OfType<T>().LastOrDefault(); }
 
     public void Show(IVM vm) { lock (Shown) Shown.Add(vm); }
     public Task ShowAndWait(IDialogVM vm) { Show(vm); return Task.CompletedTask; }
@@ -192,17 +502,23 @@ public class TestAlertService : IXAlertService, ITextInputDialog
 public class TestBackgroundTaskRunner : IXBackgroundTaskRunner
 {
     private readonly SemaphoreSlim _lock = new(1, 1);
-    private Task _lastSync = Task.CompletedTask;
+    private readonly List<Task> _syncs = new();
     private Task _lastScheduling = Task.CompletedTask;
 
     public Task<AllSyncResults> RunSyncTask(SyncParam syncParam)
     {
         var task = Locked(() => XDependencyService.Get<SyncManager>()._SyncEx(syncParam));
-        _lastSync = task;
+        lock (_syncs) _syncs.Add(task);
         return task;
     }
 
-    public Task WaitForLastSyncFinished() => _lastSync;
+    /// <summary>
+    /// Waits for every sync started so far.
+    /// </summary>
+    public Task WaitForLastSyncFinished()
+    {
+        lock (_syncs) return Task.WhenAll(_syncs.ToList());
+    }
 
     public Task RunSyncLockedAction(Action action) => Locked(() => { action(); return Task.FromResult(0); });
 
@@ -285,6 +601,25 @@ public class TestClipboardHelper : IClipboardHelper
 }
 
 /// <summary>
+/// The calendar's own view of the network (026 XNetworkConnectivity on Android).
+/// </summary>
+public class TestXNetworkConnectivity : XCalendarApp.Common.Net.IXNetworkConnectivity
+{
+    public XCalendarApp.Common.Net.XNetworkConnectivityStatus GetStatus() => XCalendarApp.Common.Net.XNetworkConnectivityStatus.InternetAccess;
+}
+
+/// <summary>
+/// The calendar's own log file (026 XLogger on Android).
+/// </summary>
+public class TestXLogger : XCalendarApp.Common.Logging.IXLogger
+{
+    public static System.Text.StringBuilder Content { get; } = new();
+    public void Clear() { lock (Content) Content.Clear(); }
+    public void Log(string message) { lock (Content) Content.AppendLine(message); }
+    public string GetAllContent() { lock (Content) return Content.ToString(); }
+}
+
+/// <summary>
 /// Where the One Task app's event store would be (a content provider on Android).
 /// </summary>
 public class FolderEventStoreLocator(string folder) : PrideTia.Apps.EventStore.IEventStoreLocator
@@ -299,10 +634,187 @@ public class TestEmojiSupport : IEmojiSupport
 
 /// <summary>
 /// Collects what reaches the global exception handler, so a test sees errors the app would only
-/// log.
+/// log. The handler is resolved once per process (002 GlobalExceptionHandler), so the list is
+/// static.
 /// </summary>
 public class TestExceptionPlugin : IExceptionHandlerPlugin
 {
-    public static List<Exception> Errors { get; } = new();
+    private static readonly List<Exception> Errors = new();
+
     public void Handle(ExceptionInfo exceptionInfo) { lock (Errors) Errors.Add(exceptionInfo.Exception); }
+
+    public static List<Exception> Take()
+    {
+        lock (Errors)
+        {
+            var errors = Errors.ToList();
+            Errors.Clear();
+            return errors;
+        }
+    }
+}
+
+// A provider whose server is a dictionary: what the sync and the appointment dialog need of an
+// account, without a network.
+public class MemoryEvent
+{
+    public string Id { get; set; }
+}
+
+public class MemoryAppointmentDbData : AppointmentDbData<MemoryEvent>
+{
+}
+
+public class MemoryAppointment : CachedAppointment<MemoryEvent>
+{
+    private const AppointmentSupportedType All = AppointmentSupportedType.Edit | AppointmentSupportedType.Delete;
+    public override string ReadOnlyReason => null;
+    public override AppointmentSupportedType Enabled => All;
+    protected override AppointmentSupportedType OccurrenceEnabled => All;
+    protected override CachedAppointmentFields MapToAppointmentFieldValues(MemoryEvent value) => MemoryAccount.Server[value.Id];
+    public CachedAppointmentFields Fields => CurrentFieldValues;
+}
+
+public class MemoryCalendar : CachedCalendar<TestCalendarItem, MemoryAppointment, MemoryEvent>
+{
+    public override bool IsAddAllowed => true;
+    public override int? DefaultReminderMinutesBeforeStart => null;
+    public override AppointmentSupportedType Supported => AppointmentSupportedType.Edit | AppointmentSupportedType.Delete | AppointmentSupportedType.Subject |
+        AppointmentSupportedType.StartEndDateTime | AppointmentSupportedType.WholeDay | AppointmentSupportedType.Location | AppointmentSupportedType.Reminder |
+        AppointmentSupportedType.Description | AppointmentSupportedType.RecurrencePattern | AppointmentSupportedType.CategoryColor;
+    public override bool HasChanged(TestCalendarItem lastProviderCalendarItem) => false;
+}
+
+public class MemoryAccount(IServiceProvider serviceProvider, IStorageManager<MemoryCalendar, TestCalendarItem, MemoryAppointment, MemoryEvent, TestContact, string> storageManager,
+    IExpandedDataManager expandedDataManager, IMediator mediator, IXTimeZoneHelper xTimeZoneHelper, Categories categories, ApplicationSettings applicationSettings)
+    : AccountProviderBase<MemoryCalendar, TestCalendarItem, MemoryAppointment, MemoryEvent, TestContacts, TestContact, string, MemoryAppointmentDbData, AccountOptionsBase>(
+        serviceProvider, storageManager, expandedDataManager, mediator, xTimeZoneHelper, categories, applicationSettings)
+{
+    /// <summary>
+    /// The server's appointments, shared by all accounts of the test run, by provider id.
+    /// </summary>
+    public static System.Collections.Concurrent.ConcurrentDictionary<string, CachedAppointmentFields> Server { get; } = new();
+
+    /// <summary>
+    /// The calendars each sync of this account received.
+    /// </summary>
+    public List<string> SyncedCalendars { get; } = new();
+
+    public override AccountType AccountType => AccountType.CalDAV;
+
+    protected override Task<ProviderAccountInfo> CheckProviderAccountInfo(AccountSecurityInfo accountSecurityInfo) =>
+        Task.FromResult(new ProviderAccountInfo { ProviderAccountEMail = accountSecurityInfo.UserName + "@localhost", ProviderAccountID = accountSecurityInfo.UserName, DefaultAccountDescription = accountSecurityInfo.UserName });
+
+    protected override Task<ProviderCalendarList<TestCalendarItem>> GetProviderCalendarList() =>
+        Task.FromResult(new ProviderCalendarList<TestCalendarItem>
+        {
+            new ProviderCalendarInfo<TestCalendarItem> { CalendarID = "home", Name = "Home", DefaultCategoryID = 1, ProviderItem = new TestCalendarItem { Name = "Home" } }
+        });
+
+    protected override Task<MemoryEvent> SyncSendAppointmentAddToProvider(MemoryAppointment appointment)
+    {
+        var item = new MemoryEvent { Id = Guid.NewGuid().ToString() };
+        Server[item.Id] = appointment.Fields;
+        return Task.FromResult(item);
+    }
+
+    protected override Task<MemoryEvent> SyncSendAppointmentUpdateToProvider(MemoryAppointment appointment)
+    {
+        Server[appointment.ProviderItem.Id] = appointment.Fields;
+        return Task.FromResult(appointment.ProviderItem);
+    }
+
+    protected override Task SyncSendAppointmentDeleteFromProvider(MemoryAppointment appointment)
+    {
+        Server.TryRemove(appointment.ProviderItem.Id, out _);
+        return Task.CompletedTask;
+    }
+
+    protected override Task SyncSendAppointmentOccurrenceUpdateToProvider(MemoryAppointment appointment, CachedAppointmentOccurrenceFields appointmentOccurrenceFields) => Task.CompletedTask;
+    protected override Task SyncSendAppointmentOccurrenceDeleteFromProvider(MemoryAppointment appointment, CachedAppointmentOccurrenceFields appointmentOccurrenceFields) => Task.CompletedTask;
+
+    protected override Task SyncReceiveCalendarFromProvider(MemoryCalendar cachedCalendar, SyncResult syncResult)
+    {
+        lock (SyncedCalendars) SyncedCalendars.Add(cachedCalendar.Name);
+        return Task.CompletedTask;
+    }
+
+    protected override Task SyncReceiveContactsFromProvider(SyncResult syncResult) => Task.CompletedTask;
+
+    public override string GetProviderItemID(MemoryEvent item) => item?.Id;
+    public override string GetProviderItemLastUpdated(MemoryEvent item) => null;
+    public override string GetProviderItemID(string item) => item;
+    public override string GetProviderItemLastUpdated(string item) => null;
+}
+
+/// <summary>
+/// 007 StartupMessageService against a config file served here, as the app registers it.
+/// </summary>
+public class StartupMessageTests
+{
+    private static (TestAlertService Alert, Func<Task> ShowIfNecessary) Start(string json)
+    {
+        var free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        free.Start();
+        var prefix = $"http://127.0.0.1:{((System.Net.IPEndPoint)free.LocalEndpoint).Port}/";
+        free.Stop();
+        var listener = new System.Net.HttpListener();
+        listener.Prefixes.Add(prefix);
+        listener.Start();
+        _ = Task.Run(async () =>
+        {
+            while (listener.IsListening)
+            {
+                var context = await listener.GetContextAsync();
+                var body = System.Text.Encoding.UTF8.GetBytes(json);
+                await context.Response.OutputStream.WriteAsync(body);
+                context.Response.Close();
+            }
+        });
+        var services = TestPlatform.CommonServices();
+        services.AddSingleton<IAppLauncher, TestAppLauncher>();
+        services.AddSingleton<IXAlertService, TestAlertService>();
+        services.AddSingleton<IXLocalization, TestLocalization>();
+        services.AddSingleton<BraneLin.Apps.Common.Localization.ILocalization, TestLocalization>();
+        services.AddStartupMessage(prefix + "startup_message_config_android.json");
+        var sp = TestPlatform.Start(services);
+        var service = sp.GetRequiredService<PrideTia.Apps.ViewModels.Dialogs.Startup.IStartupMessageService>();
+        return ((TestAlertService)sp.GetRequiredService<IXAlertService>(), service.ShowIfNecessary);
+    }
+
+    private static string Message(string id, bool showAlways, string language = "*", bool isActive = true) =>
+        "{\"Messages\":[{\"Id\":\"" + id + "\",\"IsActive\":" + (isActive ? "true" : "false") + ",\"Language\":\"" + language + "\",\"ShowAlways\":" + (showAlways ? "true" : "false") +
+        ",\"Title\":\"News\",\"MessageText\":\"Message " + id + "\",\"ActionText\":\"\",\"ActionLink\":\"\"}]}";
+
+    [Fact]
+    public async Task StartupMessage_IsShownOnce()
+    {
+        var (alert, showIfNecessary) = Start(Message("m1", showAlways: false));
+
+        await showIfNecessary();
+        await showIfNecessary();
+
+        Assert.Equal(new[] { "Message m1" }, alert.Messages);
+    }
+
+    [Fact]
+    public async Task StartupMessage_WithShowAlways_IsShownEachStart()
+    {
+        var (alert, showIfNecessary) = Start(Message("m2", showAlways: true));
+
+        await showIfNecessary();
+        await showIfNecessary();
+
+        Assert.Equal(new[] { "Message m2", "Message m2" }, alert.Messages);
+    }
+
+    [Fact]
+    public async Task StartupMessage_Inactive_IsNotShown()
+    {
+        var (alert, showIfNecessary) = Start(Message("m3", showAlways: true, isActive: false));
+
+        await showIfNecessary();
+
+        Assert.Empty(alert.Messages);
+    }
 }

@@ -107,21 +107,48 @@ namespace Android.App
         public virtual bool OnPrepareOptionsMenu(IMenu menu) => true;
         public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
 
-        public void PerformCreate(Bundle savedInstanceState) { OnCreate(savedInstanceState); LifecycleState = "Created"; }
-        public void PerformStart() { OnStart(); LifecycleState = "Started"; }
+        /// <summary>Moves the activity's fragments along (0 none, 1 created, 2 view created, 3 started, 4 resumed).</summary>
+        internal virtual void OnLifecycleState(int state) { }
+
+        public void PerformCreate(Bundle savedInstanceState)
+        {
+            OnCreate(savedInstanceState);
+            LifecycleState = "Created";
+            OnLifecycleState(1);
+        }
+
+        public void PerformStart()
+        {
+            OnStart();
+            LifecycleState = "Started";
+            OnLifecycleState(3);
+        }
 
         public void PerformResume()
         {
             OnResume();
             LifecycleState = "Resumed";
+            OnLifecycleState(4);
             if (_optionsMenu == null) InvalidateOptionsMenu();
         }
 
-        public void PerformPause() { OnPause(); LifecycleState = "Paused"; }
-        public void PerformStop() { OnStop(); LifecycleState = "Stopped"; }
+        public void PerformPause()
+        {
+            OnLifecycleState(3);
+            OnPause();
+            LifecycleState = "Paused";
+        }
+
+        public void PerformStop()
+        {
+            OnLifecycleState(2);
+            OnStop();
+            LifecycleState = "Stopped";
+        }
 
         public void PerformDestroy()
         {
+            OnLifecycleState(0);
             OnDestroy();
             IsDestroyed = true;
             LifecycleState = "Destroyed";

@@ -194,3 +194,10 @@ namespace Android.Content
         }
     }
 }
+
+namespace Android.Content
+{
+    public abstract class ContentProvider : Java.Lang.Object
+    {
+    }
+}

@@ -11,7 +11,6 @@ namespace Android.Content
     {
         public const string AlarmService = "alarm";
         public const string ClipboardService = "clipboard";
-        public const string ConnectivityService = "connectivity";
         public const string InputMethodService = "input_method";
         public const string NotificationService = "notification";
         public const string PowerService = "power";
@@ -75,7 +74,6 @@ namespace Android.Content
                 {
                     AlarmService => new Android.App.AlarmManager(),
                     ClipboardService => new ClipboardManager(),
-                    ConnectivityService => new Android.Net.ConnectivityManager(),
                     InputMethodService => new Android.Views.InputMethods.InputMethodManager(),
                     NotificationService => new Android.App.NotificationManager(),
                     PowerService => new Android.OS.PowerManager(),

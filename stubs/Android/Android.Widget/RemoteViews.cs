@@ -138,7 +138,7 @@ namespace Android.Widget
         }
     }
 
-    public abstract class RemoteViewsService : Service
+    public abstract class RemoteViewsService : Android.App.Service
     {
         protected RemoteViewsService() { }
 

@@ -198,9 +198,14 @@ namespace Android.Widget
 
         public event EventHandler<AdapterView.ItemClickEventArgs> ItemClick;
 
-        /// <summary>Host hook: the user picks suggestion <paramref name="position"/> of the adapter.</summary>
+        /// <summary>Host hook: the user picks suggestion <paramref name="position"/> of the adapter: the text becomes the
+        /// suggestion's (a cursor adapter's ConvertToStringFormatted), then ItemClick is raised.</summary>
         public void PerformCompletion(int position)
         {
+            var text = Adapter is AndroidX.CursorAdapter.Widget.CursorAdapter cursorAdapter && cursorAdapter.Cursor?.MoveToPosition(position) == true
+                ? cursorAdapter.ConvertToStringFormatted(cursorAdapter.Cursor)?.ToString()
+                : Adapter?.GetItem(position)?.ToString();
+            if (text != null) Text = text;
             var view = Adapter?.GetView(position, null, null);
             ItemClick?.Invoke(this, new AdapterView.ItemClickEventArgs(null, view, position, Adapter?.GetItemId(position) ?? position));
         }

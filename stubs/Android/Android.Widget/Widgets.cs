@@ -352,3 +352,26 @@ namespace Android.Widget
         public override string ToString() => Text;
     }
 }
+
+namespace Android.Widget
+{
+    public class AbsoluteLayout : Android.Views.ViewGroup
+    {
+        public AbsoluteLayout(Android.Content.Context context) : base(context) { }
+
+        public AbsoluteLayout(Android.Content.Context context, Android.Util.IAttributeSet attrs) : base(context, attrs) { }
+
+        protected override void OnLayout(bool changed, int l, int t, int r, int b) => LayoutChildrenAsFrame(l, t, r, b);
+    }
+}
+
+namespace Android.Widget
+{
+    public class PopupWindow : Java.Lang.Object
+    {
+        public interface IOnDismissListener
+        {
+            void OnDismiss();
+        }
+    }
+}

@@ -71,3 +71,19 @@ namespace Java.Lang
         public IllegalStateException(string message) : base(message) { }
     }
 }
+
+namespace Java.Lang
+{
+    public class IllegalArgumentException : Throwable
+    {
+        public IllegalArgumentException(string message) : base(message) { }
+    }
+}
+
+namespace Java.Lang
+{
+    public class UnsupportedOperationException : Throwable
+    {
+        public UnsupportedOperationException(string message) : base(message) { }
+    }
+}

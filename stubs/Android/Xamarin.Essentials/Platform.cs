@@ -4,9 +4,9 @@ namespace Xamarin.Essentials
 {
     public static class Platform
     {
-        public static Android.App.Activity CurrentActivity { get; private set; }
+        public static global::Android.App.Activity CurrentActivity { get; private set; }
 
-        public static void Init(Android.App.Activity activity, Android.OS.Bundle bundle)
+        public static void Init(global::Android.App.Activity activity, global::Android.OS.Bundle bundle)
         {
             CurrentActivity = activity;
         }
