@@ -61,26 +61,14 @@ public class CalDavTests : IDisposable
 
     public CalDavTests()
     {
-        var services = TestPlatform.CommonServices();
-        services.AddSingleton<IFileHelper>(new TestFileHelper(_folder));
-        services.AddSingleton<IXTimeZoneHelper, TestTimeZoneHelper>();
-        services.AddSingleton<IXLocalization, TestLocalization>();
-        services.AddSingleton<BraneLin.Apps.Common.Localization.ILocalization, TestLocalization>();
-        services.AddCalendarCommonServices();
-        services.AddQueryHandlers();
-        services.AddSQLiteRepository();
-        services.AddModels();
+        var services = TestPlatform.CalendarServices(_folder);
         // As 022 AddApplicationControl registers the providers.
-        services.AddProviderBase();
         services.AddCalDavProviders();
         services.AddWebCalProvider();
         services.AddTransient<ContactsCalDavAccount>();
-        _services = TestPlatform.Start(services);
+        _services = TestPlatform.StartCalendar(services);
         _mediator = _services.GetRequiredService<IMediator>();
 
-        _services.GetRequiredService<CalendarDatabase>().Migrate(_services.GetRequiredService<ApplicationSettings>());
-        var expandedDataManager = _services.GetRequiredService<IExpandedDataManager>();
-        expandedDataManager.UpdateEndDateTime(expandedDataManager.GetNewEndDateTime());
 
         _calendarUrl = DavServer + DavUser + "/" + Guid.NewGuid().ToString("N") + "/";
         Dav(new HttpMethod("MKCALENDAR"), _calendarUrl, "application/xml",

@@ -49,24 +49,12 @@ public class CloudProviderTests : IDisposable
 
     public CloudProviderTests()
     {
-        var services = TestPlatform.CommonServices();
-        services.AddSingleton<IFileHelper>(new TestFileHelper(_folder));
-        services.AddSingleton<IXTimeZoneHelper, TestTimeZoneHelper>();
-        services.AddSingleton<IXLocalization, TestLocalization>();
-        services.AddSingleton<BraneLin.Apps.Common.Localization.ILocalization, TestLocalization>();
-        services.AddCalendarCommonServices();
-        services.AddQueryHandlers();
-        services.AddSQLiteRepository();
-        services.AddModels();
-        services.AddProviderBase();
+        var services = TestPlatform.CalendarServices(_folder);
         services.AddGoogleProvider();
         services.AddMicrosoftGraphProvider();
         services.AddMicrosoftProvider();
-        _services = TestPlatform.Start(services);
+        _services = TestPlatform.StartCalendar(services);
         _mediator = _services.GetRequiredService<IMediator>();
-        _services.GetRequiredService<CalendarDatabase>().Migrate(_services.GetRequiredService<ApplicationSettings>());
-        var expandedDataManager = _services.GetRequiredService<IExpandedDataManager>();
-        expandedDataManager.UpdateEndDateTime(expandedDataManager.GetNewEndDateTime());
     }
 
     public void Dispose() => Directory.Delete(_folder, true);

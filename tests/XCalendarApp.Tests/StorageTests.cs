@@ -35,26 +35,13 @@ public class StorageTests : IDisposable
 
     public StorageTests()
     {
-        var services = TestPlatform.CommonServices();
-        services.AddSingleton<IFileHelper>(new TestFileHelper(_folder));
-        services.AddSingleton<IXTimeZoneHelper, TestTimeZoneHelper>();
-        services.AddSingleton<IXLocalization, TestLocalization>();
-        services.AddSingleton<BraneLin.Apps.Common.Localization.ILocalization, TestLocalization>();
-        services.AddCalendarCommonServices();
-        services.AddQueryHandlers();
-        services.AddSQLiteRepository();
-        services.AddModels();
+        var services = TestPlatform.CalendarServices(_folder);
         // A provider registers its storage manager and account like this (e.g. 039 AddWebCalProvider).
         services.AddSqlStorageManager<TestCalendar, TestCalendarItem, TestAppointment, TestEvent, TestContacts, TestContact, string, TestAppointmentDbData>();
         services.AddTransient<TestAccount>();
-        _services = TestPlatform.Start(services);
+        _services = TestPlatform.StartCalendar(services);
         _mediator = _services.GetRequiredService<IMediator>();
 
-        // As the app starts (022 CalendarApplicationStarter) and syncs (032 Model): create the
-        // schema, then move the expanded range to its new end.
-        _services.GetRequiredService<CalendarDatabase>().Migrate(_services.GetRequiredService<ApplicationSettings>());
-        var expandedDataManager = _services.GetRequiredService<IExpandedDataManager>();
-        expandedDataManager.UpdateEndDateTime(expandedDataManager.GetNewEndDateTime());
     }
 
     public void Dispose() => Directory.Delete(_folder, true);
@@ -148,43 +135,6 @@ public class StorageTests : IDisposable
 
     private List<ICalendarItem> Search(string text) =>
         _mediator.Send<SearchCalendarItemsQuery, List<ICalendarItem>>(new SearchCalendarItemsQuery(text, true, 10));
-}
-
-/// <summary>
-/// The app's data folder, here a temp folder (004 XFileHelper on Android).
-/// </summary>
-public class TestFileHelper(string folder) : IFileHelper
-{
-    public string GetDataFolderPath() => folder;
-    public string GetDatabaseFilePath(string filename, string appGroupName = null) => Path.Combine(folder, filename);
-    public string GetLogFilePath(string filename) => Path.Combine(folder, filename);
-    public void DeleteFile(string filename) => File.Delete(filename);
-    public string ReadAllFileContent(string filePath) => File.ReadAllText(filePath);
-    public string GetAppSharedPath(string filename) => Path.Combine(folder, filename);
-}
-
-/// <summary>
-/// Time zone conversion on the system zones, as 026 XTimeZoneHelper does on Android.
-/// </summary>
-public class TestTimeZoneHelper : IXTimeZoneHelper
-{
-    private readonly Dictionary<string, TimeZoneInfo> _zones = TimeZoneInfo.GetSystemTimeZones().ToDictionary(z => z.Id);
-
-    public TimeZoneInfo GetSystemTimeZoneInfo(XTimeZone xTimeZone) =>
-        xTimeZone.OlsonTimeZones.Select(id => _zones.GetValueOrDefault(id)).FirstOrDefault(z => z != null);
-    public DateTime ConvertTime(DateTime dateTime, TimeZoneInfo source, TimeZoneInfo destination) => TimeZoneInfo.ConvertTime(dateTime, source, destination);
-    public DateTime ConvertTimeToUtc(DateTime dateTime, TimeZoneInfo source) => TimeZoneInfo.ConvertTimeToUtc(dateTime, source);
-    public DateTime ConvertTimeFromUtc(DateTime dateTime, TimeZoneInfo destination) => TimeZoneInfo.ConvertTimeFromUtc(dateTime, destination);
-    public string GetLocalOlsonId() => TimeZoneInfo.Local.Id;
-    public void ClearCachedData() => TimeZoneInfo.ClearCachedData();
-}
-
-/// <summary>
-/// The platform texts (004 XLocalization on Android); no key is known here.
-/// </summary>
-public class TestLocalization : IXLocalization, BraneLin.Apps.Common.Localization.ILocalization
-{
-    public string GetString(string identifier) => null;
 }
 
 // A provider with one local calendar: what the storage layer needs of a provider, no server.

@@ -41,24 +41,12 @@ public class TaskAppTests : IDisposable
 
     public TaskAppTests()
     {
-        var services = TestPlatform.CommonServices();
-        services.AddSingleton<IFileHelper>(new TestFileHelper(_folder));
-        services.AddSingleton<IXTimeZoneHelper, TestTimeZoneHelper>();
-        services.AddSingleton<IXLocalization, TestLocalization>();
-        services.AddSingleton<BraneLin.Apps.Common.Localization.ILocalization, TestLocalization>();
+        var services = TestPlatform.CalendarServices(_folder);
         services.AddSingleton<IAppLauncher, OneTaskInstalledLauncher>();
         services.AddSingleton<IEventStoreLocator>(new TestEventStoreLocator(_folder));
-        services.AddCalendarCommonServices();
-        services.AddQueryHandlers();
-        services.AddSQLiteRepository();
-        services.AddModels();
-        services.AddProviderBase();
         services.AddTaskAppProvider();
-        _services = TestPlatform.Start(services);
+        _services = TestPlatform.StartCalendar(services);
         _mediator = _services.GetRequiredService<IMediator>();
-        _services.GetRequiredService<CalendarDatabase>().Migrate(_services.GetRequiredService<ApplicationSettings>());
-        var expandedDataManager = _services.GetRequiredService<IExpandedDataManager>();
-        expandedDataManager.UpdateEndDateTime(expandedDataManager.GetNewEndDateTime());
 
         _store = new EventStoreDatabase(Path.Combine(_folder, TaskAppEventStoreConfiguration.DatabaseFileName));
         _store.CreateTables([TaskAppEventStoreConfiguration.EntityTaskAccount, TaskAppEventStoreConfiguration.EntityTaskItem]);

@@ -3,6 +3,8 @@ using System.Net.Http;
 using BraneLin.Apps.Common;
 using BraneLin.Apps.Common.Apps;
 using BraneLin.Apps.Common.DependencyServices;
+using BraneLin.Apps.Common.Files;
+using BraneLin.Apps.Common.Localization;
 using BraneLin.Apps.Common.Logging;
 using BraneLin.Apps.Common.Net.Connectivity;
 using BraneLin.Apps.Common.Net.HttpClients;
@@ -10,6 +12,15 @@ using BraneLin.Apps.Common.Net.Types;
 using BraneLin.Apps.Common.Platform;
 using BraneLin.Apps.Common.Settings;
 using Microsoft.Extensions.DependencyInjection;
+using XCalendarApp.Common;
+using XCalendarApp.Common.Droid.Timezones;
+using XCalendarApp.Common.Settings;
+using XCalendarApp.Common.Timezones;
+using XCalendarApp.Model;
+using XCalendarApp.Model.ExpandedData;
+using XCalendarApp.ProviderBase;
+using XCalendarApp.QueryHandlers;
+using XCalendarApp.SQLite;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -95,6 +106,37 @@ public static class TestPlatform
     }
 
     /// <summary>
+    /// The calendar's storage, model and provider base (025, 035, 036, 032, 034) on a SQLite file in
+    /// folder, with the platform's file, time zone (026 XTimeZoneHelper) and text services.
+    /// </summary>
+    public static ServiceCollection CalendarServices(string folder)
+    {
+        var services = CommonServices();
+        services.AddSingleton<IFileHelper>(new TestFileHelper(folder));
+        services.AddSingleton<IXTimeZoneHelper, XTimeZoneHelper>();
+        services.AddSingleton<ILocalization, TestLocalization>();
+        services.AddCalendarCommonServices();
+        services.AddQueryHandlers();
+        services.AddSQLiteRepository();
+        services.AddModels();
+        services.AddProviderBase();
+        return services;
+    }
+
+    /// <summary>
+    /// Builds the container, then creates the schema and moves the expanded range to its new end, as
+    /// the app's start (022 CalendarApplicationStarter) and sync (032 Model) do.
+    /// </summary>
+    public static IServiceProvider StartCalendar(IServiceCollection services)
+    {
+        var sp = Start(services);
+        sp.GetRequiredService<CalendarDatabase>().Migrate(sp.GetRequiredService<ApplicationSettings>());
+        var expandedDataManager = sp.GetRequiredService<IExpandedDataManager>();
+        expandedDataManager.UpdateEndDateTime(expandedDataManager.GetNewEndDateTime());
+        return sp;
+    }
+
+    /// <summary>
     /// Builds the one container as the app does (002 XDependencyService.Build).
     /// </summary>
     public static IServiceProvider Start(IServiceCollection services)
@@ -114,4 +156,25 @@ public class TestAppLauncher : BraneLin.Apps.Common.Launching.IAppLauncher
     public Task ShareLink(string title, string link) => Task.CompletedTask;
     public Task ShareIcs(string filename, byte[] data) => Task.CompletedTask;
     public Task OpenNotificationSettings() => Task.CompletedTask;
+}
+
+/// <summary>
+/// The app's data folder, here a temp folder (004 XFileHelper on Android).
+/// </summary>
+public class TestFileHelper(string folder) : IFileHelper
+{
+    public string GetDataFolderPath() => folder;
+    public string GetDatabaseFilePath(string filename, string appGroupName = null) => Path.Combine(folder, filename);
+    public string GetLogFilePath(string filename) => Path.Combine(folder, filename);
+    public void DeleteFile(string filename) => File.Delete(filename);
+    public string ReadAllFileContent(string filePath) => File.ReadAllText(filePath);
+    public string GetAppSharedPath(string filename) => Path.Combine(folder, filename);
+}
+
+/// <summary>
+/// The platform texts (004 XLocalization on Android); no key is known here.
+/// </summary>
+public class TestLocalization : ILocalization
+{
+    public string GetString(string identifier) => null;
 }

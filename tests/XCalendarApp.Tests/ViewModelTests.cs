@@ -421,8 +421,7 @@ public class TestAppLifecycleController(string folder) : CalendarAppLifecycleCon
         services.AddSingleton<XCalendarApp.Common.Net.IXNetworkConnectivity, TestXNetworkConnectivity>();
         services.AddSingleton<IHttpMessageHandlerFactory, TestHttpMessageHandlerFactory>();
         services.AddSingleton<IFileHelper>(new TestFileHelper(folder));
-        services.AddSingleton<IXTimeZoneHelper, TestTimeZoneHelper>();
-        services.AddSingleton<IXLocalization, TestLocalization>();
+        services.AddSingleton<IXTimeZoneHelper, XCalendarApp.Common.Droid.Timezones.XTimeZoneHelper>();
         services.AddSingleton<BraneLin.Apps.Common.Localization.ILocalization, TestLocalization>();
         services.AddSingleton<IMainThread, TestMainThread>();
         services.AddSingleton<ITimers, TestTimers>();
@@ -774,7 +773,6 @@ public class StartupMessageTests
         var services = TestPlatform.CommonServices();
         services.AddSingleton<IAppLauncher, TestAppLauncher>();
         services.AddSingleton<IXAlertService, TestAlertService>();
-        services.AddSingleton<IXLocalization, TestLocalization>();
         services.AddSingleton<BraneLin.Apps.Common.Localization.ILocalization, TestLocalization>();
         services.AddStartupMessage(prefix + "startup_message_config_android.json");
         var sp = TestPlatform.Start(services);
