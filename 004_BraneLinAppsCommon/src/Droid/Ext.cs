@@ -12,7 +12,6 @@ using BraneLin.Apps.Common.Droid.Localization;
 using BraneLin.Apps.Common.Droid.Logging;
 using BraneLin.Apps.Common.Droid.Net;
 using BraneLin.Apps.Common.Droid.Net.Connectivity;
-using BraneLin.Apps.Common.Droid.Net.HttpClients;
 using BraneLin.Apps.Common.Droid.Platform;
 using BraneLin.Apps.Common.Droid.Settings;
 using BraneLin.Apps.Common.Droid.Threading;
@@ -54,7 +53,7 @@ namespace BraneLin.Apps.Common.Droid
 			services.AddSingleton<ITimeZoneService, TimeZoneService>();
 			services.AddSingleton<IAppAnalytics, GoogleAppAnalytics>();
 			services.AddSingleton<IHapticFeedback, HapticFeedback>();
-			services.AddSingleton<ISecureSettings, SecureSettings>();
+			services.AddSingleton<ISecureSettings, Settings.SecureSettings>();
 			services.AddSingleton<INetworkConnectivity, NetworkConnectivity>();
 
 			return services;

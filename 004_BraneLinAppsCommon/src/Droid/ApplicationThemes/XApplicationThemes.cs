@@ -8,7 +8,7 @@ internal class XApplicationThemes : IApplicationThemes
     /// <inheritdoc />
     public ApplicationThemeType GetCurrentSystemTheme()
     {
-        // Masking leaves only the night bits; an undefined night mode maps to Default.
+        // Masking leaves only the night bits; an undefined night mode maps to System.
         switch (Android.App.Application.Context.Resources!.Configuration!.UiMode & UiMode.NightMask)
         {
             case UiMode.NightNo:
@@ -16,7 +16,7 @@ internal class XApplicationThemes : IApplicationThemes
             case UiMode.NightYes:
                 return ApplicationThemeType.Dark;
             default:
-                return ApplicationThemeType.Default;
+                return ApplicationThemeType.System;
         }
     }
 
@@ -32,7 +32,7 @@ internal class XApplicationThemes : IApplicationThemes
             case ApplicationThemeType.Light:
                 mode = AndroidX.AppCompat.App.AppCompatDelegate.ModeNightNo;
                 break;
-            case ApplicationThemeType.Default:
+            case ApplicationThemeType.System:
                 mode = AndroidX.AppCompat.App.AppCompatDelegate.ModeNightFollowSystem;
                 break;
             default:

@@ -1,7 +1,6 @@
 using BraneLin.Apps.Common.Files;
 using StreamWriter = System.IO.StreamWriter;
 using System.Text;
-using BraneLin.Apps.Common.Disposing;
 using BraneLin.Apps.Common.Logging;
 
 namespace BraneLin.Apps.Common.Droid.Logging;

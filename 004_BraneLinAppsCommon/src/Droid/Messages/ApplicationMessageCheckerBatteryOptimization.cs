@@ -32,7 +32,7 @@ namespace BraneLin.Apps.Common.Droid.Messages
 				messages.Add(new ApplicationMessage(
 					_exceptionHandler,
 					_appAnalytics,
-					ApplicationMessageType.Alert,
+					ApplicationMessageType.Warning,
 					_localizer.GetString("titleBatteryOptimization"),
 					_localizer.GetString("textBatteryOptimization"),
 					isNew,

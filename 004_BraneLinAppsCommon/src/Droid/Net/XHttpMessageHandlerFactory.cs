@@ -1,6 +1,5 @@
 using System.Net;
 using System.Net.Http;
-using Android.Net.Http;
 using BraneLin.Apps.Common.Net.HttpClients;
 using BraneLin.Apps.Common.Net.Settings;
 using BraneLin.Apps.Common.Net.Types;
@@ -12,8 +11,8 @@ namespace BraneLin.Apps.Common.Droid.Net
 	{
 		public HttpMessageHandler CreateHttpHandler(XHttpClientRequirements httpClientRequirements, HttpCredential serverCredential, bool allowAutoRedirect)
 		{
-			if ((httpClientRequirements & XHttpClientRequirements.Cookies) > 0 ||
-				 (httpClientRequirements & XHttpClientRequirements.LongTimeout) > 0 ||
+			if ((httpClientRequirements & XHttpClientRequirements.HttpCustomMethods) > 0 ||
+				 (httpClientRequirements & XHttpClientRequirements.ServerCredentialAndNtlm) > 0 ||
 				 serverCredential != null)
 			{
 				var handler = new SocketsHttpHandler()

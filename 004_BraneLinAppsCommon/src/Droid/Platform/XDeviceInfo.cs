@@ -120,6 +120,11 @@ namespace BraneLin.Apps.Common.Droid.Platform
 			return manufacturer.CapitalizeFirstLetter() + " " + model;
 		}
 
+		public string GetDeviceDescription()
+		{
+			return $"{GetDeviceName()} ({GetOSType()}, {FormFactor})";
+		}
+
 		public string GetTimeZoneId()
 		{
 			return TimeZoneInfo.Local.Id;

@@ -23,7 +23,7 @@ namespace BraneLin.Apps.Common.Droid.Settings
 			catch (Exception ex)
 			{
 				GlobalExceptionHandler.HandleUnexpectedError(ex, "Error in SecureStorage Get");
-				return _appSettings.GetSetting(key); // fallback on normal app settings
+				return _appSettings.GetSetting(key, (string)null); // fallback on normal app settings
 			}
 		}
 

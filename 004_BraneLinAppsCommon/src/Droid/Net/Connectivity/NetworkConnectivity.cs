@@ -9,16 +9,16 @@ namespace BraneLin.Apps.Common.Droid.Net.Connectivity
 	{
 		public NetworkConnectivityStatus GetStatus()
 		{
-			var networkAccess = Connectivity.Current.NetworkAccess;
+			var networkAccess = Microsoft.Maui.Networking.Connectivity.Current.NetworkAccess;
 
 			switch (networkAccess)
 			{
 				case NetworkAccess.None:
-					return NetworkConnectivityStatus.NotConnected;
+					return NetworkConnectivityStatus.NoAccess;
 				case NetworkAccess.Unknown:
 				case NetworkAccess.Internet:
 				default:
-					return NetworkConnectivityStatus.Connected;
+					return NetworkConnectivityStatus.InternetAccess;
 			}
 		}
 	}
