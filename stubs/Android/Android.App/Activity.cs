@@ -1,7 +1,7 @@
 // Stands in for Mono.Android's Android.App.Activity and Application. The host drives an activity's lifecycle
 // through the Perform* hooks (as Android's ActivityThread calls performCreate/performStart...): PerformCreate,
 // PerformStart, PerformResume, PerformPause, PerformStop, PerformDestroy, PerformNewIntent,
-// PerformConfigurationChanged, PerformBackPressed, PerformOptionsItemSelected(id) and PerformActivityResult.
+// PerformConfigurationChanged, PerformBackPressed and PerformOptionsItemSelected(id).
 // The options menu is built (OnCreateOptionsMenu + OnPrepareOptionsMenu) after the first resume and again on
 // InvalidateOptionsMenu.
 using Android.Content;
@@ -15,7 +15,6 @@ namespace Android.App
     public enum Result
     {
         Canceled = 0,
-        FirstUser = 1,
         Ok = -1
     }
 
@@ -49,10 +48,7 @@ namespace Android.App
         /// <summary>Host hook: the options menu once built.</summary>
         public IMenu OptionsMenu => _optionsMenu;
 
-        /// <summary>Host hook: the result set with SetResult.</summary>
-        public (Result Code, Intent Data) ActivityResult { get; private set; }
-
-        /// <summary>Host hook: requests made with StartActivityForResult (intent, request code).</summary>
+        /// <summary>Host hook: requests made with a fragment's StartActivityForResult (intent, request code).</summary>
         public static List<(Intent Intent, int RequestCode)> StartedForResult { get; } = new List<(Intent, int)>();
 
         public View FindViewById(int id) => Window.DecorView.FindViewById(id);
@@ -67,22 +63,7 @@ namespace Android.App
 
         public virtual void SetContentView(View view) => Window.SetContentView(view);
 
-        public void SetResult(Result resultCode) { ActivityResult = (resultCode, null); }
-
-        public void SetResult(Result resultCode, Intent data) { ActivityResult = (resultCode, data); }
-
         public virtual void Finish() { IsFinishing = true; }
-
-        public void RunOnUiThread(Action action)
-        {
-            if (Looper.MainLooper.IsCurrentThread) action();
-            else Looper.MainLooper.Post(_ => action(), null);
-        }
-
-        public virtual void StartActivityForResult(Intent intent, int requestCode)
-        {
-            lock (StartedForResult) StartedForResult.Add((intent, requestCode));
-        }
 
         public void InvalidateOptionsMenu()
         {
@@ -100,7 +81,6 @@ namespace Android.App
         protected virtual void OnStop() { }
         protected virtual void OnDestroy() { }
         protected virtual void OnNewIntent(Intent intent) { }
-        protected virtual void OnActivityResult(int requestCode, Result resultCode, Intent data) { }
         public virtual void OnConfigurationChanged(Configuration newConfig) { }
         public virtual void OnBackPressed() { Finish(); }
         public virtual bool OnCreateOptionsMenu(IMenu menu) => true;
@@ -159,8 +139,6 @@ namespace Android.App
         public void PerformConfigurationChanged(Configuration newConfig) => OnConfigurationChanged(newConfig);
 
         public void PerformBackPressed() => OnBackPressed();
-
-        public void PerformActivityResult(int requestCode, Result resultCode, Intent data) => OnActivityResult(requestCode, resultCode, data);
 
         /// <summary>Selects an options-menu item by id (Android.Resource.Id.Home for the toolbar's up button).</summary>
         public bool PerformOptionsItemSelected(int id)

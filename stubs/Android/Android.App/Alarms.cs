@@ -1,7 +1,6 @@
 // Stands in for Mono.Android's Android.App.AlarmManager and PendingIntent: alarms are recorded (host hook
 // AlarmManager.Alarms) and fired by the host (FireDue), which sends their pending intents: a broadcast creates the
-// receiver type of the intent and calls OnReceive, an activity intent goes to Context.StartActivity, a service
-// intent to Context.StartedServices.
+// receiver type of the intent and calls OnReceive, an activity intent goes to Context.StartActivity.
 using Android.Content;
 using Android.OS;
 
@@ -35,7 +34,7 @@ namespace Android.App
             Intent = intent;
         }
 
-        /// <summary>"activity", "broadcast" or "service".</summary>
+        /// <summary>"activity" or "broadcast".</summary>
         public string Kind { get; }
         public int RequestCode { get; }
         public Intent Intent { get; private set; }
@@ -43,8 +42,6 @@ namespace Android.App
         public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => Get("activity", requestCode, intent, flags);
 
         public static PendingIntent GetBroadcast(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => Get("broadcast", requestCode, intent, flags);
-
-        public static PendingIntent GetService(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => Get("service", requestCode, intent, flags);
 
         /// <summary>Android keeps one pending intent per (kind, request code, intent without extras): CancelCurrent
         /// replaces it, UpdateCurrent gives it the new extras, otherwise the existing one is returned.</summary>
@@ -75,12 +72,6 @@ namespace Android.App
 
         public bool IsCanceled { get; private set; }
 
-        public void Cancel()
-        {
-            lock (_live) _live.Remove(this);
-            IsCanceled = true;
-        }
-
         /// <summary>Delivers the intent as the system does.</summary>
         public void Send() => Send(null);
 
@@ -98,11 +89,8 @@ namespace Android.App
                     else
                         context.SendBroadcast(intent);
                     break;
-                case "activity":
-                    context.StartActivity(intent);
-                    break;
                 default:
-                    context.StartService(intent);
+                    context.StartActivity(intent);
                     break;
             }
         }
@@ -134,8 +122,6 @@ namespace Android.App
                 Alarms.Add(new Alarm(type, triggerAtMillis, intervalMillis, operation, exact, allowWhileIdle));
             }
         }
-
-        public void Set(AlarmType type, long triggerAtMillis, PendingIntent operation) => Set(type, triggerAtMillis, 0, operation, false, false);
 
         public void SetExact(AlarmType type, long triggerAtMillis, PendingIntent operation) => Set(type, triggerAtMillis, 0, operation, true, false);
 

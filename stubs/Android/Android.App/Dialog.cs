@@ -11,6 +11,7 @@ namespace Android.App
 {
     public class Dialog : Java.Lang.Object
     {
+        // Framework ids (android:id/button1 ...), registered by name in ResourceIdManager.
         internal const int Button1Id = 0x01020019;
         internal const int Button2Id = 0x0102001a;
         internal const int Button3Id = 0x0102001b;
@@ -52,10 +53,6 @@ namespace Android.App
 
         public void SetContentView(View view) => Window.SetContentView(view);
 
-        public void SetContentView(int layoutResID) => Window.SetContentView(LayoutInflater.From(Context).Inflate(layoutResID, null));
-
-        public T FindViewById<T>(int id) where T : View => Window.DecorView.FindViewById<T>(id);
-
         public virtual void SetTitle(string title) { Title = title; }
 
         public string Title { get; private set; }
@@ -80,7 +77,7 @@ namespace Android.App
             OnDismissed?.Invoke();
         }
 
-        /// <summary>Cancels the dialog as the back key or a tap outside does.</summary>
+        /// <summary>Host hook: cancels the dialog as the back key or a tap outside does.</summary>
         public virtual void Cancel()
         {
             if (!Cancelable) return;
@@ -88,13 +85,6 @@ namespace Android.App
             OnCanceled?.Invoke();
             Dismiss();
         }
-    }
-
-    public class DialogClickEventArgs : EventArgs
-    {
-        public DialogClickEventArgs(int which) { Which = which; }
-
-        public int Which { get; }
     }
 
     public class AlertDialog : Dialog
@@ -119,13 +109,6 @@ namespace Android.App
         public void SetButton(string text, EventHandler<DialogClickEventArgs> handler) => SetButton(ButtonPositive, text, handler);
 
         public void SetButton(int whichButton, string text, EventHandler<DialogClickEventArgs> handler) { _buttons[whichButton] = (text, handler); }
-
-        public Button GetButton(int whichButton) => Window.DecorView.FindViewById<Button>(whichButton switch
-        {
-            ButtonPositive => Button1Id,
-            ButtonNegative => Button2Id,
-            _ => Button3Id
-        });
 
         protected override void OnCreate()
         {
@@ -163,20 +146,11 @@ namespace Android.App
             public Builder(Context context) { _dialog = new AlertDialog(context); }
 
             public Builder SetTitle(string title) { _dialog.SetTitle(title); return this; }
-            public Builder SetMessage(string message) { _dialog.SetMessage(message); return this; }
             public Builder SetView(View view) { _dialog.SetView(view); return this; }
-            public Builder SetCancelable(bool cancelable) { _dialog.SetCancelable(cancelable); return this; }
             public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) { _dialog.SetButton(ButtonPositive, text, handler); return this; }
             public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) { _dialog.SetButton(ButtonNegative, text, handler); return this; }
-            public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) { _dialog.SetButton(ButtonNeutral, text, handler); return this; }
 
             public AlertDialog Create() => _dialog;
-
-            public AlertDialog Show()
-            {
-                _dialog.Show();
-                return _dialog;
-            }
         }
     }
 

@@ -12,30 +12,23 @@ namespace Android.App
     public enum NotificationDefaults
     {
         Sound = 1,
-        Vibrate = 2,
-        Lights = 4
+        Vibrate = 2
     }
 
     public enum NotificationImportance
     {
-        Unspecified = -1000,
         None = 0,
-        Min = 1,
-        Low = 2,
         Default = 3,
-        High = 4,
-        Max = 5
+        High = 4
     }
 
     public enum NotificationPriority
     {
-        Default = 0,
         High = 1
     }
 
     public enum NotificationVisibility
     {
-        Secret = -1,
         Private = 0,
         Public = 1
     }
@@ -134,6 +127,7 @@ namespace Android.App
         /// <summary>Host hook: the app's notification importance.</summary>
         public NotificationImportance Importance { get; set; } = NotificationImportance.Default;
 
+        /// <summary>Host hook: the channels created.</summary>
         public IReadOnlyCollection<NotificationChannel> Channels { get { lock (_channels) return _channels.Values.ToList(); } }
 
         public bool AreNotificationsEnabled() => NotificationsEnabled;
@@ -151,8 +145,6 @@ namespace Android.App
             lock (_channels) return _channels.TryGetValue(channelId, out var channel) ? channel : null;
         }
 
-        public void Notify(int id, Notification notification) => Notify(null, id, notification);
-
         public void Notify(string tag, int id, Notification notification)
         {
             var posted = new StatusBarNotification(tag, id, notification);
@@ -163,8 +155,6 @@ namespace Android.App
                 History.Add(posted);
             }
         }
-
-        public void Cancel(int id) => Cancel(null, id);
 
         public void Cancel(string tag, int id)
         {

@@ -86,11 +86,6 @@ namespace Android.Appwidget
             widget.UpdateCount++;
         }
 
-        public void UpdateAppWidget(int[] appWidgetIds, RemoteViews views)
-        {
-            foreach (var id in appWidgetIds) UpdateAppWidget(id, views);
-        }
-
         public void NotifyAppWidgetViewDataChanged(int[] appWidgetIds, int viewId)
         {
             foreach (var id in appWidgetIds) Find(id).DataChangedCount++;
@@ -115,7 +110,7 @@ namespace Android.Appwidget
 
             internal AppWidgetProvider Provider() => (AppWidgetProvider)Activator.CreateInstance(ProviderType);
 
-            /// <summary>The widget as the home screen shows it (null before its first update).</summary>
+            /// <summary>Host hook: the widget as the home screen shows it (null before its first update).</summary>
             public View Render(Context context) => Views?.Apply(context, null);
         }
     }

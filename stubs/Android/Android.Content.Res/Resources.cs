@@ -11,19 +11,8 @@ namespace Android.Content.Res
 {
     public enum Orientation
     {
-        Undefined = 0,
         Portrait = 1,
         Landscape = 2
-    }
-
-    [Flags]
-    public enum ScreenLayout
-    {
-        SizeSmall = 1,
-        SizeNormal = 2,
-        SizeLarge = 3,
-        SizeXlarge = 4,
-        SizeMask = 15
     }
 
     [Flags]
@@ -38,7 +27,6 @@ namespace Android.Content.Res
     public class Configuration : Java.Lang.Object
     {
         public Orientation Orientation { get; set; } = Orientation.Portrait;
-        public ScreenLayout ScreenLayout { get; set; } = ScreenLayout.SizeNormal;
         public UiMode UiMode { get; set; } = UiMode.NightNo;
     }
 
@@ -72,20 +60,6 @@ namespace Android.Content.Res
         private string Value(int id) => ResourceIdManager.GetValue(id) ?? throw new NotFoundException("Resource ID #0x" + id.ToString("x"));
 
         public string GetString(int id) => Value(id);
-
-        public string GetString(int id, params Java.Lang.Object[] formatArgs) => JavaFormat(Value(id), formatArgs);
-
-        /// <summary>Java's positional format (%s, %d, %1$s) applied as String.format does.</summary>
-        internal static string JavaFormat(string format, Java.Lang.Object[] args)
-        {
-            var next = 0;
-            return System.Text.RegularExpressions.Regex.Replace(format, @"%(?:(\d+)\$)?[-#+ 0,(]*\d*(?:\.\d+)?([sdfx%])", m =>
-            {
-                if (m.Groups[2].Value == "%") return "%";
-                var index = m.Groups[1].Success ? int.Parse(m.Groups[1].Value) - 1 : next++;
-                return index < args.Length ? args[index]?.ToString() ?? "null" : m.Value;
-            });
-        }
 
         public bool GetBoolean(int id) => bool.Parse(Value(id));
 
@@ -173,11 +147,10 @@ namespace Android.Content.Res
                 if (name == null) return false;
                 var value = StyleId != 0 ? ResourceIdManager.GetStyleItem(ResourceIdManager.GetName(StyleId), name) : null;
                 if (value == null && !_defaults.TryGetValue(name, out value)) return false;
-                var reference = ResourceIdManager.ResolveReference(value);
-                outValue.ResourceId = reference;
+                outValue.ResourceId = ResourceIdManager.ResolveReference(value);
                 outValue.String = value;
-                var literal = reference != 0 ? ResourceIdManager.GetValue(reference) : value;
-                if (literal != null && literal.StartsWith("#", StringComparison.Ordinal)) outValue.Data = ParseColor(literal);
+                var literal = ResourceIdManager.ResolveValue(value);
+                if (literal.StartsWith("#", StringComparison.Ordinal)) outValue.Data = ParseColor(literal);
                 return true;
             }
         }
@@ -203,16 +176,6 @@ namespace Android.Content.Res
                     if (States[i].Length == 0) return Colors[i];
                 return Colors.Length > 0 ? Colors[0] : 0;
             }
-        }
-
-        /// <summary>The colour for a set of state attributes (e.g. Android.Resource.Attribute.StateChecked; negative = not).</summary>
-        public int GetColorForState(int[] stateSet, int defaultColor)
-        {
-            for (int i = 0; i < States.Length; i++)
-            {
-                if (States[i].All(s => s > 0 ? stateSet.Contains(s) : !stateSet.Contains(-s))) return Colors[i];
-            }
-            return defaultColor;
         }
 
         public static ColorStateList ValueOf(Color color) => new ColorStateList(new[] { new int[0] }, new[] { color.ToArgb() });
@@ -250,11 +213,7 @@ namespace Android.Content.Res
         public string GetString(int index)
         {
             var raw = Raw(index);
-            if (raw == null) return null;
-            var reference = ResourceIdManager.ResolveReference(raw);
-            return reference != 0 ? ResourceIdManager.GetValue(reference) : raw;
+            return raw == null ? null : ResourceIdManager.ResolveValue(raw);
         }
-
-        public void Recycle() { }
     }
 }

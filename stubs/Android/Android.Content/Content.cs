@@ -1,4 +1,5 @@
-// Stands in for Mono.Android's Android.Content clipboard, content resolver and shared preferences.
+// Stands in for Mono.Android's Android.Content clipboard, content resolver/provider, shared preferences and the
+// dialog button types and click data.
 // Host hooks: ContentResolver.App.Contents / QueryResults hold what content:// URIs answer; SharedPreferences keep
 // their values in memory and in DataDirectory/shared_prefs/NAME.json, so that a restarted app finds them
 // (SharedPreferencesStore.Get(name) gives a file's values to the host).
@@ -17,8 +18,6 @@ namespace Android.Content
         }
 
         public string Label { get; }
-
-        public int ItemCount => _items.Count;
 
         public Item GetItemAt(int index) => _items[index];
 
@@ -193,11 +192,22 @@ namespace Android.Content
             }
         }
     }
-}
 
-namespace Android.Content
-{
     public abstract class ContentProvider : Java.Lang.Object
     {
+    }
+
+    public enum DialogButtonType
+    {
+        Positive = -1,
+        Negative = -2,
+        Neutral = -3
+    }
+
+    public class DialogClickEventArgs : EventArgs
+    {
+        public DialogClickEventArgs(int which) { Which = which; }
+
+        public int Which { get; }
     }
 }

@@ -23,10 +23,7 @@ namespace Android.Content
         /// <summary>Host hook: the intents given to SendBroadcast, in order.</summary>
         public static List<Intent> SentBroadcasts { get; } = new List<Intent>();
 
-        /// <summary>Host hook: the intents given to StartService, in order.</summary>
-        public static List<Intent> StartedServices { get; } = new List<Intent>();
-
-        /// <summary>Host hook: the app's data folder (FilesDir is its "files" subfolder).</summary>
+        /// <summary>Host hook: the app's data folder (FilesDir and CacheDir are its "files" and "cache" subfolders).</summary>
         public static string DataDirectory { get; set; } = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "android-host", "data");
 
         /// <summary>Host hook: the package name (the manifest's package).</summary>
@@ -50,19 +47,18 @@ namespace Android.Content
 
         public virtual Resources.Theme Theme => Resources.App.AppTheme;
 
-        public Java.IO.File FilesDir
+        public Java.IO.File FilesDir => Folder("files");
+
+        private static Java.IO.File Folder(string name)
         {
-            get
-            {
-                var path = System.IO.Path.Combine(DataDirectory, "files");
-                Directory.CreateDirectory(path);
-                return new Java.IO.File(path);
-            }
+            var path = System.IO.Path.Combine(DataDirectory, name);
+            Directory.CreateDirectory(path);
+            return new Java.IO.File(path);
         }
 
-        public string GetString(int resId) => Resources.GetString(resId);
+        public Java.IO.File CacheDir => Folder("cache");
 
-        public string GetString(int resId, params Java.Lang.Object[] formatArgs) => Resources.GetString(resId, formatArgs);
+        public string GetString(int resId) => Resources.GetString(resId);
 
         /// <summary>The application-wide system services (created on first use).</summary>
         public Java.Lang.Object GetSystemService(string name)
@@ -87,12 +83,6 @@ namespace Android.Content
         public virtual void StartActivity(Intent intent)
         {
             lock (StartedActivities) StartedActivities.Add(intent);
-        }
-
-        public virtual ComponentName StartService(Intent service)
-        {
-            lock (StartedServices) StartedServices.Add(service);
-            return service.Component;
         }
 
         public virtual void SendBroadcast(Intent intent)

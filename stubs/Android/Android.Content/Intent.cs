@@ -11,7 +11,6 @@ namespace Android.Content
         NoHistory = 1073741824,
         MultipleTask = 134217728,
         NewTask = 268435456,
-        ClearWhenTaskReset = 524288,
         NewDocument = 524288
     }
 
@@ -62,6 +61,7 @@ namespace Android.Content
         /// <summary>Host hook: the managed activity/receiver/service type the intent was made for.</summary>
         public Type ComponentType { get; private set; }
 
+        /// <summary>Host hook: the extras.</summary>
         public IDictionary<string, object> Extras => _extras;
 
         public Intent SetAction(string action) { Action = action; return this; }
@@ -75,7 +75,6 @@ namespace Android.Content
         public Intent PutExtra(string name, string value) { _extras[name] = value; return this; }
         public Intent PutExtra(string name, bool value) { _extras[name] = value; return this; }
         public Intent PutExtra(string name, int value) { _extras[name] = value; return this; }
-        public Intent PutExtra(string name, long value) { _extras[name] = value; return this; }
         public Intent PutExtra(string name, Android.OS.IParcelable value) { _extras[name] = value; return this; }
         public Intent PutExtra(string name, int[] value) { _extras[name] = value; return this; }
         public Intent PutExtra(string name, Android.OS.Bundle value) { _extras[name] = value; return this; }
@@ -83,7 +82,6 @@ namespace Android.Content
         public string GetStringExtra(string name) => _extras.TryGetValue(name, out var v) ? v as string : null;
         public bool GetBooleanExtra(string name, bool defaultValue) => _extras.TryGetValue(name, out var v) && v is bool b ? b : defaultValue;
         public long GetLongExtra(string name, long defaultValue) => _extras.TryGetValue(name, out var v) && v is long l ? l : defaultValue;
-        public bool HasExtra(string name) => _extras.ContainsKey(name);
         public int[] GetIntArrayExtra(string name) => _extras.TryGetValue(name, out var v) ? v as int[] : null;
         public Android.OS.Bundle GetBundleExtra(string name) => _extras.TryGetValue(name, out var v) ? v as Android.OS.Bundle : null;
         public int GetIntExtra(string name, int defaultValue) => _extras.TryGetValue(name, out var v) && v is int i ? i : defaultValue;

@@ -39,7 +39,7 @@ namespace Android.Graphics.Drawables
 
         public Bitmap Bitmap { get; }
 
-        /// <summary>The drawable resource the picture came from.</summary>
+        /// <summary>Host hook: the drawable resource the picture came from.</summary>
         public int ResourceId => Bitmap?.ResourceId ?? 0;
     }
 
@@ -69,7 +69,6 @@ namespace Android.Graphics.Drawables
         public int StrokeColor { get; private set; }
 
         public void SetColor(int argb) { Color = ColorStateList.ValueOf(new Color(argb)); }
-        public void SetColor(ColorStateList colorStateList) { Color = colorStateList; }
         public void SetCornerRadius(float radius) { CornerRadius = radius; }
         public void SetCornerRadii(float[] radii) { CornerRadii = radii; }
         public void SetSize(int width, int height) { IntrinsicWidth = width; IntrinsicHeight = height; }
@@ -93,8 +92,8 @@ namespace Android.Graphics.Drawables
 
         public LayerDrawable(Drawable[] layers) { _layers = layers; Insets = new int[layers.Length][]; }
 
-        public int NumberOfLayers => _layers.Length;
-        public Drawable GetDrawable(int index) => _layers[index];
+        /// <summary>The layers, bottom first.</summary>
+        public IReadOnlyList<Drawable> Layers => _layers;
 
         /// <summary>The insets (left, top, right, bottom) of each layer.</summary>
         public int[][] Insets { get; }

@@ -1,4 +1,4 @@
-// Stands in for Mono.Android's Android.OS.Bundle: a key/value map.
+// Stands in for Mono.Android's Android.OS.Bundle (a key/value map) and the IBinder/IParcelable interfaces.
 namespace Android.OS
 {
     public class Bundle : Java.Lang.Object
@@ -7,28 +7,15 @@ namespace Android.OS
 
         public Bundle() { }
 
-        public ICollection<string> KeySet() => _values.Keys;
-        public bool ContainsKey(string key) => _values.ContainsKey(key);
-        public object Get(string key) => _values.TryGetValue(key, out var v) ? v : null;
-
         public void PutString(string key, string value) => _values[key] = value;
         public void PutInt(string key, int value) => _values[key] = value;
-        public void PutLong(string key, long value) => _values[key] = value;
         public void PutFloat(string key, float value) => _values[key] = value;
-        public void PutBoolean(string key, bool value) => _values[key] = value;
 
-        public string GetString(string key) => Get(key) as string;
-        public int GetInt(string key, int defaultValue = 0) => Get(key) is int v ? v : defaultValue;
-        public long GetLong(string key, long defaultValue = 0) => Get(key) is long v ? v : defaultValue;
-        public float GetFloat(string key, float defaultValue = 0) => Get(key) is float v ? v : defaultValue;
-        public bool GetBoolean(string key, bool defaultValue = false) => Get(key) is bool v ? v : defaultValue;
+        public int GetInt(string key) => _values.TryGetValue(key, out var v) && v is int i ? i : 0;
 
         public override string ToString() => "Bundle[" + string.Join(", ", _values.Select(kv => kv.Key + "=" + kv.Value)) + "]";
     }
-}
 
-namespace Android.OS
-{
     public interface IBinder
     {
     }

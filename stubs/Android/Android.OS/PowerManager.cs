@@ -37,6 +37,7 @@ namespace Android.OS
             public WakeLockFlags Flags { get; }
             public string Tag { get; }
             public DateTime HeldUntil { get; private set; }
+            /// <summary>Host hook: whether the lock is held now.</summary>
             public bool IsHeld => DateTime.UtcNow < HeldUntil;
 
             public void Acquire(long timeout) { HeldUntil = DateTime.UtcNow.AddMilliseconds(timeout); }

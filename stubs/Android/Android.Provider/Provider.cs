@@ -3,11 +3,9 @@ namespace Android.Provider
 {
     public static class Settings
     {
-        public const string ActionApplicationDetailsSettings = "android.settings.APPLICATION_DETAILS_SETTINGS";
         public const string ActionAppNotificationSettings = "android.settings.APP_NOTIFICATION_SETTINGS";
         public const string ActionRequestIgnoreBatteryOptimizations = "android.settings.REQUEST_IGNORE_BATTERY_OPTIMIZATIONS";
         public const string ActionRequestScheduleExactAlarm = "android.settings.REQUEST_SCHEDULE_EXACT_ALARM";
-        public const string ExtraAppPackage = "android.provider.extra.APP_PACKAGE";
     }
 
     public static class ContactsContract

@@ -3,9 +3,11 @@
 //  - RegisterDesigner(typeof(_Microsoft.Android.Resource.Designer.Resource)): reads the nested classes of the C#
 //    class built from aapt's R (Id, Layout, String, Menu, Drawable, Color, Dimension, Style, Styleable, ...) as the
 //    name -> id table; Register(kind, name, id) adds single entries.
-//  - AddResourceDirectory(".../Resources"): records the layout/menu/xml files (by file name) and reads the values
-//    files (strings, colors, dimens, bools, integers) of values/; SetValue(kind, name, value) adds single values.
-// Resources.GetIdentifier/GetString/GetColor..., LayoutInflater.Inflate and MenuInflater.Inflate read these tables.
+//  - AddResourceDirectory(".../Resources"): records the files of layout/, menu/, xml/, drawable/... (by file name) and
+//    reads values/*.xml (strings, colors, dimens, bools, integers, styles); names no table knows yet get ids of their
+//    own. RegisterFile(id, path) records one file, SetValue(kind, name, value) one value.
+// Names are kept as the designer writes them ('.' of style names becomes '_'). Resources.GetIdentifier/GetString/
+// GetColor..., Theme.ResolveAttribute, LayoutInflater.Inflate and MenuInflater.Inflate read these tables.
 using System.Reflection;
 using System.Xml.Linq;
 
@@ -53,6 +55,13 @@ namespace Android.Runtime
             Register("style", "android:TextAppearance.Large", Android.Resource.Style.TextAppearanceLarge);
             Register("style", "android:TextAppearance.Small", Android.Resource.Style.TextAppearanceSmall);
             Register("drawable", "android:list_selector_background", 0x01080062);
+            // The parts of an AlertDialog (Android.App.AlertDialog gives its views these ids).
+            Register("id", "android:button1", 0x01020019);
+            Register("id", "android:button2", 0x0102001a);
+            Register("id", "android:button3", 0x0102001b);
+            Register("id", "android:title", 0x01020016);
+            Register("id", "android:message", 0x0102000b);
+            Register("id", "android:custom", 0x0102002b);
             // Framework colours (the light theme's defaults) with their framework ids.
             foreach (var (name, id, value) in new[]
             {
@@ -129,15 +138,15 @@ namespace Android.Runtime
             lock (_lock) return _names.TryGetValue(id, out var n) ? n.Name : null;
         }
 
-        /// <summary>Resolves a resource reference as XML writes it ("@string/x", "@+id/x", "@android:id/text1",
-        /// "?attr/x") to its id; 0 when it is none.</summary>
-        public static int ResolveReference(string reference)
+        /// <summary>The kind and name of a resource reference as XML writes it ("@string/x", "@+id/x", "@android:id/text1",
+        /// "?attr/x"); null when the text is none.</summary>
+        private static (string Kind, string Name, bool Create)? ParseReference(string reference)
         {
-            if (string.IsNullOrEmpty(reference) || (reference[0] != '@' && reference[0] != '?')) return 0;
+            if (string.IsNullOrEmpty(reference) || (reference[0] != '@' && reference[0] != '?')) return null;
             var create = reference.StartsWith("@+", StringComparison.Ordinal);
             var body = reference.Substring(create ? 2 : 1);
             var slash = body.IndexOf('/');
-            if (slash < 0) return 0;
+            if (slash < 0) return null;
             var kind = body.Substring(0, slash);
             var name = body.Substring(slash + 1);
             var colon = kind.IndexOf(':');
@@ -146,29 +155,51 @@ namespace Android.Runtime
                 if (kind.Substring(0, colon) == "android") name = "android:" + name;
                 kind = kind.Substring(colon + 1);
             }
-            return create ? GetOrCreateId(kind, name) : GetId(kind, name);
+            return (kind, name, create);
         }
 
-        /// <summary>Records the files of an Android resource folder (layout/, menu/, xml/, drawable/... by file name)
-        /// and reads values/*.xml.</summary>
+        /// <summary>Resolves a resource reference as XML writes it to its id; 0 when it is none (ids are given out).</summary>
+        public static int ResolveReference(string reference)
+        {
+            var parsed = ParseReference(reference);
+            if (parsed == null) return 0;
+            var (kind, name, create) = parsed.Value;
+            // An id may be named first by a reference ("@id/x" before the "@+id/x" that declares it).
+            return create || kind == "id" ? GetOrCreateId(kind, name) : GetId(kind, name);
+        }
+
+        /// <summary>Records the files of an Android resource folder (layout/, menu/, xml/, drawable/... by file name; a
+        /// qualified folder such as mipmap-hdpi only for names the plain folder lacks) and reads values/*.xml. A name
+        /// already recorded keeps its first file or value, so folders are added in aapt's order (the first one wins).</summary>
         public static void AddResourceDirectory(string resDirectory)
         {
-            foreach (var dir in Directory.GetDirectories(resDirectory))
+            foreach (var dir in Directory.GetDirectories(resDirectory).OrderBy(d => Path.GetFileName(d).Contains('-')).ThenBy(d => d, StringComparer.Ordinal))
             {
-                var kind = Path.GetFileName(dir);
+                var folder = Path.GetFileName(dir);
+                var kind = folder.Split('-')[0];
                 if (kind == "values")
                 {
-                    foreach (var file in Directory.GetFiles(dir, "*.xml")) ReadValues(file);
+                    if (folder == "values") foreach (var file in Directory.GetFiles(dir, "*.xml")) ReadValues(file);
                     continue;
                 }
-                if (kind.Contains('-')) continue; // qualified folders (values-night, layout-land...) are not chosen here
                 foreach (var file in Directory.GetFiles(dir))
                 {
                     var name = Path.GetFileName(file);
                     var dot = name.IndexOf('.');
                     if (dot > 0) name = name.Substring(0, dot);
-                    lock (_lock) _files[(kind, Key(name))] = file;
+                    lock (_lock) _files.TryAdd((kind, Key(name)), file);
+                    GetOrCreateId(kind, name);
                 }
+            }
+        }
+
+        /// <summary>Records the file of a resource id (e.g. from the resource step's id -> file table); the id must be
+        /// registered already.</summary>
+        public static void RegisterFile(int id, string path)
+        {
+            lock (_lock)
+            {
+                if (_names.TryGetValue(id, out var name)) _files[name] = path;
             }
         }
 
@@ -186,12 +217,19 @@ namespace Android.Runtime
                 {
                     var items = element.Elements("item").Where(i => i.Attribute("name") != null)
                         .ToDictionary(i => (string)i.Attribute("name"), i => i.Value.Trim());
-                    lock (_lock) _styles[Key(name)] = ((string)element.Attribute("parent"), items);
+                    lock (_lock) _styles.TryAdd(Key(name), ((string)element.Attribute("parent"), items));
+                    GetOrCreateId("style", name);
                     continue;
                 }
-                if (kind == "declare-styleable" || kind == "attr") continue;
-                if (kind == "string") SetValue(kind, name, UnescapeString(element.Value));
-                else SetValue(kind, name, element.Value.Trim());
+                if (kind == "declare-styleable") continue;
+                if (kind == "attr")
+                {
+                    GetOrCreateId("attr", name);
+                    continue;
+                }
+                var value = kind == "string" ? UnescapeString(element.Value) : element.Value.Trim();
+                lock (_lock) _values.TryAdd((kind, Key(name)), value);
+                GetOrCreateId(kind, name);
             }
         }
 
@@ -213,9 +251,18 @@ namespace Android.Runtime
             return sb.ToString();
         }
 
+        /// <summary>Sets a value (and gives the name an id when no table has one yet).</summary>
         public static void SetValue(string kind, string name, string value)
         {
             lock (_lock) _values[(kind, Key(name))] = value;
+            GetOrCreateId(kind, name);
+        }
+
+        /// <summary>A value as XML writes it with references ("@string/x", "@color/y") followed to the value.</summary>
+        public static string ResolveValue(string value)
+        {
+            var reference = ParseReference(value);
+            return reference == null ? value : GetValue(reference.Value.Kind, reference.Value.Name) ?? value;
         }
 
         /// <summary>The value of a resource of the values folder by id, references (@color/x) followed.</summary>
@@ -237,12 +284,13 @@ namespace Android.Runtime
             {
                 if (!_values.TryGetValue((kind, Key(name)), out value)) return null;
             }
-            for (int depth = 0; depth < 10 && value != null && value.StartsWith("@", StringComparison.Ordinal); depth++)
+            for (int depth = 0; depth < 10 && ParseReference(value) is { } reference; depth++)
             {
-                var refId = ResolveReference(value);
-                if (refId == 0) break;
-                var next = GetValue(GetKind(refId), GetName(refId));
-                if (next == null) break;
+                string next;
+                lock (_lock)
+                {
+                    if (!_values.TryGetValue((reference.Kind, Key(reference.Name)), out next)) break;
+                }
                 value = next;
             }
             return value;

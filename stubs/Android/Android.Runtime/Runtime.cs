@@ -4,10 +4,7 @@ namespace Android.Runtime
 {
     public enum JniHandleOwnership
     {
-        DoNotTransfer = 0,
-        TransferLocalRef = 1,
-        TransferGlobalRef = 2,
-        DoNotRegister = 16
+        DoNotTransfer = 0
     }
 
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Interface)]

@@ -5,9 +5,7 @@ namespace Android.Text
     [Flags]
     public enum InputTypes
     {
-        Null = 0,
         ClassText = 1,
-        TextVariationPassword = 128,
         TextVariationVisiblePassword = 144,
         TextFlagCapSentences = 16384
     }
@@ -47,13 +45,11 @@ namespace Android.Text.Method
 {
     public interface IKeyListener
     {
-        InputTypes InputType { get; }
     }
 
     /// <summary>The key listener an editable text view has: it takes typed text.</summary>
     public sealed class TextKeyListener : Java.Lang.Object, IKeyListener
     {
-        public InputTypes InputType => InputTypes.ClassText;
     }
 
     public interface IMovementMethod

@@ -7,13 +7,12 @@ namespace Android.Views.InputMethods
     [Flags]
     public enum HideSoftInputFlags
     {
-        None = 0,
-        ImplicitOnly = 1,
         NotAlways = 2
     }
 
     public class InputMethodManager : Java.Lang.Object
     {
+        /// <summary>Host hook: whether the soft keyboard is up.</summary>
         public bool IsKeyboardShown { get; set; }
 
         public bool HideSoftInputFromWindow(IBinder windowToken, HideSoftInputFlags flags)

@@ -158,12 +158,7 @@ namespace Android.Views
         }
 
         /// <summary>"@string/x" gives the string resource, anything else is the text itself.</summary>
-        internal static string ResolveText(Context context, string value)
-        {
-            if (value == null || !value.StartsWith("@", StringComparison.Ordinal)) return value;
-            var id = ResourceIdManager.ResolveReference(value);
-            return id != 0 ? ResourceIdManager.GetValue(id) ?? value : value;
-        }
+        internal static string ResolveText(Context context, string value) => value == null ? null : ResourceIdManager.ResolveValue(value);
 
         private View FrameworkLayout(int resource)
         {

@@ -14,8 +14,6 @@ namespace Android.Views
 {
     public interface IMenu
     {
-        int Size();
-        IMenuItem GetItem(int index);
         IMenuItem FindItem(int id);
         IMenuItem Add(int groupId, int itemId, int order, string title);
         /// <summary>Selects the item as a tap does (host hook on Android too).</summary>
@@ -28,15 +26,12 @@ namespace Android.Views
         string Title { get; }
         Drawable Icon { get; }
         bool IsChecked { get; }
-        bool IsVisible { get; }
-        bool IsEnabled { get; }
         View ActionView { get; }
         IMenuItem SetChecked(bool @checked);
         IMenuItem SetIcon(Drawable icon);
         IMenuItem SetIcon(int iconRes);
         IMenuItem SetTitle(string title);
         IMenuItem SetVisible(bool visible);
-        IMenuItem SetEnabled(bool enabled);
     }
 
     public class MenuInflater : Java.Lang.Object

@@ -68,11 +68,40 @@ namespace Android.Views
             if (attrs == null) return;
             var id = Attr("id");
             if (id != null) Id = Android.Runtime.ResourceIdManager.ResolveReference(id);
-            Visibility = Attr("visibility") switch { "invisible" => ViewStates.Invisible, "gone" => ViewStates.Gone, _ => ViewStates.Visible };
+            _visibility = Attr("visibility") switch { "invisible" => ViewStates.Invisible, "gone" => ViewStates.Gone, _ => ViewStates.Visible };
             if (Attr("enabled") == "false") _enabled = false;
             if (Attr("clickable") == "true") Clickable = true;
             var tag = Attr("tag");
             if (tag != null) Tag = LayoutInflater.ResolveText(context, tag);
+            var padding = Dimension(Attr("padding"), 0);
+            PaddingLeft = Dimension(Attr("paddingStart") ?? Attr("paddingLeft"), padding);
+            PaddingTop = Dimension(Attr("paddingTop"), padding);
+            PaddingRight = Dimension(Attr("paddingEnd") ?? Attr("paddingRight"), padding);
+            PaddingBottom = Dimension(Attr("paddingBottom"), padding);
+            var background = Attr("background");
+            if (background != null)
+            {
+                var value = Android.Runtime.ResourceIdManager.ResolveValue(background);
+                Background = value.StartsWith("#", StringComparison.Ordinal)
+                    ? new ColorDrawable(new Color(Resources.ParseColor(value)))
+                    : Resources.GetDrawable(Android.Runtime.ResourceIdManager.ResolveReference(background));
+            }
+        }
+
+        /// <summary>match_parent / wrap_content / a dimension ("8dp", "@dimen/x") in pixels.</summary>
+        internal int Dimension(string value, int fallback)
+        {
+            if (value == null) return fallback;
+            switch (value)
+            {
+                case "match_parent":
+                case "fill_parent":
+                    return ViewGroup.LayoutParams.MatchParent;
+                case "wrap_content":
+                    return ViewGroup.LayoutParams.WrapContent;
+            }
+            value = Android.Runtime.ResourceIdManager.ResolveValue(value);
+            return (int)(Resources.ToPixels(value) + 0.5f);
         }
 
         /// <summary>An android: attribute of the layout element the view is built from (null when absent).</summary>
@@ -83,7 +112,7 @@ namespace Android.Views
         public Context Context { get; private set; }
 
         /// <summary>The attributes of the layout element the view was inflated from (null when made in code).</summary>
-        public IAttributeSet Attributes { get; }
+        internal IAttributeSet Attributes { get; }
 
         public int Id { get; set; } = -1;
 
@@ -106,10 +135,7 @@ namespace Android.Views
         }
 
         public bool Clickable { get; set; }
-        public bool LongClickable { get; set; }
         public bool Focusable { get; set; }
-        public bool Selected { get; set; }
-        public string ContentDescription { get; set; }
 
         public virtual Drawable Background { get; set; }
 
@@ -164,8 +190,6 @@ namespace Android.Views
             }
         }
 
-        public bool IsAttachedToWindow => RootView is Window.DecorViewGroup;
-
         /// <summary>One observer per view tree (the root's); listeners added to a detached subtree move to the tree it
         /// joins.</summary>
         public ViewTreeObserver ViewTreeObserver
@@ -198,7 +222,7 @@ namespace Android.Views
             return true;
         }
 
-        /// <summary>Raises LongClick as a long press does; returns whether a handler took it.</summary>
+        /// <summary>Host hook: raises LongClick as a long press does; returns whether a handler took it.</summary>
         public virtual bool PerformLongClick()
         {
             if (!Enabled) return false;
@@ -225,10 +249,6 @@ namespace Android.Views
 
         internal virtual View FindViewTraversal(int id) => id == Id ? this : null;
 
-        public View FindViewWithTag(Java.Lang.Object tag) => FindViewWithTagTraversal(tag);
-
-        internal virtual View FindViewWithTagTraversal(Java.Lang.Object tag) => Equals(Tag, tag) ? this : null;
-
         public void SetBackgroundColor(Color color) { Background = new ColorDrawable(color); }
 
         public virtual void SetBackgroundResource(int resid) { Background = resid == 0 ? null : Resources.GetDrawable(resid); }
@@ -246,15 +266,11 @@ namespace Android.Views
 
         public void SetMinimumHeight(int minHeight) { MinimumHeight = minHeight; RequestLayout(); }
 
-        public void SetMinimumWidth(int minWidth) { MinimumWidth = minWidth; RequestLayout(); }
-
         public virtual void RequestLayout()
         {
             IsLayoutRequested = true;
             (Parent as View)?.RequestLayout();
         }
-
-        public void Invalidate() { }
 
         public void ScrollTo(int x, int y) { ScrollX = x; ScrollY = y; }
 

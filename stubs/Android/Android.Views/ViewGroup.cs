@@ -26,8 +26,6 @@ namespace Android.Views
 
         public View GetChildAt(int index) => index >= 0 && index < _children.Count ? _children[index] : null;
 
-        public int IndexOfChild(View child) => _children.IndexOf(child);
-
         public void AddView(View child) => AddView(child, -1);
 
         public void AddView(View child, int index) => AddView(child, index, child.LayoutParameters ?? GenerateDefaultLayoutParams());
@@ -114,22 +112,6 @@ namespace Android.Views
 
         internal virtual LayoutParams CreateXmlLayoutParams(int width, int height) => new MarginLayoutParams(width, height);
 
-        /// <summary>match_parent / wrap_content / a dimension ("8dp", "@dimen/x") in pixels.</summary>
-        internal int Dimension(string value, int fallback)
-        {
-            if (value == null) return fallback;
-            switch (value)
-            {
-                case "match_parent":
-                case "fill_parent":
-                    return LayoutParams.MatchParent;
-                case "wrap_content":
-                    return LayoutParams.WrapContent;
-            }
-            if (value.StartsWith("@", StringComparison.Ordinal)) value = Android.Runtime.ResourceIdManager.GetValue(Android.Runtime.ResourceIdManager.ResolveReference(value)) ?? "0";
-            return (int)(Resources.ToPixels(value) + 0.5f);
-        }
-
         internal static GravityFlags ParseGravity(string value)
         {
             var gravity = GravityFlags.NoGravity;
@@ -158,17 +140,6 @@ namespace Android.Views
             foreach (var child in _children)
             {
                 var found = child.FindViewTraversal(id);
-                if (found != null) return found;
-            }
-            return null;
-        }
-
-        internal override View FindViewWithTagTraversal(Java.Lang.Object tag)
-        {
-            if (Equals(Tag, tag)) return this;
-            foreach (var child in _children)
-            {
-                var found = child.FindViewWithTagTraversal(tag);
                 if (found != null) return found;
             }
             return null;
@@ -257,7 +228,6 @@ namespace Android.Views
         public class LayoutParams : Java.Lang.Object
         {
             public const int MatchParent = -1;
-            public const int FillParent = -1;
             public const int WrapContent = -2;
 
             public LayoutParams(int width, int height)

@@ -9,8 +9,6 @@ namespace Android.Views
 
         internal ViewTreeObserver() { }
 
-        public bool IsAlive => true;
-
         public void AddOnGlobalLayoutListener(IOnGlobalLayoutListener listener) { lock (_globalLayout) _globalLayout.Add(listener); }
 
         public void RemoveOnGlobalLayoutListener(IOnGlobalLayoutListener victim) { lock (_globalLayout) _globalLayout.Remove(victim); }
@@ -25,7 +23,7 @@ namespace Android.Views
             lock (other._preDraw) lock (_preDraw) _preDraw.AddRange(other._preDraw);
         }
 
-        /// <summary>Calls each global-layout listener (a listener may remove itself while this runs).</summary>
+        /// <summary>Host hook (Window.PerformLayout calls it): calls each global-layout listener (a listener may remove itself while this runs).</summary>
         public void DispatchOnGlobalLayout()
         {
             IOnGlobalLayoutListener[] listeners;

@@ -61,8 +61,6 @@ namespace Android.Views
 
         public Drawable Background { get; private set; }
 
-        public bool HasFeature(WindowFeatures feature) => _features.Contains(feature);
-
         public bool RequestFeature(WindowFeatures featureId) => _features.Add(featureId);
 
         public void AddFlags(WindowManagerFlags flags) { Flags |= flags; }

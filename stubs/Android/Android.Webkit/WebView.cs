@@ -16,18 +16,12 @@ namespace Android.Webkit
     public enum CacheModes
     {
         Default = -1,
-        Normal = 0,
-        CacheElseNetwork = 1,
-        NoCache = 2,
-        CacheOnly = 3
+        NoCache = 2
     }
 
     public interface IWebResourceRequest
     {
         Android.Net.Uri Url { get; }
-        bool IsRedirect { get; }
-        bool IsForMainFrame { get; }
-        string Method { get; }
     }
 
     public class WebSettings : Java.Lang.Object
@@ -48,8 +42,6 @@ namespace Android.Webkit
         internal CookieContainer Cookies { get; private set; } = new CookieContainer();
 
         public void RemoveAllCookie() { Cookies = new CookieContainer(); }
-
-        public string GetCookie(string url) => Cookies.GetCookieHeader(new System.Uri(url));
     }
 
     public class WebViewClient : Java.Lang.Object
@@ -100,8 +92,6 @@ namespace Android.Webkit
 
         public void ClearFormData() { }
 
-        public void StopLoading() { Interlocked.Increment(ref _navigation); }
-
         public void LoadUrl(string url)
         {
             var navigation = Interlocked.Increment(ref _navigation);
@@ -147,7 +137,7 @@ namespace Android.Webkit
             var (status, location, body) = fetched.Result;
             if ((int)status >= 300 && (int)status < 400 && location != null && redirects < MaxRedirects)
             {
-                var request = new Request(Android.Net.Uri.Parse(location), true);
+                var request = new Request(Android.Net.Uri.Parse(location));
                 if (!_client.ShouldOverrideUrlLoading(this, request)) Start(location, navigation, redirects + 1);
                 return;
             }
@@ -157,16 +147,9 @@ namespace Android.Webkit
 
         private sealed class Request : Java.Lang.Object, IWebResourceRequest
         {
-            public Request(Android.Net.Uri url, bool isRedirect)
-            {
-                Url = url;
-                IsRedirect = isRedirect;
-            }
+            public Request(Android.Net.Uri url) { Url = url; }
 
             public Android.Net.Uri Url { get; }
-            public bool IsRedirect { get; }
-            public bool IsForMainFrame => true;
-            public string Method => "GET";
         }
     }
 }

@@ -48,12 +48,6 @@ namespace Android.Widget
             foreach (var observer in observers) observer.OnChanged();
         }
 
-        public void NotifyDataSetInvalidated()
-        {
-            DataSetObserver[] observers;
-            lock (_observers) observers = _observers.ToArray();
-            foreach (var observer in observers) observer.OnInvalidated();
-        }
     }
 
     public abstract class BaseAdapter<T> : BaseAdapter
@@ -66,7 +60,7 @@ namespace Android.Widget
     }
 
     /// <summary>Base of the adapter views: an adapter, a selected position and the item events. Host hooks:
-    /// PerformItemClick / PerformItemLongClick as Android has them.</summary>
+    /// PerformItemClick / PerformItemLongClick (a tap / long press on item view <c>GetChildAt(position)</c>).</summary>
     public abstract class AdapterView : ViewGroup
     {
         private IAdapter _adapter;
@@ -134,10 +128,13 @@ namespace Android.Widget
             return args.Handled;
         }
 
+        /// <summary>The view shown for an item.</summary>
+        internal virtual View ItemView(int position) => GetChildAt(position);
+
         protected void RaiseItemSelected(int position)
         {
             if (position >= 0 && position < Count)
-                ItemSelected?.Invoke(this, new ItemSelectedEventArgs(this, GetChildAt(position), position, _adapter.GetItemId(position)));
+                ItemSelected?.Invoke(this, new ItemSelectedEventArgs(this, ItemView(position), position, _adapter.GetItemId(position)));
             else
                 NothingSelected?.Invoke(this, new NothingSelectedEventArgs(this));
         }
@@ -164,8 +161,6 @@ namespace Android.Widget
                 if (_view.SelectedItemPosition >= _view.Count) _view.SelectedItemPosition = _view.Count - 1;
                 _view.OnAdapterChanged();
             }
-
-            public override void OnInvalidated() => OnChanged();
         }
 
         public class ItemClickEventArgs : EventArgs
@@ -279,15 +274,15 @@ namespace Android.Widget
             set => RawAdapter = value;
         }
 
-        public Java.Lang.Object SelectedItem => SelectedItemPosition >= 0 ? Adapter?.GetItem(SelectedItemPosition) : null;
-
         public override void SetSelection(int position)
         {
             base.SetSelection(position);
             OnAdapterChanged();
         }
 
-        /// <summary>The drop-down rows as the adapter makes them (GetDropDownView).</summary>
+        internal override View ItemView(int position) => position == SelectedItemPosition ? GetChildAt(0) : null;
+
+        /// <summary>Host hook: the drop-down rows as the adapter makes them (GetDropDownView).</summary>
         public IList<View> DropDownViews() =>
             Enumerable.Range(0, Count).Select(i => Adapter.GetDropDownView(i, null, this)).ToList();
 

@@ -23,7 +23,7 @@ namespace Android.Widget
         public string Package { get; }
         public int LayoutId { get; }
 
-        /// <summary>What was done, in order (host hook for descriptions).</summary>
+        /// <summary>Host hook: what was done, in order.</summary>
         public IEnumerable<string> Actions => _actions.Select(a => (Android.Runtime.ResourceIdManager.GetName(a.ViewId) ?? a.ViewId.ToString()) + ": " + a.Description);
 
         private void Add(int viewId, string description, Action<View, PendingIntent> apply) => _actions.Add((viewId, apply, description));

@@ -33,6 +33,16 @@ namespace Android.Widget
             if (hint != null) Hint = LayoutInflater.ResolveText(context, hint);
             var gravity = Attr("gravity");
             if (gravity != null) Gravity = ViewGroup.ParseGravity(gravity);
+            if (int.TryParse(Attr("maxLines"), out var maxLines)) MaxLines = maxLines;
+            var textSize = Attr("textSize");
+            if (textSize != null) TextSize = Resources.ToPixels(Android.Runtime.ResourceIdManager.ResolveValue(textSize));
+            if (Attr("textStyle") == "bold") Typeface = Typeface.Create(Typeface.Default, TypefaceStyle.Bold);
+            var inputType = Attr("inputType");
+            if (inputType != null) InputType = (InputTypes)inputType.Split('|').Sum(t => t switch
+            {
+                "text" => 0x1, "number" => 0x2, "textUri" => 0x11, "textEmailAddress" => 0x21, "textPassword" => 0x81,
+                "textMultiLine" => 0x20001, _ => 0
+            });
         }
 
         protected TextView(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
@@ -65,8 +75,6 @@ namespace Android.Widget
         public Typeface Typeface { get; set; }
 
         public int CurrentTextColor => _textColors.DefaultColor;
-
-        public ColorStateList TextColors => _textColors;
 
         public ColorStateList HintTextColors { get; private set; }
 

@@ -1,6 +1,7 @@
 // Stands in for Mono.Android's Android.Widget buttons, images, layouts and simple widgets: CompoundButton keeps
 // Checked and raises CheckedChange (a click toggles it, as a tap does); LinearLayout/FrameLayout/ScrollView lay out
-// their children; ImageView keeps its picture; ProgressBar, Toast (host hook Toast.Shown) and the orientation enum.
+// their children; ImageView keeps its picture; ProgressBar, Toast (host hook Toast.Shown), AbsoluteLayout, PopupWindow's
+// dismiss listener and the orientation enum.
 using Android.Content;
 using Android.Content.Res;
 using Android.Graphics;
@@ -351,10 +352,7 @@ namespace Android.Widget
 
         public override string ToString() => Text;
     }
-}
 
-namespace Android.Widget
-{
     public class AbsoluteLayout : Android.Views.ViewGroup
     {
         public AbsoluteLayout(Android.Content.Context context) : base(context) { }
@@ -363,10 +361,7 @@ namespace Android.Widget
 
         protected override void OnLayout(bool changed, int l, int t, int r, int b) => LayoutChildrenAsFrame(l, t, r, b);
     }
-}
 
-namespace Android.Widget
-{
     public class PopupWindow : Java.Lang.Object
     {
         public interface IOnDismissListener

@@ -50,12 +50,6 @@ namespace AndroidX.AppCompat.App
         public bool DisplayHomeAsUp { get; private set; }
         public bool DisplayShowTitle { get; private set; } = true;
 
-        public string Title
-        {
-            get => Toolbar.Title;
-            set => Toolbar.Title = value;
-        }
-
         public void SetDisplayHomeAsUpEnabled(bool showHomeAsUp) { DisplayHomeAsUp = showHomeAsUp; }
 
         public void SetDisplayShowTitleEnabled(bool showTitle) { DisplayShowTitle = showTitle; }

@@ -22,10 +22,6 @@ namespace AndroidX.AppCompat.View.Menu
         /// <summary>Called after an item was picked (a popup closes then).</summary>
         internal Action Closed { get; set; }
 
-        public int Size() => _items.Count;
-
-        public IMenuItem GetItem(int index) => _items[index];
-
         public IMenuItem FindItem(int id) => _items.FirstOrDefault(i => i.ItemId == id);
 
         public IMenuItem Add(int groupId, int itemId, int order, string title)
@@ -35,8 +31,10 @@ namespace AndroidX.AppCompat.View.Menu
             return item;
         }
 
+        /// <summary>Host hook: the items, in order.</summary>
         public IReadOnlyList<MenuItemImpl> Items => _items;
 
+        /// <summary>Host hook: picks the item with that id as a tap does.</summary>
         public bool PerformIdentifierAction(int id, int flags)
         {
             var item = (MenuItemImpl)FindItem(id);
@@ -102,7 +100,6 @@ namespace AndroidX.AppCompat.View.Menu
         public MenuBuilder Menu { get; }
         public Android.Views.View AnchorView { get; }
         public bool ForceShowIcon { get; private set; }
-        public bool IsShowing => Showing == this;
 
         public void SetForceShowIcon(bool forceShowIcon) { ForceShowIcon = forceShowIcon; }
 

@@ -24,7 +24,6 @@ namespace AndroidX.AppCompat.Widget
         }
 
         public string Title { get; set; }
-        public string Subtitle { get; set; }
         public int TitleTextColor { get; private set; }
         public int SubtitleTextColor { get; private set; }
         public Drawable OverflowIcon { get; set; }
@@ -48,11 +47,7 @@ namespace AndroidX.AppCompat.Widget
 
         public void SetTitleTextColor(int color) { TitleTextColor = color; }
 
-        public void SetTitleTextColor(Color color) { TitleTextColor = color.ToArgb(); }
-
         public void SetSubtitleTextColor(int color) { SubtitleTextColor = color; }
-
-        public void SetSubtitleTextColor(Color color) { SubtitleTextColor = color.ToArgb(); }
 
         private bool OnItemSelected(IMenuItem item)
         {

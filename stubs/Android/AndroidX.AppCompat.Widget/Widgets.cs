@@ -52,8 +52,6 @@ namespace AndroidX.AppCompat.Widget
             AddView(_query);
         }
 
-        public string Query => _query.Text;
-
         public AndroidX.CursorAdapter.Widget.CursorAdapter SuggestionsAdapter { get; set; }
 
         public event EventHandler<QueryTextChangeEventArgs> QueryTextChange;

@@ -14,13 +14,10 @@ namespace AndroidX.DrawerLayout.Widget
 
         public DrawerLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
+        /// <summary>Host hook: whether the drawer on that side is open.</summary>
         public bool IsDrawerOpen(int gravity) => _open.Contains(Normalize(gravity));
 
-        public bool IsAnyDrawerOpen => _open.Count > 0;
-
         public void OpenDrawer(int gravity) => _open.Add(Normalize(gravity));
-
-        public void CloseDrawer(int gravity) => _open.Remove(Normalize(gravity));
 
         public void CloseDrawers() => _open.Clear();
 

@@ -30,21 +30,9 @@ namespace AndroidX.Fragment.App
 
         public string Tag { get; internal set; }
 
-        public int Id => ContainerId;
-
-        public Bundle Arguments { get; set; }
-
         public FragmentManager FragmentManager { get; internal set; }
 
-        public FragmentManager ParentFragmentManager => FragmentManager;
-
-        public bool IsAdded => Activity != null && State > Initializing;
-
-        public bool IsResumed => State == Resumed;
-
         public Android.Content.Res.Resources Resources => Activity?.Resources ?? Android.App.Application.Context.Resources;
-
-        public LayoutInflater LayoutInflater => LayoutInflater.From(Activity);
 
         /// <summary>Host hook: requests made with StartActivityForResult (intent, request code).</summary>
         public List<(Intent Intent, int RequestCode)> StartedForResult { get; } = new List<(Intent, int)>();
@@ -68,10 +56,7 @@ namespace AndroidX.Fragment.App
             Android.App.Activity.StartedForResult.Add((intent, requestCode));
         }
 
-        public void StartActivity(Intent intent) => Activity.StartActivity(intent);
-
-        public string GetString(int resId) => Resources.GetString(resId);
-
+        /// <summary>Host hook: delivers the result of a StartActivityForResult request.</summary>
         public void PerformActivityResult(int requestCode, Android.App.Result resultCode, Intent data) => OnActivityResult(requestCode, (int)resultCode, data);
 
         /// <summary>Makes the fragment's view (or, for a dialog fragment, its dialog) as the manager does.</summary>
@@ -99,11 +84,6 @@ namespace AndroidX.Fragment.App
 
     public class DialogFragment : Fragment
     {
-        public const int StyleNormal = 0;
-        public const int StyleNoTitle = 1;
-        public const int StyleNoFrame = 2;
-        public const int StyleNoInput = 3;
-
         private bool _dismissed;
         private bool _cancelable = true;
 
@@ -157,8 +137,6 @@ namespace AndroidX.Fragment.App
         }
 
         public void Dismiss() => DismissInternal();
-
-        public void DismissAllowingStateLoss() => DismissInternal();
 
         private void DismissInternal()
         {
@@ -216,9 +194,6 @@ namespace Android.App
 {
     public enum DialogFragmentStyle
     {
-        Normal = 0,
-        NoTitle = 1,
-        NoFrame = 2,
-        NoInput = 3
+        NoFrame = 2
     }
 }

@@ -52,8 +52,6 @@ namespace AndroidX.Fragment.App
 
         public Fragment FindFragmentByTag(string tag) => _added.LastOrDefault(f => f.Tag == tag);
 
-        public Fragment FindFragmentById(int id) => _added.LastOrDefault(f => f.ContainerId == id);
-
         internal int Enqueue(FragmentTransaction transaction)
         {
             var id = transaction.BackStackName != null || transaction.AddToBackStackCalled ? _nextBackStackId++ : -1;
@@ -246,9 +244,7 @@ namespace AndroidX.Fragment.App
 
     public class FragmentTransaction : Java.Lang.Object
     {
-        public const int TransitNone = 0;
         public const int TransitFragmentOpen = 4097;
-        public const int TransitFragmentClose = 8194;
 
         private readonly FragmentManager _manager;
         private bool _committed;

@@ -29,8 +29,6 @@ namespace AndroidX.RecyclerView.Widget
             Rebuild();
         }
 
-        public LayoutManager GetLayoutManager() => _layoutManager;
-
         public void SetLayoutManager(LayoutManager layout)
         {
             _layoutManager = layout;
@@ -39,8 +37,7 @@ namespace AndroidX.RecyclerView.Widget
 
         public void AddOnScrollListener(OnScrollListener listener) => _scrollListeners.Add(listener);
 
-        public void RemoveOnScrollListener(OnScrollListener listener) => _scrollListeners.Remove(listener);
-
+        /// <summary>Host hook: the view holders of the items, in order.</summary>
         public IReadOnlyList<ViewHolder> ViewHolders => _holders;
 
         internal void Rebuild()
@@ -118,8 +115,6 @@ namespace AndroidX.RecyclerView.Widget
             public Android.Views.View ItemView { get; }
 
             public int Position { get; internal set; } = -1;
-
-            public int AdapterPosition => Position;
         }
 
         public abstract class LayoutManager : Java.Lang.Object

@@ -80,12 +80,10 @@ namespace AndroidX.ViewPager.Widget
             set => SetCurrentItem(value, false);
         }
 
-        /// <summary>The page view shown now.</summary>
+        /// <summary>Host hook: the page view shown now.</summary>
         public View CurrentPageView => _items.TryGetValue(_currentItem, out var item) ? Children.FirstOrDefault(c => _adapter.IsViewFromObject(c, item)) : null;
 
         public void AddOnPageChangeListener(IOnPageChangeListener listener) => _listeners.Add(listener);
-
-        public void RemoveOnPageChangeListener(IOnPageChangeListener listener) => _listeners.Remove(listener);
 
         public void SetCurrentItem(int item, bool smoothScroll)
         {

@@ -1,4 +1,4 @@
-// Stands in for Google's Material components the app uses: NavigationView (the drawer's menu, from app:menu;
+// Stands in for Google's Material components the app uses: MaterialAlertDialogBuilder, NavigationView (the drawer's menu, from app:menu;
 // picking an item raises NavigationItemSelected - host hook Menu.PerformIdentifierAction), Snackbar (host hooks
 // Snackbar.Shown and PerformAction) and TabLayout (tabs shown as child text views; host hook Tab.Select or a tap on
 // a tab view).
@@ -9,6 +9,15 @@ using Android.Views;
 using Android.Widget;
 using AndroidX.AppCompat.View.Menu;
 using AndroidX.ViewPager.Widget;
+
+namespace Google.Android.Material.Dialog
+{
+    /// <summary>The Material look of Android.App.AlertDialog's builder: the same dialog.</summary>
+    public class MaterialAlertDialogBuilder : global::Android.App.AlertDialog.Builder
+    {
+        public MaterialAlertDialogBuilder(Context context) : base(context) { }
+    }
+}
 
 namespace Google.Android.Material.Navigation
 {
@@ -59,7 +68,6 @@ namespace Google.Android.Material.Snackbar
     public abstract class BaseTransientBottomBar : Java.Lang.Object
     {
         public const int LengthIndefinite = -2;
-        public const int LengthShort = -1;
         public const int LengthLong = 0;
 
         public bool IsShown { get; protected set; }
@@ -120,7 +128,6 @@ namespace Google.Android.Material.Tabs
     public class TabLayout : LinearLayout
     {
         public const int GravityFill = 0;
-        public const int GravityCenter = 1;
 
         private readonly List<Tab> _tabs = new List<Tab>();
         private readonly List<IOnTabSelectedListener> _listeners = new List<IOnTabSelectedListener>();
@@ -134,11 +141,8 @@ namespace Google.Android.Material.Tabs
         public int TabTextColorSelected { get; private set; }
         public int SelectedTabIndicatorColor { get; private set; }
 
-        public int TabCount => _tabs.Count;
-
+        /// <summary>Host hook: the tab selected now.</summary>
         public Tab SelectedTab { get; private set; }
-
-        public int SelectedTabPosition => SelectedTab?.Position ?? -1;
 
         public event EventHandler<TabSelectedEventArgs> TabSelected;
 

@@ -1,10 +1,8 @@
-// Stands in for Mono.Android's Java.Lang types the app uses: ICharSequence, String, Class, Throwable, IRunnable.
+// Stands in for Mono.Android's Java.Lang types the app uses: ICharSequence, String, Class, Throwable and the exceptions the stand-in throws.
 namespace Java.Lang
 {
     public interface ICharSequence : IEnumerable<char>
     {
-        char CharAt(int index);
-        int Length();
     }
 
     public sealed class String : Object, ICharSequence
@@ -13,8 +11,6 @@ namespace Java.Lang
 
         public String(string value) { _value = value ?? ""; }
 
-        public char CharAt(int index) => _value[index];
-        public int Length() => _value.Length;
         public override string ToString() => _value;
         public override bool Equals(object obj) => obj is String s && s._value == _value;
         public override int GetHashCode() => _value.GetHashCode();
@@ -40,8 +36,6 @@ namespace Java.Lang
             }
         }
 
-        public string SimpleName => Type.Name;
-
         public static Class FromType(Type type) => new Class(type);
 
         public override string ToString() => "class " + Name;
@@ -58,30 +52,16 @@ namespace Java.Lang
         public static Throwable FromException(System.Exception e) => e as Throwable ?? new Throwable(e.Message, e);
     }
 
-    public interface IRunnable
-    {
-        void Run();
-    }
-}
-
-namespace Java.Lang
-{
     public class IllegalStateException : Throwable
     {
         public IllegalStateException(string message) : base(message) { }
     }
-}
 
-namespace Java.Lang
-{
     public class IllegalArgumentException : Throwable
     {
         public IllegalArgumentException(string message) : base(message) { }
     }
-}
 
-namespace Java.Lang
-{
     public class UnsupportedOperationException : Throwable
     {
         public UnsupportedOperationException(string message) : base(message) { }

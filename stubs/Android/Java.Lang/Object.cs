@@ -23,8 +23,6 @@ namespace Java.Lang
 
         public bool IsDisposed { get; private set; }
 
-        public Class Class => Class.FromType(GetType());
-
         public void Dispose()
         {
             Dispose(true);
@@ -38,17 +36,8 @@ namespace Java.Lang
 
         public static implicit operator Object(string value) => value == null ? null : new String(value);
         public static implicit operator Object(int value) => new Boxed(value);
-        public static implicit operator Object(long value) => new Boxed(value);
-        public static implicit operator Object(bool value) => new Boxed(value);
-        public static implicit operator Object(double value) => new Boxed(value);
-        public static implicit operator Object(float value) => new Boxed(value);
 
-        public static explicit operator string(Object value) => value?.ToString();
-        public static explicit operator int(Object value) => Convert.ToInt32(((Boxed)value).Value);
-        public static explicit operator long(Object value) => Convert.ToInt64(((Boxed)value).Value);
-        public static explicit operator bool(Object value) => Convert.ToBoolean(((Boxed)value).Value);
-
-        /// <summary>A value type carried as a Java object (what Java.Lang.Integer, Long, Boolean... are).</summary>
+        /// <summary>A number carried as a Java object (what Java.Lang.Integer is).</summary>
         internal sealed class Boxed : Object
         {
             public Boxed(object value) { Value = value; }
