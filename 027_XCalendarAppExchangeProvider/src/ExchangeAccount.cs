@@ -1069,6 +1069,9 @@ public class ExchangeAccount : AccountProviderBase<
                 UnresolvedEntry = searchText
             };
 
+            // The client of the last sync may be disposed already: the search runs in a scope of its own.
+            using var scope = _serviceProvider.CreateScope();
+            await CreateSyncScope(scope.ServiceProvider);
             var resolveNamesResult = await _exchangeClient.ResolveNamesAsync(resolveNamesRequest);
             var list = new List<MeetingPerson>();
 

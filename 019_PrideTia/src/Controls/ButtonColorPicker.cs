@@ -6,7 +6,6 @@ using ColorVM = PrideTia.Apps.ViewModels.Common.ColorVM;
 using Color = BraneLin.Apps.Common.Drawing.Color;
 using BraneLin.Apps.Common.Drawing;
 using BraneLin.Apps.Common.DependencyServices;
-using PrideTia.Apps.Model.Common;
 using PrideTia.Apps.Common.Extensions;
 using PrideTia.Apps.ViewModels.Common;
 using BraneLin.Apps.Common.Apps;
@@ -18,7 +17,6 @@ using Android.Graphics.Drawables;
 using Android.Widget;
 using PrideTia.Apps.Native.Droid;
 using BraneLin.Apps.UI.Droid.Util;
-using BraneLin.Apps.UI.Droid.Android;
 
 namespace Controls;
 

@@ -15,7 +15,6 @@ using Color = BraneLin.Apps.Common.Drawing.Color;
 using BraneLin.Apps.Common.Drawing;
 using PrideTia.Apps.Native.Droid.Util;
 using Android.Graphics.Drawables;
-using PrideTia.Apps.Model.Common;
 using AndroidX.AppCompat.Widget;
 using Toolbar = AndroidX.AppCompat.Widget.Toolbar;
 

@@ -1,5 +1,7 @@
 using Android.Widget;
 using BraneLin.Apps.Common.DateTimes;
+using DateOnly = System.DateOnly;
+using static BraneLin.Apps.Common.Extensions.DateOnlyExtensions;
 using Android.Views;
 using AndroidX.Fragment.App;
 using Android.Runtime;

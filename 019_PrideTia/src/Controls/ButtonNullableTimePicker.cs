@@ -106,7 +106,7 @@ public class ButtonNullableTimePicker : Button
             activity.HideKeyboard();
 
             // With no time yet, the picker fragment opens at 12:00.
-            var frag = new NullableTimePickerFragment (_time, appSettings.TimeDisplayFormat == TimeDisplayFormat.TwentyFourHours);
+            var frag = new NullableTimePickerFragment (_time, appSettings.TimeDisplayFormat == TimeDisplayFormat.Hours24);
             frag.TimeSelectedHandler += Frag_TimeSelectedHandler;
             frag.Show (activity.SupportFragmentManager, null);
         }

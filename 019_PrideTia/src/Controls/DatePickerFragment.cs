@@ -1,5 +1,6 @@
 using Android.App;
 using Android.OS;
+using Android.Widget;
 using System;
 using AndroidX.Fragment.App;
 using Android.Content;

@@ -4,6 +4,7 @@ using System;
 using AndroidX.Fragment.App;
 using Android.Widget;
 using BraneLin.Apps.Common.DateTimes;
+using DateOnly = System.DateOnly;
 using Android.Content;
 using Android.Graphics;
 using PrideTia.Apps.Native.Droid.Util;

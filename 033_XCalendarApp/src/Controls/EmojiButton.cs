@@ -80,7 +80,7 @@ namespace Controls
             }
             catch (Exception ex)
             {
-                ex.HandleUnexpectedErrorFatal();
+                GlobalExceptionHandler.HandleUnexpectedErrorFatal(ex);
             }
         }
     }

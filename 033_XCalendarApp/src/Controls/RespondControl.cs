@@ -141,7 +141,7 @@ namespace Controls
             }
             catch (Exception ex)
 			{
-				ex.HandleUnexpectedErrorFatal();
+				GlobalExceptionHandler.HandleUnexpectedErrorFatal(ex);
 			}
 		}
 

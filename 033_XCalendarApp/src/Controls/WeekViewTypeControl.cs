@@ -97,7 +97,7 @@ public class WeekViewTypeControl : CustomGridLayout
         var chromeTextColorNative = SelectWeekViewTypeDialogVM.WeekViewTypeVM.ChromeTextColor.ToPlatformColor();
         switch (weekViewType)
         {
-            case WeekViewType.WeekView1:
+            case WeekViewType.Columns8:
                 // One full-height column per slot: column 0 is an empty header column, columns 1
                 // to 7 show day numbers 1 to 7.
                 for (short i = 0; i < 8; i++)
@@ -111,7 +111,7 @@ public class WeekViewTypeControl : CustomGridLayout
                 break;
             // Two columns of four boxes, each box one row high and four grid columns wide; the
             // eighth box (i == 7) has no label.
-            case WeekViewType.WeekView2_FirstRowSplit:
+            case WeekViewType.ColumnsWithSubRows:
                 for (var i = 0; i < 8; i++)
                 {
                     var day = createWeekDay("" + (i == 7 ? "" : $"{i + 1}"), chromeColorNative, chromeTextColorNative);
@@ -122,7 +122,7 @@ public class WeekViewTypeControl : CustomGridLayout
                     AddViewInGrid(day, position.Item1, (short)(position.Item2 * 4), 1, 4, margin);
                 }
                 break;
-            case WeekViewType.WeekView2_LastRowSplit:
+            case WeekViewType.RowsWithSubColumns:
                 for (var i = 0; i < 8; i++)
                 {
                     var day = createWeekDay("" + (i == 7 ? "" : $"{i + 1}"), chromeColorNative, chromeTextColorNative);

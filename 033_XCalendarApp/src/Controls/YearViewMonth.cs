@@ -10,6 +10,7 @@ using Android.Widget;
 using BraneLin.Apps.Common.ExceptionHandling;
 using BraneLin.Apps.UI.Droid.Util;
 using PrideTia.Apps.Native.Droid.Util;
+using XCalendarApp.Native.Droid.Util;
 using XCalendarApp.Native.Droid;
 using XCalendarApp.Native.Droid.Views;
 using XCalendarApp.ViewModels.Views.YearView;
@@ -172,7 +173,7 @@ namespace Controls
             }
             catch (Exception ex)
             {
-                ex.HandleUnexpectedErrorFatal();
+                GlobalExceptionHandler.HandleUnexpectedErrorFatal(ex);
             }
         }
 
@@ -188,7 +189,7 @@ namespace Controls
                 }
                 catch (Exception ex)
                 {
-                    ex.HandleUnexpectedErrorFatal();
+                    GlobalExceptionHandler.HandleUnexpectedErrorFatal(ex);
                 }
             }, ms);
         }
@@ -303,7 +304,7 @@ namespace Controls
             }
             catch (Exception ex)
             {
-                ex.HandleUnexpectedErrorFatal();
+                GlobalExceptionHandler.HandleUnexpectedErrorFatal(ex);
             }
         }
 

@@ -1,7 +1,8 @@
 // Stands in for Mono.Android's Android.Widget buttons, images, layouts and simple widgets: CompoundButton keeps
 // Checked and raises CheckedChange (a click toggles it, as a tap does); LinearLayout/FrameLayout/ScrollView lay out
-// their children; ImageView keeps its picture; ProgressBar, Toast (host hook Toast.Shown), AbsoluteLayout, PopupWindow's
-// dismiss listener and the orientation enum.
+// their children; ImageView keeps its picture; ProgressBar keeps Max/Progress, SeekBar raises ProgressChanged (host hook
+// SetProgressFromUser for a drag of the thumb); Toast (host hook Toast.Shown), AbsoluteLayout, PopupWindow's dismiss
+// listener and the orientation enum.
 using Android.Content;
 using Android.Content.Res;
 using Android.Graphics;
@@ -321,6 +322,84 @@ namespace Android.Widget
         public bool Indeterminate { get; set; }
 
         public ColorStateList IndeterminateTintList { get; set; }
+
+        private int _max = 100;
+        private int _progress;
+
+        /// <summary>The upper end of the range (0..Max); a lower Max pulls Progress down with it.</summary>
+        public int Max
+        {
+            get => _max;
+            set
+            {
+                _max = Math.Max(0, value);
+                if (_progress > _max) SetProgressInternal(_max, false);
+            }
+        }
+
+        public int Progress
+        {
+            get => _progress;
+            set => SetProgressInternal(value, false);
+        }
+
+        /// <summary>Clamps to 0..Max; a change is passed to OnProgressRefresh.</summary>
+        internal void SetProgressInternal(int progress, bool fromUser)
+        {
+            progress = Math.Clamp(progress, 0, _max);
+            if (progress == _progress) return;
+            _progress = progress;
+            OnProgressRefresh(progress, fromUser);
+        }
+
+        internal virtual void OnProgressRefresh(int progress, bool fromUser) { }
+    }
+
+    public abstract class AbsSeekBar : ProgressBar
+    {
+        protected AbsSeekBar(Context context) : base(context) { Indeterminate = false; Focusable = true; }
+
+        protected AbsSeekBar(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+            Indeterminate = false;
+            Focusable = true;
+            var max = Attr("max");
+            if (max != null) Max = int.Parse(max);
+            var progress = Attr("progress");
+            if (progress != null) Progress = int.Parse(progress);
+        }
+    }
+
+    public class SeekBar : AbsSeekBar
+    {
+        public SeekBar(Context context) : base(context) { }
+
+        public SeekBar(Context context, IAttributeSet attrs) : base(context, attrs) { }
+
+        public event EventHandler<ProgressChangedEventArgs> ProgressChanged;
+
+        /// <summary>Host hook: the user drags the thumb to <paramref name="progress"/>.</summary>
+        public void SetProgressFromUser(int progress)
+        {
+            if (Enabled) SetProgressInternal(progress, true);
+        }
+
+        internal override void OnProgressRefresh(int progress, bool fromUser) =>
+            ProgressChanged?.Invoke(this, new ProgressChangedEventArgs(this, progress, fromUser));
+
+        public class ProgressChangedEventArgs : EventArgs
+        {
+            public ProgressChangedEventArgs(SeekBar seekBar, int progress, bool fromUser)
+            {
+                SeekBar = seekBar;
+                Progress = progress;
+                FromUser = fromUser;
+            }
+
+            public SeekBar SeekBar { get; }
+            public int Progress { get; }
+            public bool FromUser { get; }
+        }
     }
 
     public enum ToastLength

@@ -1,4 +1,5 @@
-// Stands in for Google's Material components the app uses: MaterialAlertDialogBuilder, NavigationView (the drawer's menu, from app:menu;
+// Stands in for Google's Material components the app uses: MaterialAlertDialogBuilder, FloatingActionButton (a plain image
+// button), NavigationView (the drawer's menu, from app:menu;
 // picking an item raises NavigationItemSelected - host hook Menu.PerformIdentifierAction), Snackbar (host hooks
 // Snackbar.Shown and PerformAction) and TabLayout (tabs shown as child text views; host hook Tab.Select or a tap on
 // a tab view).
@@ -16,6 +17,16 @@ namespace Google.Android.Material.Dialog
     public class MaterialAlertDialogBuilder : global::Android.App.AlertDialog.Builder
     {
         public MaterialAlertDialogBuilder(Context context) : base(context) { }
+    }
+}
+
+namespace Google.Android.Material.FloatingActionButton
+{
+    public class FloatingActionButton : ImageButton
+    {
+        public FloatingActionButton(Context context) : base(context) { }
+
+        public FloatingActionButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
     }
 }
 

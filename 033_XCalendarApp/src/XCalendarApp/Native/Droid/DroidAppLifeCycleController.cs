@@ -9,7 +9,6 @@ using Android.Views;
 using Android.Widget;
 using Firebase.Iid;
 using Firebase.Messaging;
-using Javax.Crypto;
 using Microsoft.Extensions.DependencyInjection;
 using Plugin.InAppBilling;
 using BraneLin.Apps.Common;
@@ -17,70 +16,39 @@ using BraneLin.Apps.Common.DependencyServices;
 using BraneLin.Apps.Common.ExceptionHandling;
 using BraneLin.Apps.Common.ExceptionHandling.Plugins;
 using BraneLin.Apps.Common.Messages;
-using BraneLin.Apps.UI.Droid;
 using BraneLin.Apps.Common.Settings;
 using BraneLin.Apps.Common.Platform;
 using BraneLin.Apps.Common.ApplicationThemes;
-using BraneLin.Apps.Common.AppCenter;
-using BraneLin.Apps.Common.Droid.Context;
 using BraneLin.Apps.Common.Droid.ExceptionHandling;
 using BraneLin.Apps.Common.Droid.Messages;
 using BraneLin.Licenses;
 using BraneLin.StartupMessage;
-using BraneLin.StartupMessage.Model;
 using PrideTia.Apps.ViewModels;
 using PrideTia.Apps.Model;
 using PrideTia.Apps.ViewModels.Interfaces;
-using PrideTia.Apps.ViewModels.Suppressions;
 using PrideTia.Apps.Native.Droid;
 using PrideTia.Apps.Native.Droid.Util;
 using PrideTia.Apps.ViewModels.Common;
 using PrideTia.Apps.ViewModels.Dialogs;
 using XCalendarApp.Common;
 using XCalendarApp.Common.Settings;
-using XCalendarApp.Common.Source.Badge;
-using XCalendarApp.Common.Source.Calendar.WeekStart;
-using XCalendarApp.Common.Source.License.Backup;
-using XCalendarApp.Common.Source.NotificationBar;
-using XCalendarApp.Common.Source.Reminder;
-using XCalendarApp.Common.Source.Reminder.Data;
-using XCalendarApp.Common.Source.Reminder.Notifications;
-using XCalendarApp.Common.Source.Reminder.Notifications.Kind;
 using XCalendarApp.ApplicationControl.BackgroundTasks.Interfaces;
 using XCalendarApp.Common.CalendarPushNotifications;
 using XCalendarApp.Common.Droid;
-using XCalendarApp.Common.Source.XCalendarEvents;
-using XCalendarApp.Data;
 using XCalendarApp.Model;
-using XCalendarApp.Native.Droid.Base;
 using XCalendarApp.Native.Droid.BackgroundTasks;
 using XCalendarApp.Native.Droid.Badge;
-using XCalendarApp.Native.Droid.NotificationBar;
-using XCalendarApp.Native.Droid.API;
-using XCalendarApp.Native.Droid.BackgroundTasks.ContentProviders;
 using XCalendarApp.Native.Droid.ReminderNotifications;
-using XCalendarApp.Native.Droid.ReminderNotifications.Receiver;
 using XCalendarApp.Native.Droid.Widgets;
 using XCalendarApp.ViewModels;
-using XCalendarApp.ViewModels.Configs;
-using XCalendarApp.ViewModels.Dialogs.Licenses;
-using XCalendarApp.ViewModels.Dialogs.OTB;
-using XCalendarApp.ViewModels.Navigation;
-using XCalendarApp.ViewModels.Suppressions;
-using XCalendarApp.ViewModels.Suppressions.Ads;
-using XCalendarApp.ViewModels.Views.Main.Settings;
-using XCalendarApp.Native.BackgroundTasks;
 using XCalendarApp.ApplicationControl.BackgroundTasks;
 using System.Globalization;
 using XCalendarApp.Native.Droid.PushNotifications;
-using XCalendarApp.Native.Droid.XCalendarEvents;
 using Xamarin.Essentials;
 using Android.Content;
 using Android.Graphics;
 using BraneLin.Apps.Common.Droid;
 using Android.Util;
-using PrideTia.Apps.Model.Resources;
-using XCalendarApp.ViewModels.Suppressions.Premium;
 
 namespace XCalendarApp.Native.Droid
 {
@@ -90,6 +58,7 @@ namespace XCalendarApp.Native.Droid
 		private const string LicenseConfigUrl = "https://config.example/license_config_android.json";
 		private const string LicenseConfigContent = "\r\n{\r\n  \"LanguageConfigurations\": [\r\n    {\r\n      \"Language\": \"nl\",\r\n      \"LicensingFrom\": \"2020-01-01T00:00:00\"\r\n    },\r\n    {\r\n      \"Language\": \"*\",\r\n      \"LicensingFrom\": \"2099-01-01T00:00:00\"\r\n    }\r\n  ]\r\n}";
 		private const string LicenseStoreAppId = "STORE_APP_ID_PLACEHOLDER";
+		private static readonly Guid AppGuid = new Guid("b14baa15-8e5f-4fe7-97a5-1d5eb3f91d5c");
 
 		/// <summary>
 		/// Static constructor installs this class as the shared lifecycle instance, so any first
@@ -112,6 +81,12 @@ namespace XCalendarApp.Native.Droid
 		public DroidAppLifeCycleController() : base(false)
 		{
 		}
+
+		protected override Guid ApplicationGuid => AppGuid;
+
+		protected override OSType OsType => OSType.Android;
+
+		protected override string AnalyticsConfigCacheDirPath => Android.App.Application.Context.CacheDir.AbsolutePath;
 
 		/// <summary>
 		/// The Thai calendar is created before the common services are added, so it exists before
@@ -181,17 +156,11 @@ namespace XCalendarApp.Native.Droid
 		}
 
 		/// <summary>
-		/// BlackMatte returns early and never reaches SetTheme; every other theme type is applied
-		/// through the theme service.
+		/// Every theme type is applied through the theme service.
 		/// </summary>
 		protected override void InitializeApplicationTheme()
 		{
 			var themeType = XCalendarApp.ViewModels.Themes.ThemeController.Instance.ApplicationThemeType;
-
-			if (themeType == ApplicationThemeType.BlackMatte)
-			{
-				return;
-			}
 
 			XDependencyService.Get<IApplicationThemes>().SetTheme(themeType);
 

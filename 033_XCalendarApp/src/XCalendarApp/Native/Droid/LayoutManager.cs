@@ -18,7 +18,7 @@ namespace XCalendarApp.Native.Droid
 		/// IsLargeDevice during type initialization, so the dependency service must already be
 		/// available by then.
 		/// </summary>
-		private static Lazy<bool> isLargeDevice = new Lazy<bool>(() => XDependencyService.Get<IDeviceInfo>().FormFactor == FormFactorType.Phone);
+		private static Lazy<bool> isLargeDevice = new Lazy<bool>(() => XDependencyService.Get<IDeviceInfo>().FormFactor == FormFactorType.Large);
 
 		public static readonly int Size1dp = PixelHelper.DipToPixels(1);
 		public static readonly int Size2dp = PixelHelper.DipToPixels(2);

@@ -75,10 +75,10 @@ namespace XCalendarApp.Native.Droid
             AddDialog<SelectWidgetThemeDialogVM, SelectWidgetThemeDialogFragment>(false);
             AddDialog<EmojiSettingsDialogVM, EmojiSettingsDialogFragment>(false);
             AddDialog<SelectEmojiDialogVM, SelectEmojiDialogFragment>(false);
-            AddDialog<DebugAppointmentDialogVM, DebugAppointmentDialogFragment>(_deviceInfo.FormFactor == FormFactorType.Phone);
+            AddDialog<DebugAppointmentDialogVM, DebugAppointmentDialogFragment>(_deviceInfo.FormFactor == FormFactorType.Small);
             AddDialog<SelectTimeZoneDialogVM, SelectTimeZoneDialogFragment>(true);
-            AddDialog<BirthdayVM, BirthdayDialogFragment>(_deviceInfo.FormFactor == FormFactorType.Phone);
-            AddDialog<AppointmentVM, AppointmentDialogFragment>(_deviceInfo.FormFactor == FormFactorType.Phone);
+            AddDialog<BirthdayVM, BirthdayDialogFragment>(_deviceInfo.FormFactor == FormFactorType.Small);
+            AddDialog<AppointmentVM, AppointmentDialogFragment>(_deviceInfo.FormFactor == FormFactorType.Small);
 
             AddDialog<WidgetSettingsDialogVM>((vm, waitSemaphore) =>
             {
@@ -106,7 +106,7 @@ namespace XCalendarApp.Native.Droid
                 dialog.Init(vm, waitSemaphore);
                 // For the first startup dialog the second tuple item depends on form factor, while
                 // the widget and theme dialogs always pass false.
-                return (dialog, _deviceInfo.FormFactor == FormFactorType.Phone);
+                return (dialog, _deviceInfo.FormFactor == FormFactorType.Small);
             });
 
 

@@ -10,5 +10,6 @@ namespace PrideTia.Apps.Native.Droid
         /// </summary>
         public static readonly int FieldPaddingEnabled = PixelHelper.DipToPixels(10);
         public static readonly int FieldPaddingDisabled = PixelHelper.DipToPixels(4);
+        public static readonly int Size1dp = PixelHelper.DipToPixels(1);
     }
 }

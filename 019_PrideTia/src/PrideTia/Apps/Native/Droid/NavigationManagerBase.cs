@@ -215,19 +215,19 @@ namespace PrideTia.Apps.Native.Droid
 
             // Several dialogs appear as popups on phones and inline in the container on larger
             // form factors.
-            AddDialog<AllowNotificationsDialogVM, AllowNotificationsDialogFragment>(_deviceInfo.FormFactor == FormFactorType.Phone);
-            AddDialog<AboutDialogVM, AboutDialogFragment>(_deviceInfo.FormFactor == FormFactorType.Phone);
-            AddDialog<InfoDialogVM, InfoDialogFragment>(_deviceInfo.FormFactor == FormFactorType.Phone);
-            AddDialog<ContactUsDialogVM, ContactDialogFragment>(_deviceInfo.FormFactor == FormFactorType.Phone);
+            AddDialog<AllowNotificationsDialogVM, AllowNotificationsDialogFragment>(_deviceInfo.FormFactor == FormFactorType.Small);
+            AddDialog<AboutDialogVM, AboutDialogFragment>(_deviceInfo.FormFactor == FormFactorType.Small);
+            AddDialog<InfoDialogVM, InfoDialogFragment>(_deviceInfo.FormFactor == FormFactorType.Small);
+            AddDialog<ContactUsDialogVM, ContactDialogFragment>(_deviceInfo.FormFactor == FormFactorType.Small);
 
-            AddDialog<DebugSettingsDialogVM, DebugSettingsDialogFragment>(_deviceInfo.FormFactor == FormFactorType.Phone);
-            AddDialog<TestColorsDialogVM, TestColorsDialogFragment>(_deviceInfo.FormFactor == FormFactorType.Phone);
-            AddDialog<ViewLogfileVM, ViewLogfileDialogFragment>(_deviceInfo.FormFactor == FormFactorType.Phone);
+            AddDialog<DebugSettingsDialogVM, DebugSettingsDialogFragment>(_deviceInfo.FormFactor == FormFactorType.Small);
+            AddDialog<TestColorsDialogVM, TestColorsDialogFragment>(_deviceInfo.FormFactor == FormFactorType.Small);
+            AddDialog<ViewLogfileVM, ViewLogfileDialogFragment>(_deviceInfo.FormFactor == FormFactorType.Small);
 
             AddDialog<SecurityOptionsSettingsDialogVM, SecurityOptionsSettingsDialogFragment>();
 
-            AddDialog<PurchasePremiumDialogVM, PurchasePremiumDialogFragment>(_deviceInfo.FormFactor == FormFactorType.Phone);
-            AddDialog<MultiPlatformLicenseStateDialogVM, MultiPlatformLicenseStateDialogFragment>(_deviceInfo.FormFactor == FormFactorType.Phone);
+            AddDialog<PurchasePremiumDialogVM, PurchasePremiumDialogFragment>(_deviceInfo.FormFactor == FormFactorType.Small);
+            AddDialog<MultiPlatformLicenseStateDialogVM, MultiPlatformLicenseStateDialogFragment>(_deviceInfo.FormFactor == FormFactorType.Small);
 
             AddDialog<ApplicationMessagesDialogVM, ApplicationMessagesDialogFragment>();
             AddDialog<ApplicationMessageDetailsDialogVM, ApplicationMessageDetailsDialogFragment>();

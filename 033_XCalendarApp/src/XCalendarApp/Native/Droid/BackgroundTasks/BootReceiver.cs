@@ -24,11 +24,11 @@ namespace XCalendarApp.Native.Droid.BackgroundTasks
             DroidAppLifeCycleController.Instance.OnStartup($"BootReceiver.OnReceive");
             try
             {
-                Logger.LogDebug(Module.SYNC, "Scheduling and syncing at boot");
+                Logger.LogDebug(Module.Synchronisation, "Scheduling and syncing at boot");
                 // Schedules the repeating alarm first, then starts a sync at once without waiting
                 // for it.
                 XDependencyService.Get<BackgroundSyncTaskScheduler>().ScheduleSyncTask();
-                DroidAppLifeCycleController.Instance.RunSyncInBackgroundNoWait();
+                DroidAppLifeCycleController.Instance.RunSyncInBackgroundNoWait(null, null);
                 
             }
             catch (Exception ex)

@@ -19,7 +19,7 @@ namespace XCalendarApp.Native.Droid.BackgroundTasks
             DroidAppLifeCycleController.Instance.OnStartup($"StartServiceRequestPublisher.OnReceive");
             try
             {
-                DroidAppLifeCycleController.Instance.RunSyncInBackgroundNoWait(); 
+                DroidAppLifeCycleController.Instance.RunSyncInBackgroundNoWait(null, null); 
             }
             catch (Exception ex)
             {

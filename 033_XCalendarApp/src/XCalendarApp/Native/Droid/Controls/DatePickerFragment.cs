@@ -6,7 +6,6 @@ using Android.Graphics;
 using AndroidX.Fragment.App;
 using Android.OS;
 using Android.Widget;
-using XCalendarApp.ViewModels.Data;
 using PrideTia.Apps.Native.Droid.Util;
 
 namespace XCalendarApp.Native.Droid.Controls

@@ -4,7 +4,6 @@ using Android.Content;
 using Android.OS;
 using Android.Widget;
 using AndroidX.Fragment.App;
-using XCalendarApp.ViewModels.Data;
 
 namespace XCalendarApp.Native.Droid.Controls
 {

@@ -18,7 +18,6 @@ using XCalendarApp.Common;
 using XCalendarApp.Common.Analytics;
 using XCalendarApp.Common.Settings;
 using XCalendarApp.Common.Timezones.DateTimes;
-using XCalendarApp.Common.Tracing;
 using XCalendarApp.Model.Data;
 using XCalendarApp.Native.Droid.Util;
 using XCalendarApp.Native.Droid.Views.Main;
@@ -168,7 +167,7 @@ namespace XCalendarApp.Native.Droid.ReminderNotifications
                     notificationChannel.LockscreenVisibility = NotificationVisibility.Public;
                     notificationChannel.EnableLights(true);
                     notificationChannel.SetVibrationPattern(pattern);
-                    notificationChannel.LightColor = ColorHelper.PrimaryAppColor.ToArgb();
+                    notificationChannel.LightColor = ColorHelper.DallaLinBlue.ToArgb();
                     notificationChannel.EnableLights(true);
                     notificationChannel.SetSound(alarmUri, null);
                     notificationManager.CreateNotificationChannel(notificationChannel);
@@ -183,13 +182,13 @@ namespace XCalendarApp.Native.Droid.ReminderNotifications
                 builder.SetDefaults(NotificationDefaults.Vibrate | NotificationDefaults.Sound)
                 .SetPriority((int)NotificationPriority.High)
                 .SetVibrate(pattern)
-                .SetLights(ColorHelper.PrimaryAppColor.ToArgb(), 1000, 1000);
+                .SetLights(ColorHelper.DallaLinBlue.ToArgb(), 1000, 1000);
             }
 
             if ((int)Build.VERSION.SdkInt >= 21) 
             {
                 builder.SetCategory("event")
-                .SetColor(ColorHelper.PrimaryAppColor.ToArgb());
+                .SetColor(ColorHelper.DallaLinBlue.ToArgb());
 
                 // Private hides the content on a secure lock screen when the user has marked
                 // notification data as sensitive.

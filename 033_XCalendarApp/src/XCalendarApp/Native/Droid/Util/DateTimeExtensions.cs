@@ -1,5 +1,4 @@
 using System;
-using BraneLin.Apps.Common.Util;
 using XCalendarApp.Common;
 using XCalendarApp.Common.Timezones.DateTimes;
 
@@ -20,6 +19,15 @@ namespace XCalendarApp.Native.Droid.Util
             var timestamp = (long)diff.TotalMilliseconds;
 
             return timestamp;
+        }
+
+        /// <summary>
+        /// The reverse of ToTimeStamp: milliseconds since the Unix epoch, as Android intents
+        /// carry them, to a UTC date and time; for example 1000 gives 1970-01-01 00:00:01 UTC.
+        /// </summary>
+        public static UtcDateTime ToUtcDateTime(this long timestamp)
+        {
+            return new UtcDateTime(BaseTime.AddMilliseconds(timestamp));
         }
     }
 }

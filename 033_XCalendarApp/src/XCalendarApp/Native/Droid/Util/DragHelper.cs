@@ -6,7 +6,6 @@ using Android.Net;
 using Android.Views;
 using BraneLin.Apps.Common.ExceptionHandling;
 using XCalendarApp.Native.Droid.Views.Main;
-using XCalendarApp.ViewModels.Calendar;
 
 namespace XCalendarApp.Native.Droid.Util
 {

@@ -11,7 +11,7 @@ namespace XCalendarApp.Native.Droid.Views
         /// maxAlpha. The cap only lowers alpha: with a cap of 128, alpha 255 becomes 128 and alpha
         /// 100 stays 100.
         /// </summary>
-        public static Android.Graphics.Color GetColor(BraneLin.Apps.Common.Drawing.Color xColor, RsvpType rsvpStatus, byte? maxAlpha = null)
+        public static Android.Graphics.Color GetColor(this BraneLin.Apps.Common.Drawing.Color xColor, RsvpType rsvpStatus, byte? maxAlpha = null)
         {
             var retVal = xColor.ToPlatformColor();
 

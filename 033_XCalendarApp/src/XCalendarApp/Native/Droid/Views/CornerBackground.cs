@@ -1,6 +1,7 @@
 using Android.Graphics;
 using Android.Graphics.Drawables;
 using PrideTia.Apps.Native.Droid.Util;
+using XCalendarApp.Native.Droid.Util;
 using System.Collections.Concurrent;
 
 namespace XCalendarApp.Native.Droid.Views

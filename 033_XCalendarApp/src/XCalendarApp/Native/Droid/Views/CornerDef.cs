@@ -9,7 +9,6 @@ using Android.Views;
 using Android.Widget;
 using Java.Lang;
 
-using XCalendarApp.Common.DependencyServices.Interfaces;
 using BraneLin.Apps.Common.DependencyServices;
 
 namespace XCalendarApp.Native.Droid.Views

@@ -3,7 +3,7 @@ using Android.Graphics;
 using Android.Views;
 using Android.Widget;
 using BraneLin.Apps.Common.ExceptionHandling;
-using BraneLin.Apps.Common.Captions;
+using BraneLin.Apps.Common.Droid.Extensions;
 using System;
 using System.Collections.Generic;
 using XCalendarApp.Model.Data;

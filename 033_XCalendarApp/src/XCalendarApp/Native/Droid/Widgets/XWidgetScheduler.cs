@@ -60,7 +60,7 @@ namespace XCalendarApp.Native.Droid.Widgets
             // than add one. Immutable is required for apps targeting Android 12 and later.
             var pendingIntent = PendingIntent.GetBroadcast(Application.Context, 0, intent, PendingIntentFlags.UpdateCurrent | PendingIntentFlags.Immutable);//Only need pendingIntent to be unique.  if the time, DTSTART, differs, we have a unique URI in the Intent.
 
-            alarmManager.SetExact(dtAlarm, pendingIntent);
+            alarmManager.SetExact(dtAlarm, pendingIntent, false);
         }
 
     }

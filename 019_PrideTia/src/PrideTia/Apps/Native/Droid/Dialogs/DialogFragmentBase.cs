@@ -54,7 +54,7 @@ public abstract class DialogFragmentBase<T> : AndroidX.Fragment.App.DialogFragme
     /// Resolves the main activity and both overlay colors at construction, so the main activity
     /// accessor must already be registered before any subclass is created.
     /// </summary>
-    protected DialogFragmentBase(int layoutResourceId, bool createToolbar, bool useKeyboardMargin=false)
+    protected DialogFragmentBase(int layoutResourceId, bool createToolbar = true, bool useKeyboardMargin=false)
     {
         this.layoutResourceId = layoutResourceId;
         this.createToolbar = createToolbar;
@@ -109,6 +109,10 @@ public abstract class DialogFragmentBase<T> : AndroidX.Fragment.App.DialogFragme
         layout = inflater.Inflate(layoutResourceId, container, false);
 
         View dialogContainer = CreateDialogContainer(inflater.Context, layout, createToolbar);
+
+        // The overlay and spinner follow IsBusy from the start and on every later change.
+        SetBusyState(ViewModel.IsBusy);
+        ViewModel.PropertyChanged += ViewModel_PropertyChanged;
 
         // Runs last so toolbar, layout, disableLayer and busyIndicator are already assigned when
         // subclasses use them.
@@ -167,7 +171,7 @@ public abstract class DialogFragmentBase<T> : AndroidX.Fragment.App.DialogFragme
             var info = XDependencyService.Get<IDeviceInfo>();
 
             // Only for phones and fragments not shown as a dialog
-            if (info.FormFactor == FormFactorType.Phone || !this.ShowsDialog)
+            if (info.FormFactor == FormFactorType.Small || !this.ShowsDialog)
             {
                 SetKeyboardMargin(container);
             }
@@ -181,7 +185,7 @@ public abstract class DialogFragmentBase<T> : AndroidX.Fragment.App.DialogFragme
     {
         var info = XDependencyService.Get<IDeviceInfo>();
 
-        if(this.ShowsDialog || info.FormFactor == FormFactorType.Phone)
+        if(this.ShowsDialog || info.FormFactor == FormFactorType.Small)
         {
             return content;
         }
@@ -272,6 +276,23 @@ public abstract class DialogFragmentBase<T> : AndroidX.Fragment.App.DialogFragme
     {
         busyIndicator.Visibility = isBusy.ToVisibilityKeepSpace();
         disableLayer.Visibility = isBusy.ToVisibilityKeepSpace();
+    }
+
+    /// <summary>
+    /// Releases the caller of ShowAndWait once the dialog's view is gone; clearing the field stops
+    /// a second release if the view is destroyed again.
+    /// </summary>
+    public override void OnDestroyView()
+    {
+        base.OnDestroyView();
+        ViewModel.PropertyChanged -= ViewModel_PropertyChanged;
+        keyboardUtil?.Dispose();
+        keyboardUtil = null;
+        if (waitSemaphore != null)
+        {
+            waitSemaphore.Release(1);
+            waitSemaphore = null;
+        }
     }
 
     /// <summary>

@@ -7,17 +7,13 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using AndroidX.AppCompat.Widget;
-using AndroidX.CardView.Widget;
 using AndroidX.RecyclerView.Widget;
 using BraneLin.Apps.Common;
 using BraneLin.Apps.Common.ExceptionHandling;
 using BraneLin.Apps.UI.Droid.Util;
-using PrideTia.Apps.Helpers;
 using PrideTia.Apps.Native.Droid.Dialogs;
 using PrideTia.Apps.Native.Droid.Util;
 using XCalendarApp.Common;
-using XCalendarApp.Common.CalendarDB;
-using XCalendarApp.Common.Droid.Util;
 using XCalendarApp.Native.Droid.Views.Main;
 using XCalendarApp.ViewModels;
 using XCalendarApp.ViewModels.Dialogs.Settings;
@@ -48,7 +44,7 @@ namespace XCalendarApp.Native.Droid.Dialogs.Settings
             try
             {
                 Spinner cStrBirthdayColor = layout.FindViewById<Spinner>(Resource.Id.ccStrBirthdayColor)!;
-                Controls.ItemsControl cRlAccountList = layout.FindViewById<Controls.ItemsControl>(Resource.Id.ccRlAccountList)!;
+                global::Controls.ItemsControl cRlAccountList = layout.FindViewById<global::Controls.ItemsControl>(Resource.Id.ccRlAccountList)!;
 
 
                 #region Birthday settings
@@ -220,11 +216,11 @@ namespace XCalendarApp.Native.Droid.Dialogs.Settings
             {
                 convertView.SetAccountInfo(item.AccountInfo);
 
-                Controls.ItemsControl cRlCalendarList = convertView.FindViewById<Controls.ItemsControl>(Resource.Id.ccRlCalendarList)!;
+                global::Controls.ItemsControl cRlCalendarList = convertView.FindViewById<global::Controls.ItemsControl>(Resource.Id.ccRlCalendarList)!;
 
                 // A new calendar adapter is made on every bind, so a recycled account row always
                 // shows the calendars of the account it is now bound to.
-                CalendarListAdapter cLa = new CalendarListAdapter(MainActivity.Instance, item.Calendars, textColor, allCalendarColors);
+                CalendarListAdapter cLa = new CalendarListAdapter(Views.Main.MainActivity.Instance, item.Calendars, textColor, allCalendarColors);
                 cRlCalendarList.Adapter = cLa;
             }
 
@@ -263,7 +259,7 @@ namespace XCalendarApp.Native.Droid.Dialogs.Settings
             protected override void GetView(ColorSettingsDialogVM.ColorSettingsAccountVM.ColorSettingsCalendarVM item, View convertView)
             {
                 Spinner colorSpinner = convertView.FindViewById<Spinner>(Resource.Id.ccStrCalendarColor)!;
-                ColorSpinnerAdapter adapter = new ColorSpinnerAdapter(MainActivity.Instance, allCalendarColors, item.CalendarName, textColor);
+                ColorSpinnerAdapter adapter = new ColorSpinnerAdapter(Views.Main.MainActivity.Instance, allCalendarColors, item.CalendarName, textColor);
                 colorSpinner.Adapter = adapter;
 
                 // A calendar's color is matched by CategoryID, while the birthday color is matched

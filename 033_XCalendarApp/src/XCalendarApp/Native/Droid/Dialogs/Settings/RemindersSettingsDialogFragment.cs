@@ -28,9 +28,9 @@ namespace XCalendarApp.Native.Droid.Dialogs.Settings
 
         #region fields
 
-        private Controls.SettingsStringSpinner? reminderDefaultBirthdaysSpinner;
-        private Controls.SettingsStringSpinner? reminderDefaultAppointmentsSpinner;
-        private Controls.SettingsStringSpinner? reminderDefaultAlldayAppointmentsSpinner;
+        private global::Controls.SettingsStringSpinner? reminderDefaultBirthdaysSpinner;
+        private global::Controls.SettingsStringSpinner? reminderDefaultAppointmentsSpinner;
+        private global::Controls.SettingsStringSpinner? reminderDefaultAlldayAppointmentsSpinner;
 
         #endregion
 
@@ -44,7 +44,7 @@ namespace XCalendarApp.Native.Droid.Dialogs.Settings
 
                 #region Birthday
 
-                reminderDefaultBirthdaysSpinner = layout.FindViewById<Controls.SettingsStringSpinner>(Resource.Id.rsStsReminderDefaultBirthdays)!;
+                reminderDefaultBirthdaysSpinner = layout.FindViewById<global::Controls.SettingsStringSpinner>(Resource.Id.rsStsReminderDefaultBirthdays)!;
                 // SetItems gets the list and the current choice together, so the spinner opens on
                 // the saved value before the change handler is attached.
                 reminderDefaultBirthdaysSpinner.SetItems(ViewModel.BirthdayReminders, ViewModel.SelectedBirthdayReminders);
@@ -54,7 +54,7 @@ namespace XCalendarApp.Native.Droid.Dialogs.Settings
 
                 #region Appointment
 
-                reminderDefaultAppointmentsSpinner = layout.FindViewById<Controls.SettingsStringSpinner>(Resource.Id.rsStsReminderDefaultAppointments)!;
+                reminderDefaultAppointmentsSpinner = layout.FindViewById<global::Controls.SettingsStringSpinner>(Resource.Id.rsStsReminderDefaultAppointments)!;
                 reminderDefaultAppointmentsSpinner.SetItems(ViewModel.DefaultReminderTimes, ViewModel.SelectedDefaultReminderTime);
                 reminderDefaultAppointmentsSpinner.SelectedItemChanged += ReminderDefaultAppointmentsSpinner_SelectedItemChanged;
 
@@ -62,7 +62,7 @@ namespace XCalendarApp.Native.Droid.Dialogs.Settings
 
                 #region All Day
 
-                reminderDefaultAlldayAppointmentsSpinner = layout.FindViewById<Controls.SettingsStringSpinner>(Resource.Id.rsStsReminderDefaultAlldayAppointments)!;
+                reminderDefaultAlldayAppointmentsSpinner = layout.FindViewById<global::Controls.SettingsStringSpinner>(Resource.Id.rsStsReminderDefaultAlldayAppointments)!;
                 reminderDefaultAlldayAppointmentsSpinner.SetItems(ViewModel.DefaultReminderWholeDays, ViewModel.SelectedDefaultReminderWholeDay);
                 reminderDefaultAlldayAppointmentsSpinner.SelectedItemChanged += ReminderDefaultAlldayAppointmentsSpinner_SelectedItemChanged;
 

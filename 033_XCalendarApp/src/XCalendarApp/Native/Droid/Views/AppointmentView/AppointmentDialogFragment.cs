@@ -8,15 +8,14 @@ using Android.Provider;
 using Android.Views;
 using AndroidX.AppCompat.Widget;
 using AndroidX.Core.Content;
-using AndroidX.Core.Widget;
 using AndroidX.ViewPager.Widget;
 using BraneLin.Apps.Common.ExceptionHandling;
 using BraneLin.Apps.UI.Droid.Util;
 using Google.Android.Material.Tabs;
 using PrideTia.Apps.Native.Droid.Dialogs;
 using PrideTia.Apps.Native.Droid.Util;
+using XCalendarApp.Native.Droid.Util;
 using PrideTia.Apps.ViewModels;
-using PrideTia.Apps.Views.AppointmentView;
 using XCalendarApp.ViewModels.Views.AppointmentView;
 
 namespace XCalendarApp.Native.Droid.Views.AppointmentView;
@@ -324,7 +323,7 @@ public class AppointmentDialogFragment : DialogFragmentBase<AppointmentVM>
                     ViewModel.OnCopyCommand();
                     break;
                 case Resource.Id.btn_share:
-                    ViewModel.OnShareCommand();
+                    ViewModel.OnShareCommand(0);
                     break;
                 case Resource.Id.btn_open_caldav_calendar:
                     ViewModel.OnOpenInBrowserCommand();

@@ -6,11 +6,6 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using BraneLin.Apps.Common.ExceptionHandling;
-using BraneLin.Apps.Native.Droid.Controls;
-using BraneLin.Apps.Native.Droid.Util;
-using BraneLin.Apps.ViewModels.Common;
-using BraneLin.Apps.ViewModels.Util;
-using BraneLin.Controls;
 using BraneLin.Licenses;
 using Controls;
 using PrideTia.Apps.Native.Droid.Controls;
@@ -22,17 +17,13 @@ using System.ComponentModel;
 using XCalendarApp.Common.DateTimes;
 using XCalendarApp.Model.Data;
 using XCalendarApp.Native.Droid.Util;
-using XCalendarApp.Native.Droid.Views.Common;
 using XCalendarApp.Native.Droid.Views.Main;
 using XCalendarApp.ViewModels.Common;
 using XCalendarApp.ViewModels.Views.AppointmentView;
 using Settings = XCalendarApp.Common.Settings;
 using BraneLin.Apps.UI.Droid.Util;
-using BraneLin.Apps.UI.Droid.Controls;
 using AndroidX.Core.Graphics.Drawable;
 using AndroidX.Core.Content;
-using AndroidX.Core.Content.Resources;
-using AndroidX.Core.Widget;
 
 namespace XCalendarApp.Native.Droid.Views.AppointmentView
 {
@@ -162,7 +153,7 @@ namespace XCalendarApp.Native.Droid.Views.AppointmentView
                 // Read once at construction. In 24-hour mode both time buttons get a fixed width
                 // of 75 dp, converted to pixels, and in 12-hour mode the layout width is kept.
                 // Changing the setting later does not resize an existing view.
-                if (Settings.ApplicationSettings.Instance.TimeDisplayFormat == TimeDisplayFormat.Hour24)
+                if (Settings.ApplicationSettings.Instance.TimeDisplayFormat == BraneLin.Apps.Common.DateTimes.TimeDisplayFormat.Hours24)
                 {
                     int widthPx = 75.DipToPixels();
 

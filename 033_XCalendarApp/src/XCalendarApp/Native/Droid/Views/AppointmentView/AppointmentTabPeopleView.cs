@@ -20,17 +20,16 @@ using BraneLin.Apps.Common.ExceptionHandling;
 using BraneLin.Apps.UI.Droid.Util;
 using Controls;
 using PrideTia.Apps.Native.Droid.Util;
-using PrideTia.Apps.Native.Droid.Views;
 using XCalendarApp.Model.Data;
 using XCalendarApp.Native.Droid.Util;
 using XCalendarApp.Native.Droid.Views.Main;
 using XCalendarApp.ViewModels.Views.AppointmentView;
 using DialogFragment = AndroidX.Fragment.App.DialogFragment;
-using SearchView = AndroidX.AppCompat.Widget.SearchView;
 using SimpleCursorAdapter = AndroidX.CursorAdapter.Widget.SimpleCursorAdapter;
 
 namespace XCalendarApp.Native.Droid.Views.AppointmentView
 {
+    using SearchView = AndroidX.AppCompat.Widget.SearchView;
     /// <summary>
     /// Appointment tab listing the organizer and participants with their replies, plus the controls
     /// for adding people by search suggestion or from the contact picker.

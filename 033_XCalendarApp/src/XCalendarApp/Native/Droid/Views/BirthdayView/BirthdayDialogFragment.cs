@@ -23,7 +23,7 @@ public class BirthdayDialogFragment : DialogFragmentBase<BirthdayVM>
   private TextView txtAge;
   private GroupLabel lblAge;
 
-  public BirthdayDialogFragment() : base(layout: Resource.Layout.dialog_birthday)
+  public BirthdayDialogFragment() : base(layoutResourceId: Resource.Layout.dialog_birthday)
   {
   }
 

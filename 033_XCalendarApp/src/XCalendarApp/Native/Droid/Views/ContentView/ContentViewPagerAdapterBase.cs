@@ -6,8 +6,6 @@ using BraneLin.Apps.Common.Diagnostics;
 using System;
 using System.Collections.Generic;
 using BraneLin.Apps.Common.ExceptionHandling;
-using PrideTia.Apps.Native.Droid.FragmentHelper;
-using PrideTia.Apps.ViewModels.FragmentsHelper;
 using XCalendarApp.ViewModels.Common;
 using XCalendarApp.ViewModels.Views.ContentView;
 

@@ -2,8 +2,6 @@ using System;
 using Android.OS;
 using Android.Views;
 using AndroidX.ViewPager.Widget;
-using PrideTia.Apps.Native.Droid.FragmentHelper;
-using PrideTia.Apps.ViewModels.FragmentsHelper;
 using XCalendarApp.Common.Timezones.DateTimes;
 using XCalendarApp.ViewModels.Common;
 using XCalendarApp.ViewModels.Views.ContentView;

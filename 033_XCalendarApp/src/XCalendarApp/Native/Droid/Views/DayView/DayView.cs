@@ -401,7 +401,7 @@ public class DayView : LinearLayout, IContentPageView<DayVM>
 
     foreach (var item in items)
     {
-      var textView = DayCalendarItemButton.Create(Context, item);
+      var textView = DayCalendarItemButton.Create(Context, item, GravityFlags.Left | GravityFlags.Top);
       grid24.AddView(textView);
     }
   }

@@ -4,7 +4,6 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using Android.Widget.Extensions;
 using BraneLin.Apps.Common.ExceptionHandling;
 using BraneLin.Apps.UI.Droid.Util;
 using Controls;
@@ -151,7 +150,7 @@ namespace XCalendarApp.Native.Droid.Views.InvitesView
       /// </summary>
       protected override void GetView(InvitesVM.InvitationVM item, View convertView)
       {
-        var color = CalendarItemColorHelper.GetColor(item.Color);
+        var color = CalendarItemColorHelper.GetColor(item.Color, item.RsvpStatus);
         var txtSummary = convertView.FindViewById<TextView>(Resource.Id.txtSummary);
         txtSummary.Text = item.Text;
         txtSummary.SetTextColor(primaryTextColor);
@@ -185,7 +184,7 @@ namespace XCalendarApp.Native.Droid.Views.InvitesView
           }
           catch (Exception ex) { GlobalExceptionHandler.HandleUnexpectedErrorFatal(ex); }
         };
-        var drawable = CalendarItemButtonHelper.GetDrawable(item.Color);
+        var drawable = CalendarItemButtonHelper.GetDrawable(item.Color, item.RsvpStatus);
         convertView.SetBackgroundDrawableExt(drawable);
       }
     }

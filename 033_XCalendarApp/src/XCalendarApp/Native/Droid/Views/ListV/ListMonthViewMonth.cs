@@ -6,8 +6,6 @@ using Android.Widget;
 using PrideTia.Apps.Native.Droid.Util;
 using Controls;
 using Android.Views;
-using XCalendarApp.Native.Droid.Resources;
-using PrideTia.Apps.Native.Droid.Binding;
 using Color = Android.Graphics.Color;
 using BraneLin.Apps.UI.Droid.Util;
 using XCalendarApp.ViewModels.Views.ListView;

@@ -13,7 +13,6 @@ using XCalendarApp.ViewModels.Views.ListView;
 using XCalendarApp.ViewModels.Common;
 using BraneLin.Apps.Common.ExceptionHandling;
 using XCalendarApp.Native.Droid.Util;
-using XCalendarApp.Native.Droid.Views.Common;
 using XCalendarApp.Native.Droid.Views.Main;
 using PrideTia.Apps.Native.Droid.Util;
 using AndroidX.ViewPager.Widget;
@@ -23,7 +22,6 @@ using BraneLin.Apps.UI.Droid.Util;
 using Android.Runtime;
 using AndroidX.RecyclerView.Widget;
 using Android.Graphics.Drawables;
-using XCalendarApp.Native.Droid.Resources;
 
 namespace XCalendarApp.Native.Droid.Views.ListV
 {

@@ -16,6 +16,7 @@ using Google.Android.Material.Navigation;
 using PrideTia.Apps.Common;
 using PrideTia.Apps.Native.Droid;
 using PrideTia.Apps.Native.Droid.Util;
+using XCalendarApp.Native.Droid.Util;
 using System;
 using System.IO;
 using System.Threading.Tasks;

@@ -9,14 +9,11 @@ using Android.Widget;
 using Controls;
 using PrideTia.Apps.ViewModels.Common;
 using BraneLin.Apps.Common.ExceptionHandling;
-using BraneLin.Apps.UI.Droid.Controls;
 using BraneLin.Apps.UI.Droid.Util;
-using BraneLin.Apps.UI.Droid.ViewModel;
 using XCalendarApp.Native.Droid.Controls;
 using XCalendarApp.Native.Droid.Util;
 using XCalendarApp.Native.Droid.Views.ContentView;
 using XCalendarApp.Native.Droid.Views.DayView;
-using XCalendarApp.ViewModels.Core;
 using XCalendarApp.ViewModels.Themes;
 using XCalendarApp.ViewModels.Views.DayView;
 using XCalendarApp.ViewModels.Views.WeekView;
@@ -375,7 +372,7 @@ namespace XCalendarApp.Native.Droid.Views.WeekView {
                     calendarItem,
                     GravityFlags.Left | GravityFlags.CenterVertical,
                     1,
-                    textStyle: Resource.Style.XCalendarApp_Text_WholeDayHappointment
+                    resourceStyle: Resource.Style.XCalendarApp_Text_WholeDayHappointment
                 );
 
                 // Example: Row 0, StartDay 2 and NumberOfDays 3 land in grid row 1, columns 3–5,

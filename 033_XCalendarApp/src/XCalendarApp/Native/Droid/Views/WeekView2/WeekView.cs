@@ -12,7 +12,6 @@ using BraneLin.Apps.UI.Droid.Util;
 using XCalendarApp.Native.Droid.Controls;
 using XCalendarApp.Native.Droid.Views.ContentView;
 using XCalendarApp.Native.Droid.Views.DayView;
-using XCalendarApp.ViewModels.Core;
 using XCalendarApp.ViewModels.Views.DayView;
 using XCalendarApp.ViewModels.Views.WeekView2;
 using Orientation = Android.Widget.Orientation;

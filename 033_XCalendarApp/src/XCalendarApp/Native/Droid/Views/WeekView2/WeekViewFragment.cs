@@ -3,7 +3,6 @@ using Android.Content;
 using Android.Content.PM;
 using Android.Views;
 using XCalendarApp.Native.Droid.Views.ContentView;
-using XCalendarApp.ViewModels.Core;
 using XCalendarApp.ViewModels.Views.DayView;
 using XCalendarApp.ViewModels.Views.WeekView2;
 

@@ -6,9 +6,7 @@ using Android.Widget;
 using BraneLin.Apps.Common.ExceptionHandling;
 using BraneLin.Apps.UI.Droid.Util;
 using PrideTia.Apps.Native.Droid.Util;
-using XCalendarApp.Native.Droid.ViewUtil;
 using XCalendarApp.ViewModels.Views.WeekView2;
-using ViewUtil = BraneLin.Apps.UI.Droid.Util.ViewUtil;
 
 namespace XCalendarApp.Native.Droid.Views.WeekView2
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using BraneLin.Apps.Common.ExceptionHandling;
-using PrideTia.Apps.Native.Droid.Controls;
+using Controls;
 using PrideTia.Apps.Native.Droid.Util;
 using PrideTia.Apps.ViewModels.Dialogs.Accounts;
 using Android.Views;

@@ -4,7 +4,7 @@ using Android.Views;
 using Android.Widget;
 using BraneLin.Apps.Common.ExceptionHandling;
 using BraneLin.Apps.UI.Droid.Util;
-using PrideTia.Apps.Native.Droid.Controls;
+using Controls;
 using PrideTia.Apps.Native.Droid.Util;
 using PrideTia.Apps.ViewModels.Dialogs.Accounts;
 using System.ComponentModel;

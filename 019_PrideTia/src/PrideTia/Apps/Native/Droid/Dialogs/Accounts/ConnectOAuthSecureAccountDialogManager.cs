@@ -1,4 +1,3 @@
-using BraneLin.Apps.Common.Dependency;
 using BraneLin.Apps.Common.DependencyServices;
 using BraneLin.Apps.Common.ExceptionHandling;
 using PrideTia.Apps.Native.Droid.Util;

@@ -1,6 +1,6 @@
 using System;
 using BraneLin.Apps.Common.ExceptionHandling;
-using PrideTia.Apps.Native.Droid.Controls;
+using Controls;
 using PrideTia.Apps.Native.Droid.Util;
 using PrideTia.Apps.ViewModels;
 using PrideTia.Apps.ViewModels.Dialogs.Debug;

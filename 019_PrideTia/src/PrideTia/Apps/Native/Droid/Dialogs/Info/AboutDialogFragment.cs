@@ -1,6 +1,6 @@
 using System;
 using BraneLin.Apps.Common.ExceptionHandling;
-using PrideTia.Apps.Native.Droid.Controls;
+using Controls;
 using PrideTia.Apps.Native.Droid.Util;
 using PrideTia.Apps.ViewModels;
 using PrideTia.Apps.ViewModels.Dialogs.Info;
@@ -33,7 +33,7 @@ namespace PrideTia.Apps.Native.Droid.Dialogs.Info
 				lblCopyright.SubTitle = ViewModel.CopyrightDate;
 				lblAppVersion.SubTitle = ViewModel.ApplicationVersion;
 				lblOsVersion.SubTitle = ViewModel.OsVersion;
-				lblXamarinVersionVersion.SubTitle = ViewModel.XamarinVersion;
+				lblXamarinVersionVersion.SubTitle = ViewModel.DotNetVersion;
 
 				// Handlers are attached once per view creation; each wraps its view model call so
 				// a failure goes to the fatal handler.

@@ -34,8 +34,8 @@ namespace PrideTia.Apps.Native.Droid.Dialogs.License
 
         LinearLayout layoutAccountInfo;
         LinearLayout layoutAccountInfoDetails;
-        Controls.TitleBlock txtAccountEmail;
-        Controls.TitleBlock txtAccountId;
+        global::Controls.TitleBlock txtAccountEmail;
+        global::Controls.TitleBlock txtAccountId;
         TextView txtAccountInfoError;
         Button btnDisconnect;
         Button btnManageAccount;
@@ -47,8 +47,8 @@ namespace PrideTia.Apps.Native.Droid.Dialogs.License
 
         LinearLayout layoutInstallationInfo;
         LinearLayout layoutInstallationInfoDetails;
-        Controls.TitleBlock txtCurrentInstallationId;
-        Controls.TitleBlock txtInstallationStatus;
+        global::Controls.TitleBlock txtCurrentInstallationId;
+        global::Controls.TitleBlock txtInstallationStatus;
         Button btnAddInstallation;
         Button btnRemoveInstallation;
         TextView txtInstallationError;
@@ -85,8 +85,8 @@ namespace PrideTia.Apps.Native.Droid.Dialogs.License
 
                 layoutAccountInfo = layout.FindViewById<LinearLayout>(Resource.Id.layoutAccountInfo);
                 layoutAccountInfoDetails = layout.FindViewById<LinearLayout>(Resource.Id.layoutAccountInfoDetails);
-                txtAccountEmail = layout.FindViewById<Controls.TitleBlock>(Resource.Id.txtAccountEmail);
-                txtAccountId = layout.FindViewById<Controls.TitleBlock>(Resource.Id.txtAccountId);
+                txtAccountEmail = layout.FindViewById<global::Controls.TitleBlock>(Resource.Id.txtAccountEmail);
+                txtAccountId = layout.FindViewById<global::Controls.TitleBlock>(Resource.Id.txtAccountId);
                 txtAccountInfoError = layout.FindViewById<TextView>(Resource.Id.txtAccountInfoError);
                 btnDisconnect = layout.FindViewById<Button>(Resource.Id.btnDisconnect);
                 btnManageAccount = layout.FindViewById<Button>(Resource.Id.btnManageAccount);
@@ -98,8 +98,8 @@ namespace PrideTia.Apps.Native.Droid.Dialogs.License
 
                 layoutInstallationInfo = layout.FindViewById<LinearLayout>(Resource.Id.layoutInstallationInfo);
                 layoutInstallationInfoDetails = layout.FindViewById<LinearLayout>(Resource.Id.layoutInstallationInfoDetails);
-                txtCurrentInstallationId = layout.FindViewById<Controls.TitleBlock>(Resource.Id.txtCurrentInstallationId);
-                txtInstallationStatus = layout.FindViewById<Controls.TitleBlock>(Resource.Id.txtInstallationStatus);
+                txtCurrentInstallationId = layout.FindViewById<global::Controls.TitleBlock>(Resource.Id.txtCurrentInstallationId);
+                txtInstallationStatus = layout.FindViewById<global::Controls.TitleBlock>(Resource.Id.txtInstallationStatus);
                 btnAddInstallation = layout.FindViewById<Button>(Resource.Id.btnAddInstallation);
                 btnRemoveInstallation = layout.FindViewById<Button>(Resource.Id.btnRemoveInstallation);
                 txtInstallationError = layout.FindViewById<TextView>(Resource.Id.txtInstallationError);

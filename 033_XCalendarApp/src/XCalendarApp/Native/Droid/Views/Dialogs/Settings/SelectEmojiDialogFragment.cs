@@ -10,23 +10,22 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using AndroidX.AppCompat.Widget;
-using AndroidX.CardView.Widget;
 using AndroidX.Core.Content;
 using AndroidX.Fragment.App;
 using AndroidX.RecyclerView.Widget;
 using AndroidX.ViewPager.Widget;
 using BraneLin.Apps.Common.ExceptionHandling;
 using Google.Android.Material.Tabs;
-using Java.Interop;
 using PrideTia.Apps.Native.Droid;
 using PrideTia.Apps.Native.Droid.Dialogs;
 using PrideTia.Apps.Native.Droid.Util;
+using XCalendarApp.Native.Droid.Util;
 using XCalendarApp.Native.Droid.Views.Dialogs.Settings;
 using XCalendarApp.ViewModels;
 using XCalendarApp.ViewModels.Dialogs.Settings;
 using XCalendarApp.Common;
 
-namespace XCalendarApp.Native.Droid.Views.Dialogs.Settings
+namespace XCalendarApp.Native.Droid.Dialogs.Settings
 {
 	/// <summary>
 	/// Full-screen or dialog emoji picker. It has one tab and one pager page per emoji group, and

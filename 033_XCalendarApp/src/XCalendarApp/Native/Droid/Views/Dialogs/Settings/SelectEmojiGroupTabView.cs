@@ -1,12 +1,10 @@
 using Android.Content;
 using Android.Graphics;
 using Android.Graphics.Drawables;
-using Android.Renderscripts;
 using Android.Runtime;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using Android.Widget.Extensions;
 using BraneLin.Apps.Common.ExceptionHandling;
 using BraneLin.Apps.UI.Droid.Util;
 using Controls;

@@ -6,10 +6,9 @@ using System;
 using System.Collections.Concurrent;
 using System.Globalization;
 using XCalendarApp.Common.Colors;
-using XCalendarApp.Native.Droid.Util;
-using XCalendarApp.Native.Droid.Views.Main;
+using BraneLin.Apps.Common.DependencyServices;
 
-namespace XCalendarApp.Native.Droid
+namespace PrideTia.Apps.Native.Droid.Util
 {
     public class ColorHelper
     {
@@ -45,7 +44,7 @@ namespace XCalendarApp.Native.Droid
         public static Color GetSelectionBackgroundColor()
         {
             // 102 of 255 is 40% opacity over the accent colour.
-            return SetAlpha(MainActivity.Instance.Resources.GetColorExt(Resource.Color.colorAccent), 102);
+            return SetAlpha(XDependencyService.Get<IMainActivityAccessor>().MainActivity.Resources.GetColorExt(Resource.Color.colorAccent), 102);
         }
         public static Color GetThemeBackgroundColor()
         {
@@ -70,7 +69,7 @@ namespace XCalendarApp.Native.Droid
         private static Color GetSingleColor(int resId)
         {
             var typedValue = new TypedValue();
-            MainActivity.Instance.Theme.ResolveAttribute(resId, typedValue, true);
+            XDependencyService.Get<IMainActivityAccessor>().MainActivity.Theme.ResolveAttribute(resId, typedValue, true);
             return new Color(typedValue.Data);
         }
 
@@ -81,8 +80,8 @@ namespace XCalendarApp.Native.Droid
         private static Color GetResourceColor(int resId)
         {
             var typedValue = new TypedValue();
-            MainActivity.Instance.Theme.ResolveAttribute(resId, typedValue, true);
-            return new Color(ContextCompat.GetColor(MainActivity.Instance, typedValue.ResourceId));
+            XDependencyService.Get<IMainActivityAccessor>().MainActivity.Theme.ResolveAttribute(resId, typedValue, true);
+            return new Color(ContextCompat.GetColor(XDependencyService.Get<IMainActivityAccessor>().MainActivity, typedValue.ResourceId));
         }
         #endregion Methods
     }

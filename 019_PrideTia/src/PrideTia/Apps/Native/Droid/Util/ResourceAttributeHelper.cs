@@ -5,10 +5,9 @@ using Android.Runtime;
 using Android.Util;
 using Java.Lang;
 using System;
-using XCalendarApp.Native.Droid.Views.Main;
-using XCalendarApp.Native.XGui;
+using BraneLin.Apps.Common.DependencyServices;
 
-namespace XCalendarApp.Native.Droid.Util
+namespace PrideTia.Apps.Native.Droid.Util
 {
     public class ResourceAttributeHelper
     {
@@ -21,7 +20,7 @@ namespace XCalendarApp.Native.Droid.Util
             get
             {
                 var typedValue = new TypedValue();
-                MainActivity.Instance.Theme.ResolveAttribute(Android.Resource.Attribute.SelectableItemBackground, typedValue, true);
+                XDependencyService.Get<IMainActivityAccessor>().MainActivity.Theme.ResolveAttribute(Android.Resource.Attribute.SelectableItemBackground, typedValue, true);
                 return typedValue.ResourceId;
             }
          }

@@ -7,9 +7,8 @@ using System;
 using System.Collections.Generic;
 using Android.Graphics.Drawables;
 using Android.Graphics;
-using XCalendarApp.Native.Droid.Views.Main;
 
-namespace XCalendarApp.Native.Droid.Util
+namespace PrideTia.Apps.Native.Droid.Util
 {
     /// <summary>
     /// Spinner adapter whose closed view shows a fixed title with the selected value beneath it.
@@ -70,7 +69,7 @@ namespace XCalendarApp.Native.Droid.Util
             var textView1 = convertView.FindViewById<TextView>(Android.Resource.Id.Text2);
 
             textView1.Text = str0;
-            textView1.SetTextAppearanceExt(MainActivity.Instance, Android.Resource.Attribute.TextAppearanceListItemSecondary);
+            textView1.SetTextAppearanceExt(context, Android.Resource.Attribute.TextAppearanceListItemSecondary);
             textView1.SetTextColor(ColorHelper.GetTertiaryTextColor());
 
             convertView.SetPadding(PixelHelper.DipToPixels(4),  0, PixelHelper.DipToPixels(4), 0);

@@ -1,7 +1,7 @@
 using Android.Views;
 using System;
 
-namespace XCalendarApp.Native.Droid.Util
+namespace BraneLin.Apps.UI.Droid.Util
 {
     public static class GuiExtensions
     {

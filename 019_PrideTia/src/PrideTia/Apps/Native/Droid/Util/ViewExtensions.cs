@@ -6,7 +6,7 @@ using AndroidX.RecyclerView.Widget;
 using XCalendarApp.Model.Settings;
 using PrideTia.Apps.Model.Domain.Accounts;
 
-namespace XCalendarApp.Native.Droid.Util
+namespace PrideTia.Apps.Native.Droid.Util
 {
     public static class ViewExtensions
     {
@@ -21,6 +21,11 @@ namespace XCalendarApp.Native.Droid.Util
             ((TextView)view.FindViewById(Resource.Id.textView_description)).Text = description;
             ((ImageView)view.FindViewById(Resource.Id.imageView_logo)).SetBackgroundResource(AccountTypeLogoHelper.ConvertAccountTypeToResId(accountType));
 
+        }
+
+        public static void SetAccountInfo(this View view, IAccountInfo accountInfo)
+        {
+            view.SetAccountInfo(accountInfo.Title, accountInfo.Description, accountInfo.AccountType);
         }
     }
 }

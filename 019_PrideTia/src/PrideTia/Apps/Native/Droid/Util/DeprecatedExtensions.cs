@@ -7,7 +7,7 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 
-namespace XCalendarApp.Native.Droid.Util
+namespace PrideTia.Apps.Native.Droid.Util
 {
     /// <summary>
     /// Chooses the API variant that matches the running platform version, so callers need no

@@ -2,7 +2,7 @@ using Android.App;
 using Android.OS;
 using Android.Util;
 
-namespace XCalendarApp.Native.Droid.Util
+namespace PrideTia.Apps.Native.Droid.Util
 {
     public static class ScreenHelper
     {

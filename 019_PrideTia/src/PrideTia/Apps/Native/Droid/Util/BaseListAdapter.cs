@@ -9,7 +9,7 @@ using Android.OS;
 using Android.Util;
 using Java.Lang;
 
-namespace XCalendarApp.Native.Droid.Util
+namespace PrideTia.Apps.Native.Droid.Util
 {
     /// <summary>
     /// Adapter over a caller-owned list. Subclasses fill in a row by overriding the item-level

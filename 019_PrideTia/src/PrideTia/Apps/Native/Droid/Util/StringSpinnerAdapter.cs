@@ -8,7 +8,7 @@ using Android.Util;
 using System;
 using System.Collections.Generic;
 
-namespace XCalendarApp.Native.Droid.Util
+namespace PrideTia.Apps.Native.Droid.Util
 {
     /// <summary>
     /// Spinner adapter whose row text comes from the getString delegate. Rows are a fixed 40 dp,
@@ -55,7 +55,7 @@ namespace XCalendarApp.Native.Droid.Util
 
             // Padding is read each time the view is bound, so a change to spinner.Enabled shows
             // after the next redraw.
-            var padding = spinner.Enabled ? LayoutManager.AppointmentFieldPaddingEnabled : LayoutManager.AppointmentFieldPaddingDisabled;
+            var padding = spinner.Enabled ? LayoutManagerBase.FieldPaddingEnabled : LayoutManagerBase.FieldPaddingDisabled;
             textView.SetPadding(
                 padding,
                 textView.PaddingTop,

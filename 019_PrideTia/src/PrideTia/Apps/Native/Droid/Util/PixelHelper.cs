@@ -1,7 +1,7 @@
 using Android.App;
 using Android.OS;
 
-namespace XCalendarApp.Native.Droid.Util
+namespace PrideTia.Apps.Native.Droid.Util
 {
     public static class PixelHelper
     {
@@ -11,7 +11,7 @@ namespace XCalendarApp.Native.Droid.Util
         /// </summary>
         private static float scale = Application.Context.Resources.DisplayMetrics.Density;
 
-        public static int DipToPixels(int dip)
+        public static int DipToPixels(this int dip)
         {
             // Converts dp units to pixel accounting for device density
             return (int)(dip * scale + 0.5f);

@@ -4,7 +4,7 @@ using Android.App;
 using Android.Graphics;
 using Android.Views;
 
-namespace XCalendarApp.Native.Droid.Util
+namespace PrideTia.Apps.Native.Droid.Util
 {
     /// <summary>
     /// Pushes contentView above the soft keyboard by setting its bottom margin to the hidden height
