@@ -67,7 +67,7 @@ namespace XCalendarApp.ProviderBase
         protected AccountSupportsFeatures mSupportedFeatures;
         private AccountData mAccountEntity;
         protected IStorageManager<TCachedCalendar, TProviderCalendarItem, TCachedAppointment, TProviderAppointmentItem, TCachedContact, TProviderContactItem> mStorageManager;
-        private readonly IServiceProvider _serviceProvider;
+        protected readonly IServiceProvider _serviceProvider;
         protected readonly IExpandedDataManager _expandedDataManager;
         private readonly IMediator _mediator;
         private readonly IXTimeZoneHelper _xTimeZoneHelper;

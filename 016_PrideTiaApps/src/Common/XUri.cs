@@ -16,7 +16,7 @@ public static class XUri
     /// </summary>
     public static readonly string CurrentAppUriScheme = _appUriScheme.Value;
 
-    public const string DallaLinUriScheme = "biz.brightforge.dallalin";
+    public const string DallaLinUriScheme = "biz.branelin.dallalin";
     public const string OneTaskUriScheme = "biz.brightforge.onetask";
 
     public const string OpenAppointmentPath = "/open-appointment";

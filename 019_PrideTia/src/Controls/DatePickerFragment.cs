@@ -1,6 +1,5 @@
 using Android.App;
 using Android.OS;
-using Android.Widget;
 using System;
 using AndroidX.Fragment.App;
 using Android.Content;
