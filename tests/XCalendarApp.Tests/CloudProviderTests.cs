@@ -27,7 +27,7 @@ using XCalendarApp.Queries.Views;
 using XCalendarApp.QueryHandlers;
 using XCalendarApp.SQLite;
 using Xunit;
-using Google = XCalendarApp.GoogleProvider.ProviderTypes;
+using GoogleTypes = XCalendarApp.GoogleProvider.ProviderTypes;
 
 namespace XCalendarApp.Tests;
 
@@ -191,7 +191,7 @@ public class CloudProviderTests : IDisposable
         });
 
         // The stored sync token is one the server no longer knows (answered with 410 Gone).
-        var storage = _services.GetRequiredService<IStorageManager<CachedGoogleCalendar, Google.Calendar, CachedGoogleAppointment, Google.Event, CachedGoogleContact, Google.Person>>();
+        var storage = _services.GetRequiredService<IStorageManager<CachedGoogleCalendar, GoogleTypes.Calendar, CachedGoogleAppointment, GoogleTypes.Event, CachedGoogleContact, GoogleTypes.Person>>();
         storage.Init(account.AccountID);
         using (var unitOfWork = new UnitOfWork(false))
         using (var transaction = unitOfWork.StartTransaction())
