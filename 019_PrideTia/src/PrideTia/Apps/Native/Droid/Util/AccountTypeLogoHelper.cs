@@ -28,6 +28,25 @@ namespace PrideTia.Apps.Native.Droid.Util
                     return Resource.Drawable.ic_connect_webdav;
                 case AccountType.Yahoo:
                     return Resource.Drawable.ic_connect_yahoo;
+                case AccountType.GoogleCalDav:
+                    return Resource.Drawable.ic_logo_google;
+                case AccountType.MicrosoftGraph:
+                    return Resource.Drawable.ic_connect_microsoft;
+                case AccountType.Exchange:
+                    return Resource.Drawable.ic_connect_exchange;
+                case AccountType.iCloud:
+                case AccountType.iCloudDevice:
+                    return Resource.Drawable.ic_connect_icloud;
+                case AccountType.WebCal:
+                    return Resource.Drawable.ic_connect_webcal;
+                case AccountType.MailboxOrg:
+                    return Resource.Drawable.ic_connect_mailboxorg;
+                case AccountType.OwnCloud:
+                    return Resource.Drawable.ic_connect_owncloud;
+                case AccountType.Facebook:
+                    return Resource.Drawable.ic_connect_facebook;
+                case AccountType.TaskApp:
+                    return Resource.Drawable.ic_connect_onetask;
                 default:
                     throw new ArgumentException();
             }
