@@ -23,9 +23,11 @@ namespace Stubs.AndroidHost
 {
     public static class Program
     {
-        private const string Usage = @"usage: Stubs.AndroidHost [--root DIR] [--data DIR] [URI]
+        private const string Usage = @"usage: Stubs.AndroidHost [--root DIR] [--data DIR] [--closed | URI]
   --root DIR   the repository (default: found above this program or the current folder)
   --data DIR   the app's data folder (default: $ANDROID_HOST_DATA, else /tmp/android-host/data)
+  --closed     the app is not open: its process starts without MainActivity, as Android starts it for a
+               broadcast, alarm, push message or widget ('intent URI' opens MainActivity)
   URI          start MainActivity with an ACTION_VIEW intent of URI instead of the launcher intent
 commands (one a line; ID is a view id name, a menu item id, or a text shown; quote it when it has spaces):
   screen                 print the screen
@@ -34,6 +36,7 @@ commands (one a line; ID is a view id name, a menu item id, or a text shown; quo
   type ID TEXT           type TEXT into a text field (a date picker takes yyyy-MM-dd, a time picker HH:mm)
   select ID [N]          pick entry N of a spinner, list, tab strip, pager or suggestion list (no N: list them)
   menu ID                pick an options menu or drawer menu item (menu home: the toolbar's drawer button)
+  drag ID TO             long-press ID and drop what it drags on TO (a view, by id, text or class)
   back                   press the back key
   intent URI|FILE        deliver an ACTION_VIEW intent to MainActivity (a file is handed over as content:// text/calendar)
   browser                open the last web page the app sent to the browser; a redirect to the app comes back to it
@@ -62,6 +65,7 @@ commands (one a line; ID is a view id name, a menu item id, or a text shown; quo
         public static int Main(string[] args)
         {
             string root = null, data = Environment.GetEnvironmentVariable("ANDROID_HOST_DATA"), uri = null;
+            var closed = false;
             for (int i = 0; i < args.Length; i++)
             {
                 switch (args[i])
@@ -71,6 +75,9 @@ commands (one a line; ID is a view id name, a menu item id, or a text shown; quo
                         break;
                     case "--data" when i + 1 < args.Length:
                         data = args[++i];
+                        break;
+                    case "--closed":
+                        closed = true;
                         break;
                     default:
                         if (args[i].StartsWith("-", StringComparison.Ordinal) || uri != null)
@@ -106,7 +113,7 @@ commands (one a line; ID is a view id name, a menu item id, or a text shown; quo
             _application.OnCreate();
 
             Console.WriteLine("Android host: data in " + Context.DataDirectory + "; type 'help' for the commands.");
-            Run(() => Launch(uri == null
+            if (!closed) Run(() => Launch(uri == null
                 ? new Intent(_application, typeof(MainActivity)).SetAction("android.intent.action.MAIN")
                 : ViewIntent(uri)));
             Run(() =>
@@ -204,6 +211,12 @@ commands (one a line; ID is a view id name, a menu item id, or a text shown; quo
                 case "menu":
                     if (!Screen.Menu(Unquote(rest))) return;
                     break;
+                case "drag":
+                {
+                    var (from, to) = Split(rest);
+                    if (!Screen.Drag(Unquote(from), Unquote(to))) return;
+                    break;
+                }
                 case "back":
                     Back();
                     break;
@@ -296,8 +309,13 @@ commands (one a line; ID is a view id name, a menu item id, or a text shown; quo
             lock (_background)
             {
                 _background.RemoveAll(t => t.IsCompleted);
-                return _background.Count > 0;
+                if (_background.Count > 0) return true;
             }
+            // Work the app runs on the thread pool (Task.Run) on its way to a service, e.g. loading the accounts
+            // before a receiver's sync is enqueued.
+            ThreadPool.GetMaxThreads(out var max, out _);
+            ThreadPool.GetAvailableThreads(out var available, out _);
+            return max - available > 0 || ThreadPool.PendingWorkItemCount > 0;
         }
 
         private static void Wait(int ms)

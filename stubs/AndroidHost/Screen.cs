@@ -387,6 +387,7 @@ namespace Stubs.AndroidHost
                     return;
                 }
                 if (v.PerformClick() || v.Clickable) return;
+                if (TapBelow(v)) return;
                 if (v.Parent is AdapterView list and not Spinner)
                 {
                     var position = IndexOf(list, v);
@@ -395,6 +396,56 @@ namespace Stubs.AndroidHost
                 }
             }
             Console.WriteLine("(nothing takes a tap there)");
+        }
+
+        /// <summary>A touch a view does not take goes on to the siblings drawn below it under the finger (the view's
+        /// centre), as Android's ViewGroup dispatches it; e.g. a grid cell that spans the rows under its buttons.</summary>
+        private static bool TapBelow(View view)
+        {
+            if (view.Parent is not ViewGroup group || group is AdapterView) return false;
+            int x = (view.Left + view.Right) / 2, y = (view.Top + view.Bottom) / 2;
+            for (var i = IndexOf(group, view) - 1; i >= 0; i--)
+            {
+                var below = group.GetChildAt(i);
+                if (below.Visibility != ViewStates.Visible || !below.Enabled || x < below.Left || x >= below.Right || y < below.Top || y >= below.Bottom) continue;
+                if (below.PerformClick() || below.Clickable) return true;
+            }
+            return false;
+        }
+
+        /// <summary>A long press on one view and a drop on another: the long press starts the app's drag; Android then
+        /// sends Started to every view of the window, Entered and Drop to the view under the finger (or its nearest
+        /// parent) that took Started, and Ended to all that took it.</summary>
+        public static bool Drag(string fromKey, string toKey)
+        {
+            var from = Find(fromKey, n => n.View != null);
+            var to = from == null ? null : Find(toKey, n => n.View != null);
+            if (to == null) return false;
+            Console.WriteLine("-- drag " + from.Line + " to " + to.Line);
+            var before = View.CurrentDrag;
+            for (var v = from.View; v != null && View.CurrentDrag == before; v = v.Parent as View)
+            {
+                if (v.PerformLongClick()) break;
+                if (v.Parent is AdapterView list and not Spinner && list.PerformItemLongClick(v, IndexOf(list, v), ItemId(list, IndexOf(list, v)))) break;
+            }
+            var drag = View.CurrentDrag;
+            if (drag == before)
+            {
+                Console.WriteLine("(a long press there starts no drag)");
+                return true;
+            }
+            var listening = AllViews(to.View.RootView).Where(v => v.DispatchDragEvent(new DragEvent(DragAction.Started, null, drag.LocalState))).ToList();
+            var target = to.View;
+            while (target != null && !listening.Contains(target)) target = target.Parent as View;
+            var dropped = false;
+            if (target == null) Console.WriteLine("(nothing there takes a drop)");
+            else
+            {
+                target.DispatchDragEvent(new DragEvent(DragAction.Entered, null, drag.LocalState));
+                dropped = target.DispatchDragEvent(new DragEvent(DragAction.Drop, drag.Data, drag.LocalState));
+            }
+            foreach (var view in listening) view.DispatchDragEvent(new DragEvent(DragAction.Ended, null, drag.LocalState, dropped));
+            return true;
         }
 
         private static int IndexOf(ViewGroup group, View child)

@@ -119,37 +119,7 @@ public static class MicrosoftGraph
             }
         });
 
-        api.MapDelete("/me/events/{id}", (HttpRequest request, string id) =>
-        {
-            var user = Mailbox.Caller(request, "Calendars.ReadWrite");
-            if (user == null) return Unauthorized();
-            lock (Mailbox.Lock)
-            {
-                var ev = Mailbox.Find(user, id, out var calendar, out var series);
-                if (ev == null)
-                {
-                    return NotFound();
-                }
-                Mailbox.Delete(calendar, ev, series);
-                return Results.NoContent();
-            }
-        });
-
-        api.MapPost("/me/events/{id}/{action}", (HttpRequest request, string id, string action) =>
-        {
-            var user = Mailbox.Caller(request, "Calendars.ReadWrite");
-            if (user == null) return Unauthorized();
-            lock (Mailbox.Lock)
-            {
-                var ev = Mailbox.Find(user, id, out var calendar, out var series);
-                if (ev == null)
-                {
-                    return NotFound();
-                }
-                var refusal = Mailbox.Respond(calendar, ev, series, action);
-                return refusal == null ? Results.Accepted() : Error(400, "ErrorInvalidRequest", refusal);
-            }
-        });
+        MapDeleteAndAnswer(api);
 
         api.MapGet("/me/contacts/delta", (HttpRequest request) =>
         {
@@ -363,6 +333,44 @@ public static class MicrosoftGraph
             return "Subscription expiration can only be 4230 minutes in the future.";
         }
         return null;
+    }
+
+    /// <summary>
+    /// Deleting an event and answering an invitation: the same calls in Graph and Outlook REST.
+    /// </summary>
+    internal static void MapDeleteAndAnswer(RouteGroupBuilder api)
+    {
+        api.MapDelete("/me/events/{id}", (HttpRequest request, string id) =>
+        {
+            var user = Mailbox.Caller(request, "Calendars.ReadWrite");
+            if (user == null) return Unauthorized();
+            lock (Mailbox.Lock)
+            {
+                var ev = Mailbox.Find(user, id, out var calendar, out var series);
+                if (ev == null)
+                {
+                    return NotFound();
+                }
+                Mailbox.Delete(calendar, ev, series);
+                return Results.NoContent();
+            }
+        });
+
+        api.MapPost("/me/events/{id}/{action}", (HttpRequest request, string id, string action) =>
+        {
+            var user = Mailbox.Caller(request, "Calendars.ReadWrite");
+            if (user == null) return Unauthorized();
+            lock (Mailbox.Lock)
+            {
+                var ev = Mailbox.Find(user, id, out var calendar, out var series);
+                if (ev == null)
+                {
+                    return NotFound();
+                }
+                var refusal = Mailbox.Respond(calendar, ev, series, action);
+                return refusal == null ? Results.Accepted() : Error(400, "ErrorInvalidRequest", refusal);
+            }
+        });
     }
 
     private static IResult NotFound() => Error(404, "ErrorItemNotFound", "The specified object was not found in the store.");

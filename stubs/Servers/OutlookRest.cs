@@ -126,37 +126,7 @@ public static class OutlookRest
             }
         });
 
-        api.MapDelete("/me/events/{id}", (HttpRequest request, string id) =>
-        {
-            var user = Mailbox.Caller(request, "Calendars.ReadWrite");
-            if (user == null) return Unauthorized();
-            lock (Mailbox.Lock)
-            {
-                var ev = Mailbox.Find(user, id, out var calendar, out var series);
-                if (ev == null)
-                {
-                    return NotFound();
-                }
-                Mailbox.Delete(calendar, ev, series);
-                return Results.NoContent();
-            }
-        });
-
-        api.MapPost("/me/events/{id}/{action}", (HttpRequest request, string id, string action) =>
-        {
-            var user = Mailbox.Caller(request, "Calendars.ReadWrite");
-            if (user == null) return Unauthorized();
-            lock (Mailbox.Lock)
-            {
-                var ev = Mailbox.Find(user, id, out var calendar, out var series);
-                if (ev == null)
-                {
-                    return NotFound();
-                }
-                var refusal = Mailbox.Respond(calendar, ev, series, action);
-                return refusal == null ? Results.Accepted() : MicrosoftGraph.Error(400, "ErrorInvalidRequest", refusal);
-            }
-        });
+        MicrosoftGraph.MapDeleteAndAnswer(api);
 
         api.MapPost("/me/subscriptions", async (HttpRequest request) =>
         {

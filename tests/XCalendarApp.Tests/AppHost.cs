@@ -14,7 +14,7 @@ public sealed class AppHost : IDisposable
     public void Dispose() => Directory.Delete(DataFolder, true);
 
     /// <summary>
-    /// One run of the app: the start (with the URI, if given) and then the commands. The result
+    /// One run of the app: the start (with the URI, or null for the launcher) and then the commands. The result
     /// holds the start's output at [0] and each command's output after it.
     /// </summary>
     public List<string> Run(string uri, params string[] commands)
@@ -55,8 +55,6 @@ public sealed class AppHost : IDisposable
         sections[0] += error.Result;
         return sections;
     }
-
-    public List<string> Run(params string[] commands) => Run(null, commands);
 
     private static string RepositoryRoot()
     {

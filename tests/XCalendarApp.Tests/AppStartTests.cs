@@ -1,3 +1,4 @@
+using System.Globalization;
 using Xunit;
 
 namespace XCalendarApp.Tests;
@@ -7,14 +8,172 @@ namespace XCalendarApp.Tests;
 /// </summary>
 public class AppStartTests
 {
+    /// <summary>The first start's dialogs: a theme, the notification permission, then the choose-account offer.</summary>
+    private static readonly string[] FirstStart = ["select stdLvThemes 3", "tap btnAllowNotifications", "tap Allow"];
+
     [Fact]
     public void FirstStart_ShowsTheStartupDialogs_ThenTheMonthView()
     {
         using var app = new AppHost();
 
-        var output = app.Run("screen");
+        var output = app.Run(null, [.. FirstStart, "back"]);
 
         Assert.Contains("FirstStartupDialogFragment", output[0]);
         Assert.Contains("MonthViewFragment", output[0]);
+        Assert.Contains("ImageView #imageView src=bg_cherryblossom", output[1]);
+        Assert.Contains("AllowNotificationsDialogFragment", output[1]);
+        Assert.Contains("System dialog: allow the app android.permission.POST_NOTIFICATIONS?", output[2]);
+        Assert.Contains("ChooseAccountDialogFragment", output[3]);
+        Assert.Contains("TextView #textView_title \"Internet calendar\"", output[3]);
+        Assert.DoesNotContain("DialogFragment", output[4]);
+        Assert.Contains("(MonthViewFragment)", output[4]);
+        Assert.Contains($"TextView \"{MonthTitle(DateTime.Today)}\"", output[4]);
     }
+
+    [Fact]
+    public void Drawer_OpensTheViews_AndMonthPagingAndTodayChangeTheMonthShown()
+    {
+        using var app = new AppHost();
+
+        var output = StartAndRun(app, ["back"], "menu nav_week", "menu nav_day", "menu nav_year", "menu nav_list",
+            "menu nav_invites", "menu nav_settings", "back", "menu nav_month", "select dvf_page 61", "menu menu_today");
+
+        Assert.Contains("(WeekViewFragment)", output[0]);
+        Assert.Contains("(DayViewFragment)", output[1]);
+        Assert.Contains("(YearViewFragment)", output[2]);
+        Assert.Contains($"TextView #txtTitle \"{DateTime.Today.Year}\"", output[2]);
+        Assert.Contains("(ListViewFragment)", output[3]);
+        Assert.Contains("(InvitesViewFragment)", output[4]);
+        Assert.Contains("TextView #lblResultsText \"No invites\"", output[4]);
+        Assert.Contains("(OptionsSettingsDialogFragment)", output[5]);
+        Assert.Contains("(MonthViewFragment)", output[7]);
+        Assert.Contains("page 61: MonthViewMonth", output[8]);
+        Assert.Contains($"TextView \"{MonthTitle(DateTime.Today.AddMonths(1))}\"", output[8]);
+        Assert.Contains("page 60: MonthViewMonth", output[9]);
+        Assert.Contains($"TextView \"{MonthTitle(DateTime.Today)}\"", output[9]);
+    }
+
+    [Fact]
+    public void CategoryFilter_HidesTheCalendarsAppointments()
+    {
+        using var app = new AppHost();
+        var feed = PutFeed("Family", ("Team lunch", new DateTime(DateTime.Today.Year, DateTime.Today.Month, 15)));
+
+        var output = StartAndRun(app, SubscribeTo(feed), "menu menu_filter", "tap chkFilter", "back");
+
+        Assert.Contains("MonthCalendarItemButton \"Team lunch\"", output[0]);
+        Assert.Contains("TextView #tvName \"Family\"", output[0]);
+        Assert.Contains("AppCompatCheckBox #chkFilter [unchecked]", output[1]);
+        Assert.DoesNotContain("Team lunch", output[2]);
+    }
+
+    [Fact]
+    public void Search_FindsAnAppointment()
+    {
+        // The default licence config asks a licence only of Dutch users ("nl"); for every other
+        // language licensing starts in 2099, so search opens without the purchase dialog.
+        using var app = new AppHost();
+        var feed = PutFeed("Health", ("Dentist visit", DateTime.Today.AddDays(7)));
+
+        var output = StartAndRun(app, SubscribeTo(feed), "menu nav_search", "type txtSearch dentist");
+
+        Assert.Contains("(SearchViewFragment)", output[0]);
+        Assert.DoesNotContain("PurchasePremium", output[0]);
+        Assert.Contains("TextView #txtSearchItem \"Dentist visit\"", output[1]);
+    }
+
+    [Fact]
+    public void ApplicationMessages_ShowTheBatteryOptimisationMessage()
+    {
+        using var app = new AppHost();
+        app.Run(null, [.. FirstStart, "back"]);
+
+        // The second start checks the messages and shows a new one by itself.
+        var output = app.Run(null, "back", "back", "menu home", "menu nav_messages", "tap btnAction");
+
+        Assert.Contains("TextView #txtSubject \"Battery optimisation\"", output[1]);
+        Assert.Contains("MenuItem #nav_messages \"Messages\" badge=\"1\"", output[3]);
+        Assert.Contains("(ApplicationMessageDetailsDialogFragment)", output[4]);
+        Assert.Contains("started outside the app: Intent { act=android.settings.REQUEST_IGNORE_BATTERY_OPTIMIZATIONS", output[5]);
+    }
+
+    [Fact]
+    public void AccountSettings_ListTheAccount_AndRemoveIt()
+    {
+        using var app = new AppHost();
+        var feed = PutFeed("Work", ("Planning", new DateTime(DateTime.Today.Year, DateTime.Today.Month, 15)));
+        var address = $"webcal.test/{feed}.ics";
+
+        var output = StartAndRun(app, SubscribeTo(feed), "menu nav_accounts", $"tap {address}", "tap btnRemoveAccount", "tap Yes", "menu nav_accounts");
+
+        Assert.Contains("(AccountSettingsDialogFragment)", output[0]);
+        Assert.Contains($"TextView #textView_description \"{address}\"", output[0]);
+        Assert.Contains("Button #btnRemoveAccount \"Remove account\"", output[1]);
+        Assert.Contains("Do you really want to remove this account?", output[2]);
+        Assert.DoesNotContain("Planning", output[3]);
+        Assert.Contains("(AccountSettingsDialogFragment)", output[4]);
+        Assert.DoesNotContain(address, output[4]);
+    }
+
+    [Fact]
+    public void Info_OpensAboutAndContact()
+    {
+        using var app = new AppHost();
+
+        var output = StartAndRun(app, ["back"], "menu nav_info", "tap btnAbout", "back", "tap btnContact", "tap btnMailUs");
+
+        Assert.Contains("(InfoDialogFragment)", output[0]);
+        Assert.Contains("(AboutDialogFragment)", output[1]);
+        Assert.Contains("TextView #android:text1 \"Version\"", output[1]);
+        Assert.Contains("(ContactDialogFragment)", output[3]);
+        Assert.Contains("started outside the app: Intent { act=android.intent.action.VIEW dat=mailto:support.android@calendarapp.example", output[4]);
+    }
+
+    [Fact]
+    public void DebugDialogs_Open_AndTheLogShowsWhatRanAfterLoggingWasSwitchedOn()
+    {
+        using var app = new AppHost();
+
+        var output = StartAndRun(app, ["back"], "menu nav_info", "tap btnDebug", "tap btnViewTestColors", "back", "tap chkLogging",
+            "back", "back", "menu nav_sync", "menu nav_info", "tap btnDebug", "tap btnViewLogfile");
+
+        Assert.Contains("(DebugSettingsDialogFragment)", output[1]);
+        Assert.Contains("(TestColorsDialogFragment)", output[2]);
+        Assert.Contains("Switch #chkLogging \"Logging\" [checked]", output[4]);
+        Assert.Contains("(ViewLogfileDialogFragment)", output[10]);
+        Assert.Contains("Widget/Notification scheduling", output[10]);
+    }
+
+    /// <summary>Runs the first start with its own ending, then the commands; returns each command's output.</summary>
+    private static List<string> StartAndRun(AppHost app, string[] firstStartEnd, params string[] commands)
+    {
+        var output = app.Run(null, [.. FirstStart, .. firstStartEnd, .. commands]);
+        return output.Skip(1 + FirstStart.Length + firstStartEnd.Length).ToList();
+    }
+
+    /// <summary>Takes the choose-account offer of the first start: an internet calendar at the feed's address.</summary>
+    private static string[] SubscribeTo(string feed) =>
+        ["tap \"Internet calendar\"", $"type txtServer https://webcal.test/{feed}.ics", "tap btnConnect", "tap btnDone", "tap btnClose"];
+
+    /// <summary>Puts a calendar feed with one-hour appointments at 10:00 UTC on the stand-in; returns its name.</summary>
+    private static string PutFeed(string calendarName, params (string Subject, DateTime Day)[] appointments)
+    {
+        var name = "app-" + Guid.NewGuid().ToString("N");
+        var ics = "BEGIN:VCALENDAR\r\nVERSION:2.0\r\nPRODID:-//tests//EN\r\nX-WR-CALNAME:" + calendarName + "\r\n";
+        foreach (var (subject, day) in appointments)
+        {
+            ics += "BEGIN:VEVENT\r\nUID:" + Guid.NewGuid() + "\r\nDTSTAMP:20260101T000000Z\r\n" +
+                   "DTSTART:" + day.ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "T100000Z\r\n" +
+                   "DTEND:" + day.ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "T110000Z\r\n" +
+                   "SUMMARY:" + subject + "\r\nEND:VEVENT\r\n";
+        }
+        ics += "END:VCALENDAR\r\n";
+        using var http = new HttpClient();
+        http.PutAsync($"https://stubs.test/webcal/{name}.ics", new StringContent(ics)).Result.EnsureSuccessStatusCode();
+        return name;
+    }
+
+    /// <summary>The month title as the month view shows it: the name, with the year when it is not this year's.</summary>
+    private static string MonthTitle(DateTime month) =>
+        month.Year == DateTime.Today.Year ? month.ToString("MMMM") : month.ToString("MMM yyyy");
 }

@@ -24,9 +24,7 @@ namespace PrideTia.Apps.Native.Droid.Dialogs.Debug
 			try
 			{
 				var btnViewLogfile = layout.FindViewById<Android.Widget.Button> (Resource.Id.btnViewLogfile);
-				// The test colors button is looked up but gets no click handler, so
-				// BtnViewTestColors_Click below is never attached.
-				layout.FindViewById<Android.Widget.Button> (Resource.Id.btnViewTestColors);
+				layout.FindViewById<Android.Widget.Button> (Resource.Id.btnViewTestColors).Click += BtnViewTestColors_Click;
 				var lblCulture = layout.FindViewById<TitleBlock> (Resource.Id.culture);
 				var lblTimeZone = layout.FindViewById<TitleBlock> (Resource.Id.timezone);
 
