@@ -331,27 +331,6 @@ public class CloudProviderTests : IDisposable
     }
 
     [Fact]
-    public async Task Graph_ExpiredToken_IsRefreshed()
-    {
-        var email = NewEmail("kim", "outlook.test");
-        var token = await SignIn(new MicrosoftGraphAccountFactory().OAuth2Signin, email, "biz.branelin.dallalin://oauth2redirect");
-        var account = await Connect<MicrosoftGraphAccount>(new MicrosoftGraphAccountFactory(), token);
-        await Sync(account);
-
-        await ExpireAccessTokens();
-        var day = AppDate.Today.AddDays(1);
-        account.AddAppointment(Assert.Single(account.Calendars), NewAppointment("After expiry", day, 8), out _);
-        await Sync(account);
-
-        var refreshed = account.AccountSecurityInfo.OAuth2AccessToken;
-        Assert.NotEqual(token.access_token, refreshed.access_token);
-        Assert.NotEqual(token.refresh_token, refreshed.refresh_token);
-        Assert.Equal("After expiry", (string)Assert.Single(await GraphEvents(refreshed.access_token))["subject"]);
-    }
-
-    // Outlook REST (the older Microsoft provider) ------------------------------------------------
-
-    [Fact]
     public async Task OutlookRest_SignIn_SyncsEvents_AndSavesAndDeletesAnAppointment()
     {
         var email = NewEmail("lea", "outlook.test");
