@@ -1,12 +1,6 @@
-using System;
 using System.Collections.Generic;
-using Android.App;
 using Android.Views;
-using Android.Widget;
-using BraneLin.Apps.Common.ExceptionHandling;
 using Controls;
-using PrideTia.Apps.Native.Droid.Dialogs;
-using PrideTia.Apps.Native.Droid.Util;
 using XCalendarApp.ViewModels.Dialogs.Settings;
 
 namespace XCalendarApp.Native.Droid.Dialogs.Settings
@@ -14,17 +8,11 @@ namespace XCalendarApp.Native.Droid.Dialogs.Settings
     /// <summary>
     /// Week view layout picker: one preview tile per week view type; tapping a tile selects it.
     /// </summary>
-    public class SelectWeekViewTypeDialogFragment : DialogFragmentBase<SelectWeekViewTypeDialogVM>
+    public class SelectWeekViewTypeDialogFragment : SelectListDialogFragmentBase<SelectWeekViewTypeDialogVM, SelectWeekViewTypeDialogVM.WeekViewTypeVM>
     {
-        #region fields
-
-        private WeekViewTypeListAdapter? adapter;
-
-        #endregion
-
         #region constructor
 
-        public SelectWeekViewTypeDialogFragment() : base(Resource.Layout.SelectWeekViewTypeDialog, true, false)
+        public SelectWeekViewTypeDialogFragment() : base(Resource.Layout.SelectWeekViewTypeDialog, Resource.Id.swvtLvWeekViewTypes, Resource.Layout.SelectWeekViewTypeListItem)
         {
         }
 
@@ -32,49 +20,17 @@ namespace XCalendarApp.Native.Droid.Dialogs.Settings
 
         #region methods
 
-        public override void OnCreateView()
-        {
-            try
-            {
-                ListView weekViewTypesListView = layout.FindViewById<ListView>(Resource.Id.swvtLvWeekViewTypes)!;
+        protected override List<SelectWeekViewTypeDialogVM.WeekViewTypeVM> Items => ViewModel.WeekViewTypes;
 
-                adapter = new WeekViewTypeListAdapter(MainActivity, ViewModel.WeekViewTypes);
-                weekViewTypesListView.Adapter = adapter;
-                weekViewTypesListView.ItemClick += WeekViewTypesListView_ItemClick;
-            }
-            catch (Exception cex)
-            {
-                GlobalExceptionHandler.HandleUnexpectedErrorFatal(cex);
-            }
+        protected override void SetItemView(SelectWeekViewTypeDialogVM.WeekViewTypeVM item, View convertView)
+        {
+            WeekViewTypeControl weekViewTypeControl = convertView.FindViewById<WeekViewTypeControl>(Resource.Id.swvtWeekViewTypeControl)!;
+            weekViewTypeControl.SetWeekViewType(item.WeekViewType);
         }
 
-        private void WeekViewTypesListView_ItemClick(object? sender, AdapterView.ItemClickEventArgs e)
+        protected override void OnItemSelected(SelectWeekViewTypeDialogVM.WeekViewTypeVM item)
         {
-            try
-            {
-                adapter![e.Position].OnSelectCommand();
-            }
-            catch (Exception cex)
-            {
-                GlobalExceptionHandler.HandleUnexpectedErrorFatal(cex);
-            }
-        }
-
-        #endregion
-
-        #region WeekViewTypeListAdapter
-
-        public class WeekViewTypeListAdapter : BaseListAdapter<SelectWeekViewTypeDialogVM.WeekViewTypeVM>
-        {
-            public WeekViewTypeListAdapter(Activity context, List<SelectWeekViewTypeDialogVM.WeekViewTypeVM> items) : base(Resource.Layout.SelectWeekViewTypeListItem, context, items)
-            {
-            }
-
-            protected override void GetView(SelectWeekViewTypeDialogVM.WeekViewTypeVM item, View convertView)
-            {
-                WeekViewTypeControl weekViewTypeControl = convertView.FindViewById<WeekViewTypeControl>(Resource.Id.swvtWeekViewTypeControl)!;
-                weekViewTypeControl.SetWeekViewType(item.WeekViewType);
-            }
+            item.OnSelectCommand();
         }
 
         #endregion

@@ -1,10 +1,8 @@
 using System;
-using System.ComponentModel;
-using Android.Views;
-using Android.Widget;
 using BraneLin.Apps.Common.ExceptionHandling;
 using Controls;
 using PrideTia.Apps.Native.Droid.Dialogs;
+using XCalendarApp.Native.Droid.Util;
 using XCalendarApp.ViewModels.Dialogs.Settings;
 
 namespace XCalendarApp.Native.Droid.Dialogs.Settings
@@ -15,12 +13,6 @@ namespace XCalendarApp.Native.Droid.Dialogs.Settings
     /// </summary>
     public class ViewOptionsSettingsDialogFragment : DialogFragmentBase<ViewOptionsSettingsDialogVM>
     {
-        #region fields
-
-        private WeekViewTypeControl? defaultWeekViewTypeControl;
-
-        #endregion
-
         #region constructor
 
         public ViewOptionsSettingsDialogFragment() : base(Resource.Layout.ViewOptionsSettingsDialog, true, false)
@@ -31,147 +23,29 @@ namespace XCalendarApp.Native.Droid.Dialogs.Settings
 
         #region methods
 
-        public override void OnCreateView()
-        {
-            try
-            {
-                SettingsStringSpinner weekStartDaySpinner = layout.FindViewById<SettingsStringSpinner>(Resource.Id.vosStsWeekStartDay)!;
-                weekStartDaySpinner.SetItems(ViewModel.WeekStartDays, ViewModel.SelectedWeekStartDay);
-                weekStartDaySpinner.SelectedItemChanged += WeekStartDaySpinner_SelectedItemChanged;
-
-                SettingsStringSpinner timeFormatSpinner = layout.FindViewById<SettingsStringSpinner>(Resource.Id.vosStsTimeFormat)!;
-                timeFormatSpinner.SetItems(ViewModel.TimeFormats, ViewModel.SelectedTimeDisplayFormat);
-                timeFormatSpinner.SelectedItemChanged += TimeFormatSpinner_SelectedItemChanged;
-
-                SettingsStringSpinner dayStartHourSpinner = layout.FindViewById<SettingsStringSpinner>(Resource.Id.vosStsDayStartHour)!;
-                dayStartHourSpinner.SetItems(ViewModel.DayStartHours, ViewModel.SelectedDayStartHour);
-                dayStartHourSpinner.SelectedItemChanged += DayStartHourSpinner_SelectedItemChanged;
-
-                SettingsStringSpinner hourSizeSpinner = layout.FindViewById<SettingsStringSpinner>(Resource.Id.vosStsHourSize)!;
-                hourSizeSpinner.SetItems(ViewModel.HourSizes, ViewModel.SelectedHourSize);
-                hourSizeSpinner.SelectedItemChanged += HourSizeSpinner_SelectedItemChanged;
-
-                SettingsStringSpinner startupViewSpinner = layout.FindViewById<SettingsStringSpinner>(Resource.Id.vosStsStartupView)!;
-                startupViewSpinner.SetItems(ViewModel.StartupViews, ViewModel.SelectedStartupView);
-                startupViewSpinner.SelectedItemChanged += StartupViewSpinner_SelectedItemChanged;
-
-                // The current values are set before the handlers are attached, so they are not
-                // written back to the view model.
-                Switch showWeekNumbersSwitch = layout.FindViewById<Switch>(Resource.Id.vosSwtShowWeekNumbers)!;
-                showWeekNumbersSwitch.Checked = ViewModel.ShowWeekNumbers;
-                showWeekNumbersSwitch.CheckedChange += ShowWeekNumbersSwitch_CheckedChange;
-
-                Switch showUnansweredInvitesSwitch = layout.FindViewById<Switch>(Resource.Id.vosSwtShowUnansweredInvites)!;
-                showUnansweredInvitesSwitch.Checked = ViewModel.ShowUnansweredInvites;
-                showUnansweredInvitesSwitch.CheckedChange += ShowUnansweredInvitesSwitch_CheckedChange;
-
-                Switch showMonthDayPopupSwitch = layout.FindViewById<Switch>(Resource.Id.vosSwtShowMonthDayPopup)!;
-                showMonthDayPopupSwitch.Checked = ViewModel.ShowMonthDayPopup;
-                showMonthDayPopupSwitch.CheckedChange += ShowMonthDayPopupSwitch_CheckedChange;
-
-                defaultWeekViewTypeControl = layout.FindViewById<WeekViewTypeControl>(Resource.Id.vosWvtcDefaultWeekViewType)!;
-                defaultWeekViewTypeControl.SetWeekViewType(ViewModel.DefaultWeekViewType);
-
-                Button btnDefaultWeekViewType = layout.FindViewById<Button>(Resource.Id.vosBtnDefaultWeekViewType)!;
-                btnDefaultWeekViewType.Click += BtnDefaultWeekViewType_Click;
-
-                ViewModel.PropertyChanged += ViewModel_PropertyChanged;
-            }
-            catch (Exception cex)
-            {
-                GlobalExceptionHandler.HandleUnexpectedErrorFatal(cex);
-            }
-        }
-
-        #endregion
-
-        #region events
-
         /// <summary>
         /// The week view type picker reports its choice through the view model; the preview
         /// follows it.
         /// </summary>
-        private void ViewModel_PropertyChanged(object? sender, PropertyChangedEventArgs e)
+        public override void OnCreateView()
         {
             try
             {
-                if (e.PropertyName == nameof(ViewOptionsSettingsDialogVM.DefaultWeekViewType))
-                {
-                    defaultWeekViewTypeControl!.SetWeekViewType(ViewModel.DefaultWeekViewType);
-                }
-            }
-            catch (Exception cex)
-            {
-                GlobalExceptionHandler.HandleUnexpectedErrorFatal(cex);
-            }
-        }
+                layout.BindSettingsStringSpinner(Resource.Id.vosStsWeekStartDay, ViewModel.WeekStartDays, ViewModel.SelectedWeekStartDay, item => ViewModel.SelectedWeekStartDay = item);
+                layout.BindSettingsStringSpinner(Resource.Id.vosStsTimeFormat, ViewModel.TimeFormats, ViewModel.SelectedTimeDisplayFormat, item => ViewModel.SelectedTimeDisplayFormat = item);
+                layout.BindSettingsStringSpinner(Resource.Id.vosStsDayStartHour, ViewModel.DayStartHours, ViewModel.SelectedDayStartHour, item => ViewModel.SelectedDayStartHour = item);
+                layout.BindSettingsStringSpinner(Resource.Id.vosStsHourSize, ViewModel.HourSizes, ViewModel.SelectedHourSize, item => ViewModel.SelectedHourSize = item);
+                layout.BindSettingsStringSpinner(Resource.Id.vosStsStartupView, ViewModel.StartupViews, ViewModel.SelectedStartupView, item => ViewModel.SelectedStartupView = item);
+                layout.BindSwitch(Resource.Id.vosSwtShowWeekNumbers, ViewModel.ShowWeekNumbers, isChecked => ViewModel.ShowWeekNumbers = isChecked);
+                layout.BindSwitch(Resource.Id.vosSwtShowUnansweredInvites, ViewModel.ShowUnansweredInvites, isChecked => ViewModel.ShowUnansweredInvites = isChecked);
+                layout.BindSwitch(Resource.Id.vosSwtShowMonthDayPopup, ViewModel.ShowMonthDayPopup, isChecked => ViewModel.ShowMonthDayPopup = isChecked);
 
-        private void WeekStartDaySpinner_SelectedItemChanged(object obj)
-        {
-            ViewModel.SelectedWeekStartDay = (ViewOptionsSettingsDialogVM.WeekStartDayVM)obj;
-        }
+                WeekViewTypeControl defaultWeekViewTypeControl = layout.FindViewById<WeekViewTypeControl>(Resource.Id.vosWvtcDefaultWeekViewType)!;
+                defaultWeekViewTypeControl.SetWeekViewType(ViewModel.DefaultWeekViewType);
 
-        private void TimeFormatSpinner_SelectedItemChanged(object obj)
-        {
-            ViewModel.SelectedTimeDisplayFormat = (ViewOptionsSettingsDialogVM.TimeFormatVM)obj;
-        }
+                layout.BindButton(Resource.Id.vosBtnDefaultWeekViewType, ViewModel.OnSelectDefaultWeekViewCommand);
 
-        private void DayStartHourSpinner_SelectedItemChanged(object obj)
-        {
-            ViewModel.SelectedDayStartHour = (ViewOptionsSettingsDialogVM.DayStartHourVM)obj;
-        }
-
-        private void HourSizeSpinner_SelectedItemChanged(object obj)
-        {
-            ViewModel.SelectedHourSize = (ViewOptionsSettingsDialogVM.HourSizeVM)obj;
-        }
-
-        private void StartupViewSpinner_SelectedItemChanged(object obj)
-        {
-            ViewModel.SelectedStartupView = (ViewOptionsSettingsDialogVM.StartupViewVM)obj;
-        }
-
-        private void ShowWeekNumbersSwitch_CheckedChange(object? sender, CompoundButton.CheckedChangeEventArgs e)
-        {
-            try
-            {
-                ViewModel.ShowWeekNumbers = e.IsChecked;
-            }
-            catch (Exception cex)
-            {
-                GlobalExceptionHandler.HandleUnexpectedErrorFatal(cex);
-            }
-        }
-
-        private void ShowUnansweredInvitesSwitch_CheckedChange(object? sender, CompoundButton.CheckedChangeEventArgs e)
-        {
-            try
-            {
-                ViewModel.ShowUnansweredInvites = e.IsChecked;
-            }
-            catch (Exception cex)
-            {
-                GlobalExceptionHandler.HandleUnexpectedErrorFatal(cex);
-            }
-        }
-
-        private void ShowMonthDayPopupSwitch_CheckedChange(object? sender, CompoundButton.CheckedChangeEventArgs e)
-        {
-            try
-            {
-                ViewModel.ShowMonthDayPopup = e.IsChecked;
-            }
-            catch (Exception cex)
-            {
-                GlobalExceptionHandler.HandleUnexpectedErrorFatal(cex);
-            }
-        }
-
-        private void BtnDefaultWeekViewType_Click(object? sender, EventArgs e)
-        {
-            try
-            {
-                ViewModel.OnSelectDefaultWeekViewCommand();
+                ViewModel.WhenPropertyChanged(nameof(ViewOptionsSettingsDialogVM.DefaultWeekViewType), () => defaultWeekViewTypeControl.SetWeekViewType(ViewModel.DefaultWeekViewType));
             }
             catch (Exception cex)
             {

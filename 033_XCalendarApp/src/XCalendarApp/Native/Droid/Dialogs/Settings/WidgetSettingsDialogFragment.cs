@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using Android.App;
 using Android.Views;
 using Android.Widget;
@@ -8,6 +7,7 @@ using BraneLin.Apps.Common.ExceptionHandling;
 using Controls;
 using PrideTia.Apps.Native.Droid.Dialogs;
 using PrideTia.Apps.Native.Droid.Util;
+using XCalendarApp.Native.Droid.Util;
 using XCalendarApp.ViewModels.Dialogs.Settings;
 
 namespace XCalendarApp.Native.Droid.Dialogs.Settings
@@ -18,14 +18,6 @@ namespace XCalendarApp.Native.Droid.Dialogs.Settings
     /// </summary>
     public class WidgetSettingsDialogFragment : DialogFragmentBase<WidgetSettingsDialogVM>
     {
-        #region fields
-
-        private SettingsStringSpinner? textColorSpinner;
-        private SettingsStringSpinner? backgroundColorSpinner;
-        private SeekBar? backgroundOpacitySeekBar;
-
-        #endregion
-
         #region constructor
 
         public WidgetSettingsDialogFragment() : base(Resource.Layout.WidgetSettingsDialog, true, false)
@@ -36,115 +28,33 @@ namespace XCalendarApp.Native.Droid.Dialogs.Settings
 
         #region methods
 
-        public override void OnCreateView()
-        {
-            try
-            {
-                Button btnSelectWidgetTheme = layout.FindViewById<Button>(Resource.Id.wsBtnSelectWidgetTheme)!;
-                btnSelectWidgetTheme.Click += BtnSelectWidgetTheme_Click;
-
-                textColorSpinner = layout.FindViewById<SettingsStringSpinner>(Resource.Id.wsStsTextColor)!;
-                textColorSpinner.SetItems(ViewModel.BlackWhiteColors, ViewModel.TextColor);
-                textColorSpinner.SelectedItemChanged += TextColorSpinner_SelectedItemChanged;
-
-                backgroundColorSpinner = layout.FindViewById<SettingsStringSpinner>(Resource.Id.wsStsBackgroundColor)!;
-                backgroundColorSpinner.SetItems(ViewModel.BlackWhiteColors, ViewModel.BackgroundColor);
-                backgroundColorSpinner.SelectedItemChanged += BackgroundColorSpinner_SelectedItemChanged;
-
-                // The opacity is a byte, so the bar runs from 0 (transparent) to 255 (opaque).
-                backgroundOpacitySeekBar = layout.FindViewById<SeekBar>(Resource.Id.wsSkbBackgroundOpacity)!;
-                backgroundOpacitySeekBar.Max = 255;
-                backgroundOpacitySeekBar.Progress = ViewModel.BackgroundOpacity;
-                backgroundOpacitySeekBar.ProgressChanged += BackgroundOpacitySeekBar_ProgressChanged;
-
-                // The current value is set before CheckedChange is subscribed, so the initial
-                // state is not written back to the view model.
-                Switch showBirthdaysSwitch = layout.FindViewById<Switch>(Resource.Id.wsSwtShowBirthdays)!;
-                showBirthdaysSwitch.Text = ViewModel.BirthdayText;
-                showBirthdaysSwitch.Checked = ViewModel.ShowBirthdays;
-                showBirthdaysSwitch.CheckedChange += ShowBirthdaysSwitch_CheckedChange;
-
-                ItemsControl accountList = layout.FindViewById<ItemsControl>(Resource.Id.wsIcAccountList)!;
-                accountList.Adapter = new AccountListAdapter(MainActivity, ViewModel.Accounts);
-
-                ViewModel.PropertyChanged += ViewModel_PropertyChanged;
-            }
-            catch (Exception cex)
-            {
-                GlobalExceptionHandler.HandleUnexpectedErrorFatal(cex);
-            }
-        }
-
-        #endregion
-
-        #region events
-
         /// <summary>
         /// A widget theme from the picker sets the colours and the opacity through the view model;
         /// the controls showing them follow.
         /// </summary>
-        private void ViewModel_PropertyChanged(object? sender, PropertyChangedEventArgs e)
+        public override void OnCreateView()
         {
             try
             {
-                switch (e.PropertyName)
-                {
-                    case nameof(WidgetSettingsDialogVM.TextColor):
-                        textColorSpinner!.SetSelectedItem(ViewModel.TextColor);
-                        break;
-                    case nameof(WidgetSettingsDialogVM.BackgroundColor):
-                        backgroundColorSpinner!.SetSelectedItem(ViewModel.BackgroundColor);
-                        break;
-                    case nameof(WidgetSettingsDialogVM.BackgroundOpacity):
-                        backgroundOpacitySeekBar!.Progress = ViewModel.BackgroundOpacity;
-                        break;
-                }
-            }
-            catch (Exception cex)
-            {
-                GlobalExceptionHandler.HandleUnexpectedErrorFatal(cex);
-            }
-        }
+                layout.BindButton(Resource.Id.wsBtnSelectWidgetTheme, ViewModel.OnSelectWidgetThemeCommand);
+                SettingsStringSpinner textColorSpinner = layout.BindSettingsStringSpinner(Resource.Id.wsStsTextColor, ViewModel.BlackWhiteColors, ViewModel.TextColor, item => ViewModel.TextColor = item);
+                SettingsStringSpinner backgroundColorSpinner = layout.BindSettingsStringSpinner(Resource.Id.wsStsBackgroundColor, ViewModel.BlackWhiteColors, ViewModel.BackgroundColor, item => ViewModel.BackgroundColor = item);
 
-        private void BtnSelectWidgetTheme_Click(object? sender, EventArgs e)
-        {
-            try
-            {
-                ViewModel.OnSelectWidgetThemeCommand();
-            }
-            catch (Exception cex)
-            {
-                GlobalExceptionHandler.HandleUnexpectedErrorFatal(cex);
-            }
-        }
+                // The opacity is a byte, so the bar runs from 0 (transparent) to 255 (opaque).
+                SeekBar backgroundOpacitySeekBar = layout.FindViewById<SeekBar>(Resource.Id.wsSkbBackgroundOpacity)!;
+                backgroundOpacitySeekBar.Max = 255;
+                backgroundOpacitySeekBar.Progress = ViewModel.BackgroundOpacity;
+                backgroundOpacitySeekBar.ProgressChanged += (object? sender, SeekBar.ProgressChangedEventArgs e) => TryCatch.Run(() => ViewModel.BackgroundOpacity = (byte)e.Progress);
 
-        private void TextColorSpinner_SelectedItemChanged(object obj)
-        {
-            ViewModel.TextColor = (WidgetSettingsDialogVM.ColorBlackWhiteVM)obj;
-        }
+                Switch showBirthdaysSwitch = layout.BindSwitch(Resource.Id.wsSwtShowBirthdays, ViewModel.ShowBirthdays, isChecked => ViewModel.OnBirthdayShowWidgetSelectedCommand(isChecked));
+                showBirthdaysSwitch.Text = ViewModel.BirthdayText;
 
-        private void BackgroundColorSpinner_SelectedItemChanged(object obj)
-        {
-            ViewModel.BackgroundColor = (WidgetSettingsDialogVM.ColorBlackWhiteVM)obj;
-        }
+                ItemsControl accountList = layout.FindViewById<ItemsControl>(Resource.Id.wsIcAccountList)!;
+                accountList.Adapter = new AccountListAdapter(MainActivity, ViewModel.Accounts);
 
-        private void BackgroundOpacitySeekBar_ProgressChanged(object? sender, SeekBar.ProgressChangedEventArgs e)
-        {
-            try
-            {
-                ViewModel.BackgroundOpacity = (byte)e.Progress;
-            }
-            catch (Exception cex)
-            {
-                GlobalExceptionHandler.HandleUnexpectedErrorFatal(cex);
-            }
-        }
-
-        private void ShowBirthdaysSwitch_CheckedChange(object? sender, CompoundButton.CheckedChangeEventArgs e)
-        {
-            try
-            {
-                ViewModel.OnBirthdayShowWidgetSelectedCommand(e.IsChecked);
+                ViewModel.WhenPropertyChanged(nameof(WidgetSettingsDialogVM.TextColor), () => textColorSpinner.SetSelectedItem(ViewModel.TextColor));
+                ViewModel.WhenPropertyChanged(nameof(WidgetSettingsDialogVM.BackgroundColor), () => backgroundColorSpinner.SetSelectedItem(ViewModel.BackgroundColor));
+                ViewModel.WhenPropertyChanged(nameof(WidgetSettingsDialogVM.BackgroundOpacity), () => backgroundOpacitySeekBar.Progress = ViewModel.BackgroundOpacity);
             }
             catch (Exception cex)
             {
@@ -192,17 +102,7 @@ namespace XCalendarApp.Native.Droid.Dialogs.Settings
                 CheckBox chkShowOnWidget = convertView.FindViewById<CheckBox>(Resource.Id.wsChkShowOnWidget)!;
                 chkShowOnWidget.Text = item.CalendarName;
                 chkShowOnWidget.Checked = item.ShowOnWidget;
-                chkShowOnWidget.CheckedChange += (object? sender, CompoundButton.CheckedChangeEventArgs e) =>
-                {
-                    try
-                    {
-                        item.OnCalendarShowWidgetSelectedCommand(e.IsChecked);
-                    }
-                    catch (Exception cex)
-                    {
-                        GlobalExceptionHandler.HandleUnexpectedErrorFatal(cex);
-                    }
-                };
+                chkShowOnWidget.CheckedChange += (object? sender, CompoundButton.CheckedChangeEventArgs e) => TryCatch.Run(() => item.OnCalendarShowWidgetSelectedCommand(e.IsChecked));
             }
         }
 
