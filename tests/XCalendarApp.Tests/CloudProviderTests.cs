@@ -53,6 +53,7 @@ public class CloudProviderTests : IDisposable
         services.AddGoogleProvider();
         services.AddMicrosoftGraphProvider();
         services.AddMicrosoftProvider();
+        services.AddSingleton<XCalendarApp.Common.CalendarPushNotifications.IXPushNotifications, TestPushNotifications>();
         _services = TestPlatform.StartCalendar(services);
         _mediator = _services.GetRequiredService<IMediator>();
     }
@@ -173,6 +174,23 @@ public class CloudProviderTests : IDisposable
         Assert.NotEqual(token.access_token, refreshed.access_token);
         Assert.Equal(token.refresh_token, refreshed.refresh_token);
         Assert.Equal("After expiry", (string)Assert.Single(await GoogleEvents(email, refreshed.access_token))["summary"]);
+    }
+
+    [Fact]
+    public async Task Google_PushSync_SubscribesEachCalendarAtThePushServer()
+    {
+        // Sync "on change" (interval 0 in the sync options) subscribes each calendar for push messages.
+        _services.GetRequiredService<ApplicationSettings>().BackgroundSyncIntervalInMinutes = 0;
+        var email = NewEmail("pia", "gmail.test");
+        var token = await SignIn(new GoogleAccountFactory().OAuth2Signin, email, "example.calendarapp:/oauth2redirect");
+        var account = await Connect<GoogleAccount>(new GoogleAccountFactory(), token);
+
+        await Sync(account);
+
+        var calendarId = Assert.Single(account.Calendars).ProviderCalendarID;
+        var subscriptions = (await Get("https://stubs.test/push/subscriptions", null)).AsArray();
+        Assert.Contains(subscriptions, s => (string)s["Registration"]["AccountID"] == account.ProviderAccountID
+                                            && (string)s["Registration"]["CalendarID"] == calendarId);
     }
 
     [Fact]

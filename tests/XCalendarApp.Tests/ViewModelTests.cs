@@ -441,7 +441,7 @@ public class TestAppLifecycleController(string folder) : CalendarAppLifecycleCon
     {
         services.AddSingleton<IXBackgroundSyncTaskScheduler, TestBackgroundSyncTaskScheduler>();
         services.AddSingleton<IXBadgeManager, TestBadgeManager>();
-        services.AddSingleton<IXPushNotifications, TestPushNotifications>();
+        services.AddSingleton<XCalendarApp.Common.CalendarPushNotifications.IXPushNotifications, TestPushNotifications>();
         services.AddSingleton<IXWidgetScheduler, TestWidgetScheduler>();
         services.AddSingleton<IXReminderNotificationScheduler, TestReminderNotificationScheduler>();
         services.AddSingleton<INavigationManager, TestNavigationManager>();
@@ -563,7 +563,7 @@ public class TestBackgroundSyncTaskScheduler : IXBackgroundSyncTaskScheduler
     public void UnscheduleSyncTask() => IntervalInMinutes = null;
 }
 
-public class TestPushNotifications : IXPushNotifications
+public class TestPushNotifications : XCalendarApp.Common.CalendarPushNotifications.IXPushNotifications
 {
     public byte GetNotificationServicesType() => 1;
     public string GetDeviceNotificationUri() => null;
