@@ -103,7 +103,6 @@ namespace BraneLin.Licenses
             switch (_deviceInfo.GetOSType())
             {
                 case OSType.Android:
-                case OSType.ChromeOS:
                     return $"{_verificationServerBaseUrl}{"/api/VerifyPlayStore"}";
                 case OSType.iOS:
                 case OSType.MacOS:

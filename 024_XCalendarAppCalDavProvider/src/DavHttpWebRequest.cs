@@ -8,7 +8,6 @@ using Dav.Client.Common;
 using XCalendarApp.Common.Logging;
 using XCalendarApp.Common.Net;
 using XCalendarApp.ProviderBase.Exceptions;
-using PrideTia.Apps.Model.Exceptions;
 
 namespace XCalendarApp.CalDavProvider
 {

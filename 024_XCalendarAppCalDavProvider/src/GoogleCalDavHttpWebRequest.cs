@@ -8,7 +8,6 @@ using XCalendarApp.CalDavProvider.Google;
 using XCalendarApp.Common.Net;
 using XCalendarApp.ProviderBase;
 using XCalendarApp.ProviderBase.Exceptions;
-using PrideTia.Apps.Model.Exceptions;
 
 namespace XCalendarApp.CalDavProvider
 {
@@ -80,7 +79,7 @@ namespace XCalendarApp.CalDavProvider
             {
                 // Any other refresh failure is reported as an authorization problem rather than a
                 // request error.
-                throw new AccountAuthorizationException(AccountAuthorizationErrorCode.TokenInvalid, e.Message, e);
+                throw new AccountAuthorizationException(AccountAuthorizationErrorCode.AuthorizationFailed, e.Message, e);
             }
 
             return await ExecuteRequest(url, httpMethod, contentType, requestContent, false);

@@ -513,7 +513,7 @@ namespace XCalendarApp.ProviderBase
                 // an instance.
                 if (!uniqueModelID.IsRecurrenceOccurence)
                 {
-                    // Either Edit or EditLimited permits the change. The debug data is attached to
+                    // Either Edit or Respond permits the change. The debug data is attached to
                     // the exception to identify the item.
                     if (!existingAppointment.Enabled.IsSet(AppointmentSupportedType.Edit) && !existingAppointment.Enabled.IsSet(AppointmentSupportedType.Respond))
                     {

@@ -18,9 +18,9 @@ namespace XCalendarApp.ProviderBase
         /// <summary>
         /// The unanswered-invite status is only queried when the user setting allows it.
         /// </summary>
-        private static List<RsvpType> queryRsvpStatusNoUnanswered = new List<RsvpType>{RsvpType.NotReplied, RsvpType.YesRsvp, RsvpType.NoRsvp};
+        private static List<RsvpType> queryRsvpStatusNoUnanswered = new List<RsvpType>{RsvpType.NotResponded, RsvpType.YesRsvp, RsvpType.NoRsvp};
 
-        private static List<RsvpType> queryRsvpStatusWithUnanswered = new List<RsvpType> { RsvpType.NotReplied, RsvpType.YesRsvp, RsvpType.NoRsvp, RsvpType.UnansweredInvite };
+        private static List<RsvpType> queryRsvpStatusWithUnanswered = new List<RsvpType> { RsvpType.NotResponded, RsvpType.YesRsvp, RsvpType.NoRsvp, RsvpType.UnansweredInvite };
 
         public IExpansionRange GetCurrentRange()
         {

@@ -462,7 +462,7 @@ public abstract class CalendarAppLifecycleController : PrideTiaAppLifecycleContr
 
     public override Task ActivateApp()
     {
-        // Only the first OneDrive account is synced when the app resumes.
+        // Only the first TaskApp account is synced when the app resumes.
         IAccount? onedriveAccount = _mediator.Send<GetAccountsQuery, List<IAccount>>(new GetAccountsQuery()).FirstOrDefault(a => a.AccountType == AccountType.TaskApp);
         if (onedriveAccount != null)
             XDependencyService.Get<SyncManager>().StartSync(new SyncParam(SyncReason.UserTaskAddUpdateDelete) { AccountToSync = onedriveAccount });

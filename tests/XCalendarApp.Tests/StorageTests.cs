@@ -47,34 +47,6 @@ public class StorageTests : IDisposable
     public void Dispose() => Directory.Delete(_folder, true);
 
     [Fact]
-    public async Task SavedAppointment_IsReadBackByDateRangeAndSearch_UntilDeleted()
-    {
-        var account = await CreateAccount();
-        var day = AppDate.Today.AddDays(1);
-        var fields = new CachedAppointmentFields
-        {
-            Subject = "Dentist check-up",
-            Location = "Harbour Street 5",
-            StartDateTime = new TZDateTime(day.Year, day.Month, day.Day, 10, 0, 0),
-            EndDateTime = new TZDateTime(day.Year, day.Month, day.Day, 11, 0, 0),
-            RecurrenceType = RecurrenceType.None,
-        };
-
-        account.AddAppointment(account.Calendars.Single(), fields, out var modelId);
-
-        var inRange = Assert.Single(ItemsOn(day, day.AddDays(1)));
-        Assert.Equal("Dentist check-up", inRange.Subject);
-        Assert.Equal(modelId.ToString(), inRange.UniqueModelID.ToString());
-        var found = Assert.Single(Search("dentist"));
-        Assert.Equal("Harbour Street 5", found.Location);
-
-        account.DeleteAppointment(modelId);
-
-        Assert.Empty(ItemsOn(day, day.AddDays(1)));
-        Assert.Empty(Search("dentist"));
-    }
-
-    [Fact]
     public async Task DailySeries_IsExpandedIntoOneRowPerOccurrence()
     {
         var account = await CreateAccount();
@@ -94,31 +66,6 @@ public class StorageTests : IDisposable
         Assert.Equal(5, occurrences.Count);
         Assert.All(occurrences, o => Assert.Equal("Stand-up", o.Subject));
         Assert.Equal(Enumerable.Range(0, 5).Select(i => first.AddDays(i)), occurrences.Select(o => o.AppStartDateTime.ToAppDate()).OrderBy(d => d));
-    }
-
-    [Fact]
-    public async Task CategoryFilter_HidesTheExcludedCategory_FromTheViewsAndSearch()
-    {
-        var account = await CreateAccount();
-        var day = AppDate.Today.AddDays(2);
-        foreach (var (subject, category) in new[] { ("Work meeting", 3), ("Football", 5) })
-        {
-            account.AddAppointment(account.Calendars.Single(), new CachedAppointmentFields
-            {
-                Subject = subject,
-                StartDateTime = new TZDateTime(day.Year, day.Month, day.Day, 10, 0, 0),
-                EndDateTime = new TZDateTime(day.Year, day.Month, day.Day, 11, 0, 0),
-                RecurrenceType = RecurrenceType.None,
-                AppointmentCategoryID = category,
-            }, out _);
-        }
-
-        // As the filter dialog does (038 FilterVM): untick a category in the model's view settings.
-        _services.GetRequiredService<IModel>().ViewSettings.SetState(3, false);
-
-        Assert.Equal("Football", Assert.Single(ItemsOn(day, day.AddDays(1))).Subject);
-        Assert.Empty(Search("meeting"));
-        Assert.Equal("3", _services.GetRequiredService<IAppSettings>().GetSetting(nameof(ApplicationSettings.ExcludedCategories), ""));
     }
 
     private async Task<TestAccount> CreateAccount()

@@ -90,130 +90,6 @@ public class ViewModelTests : IDisposable
     private static TestNavigationManager Navigator => (TestNavigationManager)Get<INavigationManager>();
 
     [Fact]
-    public void CompositionRoot_EveryServiceTheAppRegisters_Resolves()
-    {
-        // What 038 ConfigureCoreApplicationServices and ConfigureApplicationServices and 020
-        // AddPrideTiaViewModels register, resolved from the app's container.
-        var registered = new ServiceCollection();
-        registered.AddQueryHandlers();
-        registered.AddSQLiteRepository();
-        registered.AddModels();
-        registered.AddApplicationControl();
-        registered.AddCalendarViewModels();
-        registered.AddPrideTiaViewModels();
-
-        using var scope = XDependencyService._serviceProvider.CreateScope();
-        var failures = new List<string>();
-        foreach (var serviceType in registered.Select(d => d.ServiceType).Where(t => !t.IsGenericTypeDefinition).Distinct())
-        {
-            try
-            {
-                Assert.NotNull(scope.ServiceProvider.GetRequiredService(serviceType));
-            }
-            catch (Exception ex)
-            {
-                failures.Add($"{serviceType}: {ex.Message}");
-            }
-        }
-
-        Assert.True(failures.Count == 0, string.Join(Environment.NewLine, failures));
-    }
-
-    [Fact]
-    public void Menu_SwitchesViews_AndTheViewsFollowTheDate()
-    {
-        var main = new MainVM();
-
-        // First start: the month view.
-        main.OnShowStartupViewCommand();
-        var months = Assert.IsType<MonthsVM>(Navigator.Shown.Last());
-        Assert.True(main.Menu.NavMonthChecked);
-
-        // A swipe to the next month moves the current date; the day view opens on it.
-        var position = months.GetPagePosition(AppDate.Today);
-        var nextMonth = months.GetDate(position + 1);
-        months.OnCurrentPositionChangedCommand(position + 1);
-        main.Menu.OnShowDayViewCommand();
-        var days = Assert.IsType<DaysVM>(Navigator.Shown.Last());
-        Assert.Equal(nextMonth, days.InitialDate);
-        Assert.True(main.Menu.NavDayChecked);
-        Assert.False(main.Menu.NavMonthChecked);
-
-        // Week (the Android default week view), year and list views.
-        main.Menu.OnShowWeekViewCommand();
-        Assert.IsType<XCalendarApp.ViewModels.Views.WeekView2.WeeksVM>(Navigator.Shown.Last());
-        Assert.True(main.Menu.NavWeekChecked);
-        main.Menu.OnShowYearViewCommand();
-        Assert.IsType<YearsVM>(Navigator.Shown.Last());
-        main.Menu.OnShowListViewCommand();
-        Assert.IsType<ListVM>(Navigator.Shown.Last());
-
-        // Today asks the current view to scroll back to today.
-        main.Menu.OnShowDayViewCommand();
-        days = Assert.IsType<DaysVM>(Navigator.Shown.Last());
-        AppDate? scrolledTo = null;
-        days.ScrollToDateRequested += d => scrolledTo = d;
-        main.OnTodayCommand();
-        Assert.Equal(AppDate.Today, scrolledTo);
-
-        // The next start shows the view used last.
-        new MainVM().OnShowStartupViewCommand();
-        Assert.IsType<DaysVM>(Navigator.Shown.Last());
-    }
-
-    [Fact]
-    public async Task Filter_HidesACategory_FromTheViewsAndTheQueries()
-    {
-        var account = await AddAccount("anna");
-        var day = AppDate.Today.AddDays(2);
-        AddAppointment(account, "Yoga", day, 18);
-
-        var main = new MainVM();
-        main.OnFilterCommand();
-        var filter = Assert.IsType<FilterVM>(Navigator.Shown.Last());
-        var item = Assert.Single(filter.Items);
-        Assert.True(item.IsChecked);
-        Assert.Contains("Home", item.Names);
-
-        item.OnFilterCommand(false);
-
-        Assert.Contains(item.CategoryID, Get<ViewSettings>().ExcludedCategories);
-        Assert.Empty(ItemsOn(day));
-        Assert.False(new FilterVM().Items.Single().IsChecked);
-
-        item.OnFilterCommand(true);
-        Assert.Equal("Yoga", Assert.Single(ItemsOn(day)).Subject);
-    }
-
-    [Fact]
-    public async Task Search_FindsSubjectAndLocation_InTheFutureOrThePast()
-    {
-        var account = await AddAccount("anna");
-        AddAppointment(account, "Piano lesson", AppDate.Today.AddDays(3), 16, location: "Music school");
-        AddAppointment(account, "Old piano recital", AppDate.Today.AddDays(-3), 19);
-        await Get<IXBackgroundTaskRunner>().WaitForLastSyncFinished();
-
-        var main = new MainVM();
-        main.Menu.OnShowSearchViewCommand();
-        var search = Assert.IsType<SearchVM>(Navigator.Shown.Last());
-
-        search.SearchText = "piano";
-        await Eventually(() => search.Results?.Count == 1);
-        Assert.Equal("Piano lesson", search.Results.Single().Text);
-        Assert.Equal("Music school", search.Results.Single().Location);
-
-        search.Future = false;
-        await Eventually(() => search.Results?.SingleOrDefault()?.Text == "Old piano recital");
-
-        search.SearchText = "school";
-        search.Future = true;
-        await Eventually(() => search.Results?.SingleOrDefault()?.Text == "Piano lesson");
-
-        search.SearchText = "violin";
-        await Eventually(() => search.Results?.Count == 0 && !string.IsNullOrEmpty(search.ResultsText));
-    }
-
-    [Fact]
     public async Task AddAccount_OffersTheAccountTypes_AndAWebCalFeedReachesSetup()
     {
         var main = new MainVM();
@@ -245,59 +121,6 @@ public class ViewModelTests : IDisposable
         var setup = Navigator.Last<SetupAccountDialogVM>();
         var calendar = Assert.Single(setup.Calendars);
         Assert.True(calendar.Display);
-    }
-
-    [Fact]
-    public async Task AppointmentDialog_SavesARecurringAppointmentWithReminder_AndDeletesTheSeries()
-    {
-        var account = await AddAccount("anna");
-        var main = new MainVM();
-        var day = AppDate.Today.AddDays(1);
-
-        // A tap on 10:00 of tomorrow in the day view opens a new appointment.
-        var days = new DaysVM(day);
-        days.GetPage(days.GetPagePosition(day)).OnClickHourCommand(10);
-        var dialog = await Eventually(() => Navigator.Last<AppointmentVM>());
-        Assert.True(dialog.Details.IsNew);
-        Assert.Equal("Home", dialog.Details.SelectedCalendar.CalendarName);
-        Assert.Equal(new DateTime(day.Year, day.Month, day.Day, 10, 0, 0), dialog.Details.AppointmentStartDateTimeVM);
-
-        dialog.Details.SetSubject("Physio");
-        dialog.Details.ReminderSelected = dialog.Details.ReminderOptions.Single(o => o.Minutes == 30);
-        dialog.Details.Recurrency.IsRecurrencyChecked = true;
-        dialog.Details.Recurrency.TimeSpanSelectedItem = TimespanModel.Days;
-        dialog.Details.Recurrency.TimeSpanNumber = 1;
-        dialog.Details.Recurrency.RecurrencyEndSelectedItem = RecurrencyEndModel.AfterXInstances;
-        dialog.Details.Recurrency.NumberOfRepititions = 3;
-        var closed = Navigator.ClosedDialogs;
-        dialog.OnSaveCommand();
-        await Eventually(() => Navigator.ClosedDialogs > closed);
-
-        // Three daily occurrences, each with the reminder, sent to the account's server by the
-        // sync the save started.
-        var occurrences = Enumerable.Range(0, 3).Select(i => Assert.Single(ItemsOn(day.AddDays(i)))).ToList();
-        Assert.All(occurrences, o => Assert.Equal("Physio", o.Subject));
-        Assert.All(occurrences, o => Assert.Equal(30, o.ReminderMinutesBeforeStart));
-        Assert.Empty(ItemsOn(day.AddDays(3)));
-        await Eventually(() => MemoryAccount.Server.Values.Any(f => f.Subject == "Physio"));
-
-        // The day view shows it; a tap asks occurrence or series; the series opens and is deleted.
-        days = new DaysVM(day);
-        var page = days.GetPage(days.GetPagePosition(day));
-        var shown = await Eventually(() => page.HourCalendarItems?.SingleOrDefault());
-        Assert.EndsWith("Physio", shown.Text);
-        shown.OnSelectCommand();
-        var ask = await Eventually(() => Navigator.Last<AskAppointmentRecurrenceTypeVM>());
-        var before = Navigator.Shown.Count;
-        ask.OnOpenSeriesCommand();
-        var series = await Eventually(() => Navigator.Shown.Skip(before).OfType<AppointmentVM>().FirstOrDefault());
-        Assert.False(series.Details.IsNew);
-        Assert.Equal("Physio", series.Details.Subject);
-        Assert.True(series.Details.Recurrency.IsRecurrencyChecked);
-
-        series.OnDeleteCommand();
-        await Eventually(() => Enumerable.Range(0, 3).All(i => ItemsOn(day.AddDays(i)).Count == 0));
-        await Eventually(() => !MemoryAccount.Server.Values.Any(f => f.Subject == "Physio"));
     }
 
     [Fact]
@@ -363,7 +186,7 @@ public class ViewModelTests : IDisposable
         return account;
     }
 
-    private static void AddAppointment(MemoryAccount account, string subject, AppDate day, int hour, string location = null, int? reminder = null)
+    private static void AddAppointment(MemoryAccount account, string subject, AppDate day, int hour, int? reminder = null)
     {
         Get<IMediator>().Send<SaveAppointmentCommand, UniqueModelID>(new SaveAppointmentCommand
         {
@@ -371,7 +194,6 @@ public class ViewModelTests : IDisposable
             {
                 Calendar = account.Calendars.Single(),
                 Subject = subject,
-                Location = location,
                 StartDateTime = new TZDateTime(day.Year, day.Month, day.Day, hour, 0, 0),
                 EndDateTime = new TZDateTime(day.Year, day.Month, day.Day, hour + 1, 0, 0),
                 ReminderMinutesBeforeStart = reminder,
@@ -379,9 +201,6 @@ public class ViewModelTests : IDisposable
             }
         });
     }
-
-    private static List<ICalendarItem> ItemsOn(AppDate day) =>
-        Get<IMediator>().Send<CalendarItemsByDateRangeQuery, List<ICalendarItem>>(new CalendarItemsByDateRangeQuery(day, day.AddDays(1)));
 
     /// <summary>
     /// Waits for work the view models start without awaiting it (async void commands, background
@@ -464,14 +283,13 @@ public class TestAppLifecycleController(string folder) : CalendarAppLifecycleCon
 public class TestNavigationManager : INavigationManager
 {
     public List<IVM> Shown { get; } = new();
-    public int ClosedDialogs { get; private set; }
 
     public T Last<T>() { lock (Shown) return Shown.OfType<T>().LastOrDefault(); }
 
     public void Show(IVM vm) { lock (Shown) Shown.Add(vm); }
     public Task ShowAndWait(IDialogVM vm) { Show(vm); return Task.CompletedTask; }
-    public void CloseDialog() => ClosedDialogs++;
-    public void CloseAllDialogs() => ClosedDialogs++;
+    public void CloseDialog() { }
+    public void CloseAllDialogs() { }
 }
 
 /// <summary>

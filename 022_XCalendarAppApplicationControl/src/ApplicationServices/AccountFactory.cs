@@ -71,9 +71,7 @@ public class AccountFactory : IAccountFactory
                     AccountType.OwnCloud,
                 };
                 break;
-            // Android and ChromeOS share one list.
             case OSType.Android:
-            case OSType.ChromeOS:
                 accountTypes = new List<AccountType>()
                 {
                     AccountType.Google,

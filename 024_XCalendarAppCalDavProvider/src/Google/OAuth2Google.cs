@@ -2,7 +2,7 @@ using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
 using XCalendarApp.Common.Logging;
-using BraneLin.Apps.Common.OAuth;
+using XCalendarApp.Model.OAuth2;
 using XCalendarApp.ProviderBase.Exceptions;
 
 namespace XCalendarApp.CalDavProvider.Google

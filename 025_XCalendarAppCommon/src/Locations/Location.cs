@@ -36,9 +36,6 @@ namespace XCalendarApp.Common.Locations
                 case OSType.MacOS:
                     return new List<LocationPreference> { LocationPreference.Google, LocationPreference.Apple, LocationPreference.Waze };
 
-                case OSType.ChromeOS:
-                    return new List<LocationPreference> { LocationPreference.Google, LocationPreference.Waze };
-
                 default:
                     throw new NotImplementedException();
             }
@@ -61,9 +58,6 @@ namespace XCalendarApp.Common.Locations
                     case OSType.iOS:
                     case OSType.MacOS:
                         return LocationPreference.Apple;
-
-                    case OSType.ChromeOS:
-                        return LocationPreference.Google;
 
                     default:
                         throw new NotImplementedException();

@@ -1,4 +1,3 @@
-using BraneLin.Apps.Common.OAuth;
 using System.Threading.Tasks;
 
 namespace XCalendarApp.Model.OAuth2

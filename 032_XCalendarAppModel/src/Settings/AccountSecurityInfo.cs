@@ -1,6 +1,5 @@
 using System;
 using XCalendarApp.Model.OAuth2;
-using BraneLin.Apps.Common.OAuth;
 using XCalendarApp.Common.Responsiveness;
 using System.ComponentModel;
 using XCalendarApp.Common.ExceptionHandling;

@@ -36,12 +36,11 @@ public class ContactUsDialogVM : DialogVMBase
     public void OnMailCommand()
     {
         string subject;
-        // ChromeOS uses the Android subject line. Any OS type not listed here throws, so a new platform
+        // Any OS type not listed here throws, so a new platform
         // needs its own case before the mail button works on it.
         switch (_deviceInfo.GetOSType())
         {
             case OSType.Android:
-            case OSType.ChromeOS:
                 subject = _applicationInfo.ApplicationName + " Android support question";
                 break;
 
