@@ -15,7 +15,9 @@ namespace XCalendarApp.WebCalProvider
 
         public override int? DefaultReminderMinutesBeforeStart => null;
 
-        public override AppointmentSupportedType Supported => AppointmentSupportedType.None | AppointmentSupportedType.Reminder | AppointmentSupportedType.RecurrencePattern | AppointmentSupportedType.Reminder;
+        // Read-only: the feed's fields are shown (its appointments enable none of them); no Edit or Delete.
+        public override AppointmentSupportedType Supported => AppointmentSupportedType.Subject | AppointmentSupportedType.StartEndDateTime | AppointmentSupportedType.WholeDay |
+                AppointmentSupportedType.Location | AppointmentSupportedType.Description | AppointmentSupportedType.Reminder | AppointmentSupportedType.RecurrencePattern;
 
         /// <summary>
         /// Only the X-WR-CALNAME value is compared, so other feed-level changes do not mark the

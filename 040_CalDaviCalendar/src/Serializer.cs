@@ -366,7 +366,14 @@ namespace CalDav.iCalendar
             {
                 return new CalDateTime(DateOnly.FromDateTime(calendarDateTime.DateTime), null, null);
             }
-            return new CalDateTime(DateTime.SpecifyKind(calendarDateTime.DateTime, DateTimeKind.Unspecified), calendarDateTime.TimeZone, true);
+            // A time in a zone that is UTC under another name (e.g. "Etc/UTC") is written in the UTC
+            // form (ending in Z, no TZID); RFC 5545 allows no TZID on such a value.
+            var timeZone = calendarDateTime.TimeZone;
+            if (timeZone != null && TimeZoneInfo.TryConvertIanaIdToWindowsId(timeZone, out var windowsId) && windowsId == "UTC")
+            {
+                timeZone = CalDateTime.UtcTzId;
+            }
+            return new CalDateTime(DateTime.SpecifyKind(calendarDateTime.DateTime, DateTimeKind.Unspecified), timeZone, true);
         }
 
         #endregion

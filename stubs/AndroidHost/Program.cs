@@ -469,7 +469,8 @@ commands (one a line; ID is a view id name, a menu item id, or a text shown; quo
                     Console.WriteLine("-- browser: " + (int)response.StatusCode + " " + response.ReasonPhrase + " at " + url);
                     return;
                 }
-                url = (location.IsAbsoluteUri ? location : new Uri(new Uri(url), location)).ToString();
+                // The Location as the server sent it (Uri.ToString would add a slash to "scheme://host").
+                url = location.IsAbsoluteUri ? location.OriginalString : new Uri(new Uri(url), location).ToString();
                 var scheme = url.Substring(0, Math.Max(0, url.IndexOf(':')));
                 if (scheme is "http" or "https") continue;
                 var intent = new Intent(Intent.ActionView, Android.Net.Uri.Parse(url));

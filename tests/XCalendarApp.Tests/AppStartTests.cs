@@ -73,13 +73,21 @@ public class AppStartTests
         // The default licence config asks a licence only of Dutch users ("nl"); for every other
         // language licensing starts in 2099, so search opens without the purchase dialog.
         using var app = new AppHost();
-        var feed = PutFeed("Health", ("Dentist visit", DateTime.Today.AddDays(7)));
+        var feed = PutFeed("Health", ("Dentist visit", DateTime.Today.AddDays(7)), ("Old dentist bill", DateTime.Today.AddDays(-7)));
 
-        var output = StartAndRun(app, SubscribeTo(feed), "menu nav_search", "type txtSearch dentist");
+        var output = StartAndRun(app, SubscribeTo(feed), "menu nav_search", "type txtSearch dentist", "select tabSearch 1", "tap \"Old dentist bill\"");
 
         Assert.Contains("(SearchViewFragment)", output[0]);
         Assert.DoesNotContain("PurchasePremium", output[0]);
+        // The Future tab finds only what is to come, the Past tab only what has been.
         Assert.Contains("TextView #txtSearchItem \"Dentist visit\"", output[1]);
+        Assert.DoesNotContain("Old dentist bill", output[1]);
+        Assert.Contains("TextView #txtSearchItem \"Old dentist bill\"", output[2]);
+        Assert.DoesNotContain("Dentist visit", output[2]);
+        // The subscription's event opens read-only with its fields.
+        Assert.Contains("txtSubject \"Old dentist bill\" [disabled]", output[3]);
+        Assert.Contains($"dtStart \"{DateTime.Today.AddDays(-7).ToString("ddd, MMM d yyyy", CultureInfo.InvariantCulture)}\" [disabled]", output[3]);
+        Assert.Contains("timeStart \"10:00\" [disabled]", output[3]);
     }
 
     [Fact]
@@ -130,18 +138,42 @@ public class AppStartTests
     }
 
     [Fact]
-    public void DebugDialogs_Open_AndTheLogShowsWhatRanAfterLoggingWasSwitchedOn()
+    public void MicrosoftSignIn_TakesTheRedirectAsTheServerSendsIt_AndADeniedSignInShowsItsMessage()
     {
         using var app = new AppHost();
 
-        var output = StartAndRun(app, ["back"], "menu nav_info", "tap btnDebug", "tap btnViewTestColors", "back", "tap chkLogging",
-            "back", "back", "menu nav_sync", "menu nav_info", "tap btnDebug", "tap btnViewLogfile");
+        // The redirect comes as biz.branelin.dallalin://oauth2redirect?... (no slash after the host).
+        var denied = StartAndRun(app, [], "tap \"Microsoft 365\"", "intent biz.branelin.dallalin://oauth2redirect?error=access_denied");
+        var output = app.Run(null, "tap \"Microsoft 365\"", "browser", "tap btnDone");
+
+        Assert.Contains("The MicrosoftGraph account could not be added: access_denied", denied[1]);
+        Assert.Contains("intent to MainActivity: Intent { act=android.intent.action.VIEW dat=biz.branelin.dallalin://oauth2redirect?code=", output[2]);
+        Assert.Contains("(SetupAccountDialogFragment)", output[2]);
+        Assert.Contains("(AccountAddedDialogFragment)", output[3]);
+    }
+
+    [Fact]
+    public void DebugDialogs_Open_AndTheLogShowsWhatRanAfterLoggingWasSwitchedOn()
+    {
+        using var app = new AppHost();
+        var feed = PutFeed("Work", ("Planning", DateTime.Today), ("Review", DateTime.Today));
+
+        var output = StartAndRun(app, SubscribeTo(feed), "menu nav_info", "tap btnDebug", "tap btnViewTestColors", "back", "tap chkLogging",
+            "back", "back", "menu nav_sync", "menu nav_info", "tap btnDebug", "tap btnViewLogfile",
+            "back", "tap chkDebug", "back", "back", "menu nav_list", "tap Planning", "menu btn_debug", "back", "back", "tap Review", "menu btn_debug");
 
         Assert.Contains("(DebugSettingsDialogFragment)", output[1]);
         Assert.Contains("(TestColorsDialogFragment)", output[2]);
         Assert.Contains("Switch #chkLogging \"Logging\" [checked]", output[4]);
         Assert.Contains("(ViewLogfileDialogFragment)", output[10]);
         Assert.Contains("Widget/Notification scheduling", output[10]);
+        // With debugging on, an appointment's Debug shows its calendar's and its own stored rows.
+        foreach (var (debug, subject) in new[] { (output[17], "Planning"), (output[21], "Review") })
+        {
+            Assert.Contains("(DebugAppointmentDialogFragment)", debug);
+            Assert.Contains("<CalendarEntity", debug);
+            Assert.Contains($"<Subject>{subject}</Subject>", debug);
+        }
     }
 
     /// <summary>Runs the first start with its own ending, then the commands; returns each command's output.</summary>

@@ -268,6 +268,14 @@ public class CalDavTests : IDisposable
         var written = allDayStart.ToCalendarDateTime("Europe/Amsterdam");
         Assert.True(written.IsDate);
         Assert.Equal(new DateTime(2025, 1, 10), written.DateTime);
+
+        // A timed value keeps its zone's TZID; in a zone that is UTC by another name it takes the UTC form.
+        weekly.End = new TZDateTime(2025, 1, 6, 10, 0, 0, start.TimeZoneId).ToCalendarDateTime("Etc/UTC");
+        using var stream = new MemoryStream();
+        new Serializer().Serialize(stream, calendar, Encoding.UTF8);
+        var text = Encoding.UTF8.GetString(stream.ToArray());
+        Assert.Contains("DTSTART;TZID=Europe/Amsterdam:20250106T090000\r\n", text);
+        Assert.Contains("DTEND:20250106T090000Z\r\n", text);
     }
 
     private async Task<TAccount> Connect<TAccount>(AccountFactoryProviderBase<TAccount> factory) where TAccount : class, ICalendarAccount

@@ -40,6 +40,11 @@ public class TimeZoneTests
         // The same instant seen from another zone.
         var newYork = new TZDateTime(new TZDateTime(2026, 7, 1, 10, 0, 0, berlin).ToUtcDateTime().Ticks, Zone("America/New_York"));
         Assert.Equal(new DateTime(2026, 7, 1, 4, 0, 0), newYork.UnspecifiedDateTime);
+        // Seen from UTC it is a wall-clock value too, which converts on into another zone.
+        var utc = new TZDateTime(newYork.ToUtcDateTime().Ticks, Zone("Etc/UTC"));
+        Assert.Equal(DateTimeKind.Unspecified, utc.UnspecifiedDateTime.Kind);
+        Assert.Equal(new DateTime(2026, 7, 1, 10, 0, 0), TimeZoneHelper.Instance.ConvertTime(utc.UnspecifiedDateTime,
+            TimeZoneInfo.FindSystemTimeZoneById("Etc/UTC"), TimeZoneInfo.FindSystemTimeZoneById("Europe/Berlin")));
     }
 
     [Fact]

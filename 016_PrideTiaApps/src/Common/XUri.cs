@@ -112,9 +112,10 @@ public static class XUri
 
     public static Uri? TryParse(string uri)
     {
-        if (uri.Contains("://oauth2redirect/"))
+        // The redirect in the host form, with or without the slash, becomes the app's path form.
+        if (uri.Contains("://oauth2redirect"))
         {
-            uri = uri.Replace("://oauth2redirect/", ":/oauth2redirect");
+            uri = uri.Replace("://oauth2redirect/", ":/oauth2redirect").Replace("://oauth2redirect", ":/oauth2redirect");
         }
 
         if (Uri.TryCreate(uri, UriKind.Absolute, out Uri? result))

@@ -91,10 +91,10 @@ namespace XCalendarApp.Common.TimeZones
         /// <returns>Converted Time</returns>
         public DateTime ConvertTime(DateTime dateTime, TimeZoneInfo sourceTimeZone, TimeZoneInfo destinationTimeZone)
         {
-            // Local kind is reset to Unspecified so results stay wall-clock values that are not
-            // tied to the device zone.
+            // Local and Utc kinds are reset to Unspecified so results stay wall-clock values that are
+            // not tied to the device zone or to UTC.
             var result =  xHelper.ConvertTime(dateTime, sourceTimeZone, destinationTimeZone);
-            if (result.Kind == DateTimeKind.Local)
+            if (result.Kind != DateTimeKind.Unspecified)
             {
                 result = result.SetKind(DateTimeKind.Unspecified);
             }
@@ -110,7 +110,7 @@ namespace XCalendarApp.Common.TimeZones
         public DateTime ConvertTimeFromUtc(DateTime dateTime, TimeZoneInfo destinationTimeZone)
         {
             var result = xHelper.ConvertTimeFromUtc(dateTime, destinationTimeZone);
-            if (result.Kind == DateTimeKind.Local)
+            if (result.Kind != DateTimeKind.Unspecified)
             {
                 result = result.SetKind(DateTimeKind.Unspecified);
             }

@@ -1,6 +1,7 @@
 using XCalendarApp.Common.Timezones.DateTimes;
 using XCalendarApp.ProviderBase.Data;
 using SQLite;
+using System.Xml.Serialization;
 
 namespace XCalendarApp.SQLite.Entities;
 
@@ -26,11 +27,13 @@ public class CalendarEntity : ICalendarData
     public string? ProviderCalendarItemDATA { get; set; }
 
     [Ignore]
+    [XmlIgnore]
     public UtcDateTime? LastReceiveAttempt { get => LastReceiveAttemptUtcTicks == 0 ? null : new UtcDateTime(LastReceiveAttemptUtcTicks); set => LastReceiveAttemptUtcTicks = value?.Ticks ?? 0; }
 
     public long LastReceiveAttemptUtcTicks { get; set; }
 
     [Ignore]
+    [XmlIgnore]
     public UtcDateTime? NextNotificationSubscriptionDateTime { get => NextNotificationSubscriptionDateTimeUtcTicks == 0 ? null : new UtcDateTime(NextNotificationSubscriptionDateTimeUtcTicks); set => NextNotificationSubscriptionDateTimeUtcTicks = value?.Ticks ?? 0; } 
 
     public long NextNotificationSubscriptionDateTimeUtcTicks { get; set; }
