@@ -39,6 +39,9 @@ commands (one a line; ID is a view id name, a menu item id, or a text shown; quo
   drag ID TO             long-press ID and drop what it drags on TO (a view, by id, text or class)
   back                   press the back key
   intent URI|FILE        deliver an ACTION_VIEW intent to MainActivity (a file is handed over as content:// text/calendar)
+  insert KEY=VALUE...    deliver another app's INSERT of an event (vnd.android.cursor.dir/event) with the extras title,
+                         beginTime, endTime (epoch ms, or yyyy-MM-ddTHH:mm in the device's zone), allDay (true|false),
+                         eventLocation, description; quote a value with spaces: title=""Dinner with Ada""
   browser                open the last web page the app sent to the browser; a redirect to the app comes back to it
   alarm [all]            fire the alarms that are due (all: every alarm set)
   broadcast ACTION       send a broadcast (e.g. BOOT_COMPLETED) to the app's receivers that take it
@@ -54,13 +57,16 @@ commands (one a line; ID is a view id name, a menu item id, or a text shown; quo
 
         private static Application _application;
         private static MainActivity _activity;
-        private static int _startedSeen, _toastsSeen, _snackbarsSeen, _notificationsSeen, _broadcastsSeen, _errorsSeen;
+        private static int _startedSeen, _toastsSeen, _snackbarsSeen, _notificationsSeen, _broadcastsSeen, _errorsSeen, _sharesSeen;
         private static Intent _lastBrowserIntent;
         private static readonly List<Task> _background = new List<Task>();
 
         internal static MainActivity Activity => _activity != null && !_activity.IsDestroyed ? _activity : null;
 
         internal static Context ApplicationContext => _application;
+
+        /// <summary>The permissions granted to the app, kept with its data.</summary>
+        internal static string GrantsFile => Path.Combine(Context.DataDirectory, "granted-permissions");
 
         public static int Main(string[] args)
         {
@@ -99,6 +105,7 @@ commands (one a line; ID is a view id name, a menu item id, or a text shown; quo
             Directory.CreateDirectory(Context.DataDirectory);
             // On Android the app's home folder is its own files folder: the database and log go there.
             Environment.SetEnvironmentVariable("HOME", Context.DataDirectory);
+            if (File.Exists(GrantsFile)) Android.Content.PM.PackageManager.GrantedPermissions.UnionWith(File.ReadAllLines(GrantsFile));
 
             // The resource tables the APK would carry: the ids aapt gave, then the resource folders in aapt's order.
             ResourceIdManager.RegisterDesigner(typeof(_Microsoft.Android.Resource.Designer.Resource));
@@ -223,6 +230,9 @@ commands (one a line; ID is a view id name, a menu item id, or a text shown; quo
                 case "intent":
                     DeliverIntent(ViewIntent(Unquote(rest)));
                     break;
+                case "insert":
+                    DeliverIntent(InsertIntent(rest));
+                    break;
                 case "browser":
                     Browser();
                     break;
@@ -311,6 +321,7 @@ commands (one a line; ID is a view id name, a menu item id, or a text shown; quo
                 _background.RemoveAll(t => t.IsCompleted);
                 if (_background.Count > 0) return true;
             }
+            if (Xamarin.Android.Net.AndroidMessageHandler.InFlight > 0) return true;
             // Work the app runs on the thread pool (Task.Run) on its way to a service, e.g. loading the accounts
             // before a receiver's sync is enqueued.
             ThreadPool.GetMaxThreads(out var max, out _);
@@ -344,6 +355,26 @@ commands (one a line; ID is a view id name, a menu item id, or a text shown; quo
             var content = "content://host.files/" + Uri.EscapeDataString(Path.GetFileName(uriOrFile));
             lock (ContentResolver.Contents) ContentResolver.Contents[content] = File.ReadAllBytes(uriOrFile);
             return new Intent(Intent.ActionView, Android.Net.Uri.Parse(content)).SetType("text/calendar");
+        }
+
+        /// <summary>What a calendar-inserting app sends: INSERT of an event, its fields as extras (KEY=VALUE or
+        /// KEY="VALUE"); times are epoch milliseconds.</summary>
+        private static Intent InsertIntent(string arguments)
+        {
+            var intent = new Intent(Intent.ActionInsert).SetData(Android.Net.Uri.Parse("content://com.android.calendar/events"))
+                .SetType("vnd.android.cursor.dir/event");
+            foreach (System.Text.RegularExpressions.Match pair in System.Text.RegularExpressions.Regex.Matches(arguments, "(\\w+)=(?:\"([^\"]*)\"|(\\S+))"))
+            {
+                var (key, value) = (pair.Groups[1].Value, pair.Groups[2].Success ? pair.Groups[2].Value : pair.Groups[3].Value);
+                intent.Extras[key] = key switch
+                {
+                    "beginTime" or "endTime" => long.TryParse(value, out var ms) ? ms
+                        : new DateTimeOffset(DateTime.Parse(value, System.Globalization.CultureInfo.InvariantCulture)).ToUnixTimeMilliseconds(),
+                    "allDay" => bool.Parse(value),
+                    _ => value,
+                };
+            }
+            return intent;
         }
 
         /// <summary>Creates MainActivity for the intent and brings it to the foreground (create, start, resume).</summary>
@@ -659,6 +690,13 @@ commands (one a line; ID is a view id name, a menu item id, or a text shown; quo
             {
                 foreach (var intent in Context.SentBroadcasts.Skip(_broadcastsSeen)) Console.WriteLine("-- broadcast sent: " + intent);
                 _broadcastsSeen = Context.SentBroadcasts.Count;
+            }
+            var shares = Microsoft.Maui.ApplicationModel.DataTransfer.Share.Requests;
+            lock (shares)
+            {
+                foreach (var share in shares.Skip(_sharesSeen))
+                    Console.WriteLine("-- shared outside the app: " + share.Title + "\n" + File.ReadAllText(share.File.FullPath).TrimEnd());
+                _sharesSeen = shares.Count;
             }
         }
     }

@@ -159,6 +159,8 @@ namespace Stubs.AndroidHost
                 lock (Android.Content.PM.PackageManager.GrantedPermissions)
                 {
                     foreach (var permission in request.Permissions) Android.Content.PM.PackageManager.GrantedPermissions.Add(permission);
+                    // Android keeps the grant for the next start.
+                    File.WriteAllLines(Program.GrantsFile, Android.Content.PM.PackageManager.GrantedPermissions);
                 }
             }
             return true;
@@ -497,7 +499,9 @@ namespace Stubs.AndroidHost
             List<string> entries = view switch
             {
                 Spinner spinner => spinner.DropDownViews().Select(Texts).ToList(),
-                AutoCompleteTextView auto => Enumerable.Range(0, auto.Adapter?.Count ?? 0).Select(i => auto.Adapter.GetItem(i)?.ToString() ?? Texts(auto.Adapter.GetView(i, null, null))).ToList(),
+                // A cursor's rows show as their views' texts.
+                AutoCompleteTextView auto => Enumerable.Range(0, auto.Adapter?.Count ?? 0).Select(i => (auto.Adapter is AndroidX.CursorAdapter.Widget.CursorAdapter ? null : auto.Adapter.GetItem(i)?.ToString())
+                    ?? Texts(auto.Adapter.GetView(i, null, null))).ToList(),
                 TabLayout tabs => Enumerable.Range(0, tabs.ChildCount).Select(i => tabs.GetTabAt(i)?.Text).Where(t => t != null).ToList(),
                 ViewPager pager => Enumerable.Range(0, pager.Adapter?.Count ?? 0).Select(i => "page " + i + (i == pager.CurrentItem ? " (shown)" : "")).ToList(),
                 _ => Enumerable.Range(0, ((ViewGroup)view).ChildCount).Select(i => Texts(((ViewGroup)view).GetChildAt(i))).ToList()

@@ -11,6 +11,9 @@ public sealed class AppHost : IDisposable
 {
     public string DataFolder { get; } = Directory.CreateTempSubdirectory("xcalendar-host").FullName;
 
+    /// <summary>The device's settings the app reads from the environment, e.g. LANG for its language.</summary>
+    public Dictionary<string, string> Environment { get; } = new();
+
     public void Dispose() => Directory.Delete(DataFolder, true);
 
     /// <summary>
@@ -26,6 +29,8 @@ public sealed class AppHost : IDisposable
             RedirectStandardOutput = true,
             RedirectStandardError = true,
         };
+        foreach (var (name, value) in Environment)
+            start.Environment[name] = value;
         foreach (var arg in new[] { host, "--root", RepositoryRoot(), "--data", DataFolder })
             start.ArgumentList.Add(arg);
         if (uri != null)

@@ -106,6 +106,19 @@ public class AppStartTests
     }
 
     [Fact]
+    public void ApplicationMessages_AfterNotificationsWereDenied_OfferTheNotificationSettings()
+    {
+        using var app = new AppHost();
+        app.Run(null, "select stdLvThemes 3", "tap btnAllowNotifications", "tap \"Don't allow\"", "back");
+
+        var output = app.Run(null, "back", "back", "menu home", "menu nav_messages", "tap \"Notifications turned off\"", "tap btnAction");
+
+        Assert.Contains("MenuItem #nav_messages \"Messages\" badge=\"2\"", output[3]);
+        Assert.Contains("TextView #txtSubject \"Notifications turned off\"", output[5]);
+        Assert.Contains("started outside the app: Intent { act=android.settings.APP_NOTIFICATION_SETTINGS", output[6]);
+    }
+
+    [Fact]
     public void AccountSettings_ListTheAccount_AndRemoveIt()
     {
         using var app = new AppHost();
@@ -135,6 +148,21 @@ public class AppStartTests
         Assert.Contains("TextView #android:text1 \"Version\"", output[1]);
         Assert.Contains("(ContactDialogFragment)", output[3]);
         Assert.Contains("started outside the app: Intent { act=android.intent.action.VIEW dat=mailto:support.android@calendarapp.example", output[4]);
+    }
+
+    [Fact]
+    public void PremiumPurchase_ShowsThePrice_AndStaysLockedWhileTheStoreTakesNoPayment()
+    {
+        // Dutch users need a licence (the licence config).
+        using var app = new AppHost { Environment = { ["LANG"] = "nl_NL.UTF-8" } };
+
+        var output = StartAndRun(app, ["back"], "menu nav_search", "tap btnGoPremium", "tap btnRestore", "back", "menu home", "menu nav_search");
+
+        Assert.Contains("Button #btnGoPremium \"Go premium € 2,99\"", output[0]);
+        Assert.Contains("The premium product could not be purchased", output[1]);
+        Assert.Contains("TextView #txtAlert \"No licence was found.\"", output[2]);
+        Assert.Contains("(PurchasePremiumDialogFragment)", output[5]);
+        Assert.DoesNotContain("(SearchViewFragment)", output[5]);
     }
 
     [Fact]

@@ -105,18 +105,20 @@ public class AppointmentScreenTests : IDisposable
     }
 
     [Fact]
-    public void J15_ItemTappedInMonthView_OpensTheAppointmentDialogWithItsData()
+    public void J15_ItemTappedInMonthView_OpensTheAppointmentDialogWithItsData_AndShareHandsOnItsIcs()
     {
         var subject = "Lunch " + _tag;
 
         var output = RunWithAccount(NewAppointment(subject, Day, "09:30").Concat(new[]
         {
-            $"tap \"{subject}\"", $"tap \"{subject}\"",
+            $"tap \"{subject}\"", $"tap \"{subject}\"", "menu btn_share",
         }).ToArray());
 
         // The month view's day popup lists the day's items; its item opens the appointment.
-        Assert.Contains($"txtContent \"{subject}\"", Subtree(output[^2], "(MonthDayPopupDialogFragment)"));
-        var dialog = Subtree(output[^1], "(AppointmentDialogFragment)");
+        Assert.Contains($"txtContent \"{subject}\"", Subtree(output[^3], "(MonthDayPopupDialogFragment)"));
+        Assert.Contains($"-- shared outside the app: {subject}.ics\nBEGIN:VCALENDAR", output[^1]);
+        Assert.Contains($"SUMMARY:{subject}", output[^1]);
+        var dialog = Subtree(output[^2], "(AppointmentDialogFragment)");
         Assert.Contains("\"Edit appointment\"", dialog);
         Assert.Contains($"txtSubject \"{subject}\"", dialog);
         Assert.Contains($"dtStart \"{Day.ToString("ddd, MMM d yyyy", CultureInfo.InvariantCulture)}\"", dialog);
@@ -156,7 +158,8 @@ public class AppointmentScreenTests : IDisposable
             "intent " + file, "tap btn_save",
             // webcal:// is plain http: the user allows it in the security options first.
             "menu home", "menu nav_settings", "tap osBtnSecurity", "tap chkHttpsOnly", "back", "back",
-            $"intent webcal://webcal.test/{_tag}.ics", "tap btnConnect", "tap btnDone", "tap btnClose");
+            $"intent webcal://webcal.test/{_tag}.ics", "tap btnConnect", "tap btnDone", "tap btnClose",
+            $"insert title=\"Dinner {_tag}\" beginTime={Day:yyyy-MM-dd}T19:00 endTime={Day:yyyy-MM-dd}T21:30 eventLocation=\"Harbour Street 5\" description=\"Bring wine\"");
 
         var import = Subtree(output[0], "(AppointmentDialogFragment)");
         Assert.Contains("\"New appointment\"", import);
@@ -167,7 +170,40 @@ public class AppointmentScreenTests : IDisposable
 
         Assert.Contains($"txtServer \"webcal://webcal.test/{_tag}.ics\"", Subtree(output[8], "(ConnectWebCalAccountDialogFragment)"));
         Assert.Contains($"textView_description \"webcal.test/{_tag}.ics\"", Subtree(output[9], "(SetupAccountDialogFragment)"));
-        Assert.Contains($"MonthCalendarItemButton \"{concert}\"", Subtree(output[^1], "(MonthViewFragment)"));
+        Assert.Contains($"MonthCalendarItemButton \"{concert}\"", Subtree(output[^2], "(MonthViewFragment)"));
+
+        // Another app's INSERT of an event: a new appointment prefilled from its extras.
+        var insert = Subtree(output[^1], "(AppointmentDialogFragment)");
+        Assert.Contains("\"New appointment\"", insert);
+        Assert.Contains($"txtSubject \"Dinner {_tag}\"", insert);
+        Assert.Contains($"dtStart \"{Day.ToString("ddd, MMM d yyyy", CultureInfo.InvariantCulture)}\"", insert);
+        Assert.Contains("timeStart \"19:00\"", insert);
+        Assert.Contains("timeEnd \"21:30\"", insert);
+        Assert.Contains("txtLocation \"Harbour Street 5\"", insert);
+        Assert.Contains("txtDescription \"Bring wine\"", insert);
+    }
+
+    [Fact]
+    public void J12_AttendeeChosenFromTheSuggestions_IsSavedWithTheAppointment()
+    {
+        // Two mailboxes on the Exchange stand-in: the user's and a colleague's, whom its directory finds.
+        var user = $"anna-{_tag}@exchange.test".ToLowerInvariant();
+        var colleague = $"ada-{_tag}@exchange.test".ToLowerInvariant();
+        foreach (var (email, name) in new[] { (user, "Anna"), (colleague, "Ada " + _tag) })
+            Http.PostAsync($"https://stubs.test/ews/users?email={email}&password=secret&name={Uri.EscapeDataString(name)}", null).Result.EnsureSuccessStatusCode();
+        var subject = "Review " + _tag;
+
+        var output = _app.Run(null, FirstStart.Concat(new[]
+        {
+            "tap Exchange", "type txtEmailAddress " + user, "type txtPassword secret", "tap btnConnect", "tap btnDone", "tap btnClose",
+            "menu menu_add", $"type txtSubject \"{subject}\"", "select tabs 1", "type search_src_text " + _tag, "select search_src_text 1", "tap btn_save",
+        }).ToArray());
+
+        Assert.Contains($"-- select [1] Ada {_tag} | {colleague}", output[^2]);
+        Assert.Contains($"txtSubtitle \"{colleague}\"", Subtree(output[^2], "#participantsListView"));
+        var items = Http.GetStringAsync($"https://stubs.test/ews/items?user={user}").Result;
+        Assert.Contains(subject, items);
+        Assert.Contains(colleague, items);
     }
 
     // ---- driving the app -------------------------------------------------------------------------

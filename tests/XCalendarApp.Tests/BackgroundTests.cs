@@ -123,7 +123,7 @@ public class BackgroundTests : IDisposable
     /// dialogs.</summary>
     private string[] ConnectAccount() => new[]
     {
-        "back", "back", "tap CalDAV", "tap btnAdvanced", "select serverUrlTypeSpinner 1",
+        "back", "tap btnAllowNotifications", "tap Allow", "tap CalDAV", "tap btnAdvanced", "select serverUrlTypeSpinner 1",
         "type txtServer " + _calendarUrl, "type txtUserName " + DavUser, "type txtPassword " + DavPassword,
         "tap btnConnect", "tap btnDone", "tap btnClose",
     };

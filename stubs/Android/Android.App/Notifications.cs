@@ -130,7 +130,9 @@ namespace Android.App
         /// <summary>Host hook: the channels created.</summary>
         public IReadOnlyCollection<NotificationChannel> Channels { get { lock (_channels) return _channels.Values.ToList(); } }
 
-        public bool AreNotificationsEnabled() => NotificationsEnabled;
+        /// <summary>From Android 13 on, also false while POST_NOTIFICATIONS is not granted.</summary>
+        public bool AreNotificationsEnabled() => NotificationsEnabled &&
+            (Android.OS.Build.VERSION.SdkInt < Android.OS.BuildVersionCodes.Tiramisu || Android.Content.PM.PackageManager.GrantedPermissions.Contains(Manifest.Permission.PostNotifications));
 
         public void CreateNotificationChannel(NotificationChannel channel)
         {

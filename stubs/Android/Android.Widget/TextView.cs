@@ -206,14 +206,17 @@ namespace Android.Widget
 
         public event EventHandler<AdapterView.ItemClickEventArgs> ItemClick;
 
+        /// <summary>Puts a picked suggestion's text into the field.</summary>
+        protected virtual void ReplaceText(Java.Lang.ICharSequence text) => Text = text.ToString();
+
         /// <summary>Host hook: the user picks suggestion <paramref name="position"/> of the adapter: the text becomes the
-        /// suggestion's (a cursor adapter's ConvertToStringFormatted), then ItemClick is raised.</summary>
+        /// suggestion's (a cursor adapter's ConvertToStringFormatted; see ReplaceText), then ItemClick is raised.</summary>
         public void PerformCompletion(int position)
         {
             var text = Adapter is AndroidX.CursorAdapter.Widget.CursorAdapter cursorAdapter && cursorAdapter.Cursor?.MoveToPosition(position) == true
                 ? cursorAdapter.ConvertToStringFormatted(cursorAdapter.Cursor)?.ToString()
                 : Adapter?.GetItem(position)?.ToString();
-            if (text != null) Text = text;
+            if (text != null) ReplaceText(new Java.Lang.String(text));
             var view = Adapter?.GetView(position, null, null);
             ItemClick?.Invoke(this, new AdapterView.ItemClickEventArgs(null, view, position, Adapter?.GetItemId(position) ?? position));
         }

@@ -1,6 +1,6 @@
 // Stands in for AndroidX AppCompat's widgets the app uses: AppCompatCheckBox, AppCompatSpinner and SearchView (a
-// query text field, id search_src_text, that raises QueryTextChange as it changes; suggestions from a cursor adapter;
-// host hook PerformSuggestionClick).
+// query text field, id search_src_text, that raises QueryTextChange as it changes; suggestions from a cursor adapter,
+// a picked one raises SuggestionClick).
 using Android.Content;
 using Android.Content.Res;
 using Android.Util;
@@ -43,7 +43,9 @@ namespace AndroidX.AppCompat.Widget
 
         public SearchView(Context context, IAttributeSet attrs) : base(context, attrs)
         {
-            _query = new AutoCompleteTextView(context) { Id = Android.Runtime.ResourceIdManager.GetOrCreateId("id", "search_src_text") };
+            _query = new SearchAutoComplete(context) { Id = Android.Runtime.ResourceIdManager.GetOrCreateId("id", "search_src_text") };
+            // A tapped suggestion goes to SuggestionClick, as Android's SearchView does.
+            _query.ItemClick += (s, e) => PerformSuggestionClick(e.Position);
             _query.TextChanged += (s, e) =>
             {
                 QueryTextChange?.Invoke(this, new QueryTextChangeEventArgs(false, _query.Text));
@@ -64,9 +66,9 @@ namespace AndroidX.AppCompat.Widget
             if (submit) QueryTextSubmit?.Invoke(this, new QueryTextSubmitEventArgs(false, query));
         }
 
-        /// <summary>Host hook: the user taps suggestion <paramref name="position"/>; without a handler that takes
-        /// it, the query becomes the suggestion's text.</summary>
-        public bool PerformSuggestionClick(int position)
+        /// <summary>The user taps suggestion <paramref name="position"/>; without a handler that takes it, the query
+        /// becomes the suggestion's text.</summary>
+        private bool PerformSuggestionClick(int position)
         {
             var args = new SuggestionClickEventArgs(false, position);
             SuggestionClick?.Invoke(this, args);
@@ -74,6 +76,14 @@ namespace AndroidX.AppCompat.Widget
             var cursor = SuggestionsAdapter?.Cursor;
             if (cursor != null && cursor.MoveToPosition(position)) SetQuery(SuggestionsAdapter.ConvertToStringFormatted(cursor)?.ToString(), false);
             return false;
+        }
+
+        /// <summary>The query field: a picked suggestion leaves its text as it is.</summary>
+        public class SearchAutoComplete : AutoCompleteTextView
+        {
+            public SearchAutoComplete(Context context) : base(context) { }
+
+            protected override void ReplaceText(Java.Lang.ICharSequence text) { }
         }
 
         public class QueryTextChangeEventArgs : EventArgs

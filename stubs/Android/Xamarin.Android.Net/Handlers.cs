@@ -23,8 +23,13 @@ namespace Xamarin.Android.Net
         public DecompressionMethods AutomaticDecompression { get; set; }
         public bool AllowAutoRedirect { get; set; } = true;
 
+        private static int _inFlight;
+
+        /// <summary>Host hook: the requests sent and not yet answered (the app is busy while there are any).</summary>
+        public static int InFlight => Volatile.Read(ref _inFlight);
+
         /// <summary>The settings are taken when the first request is sent.</summary>
-        protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+        protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
         {
             _inner ??= new HttpMessageInvoker(new HttpClientHandler
             {
@@ -33,7 +38,15 @@ namespace Xamarin.Android.Net
                 AllowAutoRedirect = AllowAutoRedirect,
                 ServerCertificateCustomValidationCallback = ServerCertificateCustomValidationCallback
             });
-            return _inner.SendAsync(request, cancellationToken);
+            Interlocked.Increment(ref _inFlight);
+            try
+            {
+                return await _inner.SendAsync(request, cancellationToken);
+            }
+            finally
+            {
+                Interlocked.Decrement(ref _inFlight);
+            }
         }
 
         protected override void Dispose(bool disposing)

@@ -1,4 +1,5 @@
-// Stand-in for the Plugin.InAppBilling package (not served): a store that answers unpaid; it holds no purchases and no purchase succeeds.
+// Stand-in for the Plugin.InAppBilling package (not served): a store that answers unpaid; it lists its catalogue's products,
+// holds no purchases and no purchase succeeds.
 namespace Plugin.InAppBilling;
 
 public enum ItemType
@@ -70,11 +71,14 @@ public interface IInAppBilling
 }
 
 /// <summary>
-/// There is no store here: no product can be bought, so no product info is offered and every purchase
-/// fails. The only purchases it holds are the ones a test adds itself with AddPurchaseForTest.
+/// A store that takes no payment: it lists the products of its catalogue with their prices, but every
+/// purchase fails. The only purchases it holds are the ones a test adds itself with AddPurchaseForTest.
 /// </summary>
 public class InAppBillingImplementation : IInAppBilling
 {
+    /// <summary>The store's catalogue: product id and localized price (the app's premium product).</summary>
+    private static readonly Dictionary<string, string> Catalogue = new Dictionary<string, string> { ["STORE_APP_ID_PLACEHOLDER"] = "€ 2,99" };
+
     private readonly List<InAppBillingPurchase> _purchases = new List<InAppBillingPurchase>();
 
     public Task<bool> ConnectAsync(bool enablePendingPurchases = true)
@@ -89,7 +93,8 @@ public class InAppBillingImplementation : IInAppBilling
 
     public Task<IEnumerable<InAppBillingProduct>> GetProductInfoAsync(ItemType itemType, params string[] productIds)
     {
-        return Task.FromResult<IEnumerable<InAppBillingProduct>>(new List<InAppBillingProduct>());
+        return Task.FromResult<IEnumerable<InAppBillingProduct>>(productIds.Where(Catalogue.ContainsKey)
+            .Select(id => new InAppBillingProduct { LocalizedPrice = Catalogue[id] }).ToList());
     }
 
     public Task<IEnumerable<InAppBillingPurchase>> GetPurchasesAsync(ItemType itemType)

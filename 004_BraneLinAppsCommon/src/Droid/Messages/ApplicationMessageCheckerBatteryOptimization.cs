@@ -63,7 +63,7 @@ namespace BraneLin.Apps.Common.Droid.Messages
 
 		private bool isBatteryOptimizationEnabled()
 		{
-			if ((int)Android.OS.Build.VERSION.SdkInt >= 23) // Battery Optimization only available from API23+
+			if (OperatingSystem.IsAndroidVersionAtLeast(23)) // Battery Optimization only available from API23+
 			{
 				var context = Application.Context;
 				string packageName = context.PackageName;
