@@ -51,6 +51,7 @@ install_missing() {
   command -v htpasswd >/dev/null || missing="$missing apache2-utils"
   command -v openssl >/dev/null || missing="$missing openssl"
   command -v curl >/dev/null || missing="$missing curl"
+  command -v sqlite3 >/dev/null || missing="$missing sqlite3"
   command -v update-ca-certificates >/dev/null || missing="$missing ca-certificates"
   if [ -n "$missing" ]; then
     export DEBIAN_FRONTEND=noninteractive

@@ -23,9 +23,11 @@ namespace Stubs.AndroidHost
 {
     public static class Program
     {
-        private const string Usage = @"usage: Stubs.AndroidHost [--root DIR] [--data DIR] [--closed | URI]
+        private const string Usage = @"usage: Stubs.AndroidHost [--root DIR] [--data DIR] [--onetask STORE] [--closed | URI]
   --root DIR   the repository (default: found above this program or the current folder)
   --data DIR   the app's data folder (default: $ANDROID_HOST_DATA, else /tmp/android-host/data)
+  --onetask STORE  One Task is installed: its links open its activity, and its content provider serves the event
+               store file STORE (as it is when the app reads it; stubs/onetask/OneTaskEvents.sql makes one)
   --closed     the app is not open: its process starts without MainActivity, as Android starts it for a
                broadcast, alarm, push message or widget ('intent URI' opens MainActivity)
   URI          start MainActivity with an ACTION_VIEW intent of URI instead of the launcher intent
@@ -70,7 +72,7 @@ commands (one a line; ID is a view id name, a menu item id, or a text shown; quo
 
         public static int Main(string[] args)
         {
-            string root = null, data = Environment.GetEnvironmentVariable("ANDROID_HOST_DATA"), uri = null;
+            string root = null, data = Environment.GetEnvironmentVariable("ANDROID_HOST_DATA"), uri = null, oneTaskStore = null;
             var closed = false;
             for (int i = 0; i < args.Length; i++)
             {
@@ -81,6 +83,9 @@ commands (one a line; ID is a view id name, a menu item id, or a text shown; quo
                         break;
                     case "--data" when i + 1 < args.Length:
                         data = args[++i];
+                        break;
+                    case "--onetask" when i + 1 < args.Length:
+                        oneTaskStore = Path.GetFullPath(args[++i]);
                         break;
                     case "--closed":
                         closed = true;
@@ -113,6 +118,8 @@ commands (one a line; ID is a view id name, a menu item id, or a text shown; quo
                 ResourceIdManager.AddResourceDirectory(Path.Combine(root, dir));
             foreach (var file in _Microsoft.Android.Resource.Designer.ResourceFiles.Files)
                 ResourceIdManager.RegisterFile(file.Key, Path.Combine(root, file.Value));
+
+            if (oneTaskStore != null) InstallOneTask(oneTaskStore);
 
             Looper.PrepareMainLooper();
             _application = new Application();
@@ -355,6 +362,15 @@ commands (one a line; ID is a view id name, a menu item id, or a text shown; quo
             var content = "content://host.files/" + Uri.EscapeDataString(Path.GetFileName(uriOrFile));
             lock (ContentResolver.Contents) ContentResolver.Contents[content] = File.ReadAllBytes(uriOrFile);
             return new Intent(Intent.ActionView, Android.Net.Uri.Parse(content)).SetType("text/calendar");
+        }
+
+        /// <summary>Another app of the maker's on the device, One Task: its activity takes VIEW of its links, and its
+        /// content provider serves its event store (the file <paramref name="store"/>).</summary>
+        private static void InstallOneTask(string store)
+        {
+            Android.Content.PM.PackageManager.InstalledActivities.Add(new Android.Content.PM.ResolveInfo("One Task", "biz.branelin.onetask",
+                "OneTaskActivity", Intent.ActionView, PrideTia.Apps.Common.XUri.OneTaskUriScheme));
+            ContentResolver.ContentFiles[$"content://{XTaskApp.Events.TaskAppEventStoreConfiguration.Authority}/{XTaskApp.Events.TaskAppEventStoreConfiguration.DatabaseFileName}"] = store;
         }
 
         /// <summary>What a calendar-inserting app sends: INSERT of an event, its fields as extras (KEY=VALUE or

@@ -11,6 +11,9 @@ public sealed class AppHost : IDisposable
 {
     public string DataFolder { get; } = Directory.CreateTempSubdirectory("xcalendar-host").FullName;
 
+    /// <summary>The host's options, e.g. --onetask STORE.</summary>
+    public List<string> Options { get; } = new();
+
     /// <summary>The device's settings the app reads from the environment, e.g. LANG for its language.</summary>
     public Dictionary<string, string> Environment { get; } = new();
 
@@ -31,7 +34,7 @@ public sealed class AppHost : IDisposable
         };
         foreach (var (name, value) in Environment)
             start.Environment[name] = value;
-        foreach (var arg in new[] { host, "--root", RepositoryRoot(), "--data", DataFolder })
+        foreach (var arg in new[] { host, "--root", RepositoryRoot(), "--data", DataFolder }.Concat(Options))
             start.ArgumentList.Add(arg);
         if (uri != null)
             start.ArgumentList.Add(uri);
@@ -61,7 +64,7 @@ public sealed class AppHost : IDisposable
         return sections;
     }
 
-    private static string RepositoryRoot()
+    internal static string RepositoryRoot()
     {
         var folder = new DirectoryInfo(AppContext.BaseDirectory);
         while (!File.Exists(Path.Combine(folder.FullName, "XCalendarApp.sln")))

@@ -25,6 +25,7 @@ public class AppStartTests
         Assert.Contains("System dialog: allow the app android.permission.POST_NOTIFICATIONS?", output[2]);
         Assert.Contains("ChooseAccountDialogFragment", output[3]);
         Assert.Contains("TextView #textView_title \"Internet calendar\"", output[3]);
+        Assert.DoesNotContain("\"Tasks\"", output[3]);
         Assert.DoesNotContain("DialogFragment", output[4]);
         Assert.Contains("(MonthViewFragment)", output[4]);
         Assert.Contains($"TextView \"{MonthTitle(DateTime.Today)}\"", output[4]);
@@ -163,6 +164,39 @@ public class AppStartTests
         Assert.Contains("TextView #txtAlert \"No licence was found.\"", output[2]);
         Assert.Contains("(PurchasePremiumDialogFragment)", output[5]);
         Assert.DoesNotContain("(SearchViewFragment)", output[5]);
+    }
+
+    [Fact]
+    public void OneTask_TheTasksAccountShowsItsListsAndDueTasks_AndATaskOpensInOneTask()
+    {
+        // One Task installed, with the README's example store (stubs/onetask/OneTaskEvents.sql).
+        using var app = new AppHost();
+        var store = Path.Combine(app.DataFolder, "OneTaskEvents.db");
+        Sqlite(store, File.ReadAllText(Path.Combine(AppHost.RepositoryRoot(), "stubs", "onetask", "OneTaskEvents.sql")));
+        app.Options.AddRange(["--onetask", store]);
+
+        var output = StartAndRun(app, ["tap Tasks", "wait 1500"], "tap btnDone", "tap btnClose", "menu nav_list", "tap \"☑️ Pay rent\"");
+        // One Task appends a change as a new event.
+        Sqlite(store, "INSERT INTO TaskItemEvents VALUES (4, 'UpsertTaskItemV1', 'rent', '{\"AccountId\":\"home\",\"Title\":\"Pay the rent\",\"EndDate\":\"' || date('now', '+3 days') || '\"}');");
+        var changed = app.Run(null, "menu nav_sync", "menu nav_list");
+
+        Assert.Contains("AppCompatCheckBox #chkName \"Tasks Home\" [checked]", output[0]);
+        Assert.Contains("AppCompatCheckBox #chkName \"Tasks Work\" [checked]", output[0]);
+        Assert.Contains($"#dayName \"{DateTime.Today.AddDays(2).Day} ", output[2]);
+        Assert.Contains("TextView #txtSubtitle \"14:00 - 14:30", output[2]);
+        Assert.DoesNotContain("Water plants", output[2]);
+        Assert.Contains("started outside the app: Intent { act=android.intent.action.VIEW dat=biz.brightforge.onetask:/open-task?id=rent", output[3]);
+        Assert.Contains("TextView #txtTitle \"☑️ Pay the rent\"", changed[2]);
+        Assert.DoesNotContain("Pay rent", changed[2]);
+    }
+
+    private static void Sqlite(string file, string sql)
+    {
+        using var sqlite3 = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("sqlite3", file) { RedirectStandardInput = true });
+        sqlite3.StandardInput.Write(sql);
+        sqlite3.StandardInput.Close();
+        sqlite3.WaitForExit();
+        Assert.Equal(0, sqlite3.ExitCode);
     }
 
     [Fact]

@@ -1,6 +1,6 @@
 // Stands in for Mono.Android's Android.Content clipboard, content resolver/provider, shared preferences and the
 // dialog button types and click data.
-// Host hooks: ContentResolver.App.Contents / QueryResults hold what content:// URIs answer; SharedPreferences keep
+// Host hooks: ContentResolver.App.Contents / ContentFiles / QueryResults hold what content:// URIs answer; SharedPreferences keep
 // their values in memory and in DataDirectory/shared_prefs/NAME.json, so that a restarted app finds them
 // (SharedPreferencesStore.Get(name) gives a file's values to the host).
 using Android.Database;
@@ -43,6 +43,9 @@ namespace Android.Content
         /// <summary>Host hook: the bytes each content:// URI holds (file:// and plain paths read the file).</summary>
         public static Dictionary<string, byte[]> Contents { get; } = new Dictionary<string, byte[]>();
 
+        /// <summary>Host hook: the files that content:// URIs of other apps' providers serve, as they are when opened.</summary>
+        public static Dictionary<string, string> ContentFiles { get; } = new Dictionary<string, string>();
+
         /// <summary>Host hook: the rows a query on a URI answers.</summary>
         public static Dictionary<string, ICursor> QueryResults { get; } = new Dictionary<string, ICursor>();
 
@@ -51,6 +54,7 @@ namespace Android.Content
             lock (Contents)
             {
                 if (Contents.TryGetValue(uri.ToString(), out var bytes)) return new MemoryStream(bytes, false);
+                if (ContentFiles.TryGetValue(uri.ToString(), out var file)) return System.IO.File.OpenRead(file);
             }
             if (uri.Scheme == "file") return System.IO.File.OpenRead(uri.Path);
             throw new FileNotFoundException("No content for " + uri);

@@ -241,6 +241,7 @@ namespace PrideTia.Apps.Native.Droid
             AddDialog<ConnectExchangeAccountDialogVM, ConnectExchangeAccountDialogFragment>();
             AddDialog<ConnectCaldavAccountDialogVM, ConnectCaldavAccountDialogFragment>();
             AddDialog<ConnectWebCalAccountDialogVM, ConnectWebCalAccountDialogFragment>();
+            AddDialog<SingleSignOnAccountDialogVM, SingleSignOnAccountDialogFragment>();
 
             AddDialog<ChooseAccountDialogVM>((vm, waitSemaphore) =>
             {
