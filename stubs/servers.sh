@@ -17,7 +17,11 @@ DAV_PASSWORD=test
 HOSTS="config.example payment-service.example identity.licensing-service.example api.licensing-service.example
 account.licensing-service.example www.pushserver.example webcal.test accounts.google.com www.googleapis.com
 content-people.googleapis.com people.googleapis.com login.microsoftonline.com graph.microsoft.com
-outlook.office.com stubs.test dav.test exchange.test autodiscover.exchange.test"
+outlook.office.com stubs.test dav.test exchange.test autodiscover.exchange.test
+caldav.icloud.com contacts.icloud.com dav.mailbox.org caldav.gmx.net caldav.calendar.yahoo.com"
+# The users of the fixed CalDAV servers (iCloud, mailbox.org, GMX, Yahoo; the stand-in server hands their requests to
+# Radicale), as their connect dialogs ask: EMAIL:PASSWORD (iCloud's is an app password).
+FIXED_DAV_USERS="anna@icloud.com:abcd-efgh-ijkl-mnop anna@mailbox.org:mailbox anna@gmx.de:gmx anna@yahoo.com:yahoo"
 
 # Prints the pid in FILE when that process is still running with WORD in its command line.
 running() {
@@ -111,6 +115,7 @@ start_stand_ins() {
 start_radicale() {
   mkdir -p "$STATE/radicale/collections"
   htpasswd -bcm "$STATE/radicale/users" "$DAV_USER" "$DAV_PASSWORD" 2>/dev/null
+  for user in $FIXED_DAV_USERS; do htpasswd -bm "$STATE/radicale/users" "${user%%:*}" "${user#*:}" 2>/dev/null; done
   if running "$STATE/radicale.pid" radicale >/dev/null; then
     return
   fi
@@ -121,16 +126,29 @@ start_radicale() {
   echo $! > "$STATE/radicale.pid"
 }
 
-# The test user's calendar and address book, made once with the server's own MKCALENDAR / MKCOL.
+# A user's calendar and address book (USER PASSWORD), made once with the server's own MKCALENDAR / MKCOL; a new
+# calendar of a fixed server's user gets a weekly event, and iCloud's and mailbox.org's address books two birthdays.
 make_dav_collections() {
-  local base="https://dav.test:$DAV_PORT/$DAV_USER"
-  if [ "$(curl -s -o /dev/null -w '%{http_code}' -u "$DAV_USER:$DAV_PASSWORD" -X PROPFIND -H 'Depth: 0' "$base/calendar/")" = 404 ]; then
-    curl -sf -o /dev/null -u "$DAV_USER:$DAV_PASSWORD" -X MKCALENDAR -H 'Content-Type: application/xml' "$base/calendar/" --data \
+  local user="$1" password="$2" base="https://dav.test:$DAV_PORT/$1" event vcard
+  if [ "$(curl -s -o /dev/null -w '%{http_code}' -u "$user:$password" -X PROPFIND -H 'Depth: 0' "$base/calendar/")" = 404 ]; then
+    curl -sf -o /dev/null -u "$user:$password" -X MKCALENDAR -H 'Content-Type: application/xml' "$base/calendar/" --data \
       '<?xml version="1.0"?><C:mkcalendar xmlns:D="DAV:" xmlns:C="urn:ietf:params:xml:ns:caldav"><D:set><D:prop><D:displayname>Calendar</D:displayname><C:supported-calendar-component-set><C:comp name="VEVENT"/></C:supported-calendar-component-set></D:prop></D:set></C:mkcalendar>'
+    if [ "$user" != "$DAV_USER" ]; then
+      event="BEGIN:VCALENDAR\r\nVERSION:2.0\r\nPRODID:-//stubs//servers.sh//EN\r\nBEGIN:VEVENT\r\nUID:weekly-${user%%@*}\r\nDTSTAMP:20260101T000000Z\r\n"
+      event="${event}DTSTART:$(date -u +%Y%m%d)T100000Z\r\nDTEND:$(date -u +%Y%m%d)T110000Z\r\nRRULE:FREQ=WEEKLY\r\nSUMMARY:Weekly call (${user#*@})\r\nEND:VEVENT\r\nEND:VCALENDAR\r\n"
+      printf "$event" | curl -sf -o /dev/null -u "$user:$password" -X PUT -H 'Content-Type: text/calendar' "$base/calendar/weekly.ics" --data-binary @-
+    fi
   fi
-  if [ "$(curl -s -o /dev/null -w '%{http_code}' -u "$DAV_USER:$DAV_PASSWORD" -X PROPFIND -H 'Depth: 0' "$base/contacts/")" = 404 ]; then
-    curl -sf -o /dev/null -u "$DAV_USER:$DAV_PASSWORD" -X MKCOL -H 'Content-Type: application/xml' "$base/contacts/" --data \
+  if [ "$(curl -s -o /dev/null -w '%{http_code}' -u "$user:$password" -X PROPFIND -H 'Depth: 0' "$base/contacts/")" = 404 ]; then
+    curl -sf -o /dev/null -u "$user:$password" -X MKCOL -H 'Content-Type: application/xml' "$base/contacts/" --data \
       '<?xml version="1.0"?><D:mkcol xmlns:D="DAV:" xmlns:CR="urn:ietf:params:xml:ns:carddav"><D:set><D:prop><D:resourcetype><D:collection/><CR:addressbook/></D:resourcetype><D:displayname>Contacts</D:displayname></D:prop></D:set></D:mkcol>'
+    case "$user" in *@icloud.com|*@mailbox.org)
+      for vcard in "ada:Ada Lovelace:1815-12-10" "grace:Grace Hopper:--1209"; do
+        IFS=: read -r uid name bday <<< "$vcard"
+        printf "BEGIN:VCARD\r\nVERSION:3.0\r\nUID:$uid\r\nFN:$name\r\nN:${name#* };${name%% *};;;\r\nBDAY:$bday\r\nEND:VCARD\r\n" |
+          curl -sf -o /dev/null -u "$user:$password" -X PUT -H 'Content-Type: text/vcard' "$base/contacts/$uid.vcf" --data-binary @-
+      done
+    esac
   fi
 }
 
@@ -143,11 +161,14 @@ case "$1" in
     start_radicale
     wait_for "curl -sf https://stubs.test/" "the stand-in server"
     wait_for "curl -s -o /dev/null -w '%{http_code}' -u $DAV_USER:$DAV_PASSWORD -X PROPFIND -H 'Depth: 0' https://dav.test:$DAV_PORT/$DAV_USER/ | grep -q 207" "Radicale"
-    make_dav_collections
+    make_dav_collections "$DAV_USER" "$DAV_PASSWORD"
+    for user in $FIXED_DAV_USERS; do make_dav_collections "${user%%:*}" "${user#*:}"; done
     cat <<INFO
 Servers are running (state, logs and pids in $STATE; CA $STATE/ca.crt is trusted system-wide).
   CalDAV/CardDAV (Radicale): https://dav.test:$DAV_PORT/  user $DAV_USER / password $DAV_PASSWORD
       calendar https://dav.test:$DAV_PORT/$DAV_USER/calendar/  address book https://dav.test:$DAV_PORT/$DAV_USER/contacts/
+  Fixed CalDAV servers (iCloud, mailbox.org, GMX, Yahoo) through the stand-in server to Radicale, users
+      $(echo $FIXED_DAV_USERS | sed 's/:/ \/ /g; s/ anna/, anna/g')
   Stand-ins (HTTPS 443, HTTP 80) for: $(echo $HOSTS | sed 's/ dav.test//')
       WebCal files: https://webcal.test/NAME.ics (also http://) from $STUBS/Servers/webcal
       config files: https://config.example/NAME.json from $STUBS/Servers/config

@@ -1,7 +1,8 @@
 // Stands in for the outside servers the app talks to that can't be had here (config files, payment
 // verification, licensing, push registration, WebCal files, Google, Microsoft identity + Graph,
-// Outlook REST, Exchange EWS and Autodiscover). One program answers for all of their host names, which /etc/hosts points at this
-// machine: HTTPS on 443 (certificate from stubs/servers.sh's own CA) and HTTP on 80.
+// Outlook REST, Exchange EWS and Autodiscover), and hands the requests for the fixed CalDAV/CardDAV
+// servers (iCloud, mailbox.org, GMX, Yahoo) to Radicale (DavProxy.cs). One program answers for all of
+// their host names, which /etc/hosts points at this machine: HTTPS on 443 (certificate from stubs/servers.sh's own CA) and HTTP on 80.
 // Test-only control endpoints live on the host name stubs.test.
 using System.Net;
 using System.Security.Cryptography.X509Certificates;
@@ -29,6 +30,7 @@ app.Use(async (context, next) =>
     Console.WriteLine($"{DateTime.UtcNow:HH:mm:ss} {context.Request.Method} {context.Request.Host}{context.Request.Path}{context.Request.QueryString} -> {context.Response.StatusCode}");
 });
 
+DavProxy.Map(app);
 app.MapGet("/", () => "stand-in servers are running").RequireHost("stubs.test");
 OAuth.Map(app);
 ConfigFiles.Map(app);

@@ -200,6 +200,63 @@ public class AppStartTests
     }
 
     [Fact]
+    public void FixedCalDavServers_AreAddedThroughTheirOwnDialogs_AndICloudBringsTheContactsBirthdays()
+    {
+        // stubs/servers.sh: the users of iCloud, mailbox.org, GMX and Yahoo on Radicale, each with a weekly event;
+        // two birthdays of this test in the iCloud user's address book, one without a year.
+        using var app = new AppHost();
+        var tag = "B" + Guid.NewGuid().ToString("N")[..6];
+        var (withYear, withoutYear) = (DateTime.Today.AddDays(1), DateTime.Today.AddDays(2));
+        var contacts = "https://dav.test:5232/anna@icloud.com/contacts/";
+        PutVCard(contacts + tag + "a.vcf", $"Ada {tag}", $"1985-{withYear:MM-dd}");
+        PutVCard(contacts + tag + "b.vcf", $"Grace {tag}", $"--{withoutYear:MMdd}");
+        string[] Add(string type, string user, string password) =>
+            ["menu nav_accounts", "tap btnAddAccount", $"tap {type}", "type txtUserName " + user, "type txtPassword wrong-password", "tap btnConnect",
+             "type txtPassword " + password, "tap btnConnect", "tap btnDone", "tap btnClose"];
+
+        try
+        {
+            var output = StartAndRun(app, ["back"],
+                [.. Add("mailbox.org", "anna@mailbox.org", "mailbox"), .. Add("GMX", "anna@gmx.de", "gmx"), .. Add("Yahoo", "anna@yahoo.com", "yahoo"),
+                 "menu nav_accounts", "tap btnAddAccount", "tap iCloud", "type txtUserName anna@icloud.com", "type txtPassword secret", "tap btnConnect",
+                 "type txtPassword abcd-efgh-ijkl-mnox", "tap btnConnect", "tap Cancel", "type txtPassword abcd-efgh-ijkl-mnop", "tap btnConnect", "tap btnDone", "tap btnClose",
+                 "menu nav_list", $"tap \"🎂 Grace {tag}\""]);
+
+            foreach (var (i, type) in new[] { (5, "MailboxOrg"), (15, "GMX"), (25, "Yahoo"), (37, "iCloud") })
+                Assert.Contains($"txtStatus \"The {type} account could not be added: Not authorized\"", output[i]);
+            Assert.Contains("txtStatus \"An app-specific password looks like xxxx-xxxx-xxxx-xxxx.\"", output[35]);
+            Assert.Contains("AppCompatCheckBox #chkContactsSync \"Synchronise birthdays of contacts\" [checked]", output[40]);
+            var list = output[^2];
+            foreach (var server in new[] { "mailbox.org", "gmx.de", "yahoo.com", "icloud.com" })
+                Assert.Contains($"TextView #txtTitle \"Weekly call ({server})\"", list);
+            Assert.Contains($"TextView #txtTitle \"🎂 Ada {tag} ({withYear.Year - 1985})\"", list);
+            Assert.Contains($"TextView #txtTitle \"🎂 Grace {tag}\"", list);
+            Assert.Contains($"TextView #db_txt_Name \"Grace {tag}\"", output[^1]);
+            Assert.Contains(withoutYear.ToString("dd MMMM", CultureInfo.InvariantCulture), output[^1]);
+        }
+        finally
+        {
+            using var http = new HttpClient();
+            foreach (var card in new[] { "a", "b" })
+                http.Send(DavRequest(HttpMethod.Delete, contacts + tag + card + ".vcf"));
+        }
+    }
+
+    private static void PutVCard(string url, string name, string birthday)
+    {
+        using var http = new HttpClient();
+        var request = DavRequest(HttpMethod.Put, url);
+        request.Content = new StringContent($"BEGIN:VCARD\r\nVERSION:3.0\r\nUID:{Path.GetFileNameWithoutExtension(url)}\r\nFN:{name}\r\nN:{name};;;;\r\nBDAY:{birthday}\r\nEND:VCARD\r\n",
+            System.Text.Encoding.UTF8, "text/vcard");
+        http.Send(request).EnsureSuccessStatusCode();
+    }
+
+    private static HttpRequestMessage DavRequest(HttpMethod method, string url) => new(method, url)
+    {
+        Headers = { Authorization = new("Basic", Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("anna@icloud.com:abcd-efgh-ijkl-mnop"))) },
+    };
+
+    [Fact]
     public void MicrosoftSignIn_TakesTheRedirectAsTheServerSendsIt_AndADeniedSignInShowsItsMessage()
     {
         using var app = new AppHost();
