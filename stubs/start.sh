@@ -2,7 +2,7 @@
 # Starts the app: starts the servers it talks to (stubs/servers.sh: Radicale and the stand-in server), builds the
 # Android host (stubs/AndroidHost, which builds the app with it) and runs it with this terminal's stdin/stdout,
 # so that the user types the host's commands ('help' lists them).
-#   bash stubs/start.sh [--data DIR] [--onetask STORE] [URI]     (arguments go to the host; see stubs/AndroidHost/Program.cs)
+#   bash stubs/start.sh [--data DIR] [--onetask STORE] [--closed | URI]     (arguments go to the host; see stubs/AndroidHost/Program.cs)
 set -e
 STUBS="$(cd "$(dirname "$0")" && pwd)"
 bash "$STUBS/servers.sh" start

@@ -44,6 +44,8 @@ commands (one a line; ID is a view id name, a menu item id, or a text shown; quo
   insert KEY=VALUE...    deliver another app's INSERT of an event (vnd.android.cursor.dir/event) with the extras title,
                          beginTime, endTime (epoch ms, or yyyy-MM-ddTHH:mm in the device's zone), allDay (true|false),
                          eventLocation, description; quote a value with spaces: title=""Dinner with Ada""
+  pick NAME ADDRESS      answer the waiting contact pick (Android's contact picker) with that person's e-mail row;
+                         'back' cancels it
   browser                open the last web page the app sent to the browser; a redirect to the app comes back to it
   alarm [all]            fire the alarms that are due (all: every alarm set)
   broadcast ACTION       send a broadcast (e.g. BOOT_COMPLETED) to the app's receivers that take it
@@ -59,6 +61,8 @@ commands (one a line; ID is a view id name, a menu item id, or a text shown; quo
 
         private static Application _application;
         private static MainActivity _activity;
+        private static (AndroidX.Fragment.App.Fragment Fragment, Intent Intent, int RequestCode)? _waitingForResult;
+        private static int _forResultSeen, _contactRows;
         private static int _startedSeen, _toastsSeen, _snackbarsSeen, _notificationsSeen, _broadcastsSeen, _errorsSeen, _sharesSeen;
         private static Intent _lastBrowserIntent;
         private static readonly List<Task> _background = new List<Task>();
@@ -239,6 +243,10 @@ commands (one a line; ID is a view id name, a menu item id, or a text shown; quo
                     break;
                 case "insert":
                     DeliverIntent(InsertIntent(rest));
+                    break;
+                case "pick":
+                    if (rest.Length == 0) Console.WriteLine("pick NAME ADDRESS ('back' cancels the pick)");
+                    if (rest.Length == 0 || !AnswerForResult(rest)) return;
                     break;
                 case "browser":
                     Browser();
@@ -437,7 +445,43 @@ commands (one a line; ID is a view id name, a menu item id, or a text shown; quo
                 Console.WriteLine("-- started outside the app: " + intent);
                 if (intent.Action == Intent.ActionView && intent.Scheme is "http" or "https") _lastBrowserIntent = intent;
             }
+            lock (Android.App.Activity.StartedForResult)
+            {
+                foreach (var request in Android.App.Activity.StartedForResult.Skip(_forResultSeen))
+                {
+                    Console.WriteLine("-- started for a result (request " + request.RequestCode + "): " + request.Intent);
+                    _waitingForResult = request;
+                }
+                _forResultSeen = Android.App.Activity.StartedForResult.Count;
+            }
             return started.Count > 0;
+        }
+
+        /// <summary>Android's contact picker answers the waiting request: with a person (an address, after it the
+        /// name), result OK and a content://com.android.contacts/data/N URI whose query gives one row with the address
+        /// (data1) and the name (display_name); without one (back), result Canceled.</summary>
+        private static bool AnswerForResult(string contact)
+        {
+            if (_waitingForResult is not { } request)
+            {
+                Console.WriteLine("no activity started for a result is waiting");
+                return false;
+            }
+            _waitingForResult = null;
+            Intent data = null;
+            if (contact != null)
+            {
+                var cut = contact.LastIndexOf(' ');
+                var uri = "content://com.android.contacts/data/" + ++_contactRows;
+                var row = new Android.Database.MatrixCursor(new[] { Android.Provider.ContactsContract.CommonDataKinds.Email.InterfaceConsts.Data1,
+                    Android.Provider.ContactsContract.ContactsColumns.DisplayName });
+                row.AddRow(new Java.Lang.Object[] { contact.Substring(cut + 1), cut > 0 ? Unquote(contact.Substring(0, cut).Trim()) : null });
+                lock (ContentResolver.QueryResults) ContentResolver.QueryResults[uri] = row;
+                data = new Intent().SetData(Android.Net.Uri.Parse(uri));
+            }
+            Console.WriteLine("-- result of request " + request.RequestCode + ": " + (data == null ? "Canceled" : "OK " + data.Data));
+            Run(() => request.Fragment.PerformActivityResult(request.RequestCode, data == null ? Result.Canceled : Result.Ok, data));
+            return true;
         }
 
         /// <summary>Whether the component would receive the intent: it names the component, or one of the component's
@@ -465,6 +509,7 @@ commands (one a line; ID is a view id name, a menu item id, or a text shown; quo
                 return;
             }
             if (Screen.AnswerPermissionRequest(false)) return;
+            if (_waitingForResult != null && AnswerForResult(null)) return;
             Dialog dialog;
             lock (Dialog.Showing) dialog = Dialog.Showing.LastOrDefault();
             if (dialog != null)

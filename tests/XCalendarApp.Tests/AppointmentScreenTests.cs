@@ -159,6 +159,9 @@ public class AppointmentScreenTests : IDisposable
             // webcal:// is plain http: the user allows it in the security options first.
             "menu home", "menu nav_settings", "tap osBtnSecurity", "tap chkHttpsOnly", "back", "back",
             $"intent webcal://webcal.test/{_tag}.ics", "tap btnConnect", "tap btnDone", "tap btnClose",
+            // Android sends an all-day event's bounds as midnight UTC of its day and of the next.
+            $"insert title=\"Holiday {_tag}\" beginTime={new DateTimeOffset(Day.Ticks, TimeSpan.Zero).ToUnixTimeMilliseconds()} endTime={new DateTimeOffset(Day.AddDays(1).Ticks, TimeSpan.Zero).ToUnixTimeMilliseconds()} allDay=true",
+            "tap btn_save",
             $"insert title=\"Dinner {_tag}\" beginTime={Day:yyyy-MM-dd}T19:00 endTime={Day:yyyy-MM-dd}T21:30 eventLocation=\"Harbour Street 5\" description=\"Bring wine\"");
 
         var import = Subtree(output[0], "(AppointmentDialogFragment)");
@@ -170,7 +173,14 @@ public class AppointmentScreenTests : IDisposable
 
         Assert.Contains($"txtServer \"webcal://webcal.test/{_tag}.ics\"", Subtree(output[8], "(ConnectWebCalAccountDialogFragment)"));
         Assert.Contains($"textView_description \"webcal.test/{_tag}.ics\"", Subtree(output[9], "(SetupAccountDialogFragment)"));
-        Assert.Contains($"MonthCalendarItemButton \"{concert}\"", Subtree(output[^2], "(MonthViewFragment)"));
+        Assert.Contains($"MonthCalendarItemButton \"{concert}\"", Subtree(output[^4], "(MonthViewFragment)"));
+
+        var holiday = Subtree(output[^3], "(AppointmentDialogFragment)");
+        Assert.Contains("chkIsAllDay [checked]", holiday);
+        Assert.Contains($"dtStart \"{Day.ToString("ddd, MMM d yyyy", CultureInfo.InvariantCulture)}\"", holiday);
+        Assert.Contains($"dtEnd \"{Day.ToString("ddd, MMM d yyyy", CultureInfo.InvariantCulture)}\"", holiday);
+        Assert.DoesNotContain("timeStart", holiday);
+        Assert.Contains($"DTSTART;VALUE=DATE:{Day:yyyyMMdd}", ServerEvents(_tag).Single(e => e.Ics.Contains("Holiday")).Ics);
 
         // Another app's INSERT of an event: a new appointment prefilled from its extras.
         var insert = Subtree(output[^1], "(AppointmentDialogFragment)");
@@ -204,6 +214,25 @@ public class AppointmentScreenTests : IDisposable
         var items = Http.GetStringAsync($"https://stubs.test/ews/items?user={user}").Result;
         Assert.Contains(subject, items);
         Assert.Contains(colleague, items);
+    }
+
+    [Fact]
+    public void J12_ContactPickedOnThePeopleTab_IsAddedOnce_AndSavedAsAttendee()
+    {
+        var address = $"ada-{_tag}@example.org".ToLowerInvariant();
+
+        var output = RunWithAccount("menu menu_add", $"type txtSubject \"Meeting {_tag}\"", "select tabs 1",
+            "tap btnContactPicker", $"pick \"Ada {_tag}\" {address}",
+            "tap btnContactPicker", "pick Ada " + address.ToUpperInvariant(),
+            "tap btnContactPicker", "back", "tap btn_save");
+
+        Assert.Contains("-- started for a result (request 47632): Intent { act=android.intent.action.PICK", output[3]);
+        Assert.Contains("typ=vnd.android.cursor.dir/email_v2", output[3]);
+        Assert.Contains("-- result of request 47632: Canceled", output[^2]);
+        var people = Subtree(output[^2], "#participantsListView");
+        Assert.Contains($"txtTitle \"Ada {_tag}\"", people);
+        Assert.Single(people.Split('\n'), l => l.Contains("#txtSubtitle \""));
+        Assert.Contains($"ATTENDEE;CN=Ada {_tag}:mailto:{address}", ServerEvents(_tag).Single().Ics.Replace("\r\n ", ""));
     }
 
     // ---- driving the app -------------------------------------------------------------------------
@@ -286,19 +315,27 @@ public class AppointmentScreenTests : IDisposable
     /// <summary>Deletes the events whose subject holds the tag from the user's calendars on Radicale.</summary>
     private static void RemoveFromServer(string tag)
     {
+        foreach (var (href, _) in ServerEvents(tag))
+            Http.Send(Request(HttpMethod.Delete, new Uri(new Uri(DavServer), href).ToString()));
+    }
+
+    /// <summary>The events whose subject holds the tag in the user's calendars on Radicale: href and iCalendar text.</summary>
+    private static List<(string Href, string Ics)> ServerEvents(string tag)
+    {
         XNamespace dav = "DAV:", caldav = "urn:ietf:params:xml:ns:caldav";
+        var found = new List<(string, string)>();
         var calendars = Dav("PROPFIND", DavServer + DavUser + "/", "<D:propfind xmlns:D=\"DAV:\"><D:prop><D:resourcetype/></D:prop></D:propfind>")
             .Descendants(dav + "response").Where(r => r.Descendants(caldav + "calendar").Any())
             .Select(r => (string)r.Element(dav + "href"));
         foreach (var calendar in calendars)
         {
             var events = Dav("REPORT", new Uri(new Uri(DavServer), calendar).ToString(),
-                "<C:calendar-query xmlns:D=\"DAV:\" xmlns:C=\"urn:ietf:params:xml:ns:caldav\"><D:prop><D:getetag/></D:prop><C:filter>" +
+                "<C:calendar-query xmlns:D=\"DAV:\" xmlns:C=\"urn:ietf:params:xml:ns:caldav\"><D:prop><C:calendar-data/></D:prop><C:filter>" +
                 "<C:comp-filter name=\"VCALENDAR\"><C:comp-filter name=\"VEVENT\"><C:prop-filter name=\"SUMMARY\">" +
                 $"<C:text-match>{tag}</C:text-match></C:prop-filter></C:comp-filter></C:comp-filter></C:filter></C:calendar-query>");
-            foreach (var href in events.Descendants(dav + "href").Select(h => h.Value))
-                Http.Send(Request(HttpMethod.Delete, new Uri(new Uri(DavServer), href).ToString()));
+            found.AddRange(events.Descendants(dav + "response").Select(r => ((string)r.Element(dav + "href"), (string)r.Descendants(caldav + "calendar-data").Single())));
         }
+        return found;
     }
 
     private static XDocument Dav(string method, string url, string body)

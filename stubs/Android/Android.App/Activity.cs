@@ -48,8 +48,8 @@ namespace Android.App
         /// <summary>Host hook: the options menu once built.</summary>
         public IMenu OptionsMenu => _optionsMenu;
 
-        /// <summary>Host hook: requests made with a fragment's StartActivityForResult (intent, request code).</summary>
-        public static List<(Intent Intent, int RequestCode)> StartedForResult { get; } = new List<(Intent, int)>();
+        /// <summary>Host hook: requests made with a fragment's StartActivityForResult (fragment, intent, request code).</summary>
+        public static List<(AndroidX.Fragment.App.Fragment Fragment, Intent Intent, int RequestCode)> StartedForResult { get; } = new List<(AndroidX.Fragment.App.Fragment, Intent, int)>();
 
         public View FindViewById(int id) => Window.DecorView.FindViewById(id);
 

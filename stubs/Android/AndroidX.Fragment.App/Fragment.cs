@@ -34,9 +34,6 @@ namespace AndroidX.Fragment.App
 
         public Android.Content.Res.Resources Resources => Activity?.Resources ?? Android.App.Application.Context.Resources;
 
-        /// <summary>Host hook: requests made with StartActivityForResult (intent, request code).</summary>
-        public List<(Intent Intent, int RequestCode)> StartedForResult { get; } = new List<(Intent, int)>();
-
         public virtual void OnAttach(Context context) { }
         public virtual void OnCreate(Bundle savedInstanceState) { }
         public virtual View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => null;
@@ -52,8 +49,7 @@ namespace AndroidX.Fragment.App
 
         public void StartActivityForResult(Intent intent, int requestCode)
         {
-            lock (StartedForResult) StartedForResult.Add((intent, requestCode));
-            Android.App.Activity.StartedForResult.Add((intent, requestCode));
+            lock (Android.App.Activity.StartedForResult) Android.App.Activity.StartedForResult.Add((this, intent, requestCode));
         }
 
         /// <summary>Host hook: delivers the result of a StartActivityForResult request.</summary>

@@ -35,7 +35,7 @@ public class IntentToIcsConverter
         string title = intent.GetStringExtra("title");
         var beginTime = IntentGetExtraDateTime(intent, "beginTime");
         var endTime = IntentGetExtraDateTime(intent, "endTime");
-        // Read but never used: all-day events are still written with timed start and end values.
+        // An all-day event comes as midnight UTC of its first day and of the day after its last.
         var allDay = intent.GetBooleanExtra("allDay", false);
         var eventLocation = intent.GetStringExtra("eventLocation");
         var description = intent.GetStringExtra("description");
@@ -50,8 +50,8 @@ public class IntentToIcsConverter
 
         var timeZone = AppTimeZone.Instance.DefaultTimeZone;
 
-        ev.Start = ToCalendarDateTime(beginTime, timeZone);
-        ev.End = ToCalendarDateTime(endTime, timeZone);
+        ev.Start = allDay ? new CalendarDateTime(true, null, beginTime.Date.DateTime) : ToCalendarDateTime(beginTime, timeZone);
+        ev.End = allDay ? new CalendarDateTime(true, null, endTime.Date.DateTime) : ToCalendarDateTime(endTime, timeZone);
         
         using var stream = new MemoryStream();
         var s = new global::CalDav.iCalendar.Serializer();
