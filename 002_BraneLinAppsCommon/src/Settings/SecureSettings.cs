@@ -51,14 +51,15 @@ namespace BraneLin.Apps.Common.Settings
         {
             try
             {
-                // Removes only from secure storage; a copy left in app settings by the Set
-                // fallback stays there.
+                // Removes from secure storage; a copy left in app settings by the Set
+                // fallback is cleared below.
                 SecureStorage.Remove(key);
             }
             catch (Exception e)
             {
                 GlobalExceptionHandler.HandleUnexpectedError(e, $"Error in SecureStorage Remove");
             }
+            _appSettings.SetSetting(key, (string)null);
             return Task.CompletedTask;
         }
     }
