@@ -170,6 +170,8 @@ namespace Android.Net
 
             public Builder Authority(string authority) { _opaque = null; _authority = Encode(authority, "@:"); return this; }
 
+            public Builder EncodedAuthority(string authority) { _opaque = null; _authority = authority; return this; }
+
             public Builder OpaquePart(string opaquePart) { _opaque = Encode(opaquePart, "@:/?"); return this; }
 
             public Builder Path(string path) { _opaque = null; _path = Encode(path, "/"); return this; }
@@ -194,6 +196,8 @@ namespace Android.Net
             }
 
             public Builder Fragment(string fragment) { _fragment = Encode(fragment); return this; }
+
+            public Builder EncodedFragment(string fragment) { _fragment = fragment; return this; }
 
             /// <summary>With a scheme or an authority the path is made absolute, as Android's builder does.</summary>
             public Uri Build()

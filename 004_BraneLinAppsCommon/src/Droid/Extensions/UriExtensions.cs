@@ -1,3 +1,4 @@
+using System;
 using BraneLin.Apps.Common.Web;
 
 namespace BraneLin.Apps.Common.Droid.Extensions;
@@ -19,8 +20,14 @@ public static class UriExtensions
         var query = uri.Query;
 
         builder.Scheme(scheme);
+        var authority = uri.GetComponents(UriComponents.UserInfo | UriComponents.Host | UriComponents.Port, UriFormat.UriEscaped);
+        if (!string.IsNullOrEmpty(authority))
+            builder.EncodedAuthority(authority);
         if (path != null)
             builder.Path(path);
+        var fragment = uri.GetComponents(UriComponents.Fragment, UriFormat.UriEscaped);
+        if (!string.IsNullOrEmpty(fragment))
+            builder.EncodedFragment(fragment);
 
         if (!string.IsNullOrEmpty(query))
         {
