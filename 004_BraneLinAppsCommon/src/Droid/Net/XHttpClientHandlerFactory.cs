@@ -46,6 +46,11 @@ namespace BraneLin.Apps.Common.Droid.Net
             client.UseCookies = false;
             client.AutomaticDecompression = DecompressionMethods.GZip;
             client.AllowAutoRedirect = allowAutoRedirect;
+            if (serverCredential != null)
+            {
+                client.Credentials = new NetworkCredential(serverCredential.UserName, serverCredential.Password,
+                    serverCredential.Domain);
+            }
             return client;
         }
 
