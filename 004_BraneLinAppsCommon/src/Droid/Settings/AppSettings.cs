@@ -75,6 +75,15 @@ namespace BraneLin.Apps.Common.Droid.Settings
 							return defaultValue;
 						}
 						break;
+					case TypeCode.Decimal:
+						value = Convert.ToDecimal(prefs.GetString(key, Convert.ToString(defaultValue, CultureInfo.InvariantCulture)), CultureInfo.InvariantCulture);
+						break;
+					case TypeCode.Double:
+						value = Convert.ToDouble(prefs.GetString(key, Convert.ToString(defaultValue, CultureInfo.InvariantCulture)), CultureInfo.InvariantCulture);
+						break;
+					case TypeCode.Single:
+						value = prefs.GetFloat(key, (defaultValue == null) ? 0f : Convert.ToSingle(defaultValue));
+						break;
 					default:
 						if (typeOf == typeof(Guid))
 						{
