@@ -34,7 +34,7 @@ namespace BraneLin.Apps.Common.Services
 
             using (var streamWriter = new StreamWriter(filePath, false))
             {
-                await streamWriter.WriteAsync(content);
+                await streamWriter.WriteAsync(content).ConfigureAwait(false);
             }
 
             return filePath;
