@@ -47,7 +47,7 @@ namespace XCalendarApp.MicrosoftProvider
         /// </summary>
         public async Task<SyncEventsResponse> SyncEvents(string calendarId, int maxResults, DateTime syncStartDateTime, DateTime syncEndDateTime, string deltaToken, string skipToken)
         {
-            string relativeUrl = string.Format("/me/calendars/{0}/calendarview?startDateTime={1}&endDateTime={2}", calendarId, syncStartDateTime.ToRfc3339String(), syncEndDateTime.ToRfc3339String());
+            string relativeUrl = string.Format("/me/calendars/{0}/calendarview?startDateTime={1}&endDateTime={2}", WebUtility.UrlEncode(calendarId), syncStartDateTime.ToRfc3339String(), syncEndDateTime.ToRfc3339String());
             // The skip token wins when both are given, because it already carries the state of the
             // pass in progress.
             if (skipToken != null)
