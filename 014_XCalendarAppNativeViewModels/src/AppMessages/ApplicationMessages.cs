@@ -67,7 +67,10 @@ namespace XCalendarApp.Native.ViewModels.AppMessages
         {
             // Checkers added after the first fetch are only consulted on a later call with refresh
             // set to true, because the cached list is returned until then.
-            messageCheckers.Add(messageChecker);
+            lock (messageCheckers)
+            {
+                messageCheckers.Add(messageChecker);
+            }
         }
 
         /// <summary>
@@ -88,7 +91,12 @@ namespace XCalendarApp.Native.ViewModels.AppMessages
                 // Checkers are awaited one at a time in the order they were added, and the result
                 // keeps that order. If one throws, the exception propagates and the previous cache
                 // and count stay as they were.
-                foreach(IApplicationMessageChecker c in messageCheckers)
+                IApplicationMessageChecker[] checkers;
+                lock (messageCheckers)
+                {
+                    checkers = messageCheckers.ToArray();
+                }
+                foreach(IApplicationMessageChecker c in checkers)
                 {
                     List<IApplicationMessage> incoming_messages = await c.GetMessages();
                     newMessages.AddRange(incoming_messages);
