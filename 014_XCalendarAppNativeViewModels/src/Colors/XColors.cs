@@ -684,7 +684,7 @@ namespace XCalendarApp.Native.ViewModels.Colors
         /// </summary>
         public static readonly XColor Tomato = new XColor((byte)255, (byte)99, (byte)71);
 
-        public static readonly XColor Transparent = new XColor((byte)255, (byte)255, (byte)255);
+        public static readonly XColor Transparent = new XColor("00000000");
 
         /// <summary>
         /// Gets a system-defined color that has an ARGB value of #FF40E0D0.
