@@ -46,7 +46,7 @@ namespace XCalendarApp.Native.ViewModels.Common
             // 2029-03, ending at the close of that month's last week.
             var last = FirstDayOfApplication.AddYears(YearsOfHistory).AddYears(YearsInFuture);
             LastMonthOfApplication = new AppDate(last.Year, last.Month, 1);
-            LastDayOfApplication = last.AddMonths(1).AddDays(-1).GetLastDayOfWeek();
+            LastDayOfApplication = LastMonthOfApplication.AddMonths(1).AddDays(-1).GetLastDayOfWeek();
 
             int diffOfCal_Years = LastMonthOfApplication.Year - FirstMonthOfApplication.Year;
             int diffOfCal_Months = LastMonthOfApplication.Month - FirstMonthOfApplication.Month;
