@@ -304,7 +304,7 @@ namespace XCalendarApp.Native.ViewModels.Dialogs.Accounts
 				return true;
 			}
 
-			var appPassword = AccountSecurityInfo.Password;
+			var appPassword = AccountSecurityInfo.Password.TrimEnd();
 
 			// A 16-character password is taken as entered without dashes and is grouped in place,
 			// e.g. "abcdefghijklmnop" becomes "abcd-efgh-ijkl-mnop", and stored back.

@@ -201,7 +201,7 @@ namespace PrideTia.Apps.ViewModels.Dialogs.Accounts
             {
                 return true;
             }
-            var password = AccountSecurityInfo.Password;
+            var password = AccountSecurityInfo.Password.TrimEnd();
 
             // Automatically reformat raw does to match template
             if (password.Length == 16)
