@@ -124,13 +124,19 @@ namespace XCalendarApp.Native.ViewModels.ListView
             this.UpdateCalendarItemsInBackground();
         }
 
+        private readonly object updateDaysLock = new object();
+
         private void UpdateCalendarItemsInBackground()
         {
             ApplicationResponsiveness.RunInBackgroundNoWait(() =>
             {
                 try
                 {
-                    this.UpdateDays();
+                    // Rebuilds run one at a time, so the last to run reads the newest model state.
+                    lock (this.updateDaysLock)
+                    {
+                        this.UpdateDays();
+                    }
                 }
                 catch (Exception exc)
                 {

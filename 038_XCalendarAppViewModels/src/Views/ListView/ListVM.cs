@@ -183,13 +183,19 @@ namespace XCalendarApp.ViewModels.Views.ListView
         /// Runs without waiting so the caller's thread is not held up; any failure is routed to the
         /// fatal handler because nothing else observes the background task.
         /// </summary>
+        private readonly object updateDaysLock = new();
+
         private void UpdateCalendarItemsInBackground()
         {
             ThreadHelper.RunInBackgroundNoWait(() =>
             {
                 try
                 {
-                    UpdateDays();
+                    // Rebuilds run one at a time, so the last to run reads the newest model state.
+                    lock (updateDaysLock)
+                    {
+                        UpdateDays();
+                    }
                 }
                 catch (Exception ex)
                 {
