@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Globalization;
 using System.Collections.Specialized;
+using System.Threading;
 using XCalendarApp.Common.Colors;
 using XCalendarApp.Common.ExceptionHandling;
 using XCalendarApp.Common.Localization;
@@ -31,6 +32,9 @@ namespace XCalendarApp.Native.ViewModels.SearchView
 		const int MaxResultCount = 100;
 
 		protected IModel mModel;
+
+		private int searchGeneration;
+		private readonly object searchResultLock = new object();
 
 		public SearchVM()
 		{
@@ -72,6 +76,7 @@ namespace XCalendarApp.Native.ViewModels.SearchView
 		{
 			try
 			{
+				var generation = Interlocked.Increment(ref searchGeneration);
 				var result = new List<ICalendarItem>();
 				// Empty search text skips the model query, and SetResults then clears the list
 				// without a message.
@@ -84,7 +89,14 @@ namespace XCalendarApp.Native.ViewModels.SearchView
 						result = mModel.SearchCalendarItems(SearchText, Future, MaxResultCount);
 					});
 				}
-				SetResults(result);
+				lock (searchResultLock)
+				{
+					// Only the most recent search may publish its results.
+					if (generation == Volatile.Read(ref searchGeneration))
+					{
+						SetResults(result);
+					}
+				}
 			}
 			catch (Exception ex)
 			{
