@@ -389,9 +389,9 @@ namespace XCalendarApp.Native.ViewModels.Views.AppointmentView
             set
             {
                 this.SetProperty(ref isAllDay, value, nameof(IsAllDay));
-                // Single throws unless exactly one reminder option has the default minutes for the
-                // new all-day value. It also overwrites any reminder the user picked earlier.
-                ReminderSelected = ReminderOptions.Single(ro => ro.Minutes == GetReminderDefault(value));
+                // If no reminder option has the default minutes for the new all-day value, the
+                // current selection is kept. Otherwise it overwrites any reminder the user picked earlier.
+                ReminderSelected = ReminderOptions.FirstOrDefault(ro => ro.Minutes == GetReminderDefault(value)) ?? ReminderSelected;
                 IsTimeVisible = !value;
                 this.SetShowTimezoneButtonsVisibility();
                 // This applies when leaving all-day mode with start and end both at the same
