@@ -56,7 +56,7 @@ namespace XCalendarApp.Native.ViewModels.Views.AppointmentView
             set { SetProperty(ref isRecurrencyEnabled, value); }
         }
 
-        private List<DayCheckBoxModel> dayCheckBoxes = new List<DayCheckBoxModel>(DayCheckBoxModel.Instances);
+        private List<DayCheckBoxModel> dayCheckBoxes = DayCheckBoxModel.Instances.Select(d => new DayCheckBoxModel(d.DayOfWeek)).ToList();
 
         #endregion Visual State Properties
 
@@ -538,9 +538,9 @@ namespace XCalendarApp.Native.ViewModels.Views.AppointmentView
                 }
                 else
                 {
-                    // This writes the field without raising PropertyChanged, so the ordinal combo
-                    // may keep showing the previous selection until another notification arrives.
-                    this.ordinalDayComboSelectedItem = OrdinalDayComboItemsSource.First();
+                    // The first item of the new list is set through the property, so the ordinal
+                    // combo shows the selection that will be saved.
+                    OrdinalDayComboSelectedItem = OrdinalDayComboItemsSource.First();
                 }
             }
         }
