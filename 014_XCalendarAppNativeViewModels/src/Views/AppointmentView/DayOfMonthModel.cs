@@ -46,7 +46,7 @@ namespace XCalendarApp.Native.ViewModels.Views.AppointmentView
         {
             CustomDay = dayOption;
             System.DayOfWeek day;
-            if (Enum.TryParse(dayOption.ToString(), out day)) DayOfWeek = day;
+            if (Enum.TryParse(dayOption.ToString().TrimStart('_'), true, out day)) DayOfWeek = day;
         }
 
         public RecurrenceDayOfWeekType CustomDay { get; private set; }
