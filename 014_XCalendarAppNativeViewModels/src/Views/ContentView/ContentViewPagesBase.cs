@@ -143,7 +143,12 @@ namespace XCalendarApp.Native.ViewModels.Views.ContentView
         {
             // A snapshot copy is taken because this runs on a background thread while GetPage and
             // DestroyPage can change the pool.
-            foreach (var page in PagesPool.ToList())
+            List<T> snapshot;
+            lock (PagesPool)
+            {
+                snapshot = PagesPool.ToList();
+            }
+            foreach (var page in snapshot)
             {
                 if (IsUpdated(page, updateRange))
                 {
