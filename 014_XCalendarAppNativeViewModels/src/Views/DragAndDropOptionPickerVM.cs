@@ -309,7 +309,7 @@ namespace XCalendarApp.Native.ViewModels.Views
 			// The cast assumes every non-birthday calendar item found here is an appointment.
 			var appointment = (IAppointment)n;
 
-			if (!appointment.Calendar.Supported.IsSet(AppointmentSupportedType.Modifiable) || !appointment.Enabled.IsSet(AppointmentSupportedType.ReadOnly))
+			if (!appointment.Calendar.Supported.IsSet(AppointmentSupportedType.Modifiable) || appointment.Enabled.IsSet(AppointmentSupportedType.ReadOnly))
 			{
 				await Alert.ShowError(Localizer.GetString("DragDropReadOnlyNotAllowed", appointment.ReadOnlyReason));
 				return null;
