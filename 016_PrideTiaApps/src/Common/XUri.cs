@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Net;
 using BraneLin.Apps.Common.Apps;
 using BraneLin.Apps.Common.DependencyServices;
@@ -76,7 +77,7 @@ public static class XUri
     /// <summary>
     /// Example: 5 March 2024 becomes "2024-03-05". The format has no culture-dependent parts.
     /// </summary>
-    public static Uri CreateAddNewTaskUri(DateTime date) => CreateAddNewTaskUri(date.ToString("yyyy-MM-dd"));
+    public static Uri CreateAddNewTaskUri(DateTime date) => CreateAddNewTaskUri(date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
 
     public enum TaskListType
     {

@@ -340,7 +340,7 @@ public class MainVM : VMBase
                 {
                     // The task link carries the current date as text, so the task app creates the
                     // task on that day.
-                    string url = XUri.CreateAddNewTaskUri(CurrentDate.ToString()).ToString();
+                    string url = XUri.CreateAddNewTaskUri(CurrentDate.DateTime).ToString();
                     await XDependencyService.Get<IAppLauncher>().OpenUrl(url);
                 }
             }
