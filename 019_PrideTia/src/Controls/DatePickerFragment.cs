@@ -14,7 +14,7 @@ namespace Controls
     /// Same dialog as NullableDatePickerFragment, except that a start date is required and the
     /// result is a DateTime.
     /// </summary>
-    public class DatePickerFragment : DialogFragment, DatePickerDialog.IOnDateSetListener
+    public class DatePickerFragment : AndroidX.Fragment.App.DialogFragment, DatePickerDialog.IOnDateSetListener
     {
         //==============================================================================
         #region Private Fields
@@ -32,6 +32,11 @@ namespace Controls
         #endregion
         //==============================================================================
         #region Constructors
+
+        public DatePickerFragment()
+        {
+            defaultDate = DateTime.Today;
+        }
 
         public DatePickerFragment(DateTime defaultDate, DateTime? minimumDateTime, DayOfWeek? firstDayOfWeek)
         {

@@ -25,6 +25,10 @@ public class NullableTimePickerFragment : DialogFragment, IOnTimeSetListener
     
     public event Action <TimeOnly> TimeSelectedHandler;
 
+    public NullableTimePickerFragment ()
+    {
+    }
+
     public NullableTimePickerFragment (TimeOnly? defaultTime, bool is24HourView) 
     {
         _defaultTime = defaultTime;
