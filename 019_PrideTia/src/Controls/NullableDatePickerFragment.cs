@@ -17,7 +17,7 @@ namespace Controls
     /// Date dialog that opens on the given date, or on today when none is given, and reports the
     /// picked day as a DateOnly.
     /// </summary>
-    public class NullableDatePickerFragment : DialogFragment, DatePickerDialog.IOnDateSetListener
+    public class NullableDatePickerFragment : AndroidX.Fragment.App.DialogFragment, DatePickerDialog.IOnDateSetListener
     {
         //==============================================================================
         #region Private Fields
@@ -35,6 +35,10 @@ namespace Controls
         #endregion
         //==============================================================================
         #region Constructors
+
+        public NullableDatePickerFragment()
+        {
+        }
 
         public NullableDatePickerFragment(DateOnly? defaultDate, DateTime? minimumDateTime, DayOfWeek? firstDayOfWeek)
         {
