@@ -70,7 +70,7 @@ public class ConnectCaldavAccountDialogFragment : DialogFragmentBase<ConnectCald
 
             if (ViewModel.ShowPassword)
             {
-                this.txtPassword.InputType = Android.Text.InputTypes.TextVariationVisiblePassword;
+                this.txtPassword.InputType = Android.Text.InputTypes.ClassText | Android.Text.InputTypes.TextVariationVisiblePassword;
             }
             btnAdvanced.Visibility = ViewModel.ShowAdvancedButton.ToVisibility();
             // The spinner and the switch both follow ShowAdvancedFields, and the property handler
