@@ -22,7 +22,7 @@ public class ConnectOAuthSecureAccountDialogManager
     private string? defaultBrowserPackageLabel;
 
     /// <summary>
-    /// One instance per process, tied to the main activity that is current at first use.
+    /// One instance per process, using the main activity that is current when it is warmed up or shown.
     /// </summary>
     public static ConnectOAuthSecureAccountDialogManager Instance => instance ?? (instance = new ConnectOAuthSecureAccountDialogManager());
 
@@ -50,13 +50,25 @@ public class ConnectOAuthSecureAccountDialogManager
         }
     }
 
+    private void refreshMainActivity()
+    {
+        var mainActivity = XDependencyService.Get<IMainActivityAccessor>().MainActivity;
+        if (mainActivity != null && mainActivity != _mainActivity)
+        {
+            _mainActivity = mainActivity;
+            this.oAuthCustomTabsActivityManager = new AGM.CustomTabsActivityManager(_mainActivity);
+        }
+    }
+
     public void Warmup() 
     {
+        refreshMainActivity();
         oAuthCustomTabsActivityManager.Warmup(0);
     }
 
     public void Show(PrideTia.Apps.ViewModels.Dialogs.Accounts.ConnectOAuthAccountDialogVM viewModel)
     {
+        refreshMainActivity();
         checkDefaultBrowser();
 
         // Kept so OnOAuthUrl knows which sign-in the redirect belongs to.
