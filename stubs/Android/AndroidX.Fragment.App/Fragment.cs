@@ -134,6 +134,8 @@ namespace AndroidX.Fragment.App
 
         public void Dismiss() => DismissInternal();
 
+        public void DismissAllowingStateLoss() => DismissInternal();
+
         private void DismissInternal()
         {
             if (_dismissed) return;

@@ -16,6 +16,10 @@ public class ReviewAppDialogFragment : AndroidX.Fragment.App.DialogFragment
 {
     private ReviewAppDialogVM ViewModel { get; set; }
 
+    public ReviewAppDialogFragment()
+    {
+    }
+
     public ReviewAppDialogFragment(ReviewAppDialogVM viewModel)
     {
         ViewModel = viewModel;
@@ -41,6 +45,13 @@ public class ReviewAppDialogFragment : AndroidX.Fragment.App.DialogFragment
     {
         try
         {
+            if (ViewModel == null)
+            {
+                // Re-created by the system without its view model: close the prompt.
+                DismissAllowingStateLoss();
+                return null;
+            }
+
             View view = inflater.Inflate(Resource.Layout.ReviewApp, container, false);
 
             view.FindViewById<TextView>(Resource.Id.titleRateThisApp).Text = ViewModel.Title;
