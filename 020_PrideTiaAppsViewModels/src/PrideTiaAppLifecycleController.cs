@@ -282,19 +282,26 @@ namespace PrideTia.Apps.ViewModels
 		/// </summary>
 		private async void ShowStartupDialogs(Uri? uri)
 		{
-			if (this.OpenStartupIntent(uri))
+			try
 			{
-				return;
-			}
+				if (this.OpenStartupIntent(uri))
+				{
+					return;
+				}
 
-			await CheckWidgetErrorDialog();
-			await CheckNewFeaturesDialog();
-			await CheckFirstStartupDialog();
-			await CheckAllowNotificationsDialog();
-			await CheckNoAccountsDialog();
-			await CheckStartupMessage();
-			await CheckDeprecatedMSAccounts();
-			await CheckApplicationMessages();
+				await CheckWidgetErrorDialog();
+				await CheckNewFeaturesDialog();
+				await CheckFirstStartupDialog();
+				await CheckAllowNotificationsDialog();
+				await CheckNoAccountsDialog();
+				await CheckStartupMessage();
+				await CheckDeprecatedMSAccounts();
+				await CheckApplicationMessages();
+			}
+			catch (Exception ex)
+			{
+				GlobalExceptionHandler.HandleUnexpectedError(ex, "ShowStartupDialogs");
+			}
 		}
 
 		private async Task CheckWidgetErrorDialog()
