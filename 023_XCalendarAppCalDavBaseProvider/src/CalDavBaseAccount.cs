@@ -312,9 +312,9 @@ namespace XCalendarApp.CalDavBaseProvider
                         List<string> deletedHrefs = new List<string>();
                         foreach (CachedCalDavBaseAppointment appointment in localEvents)
                         {
-                            // Deletion is decided by etag, not href: a local item is removed when
-                            // its etag no longer appears anywhere in the server list.
-                            if (allEtags.All(tuple => tuple.Item2 != appointment.ProviderItem.ETag))
+                            // Deletion is decided by href: a local item is removed when its href
+                            // no longer appears anywhere in the server list.
+                            if (allEtags.All(tuple => tuple.Item1 != appointment.ProviderItem.HRef))
                             {
                                 deletedHrefs.Add(appointment.ProviderItem.HRef);
                             }
