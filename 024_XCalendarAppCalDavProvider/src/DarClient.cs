@@ -96,13 +96,12 @@ public class DavBasicConnection : IConnection
                 // new address.
                 if (httpEx.HasHttpStatusCode(HttpStatusCode.Found) || httpEx.HasHttpStatusCode(HttpStatusCode.Moved))
                 {
-                    // With no Location or no redirects left, this falls through and is reported as
-                    // a request failure.
-                    if (httpEx.Location != null && maxRedirects > 0)
+                    // With no usable Location or no redirects left, this falls through and is
+                    // reported as a request failure.
+                    if (httpEx.Location != null && maxRedirects > 0
+                        && Uri.TryCreate(url, httpEx.Location, out var newUrl))
                     {
-                        // Location is taken as an absolute address; a relative one makes this
-                        // constructor throw, and that escapes the catch.
-                        var newUrl = new Uri(httpEx.Location);
+                        // Location is resolved against the current address, so relative ones work.
                         return await this.Request(newUrl, httpMethod, contentType, requestContent, requestHeaders, maxRedirects - 1);
                     }
                 }
