@@ -75,7 +75,7 @@ namespace XCalendarApp.CalDavProvider
                     if ((httpException.HasHttpStatusCode(HttpStatusCode.Found) || httpException.HasHttpStatusCode(HttpStatusCode.Moved)) 
                         && httpException.Location != null && maxRedirects > 0)
                     {
-                        var target = new Uri(httpException.Location);
+                        var target = new Uri(url, httpException.Location);
                         // Origin is compared on scheme, host and port, ignoring case, so an
                         // https-to-http hop also counts as a different origin.
                         var sameOrigin = Uri.Compare(url, target, UriComponents.SchemeAndServer, UriFormat.Unescaped,
