@@ -61,9 +61,14 @@ namespace XCalendarApp.CalDavProvider.Google
             // success.
             if (url.Contains(ACCESS_TOKEN))
             {
-                // Takes everything after the first "code=" up to the end of the URL, so any later
-                // parameters stay attached to the code.
+                // Takes everything after the first "code=" up to the next parameter, the fragment or
+                // the end of the URL.
                 var accessCode = url.Substring(url.IndexOf(ACCESS_TOKEN) + ACCESS_TOKEN.Length);
+                var codeEnd = accessCode.IndexOfAny(new[] { '&', '#' });
+                if (codeEnd >= 0)
+                {
+                    accessCode = accessCode.Substring(0, codeEnd);
+                }
                 Logger.LogDebug(Common.Logging.Module.CalDavGoogle, "Authorization code received");
 
                 return await GetAccessToken(accessCode);
