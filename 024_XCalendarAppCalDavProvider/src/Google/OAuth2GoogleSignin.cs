@@ -42,9 +42,13 @@ public class OAuth2GoogleSignin : OAuth2SigninBase
     {
         if (url.Contains(ACCESS_TOKEN))
         {
-            // Takes everything after the first "code=", so any parameters that follow remain in
-            // the code.
+            // Takes the text after the first "code=" up to the next parameter, if any.
             string authorizationCode = url.Substring(url.IndexOf(ACCESS_TOKEN, StringComparison.Ordinal) + ACCESS_TOKEN.Length);
+            int codeEnd = authorizationCode.IndexOf('&');
+            if (codeEnd >= 0)
+            {
+                authorizationCode = authorizationCode.Substring(0, codeEnd);
+            }
             Logger.LogDebug(BraneLin.Apps.Common.Logging.Module.Account, "Authorization code received");
 
             return await GetAccessToken(authorizationCode);
