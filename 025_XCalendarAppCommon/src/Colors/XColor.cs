@@ -66,13 +66,13 @@ namespace XCalendarApp.Common.Colors
 
     public override bool Equals(object obj)
     {
-      // Field-by-field value equality from ValueType, including the Value string.
-      return base.Equals(obj);
+      // Equal when the ARGB values match, whatever text the colour was built from.
+      return obj is XColor other && other.IntValue == IntValue;
     }
 
     public override int GetHashCode()
     {
-      return base.GetHashCode();
+      return IntValue;
     }
 
     public override string ToString()
