@@ -39,7 +39,7 @@ namespace XCalendarApp.Common.ExceptionHandling.Plugins
                             var value = data[key];
 
                             var keyString = key?.ToString();
-                            var valueString = value?.ToString();
+                            var valueString = value?.ToString() ?? "";
 
                             // Only listed Data keys are sent, so OsVersion added by the handler is
                             // left out. ContainsKey skips keys whose text is already present.
