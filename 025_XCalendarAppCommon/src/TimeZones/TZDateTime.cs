@@ -444,8 +444,8 @@ namespace XCalendarApp.Common.Timezones.DateTimes
 		public int CompareTo(object obj)
 		{
             DateTime dt = this.DateTime;
-            // Unlike the typed overload, this ignores zones and compares raw wall-clock values.
-            return dt.CompareTo(((TZDateTime)obj).DateTime);
+            // Same ordering as the typed overload, converting zones when they differ.
+            return CompareTo((TZDateTime)obj);
         }
 
 		public int CompareTo(TZDateTime other)
