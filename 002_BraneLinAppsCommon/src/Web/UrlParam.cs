@@ -25,6 +25,10 @@ public class UrlParam
         {
             i = url.IndexOf('#', StringComparison.Ordinal);
         }
+        else if (url.IndexOf('#', i) >= 0)
+        {
+            url = url.Substring(0, url.IndexOf('#', i));
+        }
 
         if (i >= 0)
         {

@@ -22,6 +22,10 @@ namespace XCalendarApp.Common.Web
             {
                 questionMark = url.IndexOf('#');
             }
+            else if (url.IndexOf('#', questionMark) >= 0)
+            {
+                url = url.Substring(0, url.IndexOf('#', questionMark));
+            }
 
             if (questionMark >= 0)
             {
