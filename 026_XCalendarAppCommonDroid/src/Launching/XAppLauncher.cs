@@ -29,7 +29,7 @@ namespace XCalendarApp.Common.Droid.Launching
         }
         public void OpenMailApp(string to, string subject, string body = "")
         {
-            string url = $"mailto:{to}?subject={System.Uri.EscapeUriString(subject)}&body={System.Uri.EscapeUriString(body)}";
+            string url = $"mailto:{to}?subject={System.Uri.EscapeDataString(subject)}&body={System.Uri.EscapeDataString(body)}";
             OpenUrl(url);
         }
         public void OpenStoreReview()
