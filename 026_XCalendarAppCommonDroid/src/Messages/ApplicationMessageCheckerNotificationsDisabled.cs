@@ -55,7 +55,7 @@ namespace XCalendarApp.Common.Droid.Messages
 				}
 				// Are notifications heads-up?
 				var channelImportance = notificationManager.Importance;
-				return !(channelImportance >= NotificationImportance.None && channelImportance < NotificationImportance.Default);
+				return channelImportance >= NotificationImportance.None && channelImportance < NotificationImportance.Default;
 			}
 
 			return false;
