@@ -45,6 +45,7 @@ namespace XCalendarApp.Common.Droid.Net
 			{
 				return new XAndroidNet.AndroidClientHandler()
 				{
+					Credentials = serverCredential != null ? new NetworkCredential(serverCredential.UserName, serverCredential.Password, serverCredential.Domain) : null,
 					UseCookies = false,
 					AutomaticDecompression = DecompressionMethods.GZip,
 					AllowAutoRedirect = allowAutoRedirect,
