@@ -422,10 +422,27 @@ namespace XCalendarApp.GoogleProvider
                     displayName = person.DisplayName,
                     email = person.EmailAddress,
                     organizer = false,                    
+                    responseStatus = GetResponseStatus(person.Response),
                 });
             }
 
             return attendees;
+        }
+
+        private static string GetResponseStatus(RsvpType response)
+        {
+            switch (response)
+            {
+                case RsvpType.NotReplied:
+                    return "needsAction";
+                case RsvpType.Accept:
+                    return "accepted";
+                case RsvpType.Tentative:
+                    return "tentative";
+                case RsvpType.Decline:
+                    return "declined";
+            }
+            return null;
         }
 
         public static PatchEvent CreatePatchEvent(string id, IAppointmentFields fields, Event providerItem, CachedGoogleCalendar calendar)
@@ -532,7 +549,8 @@ namespace XCalendarApp.GoogleProvider
                 if(calendar.ProviderCalendarItem != null)
                 {
                     // calendar default reminders with methods other than popup are not supported by dallaLin, so we need to add them here to have them preserved locally and when we upload the patchEvent
-                    var defaultCalendarEmailReminders = AddNonPopupReminders(calendar.ProviderCalendarItem.defaultReminders);
+                    var defaultCalendarEmailReminders = AddNonPopupReminders(calendar.ProviderCalendarItem.defaultReminders)
+                        .Where(d => !reminder.overrides.Any(o => string.Equals(o.method, d.method, StringComparison.OrdinalIgnoreCase) && o.minutes == d.minutes)).ToList();
                     reminder.overrides.AddRange(defaultCalendarEmailReminders);
                 }
             }
