@@ -65,11 +65,11 @@ namespace XCalendarApp.GoogleProvider {
         apiEndpoint += $"&timeMin={timeMin.Value.ToRfc3339String()}";
       }
       if (!string.IsNullOrEmpty(syncToken)) {
-        // The sync token is appended without URL encoding, unlike the ids in the path.
-        apiEndpoint += $"&syncToken={syncToken}";
+        // The sync token is URL encoded, like the ids in the path.
+        apiEndpoint += $"&syncToken={WebUtility.UrlEncode(syncToken)}";
       }
       if (!string.IsNullOrEmpty(pageToken)) {
-        apiEndpoint += $"&pageToken={pageToken}";
+        apiEndpoint += $"&pageToken={WebUtility.UrlEncode(pageToken)}";
       }
       return await RequestGoogleData<EventsResponse>(apiEndpoint);
     }
@@ -160,12 +160,12 @@ namespace XCalendarApp.GoogleProvider {
       // Without a sync token a full listing is made and a new token is requested for the next
       // incremental read.
       if (!string.IsNullOrEmpty(syncToken)) {
-        apiEndpoint += $"&syncToken={syncToken}";
+        apiEndpoint += $"&syncToken={WebUtility.UrlEncode(syncToken)}";
       } else {
         apiEndpoint += "&requestSyncToken=true";
       }
       if (!string.IsNullOrEmpty(pageToken)) {
-        apiEndpoint += $"&pageToken={pageToken}";
+        apiEndpoint += $"&pageToken={WebUtility.UrlEncode(pageToken)}";
       }
 
       return await GetData<ConnectionsResponse>(baseUrl, apiEndpoint);
