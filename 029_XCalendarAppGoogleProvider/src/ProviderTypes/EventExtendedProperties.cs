@@ -15,6 +15,7 @@ namespace XCalendarApp.GoogleProvider.ProviderTypes {
     //       properties is limited. If the provider extends this limit an error is returned 
     //      (please see official api documentation), Google: and the event is not updated."
     //http://stackoverflow.com/questions/10364090/google-calendar-api-v3-extended-properties-and-etags
+    [JsonProperty("private")]
     public Dictionary<string, string>? Private;
 
     /// <summary>
