@@ -322,11 +322,11 @@ namespace XCalendarApp.ICal
                 return new TZDateTime(untilDate, TimeZoneId.Undefined);
             }
 
-            // AdjustToUniversal keeps the Z time as UTC; its ticks are then tied to the start's
-            // zone id.
+            // AdjustToUniversal keeps the Z time as UTC; it is then tied to the UTC zone id.
             if (DateTime.TryParseExact(untilString, FormatUtcDateTime, null, System.Globalization.DateTimeStyles.AdjustToUniversal, out untilDate))
             {
-                return new TZDateTime(untilDate.Ticks, startTimezoneId);
+                var utcTimezone = TimeZoneHelper.Instance.GetTimeZone("UTC");
+                return new TZDateTime(untilDate, utcTimezone.DallaLinId);
             }
 
             if (DateTime.TryParseExact(untilString, FormatZoneDateTime, null, System.Globalization.DateTimeStyles.None, out untilDate))
