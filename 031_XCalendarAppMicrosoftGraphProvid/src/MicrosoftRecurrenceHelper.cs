@@ -41,12 +41,12 @@ public class MicrosoftRecurrenceHelper
         }
         if (microsoftPattern.Type == "absoluteYearly")
         {
-            // Yearly patterns are built with an interval of 1 whatever the service sent.
-            pattern = new RecurrencePatternAbsoluteYearly(1, ending, microsoftPattern.DayOfMonth, microsoftPattern.Month, false);
+            // Yearly patterns are built with the interval the service sent.
+            pattern = new RecurrencePatternAbsoluteYearly(microsoftPattern.Interval, ending, microsoftPattern.DayOfMonth, microsoftPattern.Month, false);
         }
         if (microsoftPattern.Type == "relativeYearly")
         {
-            pattern = new RecurrencePatternRelativeYearly(1, ending, MicrosoftDayOfWeekTypeToRecurrenceDayOfWeekType(microsoftPattern.DaysOfWeek), DayOfWeekIndexToInt(microsoftPattern.Index), microsoftPattern.Month);
+            pattern = new RecurrencePatternRelativeYearly(microsoftPattern.Interval, ending, MicrosoftDayOfWeekTypeToRecurrenceDayOfWeekType(microsoftPattern.DaysOfWeek), DayOfWeekIndexToInt(microsoftPattern.Index), microsoftPattern.Month);
         }
         return pattern;
     }
