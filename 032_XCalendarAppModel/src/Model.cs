@@ -559,9 +559,9 @@ namespace XCalendarApp.Model
 
         if (results.Count < maxResults)
         {
-          // Accounts is cast to ICalendarAccount here, so a non-calendar account in the list
-          // throws InvalidCastException.
-          foreach (ICalendarAccount account in Accounts.ToList())
+          // Only calendar accounts are searched here, so a non-calendar account in the list
+          // is skipped.
+          foreach (ICalendarAccount account in CalendarAccounts.ToList())
           {
             if (account.AccountID != preferredAccount.AccountID)
             {
@@ -670,7 +670,7 @@ namespace XCalendarApp.Model
 
     public void ResetHistory()
     {
-      foreach (ICalendarAccount account in Accounts.ToList())
+      foreach (ICalendarAccount account in CalendarAccounts.ToList())
       {
         account.ResetHistory();
       }
