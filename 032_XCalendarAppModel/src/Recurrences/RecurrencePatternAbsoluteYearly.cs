@@ -76,17 +76,27 @@ namespace XCalendarApp.Model.Recurrences
             }
         }
 
+        private TZDateTime? TryGetAbsDateTime(TZDateTime startDateTime)
+        {
+            if (this.DayOfMonth > DateTime.DaysInMonth(startDateTime.Year, this.MonthOfYear))
+            {
+                return null;
+            }
+
+            return GetAbsDateTime(startDateTime);
+        }
+
         public override TZDateTime GetPatternStartDateTime(TZDateTime startDateTime)
         {
             // A start already on the pattern date is returned unchanged; otherwise years are tried
             // at Interval steps until the pattern date is not earlier than the start.
-            if (GetAbsDateTime(startDateTime) != startDateTime)
+            if (TryGetAbsDateTime(startDateTime) != startDateTime)
             {
                 TZDateTime? result = null;
                 var tryno = 0;
                 while (true)
                 {
-                    result = GetAbsDateTime(startDateTime.AddYears(tryno * this.Interval));
+                    result = TryGetAbsDateTime(startDateTime.AddYears(tryno * this.Interval));
                     tryno++;
 
                     // Caps the search at 100 tries so a pattern date that never reaches the start
