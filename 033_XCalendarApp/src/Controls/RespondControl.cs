@@ -25,8 +25,8 @@ namespace Controls
 		/// adding to them.
 		/// </summary>
 		public Action<RsvpType> Click;
-		Color respondBackgroundColor;
-		Color respondSelectedColor;
+		Color respondBackgroundColor = Color.White;
+		Color respondSelectedColor = Color.Red;
 		RsvpType rsvpStatus;
 
 		public RespondControl(Context context, RsvpType rsvpStatus) : base(context)
