@@ -45,8 +45,8 @@ namespace XCalendarApp.Native.Droid.BackgroundTasks
                 // The caller waits on this; OnHandleWork releases it.
                 mRunningSemaphore = new SemaphoreSlim(0);
 
-                // If enqueueing fails, the exception is only printed and the semaphore is never
-                // released, so the caller keeps waiting while holding the lock.
+                // If enqueueing fails, the exception is printed and the semaphore is released,
+                // so the caller stops waiting and gives up the lock.
                 StartSyncTaskService();
 
                 // hang around until the service is complete
@@ -91,6 +91,7 @@ namespace XCalendarApp.Native.Droid.BackgroundTasks
             catch (System.Exception ex)
             {
                 System.Console.WriteLine("Exception: {0}", ex.Message);
+                mRunningSemaphore?.Release(1);
             }
         }
 
