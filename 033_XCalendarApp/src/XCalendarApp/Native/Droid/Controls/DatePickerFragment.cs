@@ -14,7 +14,7 @@ namespace XCalendarApp.Native.Droid.Controls
     /// Date dialog that starts on defaultDate, can block days before minimumDateTime, and reports
     /// the chosen date through DateSelectedHandler.
     /// </summary>
-    public class DatePickerFragment : DialogFragment, DatePickerDialog.IOnDateSetListener
+    public class DatePickerFragment : AndroidX.Fragment.App.DialogFragment, DatePickerDialog.IOnDateSetListener
     {
         private DateTime defaultDate;
         private DateTime? minimumDateTime;
@@ -25,6 +25,11 @@ namespace XCalendarApp.Native.Droid.Controls
             this.defaultDate = defaultDate;
             this.minimumDateTime = minimumDateTime;
             this.firstDayOfWeek = firstDayOfWeek;
+        }
+
+        public DatePickerFragment()
+        {
+            defaultDate = DateTime.Today;
         }
 
         public event Action<DateTime> DateSelectedHandler;

@@ -11,7 +11,7 @@ namespace XCalendarApp.Native.Droid.Controls
     /// Time dialog that keeps the date part of defaultTime and replaces hour and minute with the
     /// chosen ones.
     /// </summary>
-    public class TimePickerFragment : DialogFragment, TimePickerDialog.IOnTimeSetListener
+    public class TimePickerFragment : AndroidX.Fragment.App.DialogFragment, TimePickerDialog.IOnTimeSetListener
     {
         private DateTime defaultTime;
         private bool is24HourView;
@@ -20,6 +20,11 @@ namespace XCalendarApp.Native.Droid.Controls
         {
             this.defaultTime = defaultTime;
             this.is24HourView = is24HourView;
+        }
+
+        public TimePickerFragment()
+        {
+            defaultTime = DateTime.Now;
         }
 
         public event Action<DateTime> TimeSelectedHandler;
