@@ -227,6 +227,8 @@ public class DayView : LinearLayout, IContentPageView<DayVM>
       }
     };
 
+    wholeDayBackground.Drag += WholeDayBackground_Drag;
+
     gridLayout.AddViewInGrid(wholeDayBackground, 1, 1, 1, 1, WholeDayAppointmentViewMargin);
 
     return gridLayout;
