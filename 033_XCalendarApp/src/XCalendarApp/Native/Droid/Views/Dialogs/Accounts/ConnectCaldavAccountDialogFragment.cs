@@ -64,7 +64,7 @@ namespace XCalendarApp.Native.Droid.Views.Dialogs.Accounts {
 				// Only switches to a visible-password input type; otherwise the layout's own input
 				// type stays.
 				if( ViewModel.ShowPassword ) {
-					txtPassword.InputType = InputTypes.TextVariationVisiblePassword;
+					txtPassword.InputType = InputTypes.ClassText | InputTypes.TextVariationVisiblePassword;
 				}
 
 				btnAdvanced.Visibility = ViewModel.ShowAdvancedButton.ToVisibility();
