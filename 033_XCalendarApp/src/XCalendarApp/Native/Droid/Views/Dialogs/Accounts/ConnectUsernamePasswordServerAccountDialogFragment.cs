@@ -58,7 +58,7 @@ namespace XCalendarApp.Native.Droid.Views.Dialogs.Accounts
                 {
                     // Replaces the whole input type, so the password shows as plain text. Without
                     // ShowPassword, the layout's own input type stays in effect.
-                    txtPassword.InputType = InputTypes.TextVariationVisiblePassword;
+                    txtPassword.InputType = InputTypes.ClassText | InputTypes.TextVariationVisiblePassword;
                 }
 
                 btnHelp.Click += BtnHelp_Click;
