@@ -357,6 +357,9 @@ namespace XCalendarApp.Native.Droid.Views.MonthView
             if (numberOfAppointmentRows > 8) {
                 numberOfAppointmentRows = 8;
             }
+            if (numberOfAppointmentRows < 0) {
+                numberOfAppointmentRows = 0;
+            }
 
             RowDefinition[] newRowDefintions = new RowDefinition[numberOfAppointmentRows + 1];
             newRowDefintions[0].Height = LayoutManager.MonthViewSubHeaderHeight;
