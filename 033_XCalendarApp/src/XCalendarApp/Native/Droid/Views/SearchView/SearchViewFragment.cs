@@ -82,6 +82,13 @@ namespace XCalendarApp.Native.Droid.Views.SearchView
                 this.tabSearch.SetTabTextColors(headerTextColor.WithAlpha(179).ToArgb(), resultsTabTextColor);
                 this.tabSearch.SetSelectedTabIndicatorColor(resultsTabTextColor);
 
+                // results already held by the view model
+                if (ViewModel.Results != null)
+                {
+                    this.adapter = new SearchResultAdapter(MainActivity.Instance, ViewModel.Results);
+                    this.searchResults.Adapter = this.adapter;
+                }
+
                 // bind event handling
                 this.txtSearch.TextChanged += TxtSearch_TextChanged;
                 this.tabSearch.TabSelected += TabSearch_TabSelected;
