@@ -94,6 +94,7 @@ namespace XCalendarApp.Native.Droid.Widgets
             SetHeaderData(widgetDate, widgetId, monthVM, remoteViews, backgroundColor, textColor);
 
             createRowWidgets(maxAppointmentRows, out int rows_widget, out int[] rowsWidgets);
+            maxAppointmentRows = rowsWidgets.Length;
 
             // Old week rows are cleared so that repeated updates do not stack up duplicate weeks.
             remoteViews.RemoveAllViews(Resource.Id.panelWeeks);
