@@ -86,7 +86,10 @@ namespace XCalendarApp.Native.Droid
                 // (null, false) result hands back no fragment, so repeated requests do not stack
                 // copies of the same dialog.
                 if (GetCurrentDialogFragment() is WidgetSettingsDialogFragment)
+                {
+                    waitSemaphore?.Release();
                     return (null, false);
+                }
 
                 var dialog = new WidgetSettingsDialogFragment();
                 dialog.Init(vm, waitSemaphore);

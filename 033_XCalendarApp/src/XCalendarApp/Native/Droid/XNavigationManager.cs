@@ -287,10 +287,11 @@ namespace XCalendarApp.Native.Droid
                     {
                         // If the widget settings dialog is already on top, a second copy is not
                         // stacked on it. The method returns without showing anything, and the
-                        // semaphore is not released on this path.
+                        // semaphore is released so a waiting caller continues.
                         if(MainActivity.Instance.GetCurrentDialogFragment() is WidgetSettingsDialogFragment)
                         {
                             //The widgetSettingsDialogVM is already visible
+                            waitSemaphore?.Release();
                             return;
                         }
                         else
