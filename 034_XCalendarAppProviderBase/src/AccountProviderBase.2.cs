@@ -959,6 +959,7 @@ namespace XCalendarApp.ProviderBase
                 using (var trans = uow.StartTransaction("SyncSendAppointmentDelete"))
                 {
                     DeleteAppointmentAndExpanded(trans, appointment);
+                    trans.Commit();
                 }
             }
         }
