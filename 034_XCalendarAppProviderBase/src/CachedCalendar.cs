@@ -116,12 +116,12 @@ namespace XCalendarApp.ProviderBase
         }
 
         /// <summary>
-        /// The hash is per-instance, so two instances that Equals calls equal usually hash
-        /// differently; hashed collections will treat restored copies as distinct.
+        /// The hash is taken from CalendarID, so two instances that Equals calls equal hash
+        /// the same; hashed collections will treat restored copies as one.
         /// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return this.CalendarID.GetHashCode();
         }
     }
 }
