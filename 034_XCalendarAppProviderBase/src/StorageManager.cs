@@ -92,6 +92,7 @@ namespace XCalendarApp.ProviderBase {
 
         public TCachedCalendar GetCalendar(UnitOfWork unitOfWork, Guid calendarID) {
             CalendarEntity calendarEntity = unitOfWork.Calendars.Get(calendarID);
+            if (calendarEntity == null) return default(TCachedCalendar);
             List<CalendarEntity> lstCalendarEntity = new List<CalendarEntity> { calendarEntity };
             // The list holds exactly one entity, so the result is the single converted calendar.
             return EntitiesToCached(lstCalendarEntity).FirstOrDefault();
