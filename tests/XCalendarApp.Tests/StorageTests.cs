@@ -68,6 +68,26 @@ public class StorageTests : IDisposable
         Assert.Equal(Enumerable.Range(0, 5).Select(i => first.AddDays(i)), occurrences.Select(o => o.AppStartDateTime.ToAppDate()).OrderBy(d => d));
     }
 
+    [Fact]
+    public async Task Search_LeavesOutUnansweredInvites_WhileTheyAreHidden()
+    {
+        var account = await CreateAccount();
+        _services.GetRequiredService<ApplicationSettings>().ShowUnansweredInvites = false;
+        var day = AppDate.Today.AddDays(2);
+        foreach (var (subject, rsvp) in new[] { ("Review accepted", RsvpType.Accept), ("Review unanswered", RsvpType.NotReplied) })
+        {
+            account.AddAppointment(account.Calendars.Single(), new CachedAppointmentFields
+            {
+                Subject = subject,
+                StartDateTime = new TZDateTime(day.Year, day.Month, day.Day, 10, 0, 0),
+                EndDateTime = new TZDateTime(day.Year, day.Month, day.Day, 11, 0, 0),
+                RsvpStatus = rsvp,
+            }, out _);
+        }
+
+        Assert.Equal(new[] { "Review accepted" }, Search("Review").Select(i => i.Subject));
+    }
+
     private async Task<TestAccount> CreateAccount()
     {
         // As 022 AccountFactory and 032 Model.AddNewAccount do: create, then store with Init.

@@ -101,7 +101,8 @@ namespace XCalendarApp.QueryHandlers.Handlers.CalendarItems
                          Environment.NewLine +
                          "WHERE (d.Subject like ? OR d.Location like ?)" +
                          Environment.NewLine +
-                         $"{sqlCategoryExclude}";
+                         $"{sqlCategoryExclude}" +
+                         "AND d.RsvpStatus IN (" + string.Join(",", rsvpStatus.Select(_ => "?")) + ")" + Environment.NewLine;
             if (future)
             {
                 sql += "AND d.EndDateTimeUtcTicks > ? ORDER BY d.StartDateTimeUtcTicks" + Environment.NewLine;
@@ -120,9 +121,12 @@ namespace XCalendarApp.QueryHandlers.Handlers.CalendarItems
             using (var con = new DbConnection(_database))
             {
                 // Parameter order follows the placeholders: subject pattern, location pattern, the
-                // current tick count for the date test, then the row limit.
-                caleListExpanded = con.Query<CIExpandedDataEntity>(sql, searchText, searchText, UtcDateTime.Now.Ticks,
-                    maxResults);
+                // RSVP values, the current tick count for the date test, then the row limit.
+                var args = new List<object> { searchText, searchText };
+                args.AddRange(rsvpStatus.Select(t => (object)(int)t));
+                args.Add(UtcDateTime.Now.Ticks);
+                args.Add(maxResults);
+                caleListExpanded = con.Query<CIExpandedDataEntity>(sql, args.ToArray());
             }
 
             // Emoji are added after loading, so they are never part of what the search text is
