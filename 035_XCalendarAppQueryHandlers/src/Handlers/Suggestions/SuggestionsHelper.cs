@@ -20,7 +20,7 @@ public class SuggestionsHelper(CalendarDatabase database)
         {
             // Cutoff is one year before now, compared against EndDateTimeUtcTicks, so only recent
             // entries feed suggestions.
-            var year = UtcDateTime.Now.AddYears(-1).ToLowerUtcInt();
+            var year = UtcDateTime.Now.AddYears(-1).Ticks;
             var sql = $"SELECT d.{fieldName} as Suggestion "
                       + $"FROM CIExpanded_data d "
                       + $"WHERE d.{fieldName} like ? and d.EndDateTimeUtcTicks > ? and d.RsvpStatus = ? and d.CalendarItemType = ? "
