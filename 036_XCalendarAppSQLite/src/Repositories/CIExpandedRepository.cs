@@ -24,9 +24,9 @@ namespace XCalendarApp.SQLite.Repositories
 
         public override void CreateTable()
         {
-            // The check looks for a different name than the table it creates, so the index is
+            // The check looks for the same name as the table it creates, so the index is
             // created whenever that name is missing.
-            if (DbConnection.GetTableInfo("CIExpandedRtree").Count == 0)
+            if (DbConnection.GetTableInfo("CIExpanded_index").Count == 0)
             {
                 // rtree_i32 stores integer coordinates; each entry holds an ID and a start and end
                 // day value.
