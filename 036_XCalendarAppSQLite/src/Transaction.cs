@@ -41,8 +41,16 @@ namespace XCalendarApp.SQLite
 
 
             this.UnitOfWork = unitOfWork;
-            this.connection = unitOfWork.DbContext.SqlConnection;
-            this.connection.BeginTransaction();
+            try
+            {
+                this.connection = unitOfWork.DbContext.SqlConnection;
+                this.connection.BeginTransaction();
+            }
+            catch
+            {
+                ReleaseTransactionLock();
+                throw;
+            }
         }
 
         /// <summary>
