@@ -127,6 +127,10 @@ namespace XCalendarApp.ProviderBase;
             // The single entity is wrapped in a list to reuse EntitiesToCached; FirstOrDefault
             // then returns the one converted calendar.
             CalendarEntity calendarEntity = unitOfWork.ToCalendarDbContext().Calendars.Get(calendarID);
+            if (calendarEntity == null)
+            {
+                return null!;
+            }
             var calendarEntities = new List<CalendarEntity>
                 { calendarEntity };
             return EntitiesToCached(calendarEntities).FirstOrDefault();
