@@ -39,7 +39,7 @@ public static class ApplicationDates
 		FirstDayOfApplication = FirstMonthOfApplication.GetFirstDayOfWeek();
 
 		// anchor at a future date with an empty margin
-		var future = FirstDayOfApplication.AddYears(YearsOfHistory).AddYears(YearsInFuture);
+		var future = FirstMonthOfApplication.AddYears(YearsOfHistory).AddYears(YearsInFuture);
 		LastMonthOfApplication = new AppDate(future.Year, future.Month, 1);
 		// Last day of the end month, pushed forward to the end of its week so every shown week is
 		// complete.
