@@ -94,9 +94,9 @@ namespace XCalendarApp.ViewModels.Dialogs.Settings
             {
                 selectedBackgroundSynchronisationInterval = value;
                 var settings = ApplicationSettings.Instance;
-                // Assumes a non-null value; a null selection would throw here. Writing only on
+                // A null selection writes nothing. Writing only on
                 // change keeps re-selecting the current entry from starting another sync.
-                if (settings.BackgroundSyncIntervalInMinutes != value.Minutes)
+                if (value != null && settings.BackgroundSyncIntervalInMinutes != value.Minutes)
                 {
                     settings.BackgroundSyncIntervalInMinutes = value.Minutes;
                     // Reads back the stored value, so the immediate sync fires only when the
@@ -115,7 +115,7 @@ namespace XCalendarApp.ViewModels.Dialogs.Settings
             {
                 selectedICloudBackgroundSynchronisationInterval = value;
                 var settings = ApplicationSettings.Instance;
-                if (settings.ICloudBackgroundSyncIntervalInMinutes != value.Minutes)
+                if (value != null && settings.ICloudBackgroundSyncIntervalInMinutes != value.Minutes)
                 {
                     settings.ICloudBackgroundSyncIntervalInMinutes = value.Minutes;
                 }
@@ -130,7 +130,7 @@ namespace XCalendarApp.ViewModels.Dialogs.Settings
             {
                 selectedCaldavBackgroundSynchronisationInterval = value;
                 var settings = ApplicationSettings.Instance;
-                if (settings.CaldavBackgroundSyncIntervalInMinutes != value.Minutes)
+                if (value != null && settings.CaldavBackgroundSyncIntervalInMinutes != value.Minutes)
                 {
                     settings.CaldavBackgroundSyncIntervalInMinutes = value.Minutes;
                 }
@@ -145,7 +145,7 @@ namespace XCalendarApp.ViewModels.Dialogs.Settings
             {
                 selectedWebcalBackgroundSynchronisationInterval = value;
                 var settings = ApplicationSettings.Instance;
-                if (settings.WebcalBackgroundSyncIntervalInMinutes != value.Minutes)
+                if (value != null && settings.WebcalBackgroundSyncIntervalInMinutes != value.Minutes)
                 {
                     settings.WebcalBackgroundSyncIntervalInMinutes = value.Minutes;
                 }
