@@ -191,11 +191,11 @@ namespace XCalendarApp.ViewModels.Views.AppointmentView
 
         private bool                                    isAllDay;
         /// <summary>
-        /// Switching all-day resets the reminder to the matching default. Single throws unless
-        /// exactly one option has that minute value. Time fields and timezone buttons are hidden
+        /// Switching all-day resets the reminder to the matching default. A default that is not
+        /// among the options is added first. Time fields and timezone buttons are hidden
         /// for all-day.
         /// </summary>
-        public  bool                                    IsAllDay              { get => isAllDay             ; set { SetProperty               (ref isAllDay         , value); ReminderSelected = this.ReminderOptions.Single (ro => ro.Minutes == GetReminderDefault (value));  IsTimeVisible = !value;  SetShowTimezoneButtonsVisibility (); if (!value && appointmentStartDateTimeVM.Date == appointmentStartDateTimeVM && appointmentStartDateTimeVM == appointmentEndDateTimeVM) {
+        public  bool                                    IsAllDay              { get => isAllDay             ; set { SetProperty               (ref isAllDay         , value); var reminderDefault = GetReminderDefault (value); if (!this.ReminderOptions.Any (ro => ro.Minutes == reminderDefault)) { this.ReminderOptions.Add (new TimeSettingVM (reminderDefault)); this.ReminderOptions.Sort (); } ReminderSelected = this.ReminderOptions.Single (ro => ro.Minutes == reminderDefault);  IsTimeVisible = !value;  SetShowTimezoneButtonsVisibility (); if (!value && appointmentStartDateTimeVM.Date == appointmentStartDateTimeVM && appointmentStartDateTimeVM == appointmentEndDateTimeVM) {
                                                                                                                                // Leaving all-day with a zero-length midnight range
                                                                                                                                // would produce an empty timed slot. The start
                                                                                                                                // setter first moves both ends by 12 hours, and then
