@@ -147,7 +147,11 @@ public class AppointmentRecurrencyVM : BindableBase
     public bool IsRecurrencyVisibility
     {
         get => isRecurrencyVisibility;
-        set => SetProperty(ref isRecurrencyVisibility, value);
+        set
+        {
+            SetProperty(ref isRecurrencyVisibility, value);
+            OnPropertyChanged("RecurrenceViewVisibility");
+        }
     }
 
     private bool isRecurrencyEnabled;
@@ -205,7 +209,11 @@ public class AppointmentRecurrencyVM : BindableBase
     public bool RecurrencyPatternVisibility
     {
         get => recurrencyPatternVisibility;
-        set => SetProperty(ref recurrencyPatternVisibility, value);
+        set
+        {
+            SetProperty(ref recurrencyPatternVisibility, value);
+            OnPropertyChanged("RecurrenceViewVisibility");
+        }
     }
 
     private bool recurrencyPatternEnabled;
@@ -303,10 +311,10 @@ public class AppointmentRecurrencyVM : BindableBase
     }
 
     /// <summary>
-    /// The list is copied, but the DayCheckBoxModel items inside it are the shared static
-    /// instances. Their IsChecked state is shared by every view model.
+    /// The list holds its own DayCheckBoxModel items, built from the days of the shared static
+    /// instances, so each view model keeps its own IsChecked state.
     /// </summary>
-    private List<DayCheckBoxModel> dayCheckBoxes = new List<DayCheckBoxModel>(DayCheckBoxModel.Instances);
+    private List<DayCheckBoxModel> dayCheckBoxes = DayCheckBoxModel.Instances.Select(d => new DayCheckBoxModel(d.DayOfWeek)).ToList();
 
     public List<DayCheckBoxModel> DayCheckBoxes
     {
@@ -427,10 +435,9 @@ public class AppointmentRecurrencyVM : BindableBase
             }
             else
             {
-                // Writing the field here skips SetProperty, so no change notification is raised
-                // for OrdinalDayComboSelectedItem. The bound combo can keep showing an item that
-                // is no longer in its new items source.
-                ordinalDayComboSelectedItem = OrdinalDayComboItemsSource.First();
+                // Setting the property raises the change notification for
+                // OrdinalDayComboSelectedItem, so the bound combo follows its new items source.
+                OrdinalDayComboSelectedItem = OrdinalDayComboItemsSource.First();
             }
         }
     }
