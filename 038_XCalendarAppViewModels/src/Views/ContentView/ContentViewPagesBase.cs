@@ -182,7 +182,13 @@ public abstract class ContentViewPagesBase<T> : VMBase, IMainContentView where T
     {
         // A copy is iterated so that pages added or removed during the update do not break the
         // loop.
-        foreach (T pageVM in PagesPool.ToList())
+        List<T> pages;
+        lock (PagesPool)
+        {
+            pages = PagesPool.ToList();
+        }
+
+        foreach (T pageVM in pages)
         {
             if (IsUpdated(pageVM, updateRange))
                 UpdateCalendarItems(pageVM, updateRange);
