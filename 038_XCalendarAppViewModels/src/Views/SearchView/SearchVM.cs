@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Globalization;
+using System.Threading;
 using BraneLin.Apps.Common;
 using BraneLin.Apps.Common.DependencyServices;
 using BraneLin.Apps.Common.Drawing;
@@ -39,6 +40,8 @@ public class SearchVM : VMBase, IMainContentView
 	protected IModel mModel;
 
 	private bool disposed;
+
+	private int searchVersion;
 
 	public SearchVM()
 	{
@@ -125,12 +128,19 @@ public class SearchVM : VMBase, IMainContentView
 	{
 		try
 		{
+			int version = Interlocked.Increment(ref searchVersion);
 			List<ICalendarItem> result = new();
 
 			// An empty text skips the query and clears the results without a "no results" message.
 			if ( !string.IsNullOrEmpty(SearchText) )
 			{
 				await ThreadHelper.RunInBackground(() => result = Mediator.Send<SearchCalendarItemsQuery, List<ICalendarItem>>(new SearchCalendarItemsQuery(SearchText, Future, MaxResultCount)));
+			}
+
+			// Results of a search that was superseded by a newer one are dropped.
+			if ( version != Volatile.Read(ref searchVersion) )
+			{
+				return;
 			}
 
 			// Runs on the calling thread after the background query, while the result assignment
