@@ -61,7 +61,7 @@ namespace XCalendarApp.WebCalProvider
             try
             {
                 // Lookup and save in the cache
-                var cacheKey = url.ToUpper();
+                var cacheKey = url;
 
                 // The cache is static and shared by all instances and threads, so every access is
                 // locked.
