@@ -7,10 +7,9 @@ using BraneLin.Apps.Common.Net.Types;
 using System.Globalization;
 using System.Net;
 using System.Text;
-using WinHttpClient = System.Net.Http.HttpClient;
-using WinHttpMethod = System.Net.Http.HttpMethod;
-using WinHttpRequestMessage = System.Net.Http.HttpRequestMessage;
-using WinStringContent = System.Net.Http.StringContent;
+using HttpClient = System.Net.Http.HttpClient;
+using HttpRequestMessage = System.Net.Http.HttpRequestMessage;
+using StringContent = System.Net.Http.StringContent;
 using DependencyServices = BraneLin.Apps.Common.DependencyServices.XDependencyService;
 
 namespace BraneLin.Apps.Common.Net.HttpClients;
@@ -36,13 +35,13 @@ public class OneHttpClient : IDisposable
     private readonly bool _addUserAgentHeader;
     private readonly Encoding _responseEncoding;
     private readonly ILogger _logger;
-    private WinHttpClient _httpClient;
+    private HttpClient _httpClient;
 
     /// <summary>
     /// A null responseEncoding means the body is decoded by HttpClient from the response's own
     /// charset.
     /// </summary>
-    public OneHttpClient(ILogger logger, WinHttpClient httpClient, string mediaType, bool addUserAgentHeader = false, Encoding responseEncoding = null)
+    public OneHttpClient(ILogger logger, HttpClient httpClient, string mediaType, bool addUserAgentHeader = false, Encoding responseEncoding = null)
     {
         _logger = logger;
         _httpClient = httpClient;
@@ -87,9 +86,9 @@ public class OneHttpClient : IDisposable
             throw new Exception(DependencyServices.XDependencyService.Get<ILocalizer>().GetString("HttpsOnlyMessage"));
         }
 
-        var httpRequestMessage = new WinHttpRequestMessage()
+        var httpRequestMessage = new HttpRequestMessage()
         {
-            Method = new WinHttpMethod(httpMethod.ToUpper()), RequestUri = new Uri(url)
+            Method = new System.Net.Http.HttpMethod(httpMethod.ToUpper()), RequestUri = new Uri(url)
         };
 
         if (_addUserAgentHeader)
@@ -123,7 +122,7 @@ public class OneHttpClient : IDisposable
         {
             // A null requestContent sends no body. An empty string still sends a body with the
             // configured media type.
-            httpRequestMessage.Content = new WinStringContent(requestContent, Encoding.UTF8, _mediaType);
+            httpRequestMessage.Content = new StringContent(requestContent, Encoding.UTF8, _mediaType);
         }
 
         System.Net.Http.HttpResponseMessage response = null;

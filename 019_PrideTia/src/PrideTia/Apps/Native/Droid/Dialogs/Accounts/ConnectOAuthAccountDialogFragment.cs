@@ -8,7 +8,6 @@ using PrideTia.Apps.ViewModels.Dialogs.Accounts;
 using System.ComponentModel;
 
 using Uri = Android.Net.Uri;
-using AGM = AndroidX.Browser.CustomTabs;
 using Android.Graphics;
 
 namespace PrideTia.Apps.Native.Droid.Dialogs.Accounts;

@@ -5,7 +5,7 @@ using PrideTia.Apps.ViewModels;
 using PrideTia.Apps.ViewModels.Common;
 using PrideTia.Apps.ViewModels.Dialogs.Accounts;
 using PrideTia.Apps.ViewModels.Interfaces;
-using AGM = AndroidX.Browser.CustomTabs;
+using AndroidX.Browser.CustomTabs;
 
 namespace PrideTia.Apps.Native.Droid.Dialogs.Accounts;
 
@@ -16,7 +16,7 @@ namespace PrideTia.Apps.Native.Droid.Dialogs.Accounts;
 public class ConnectOAuthSecureAccountDialogManager
 {
     private static ConnectOAuthSecureAccountDialogManager instance;
-    private AGM.CustomTabsActivityManager oAuthCustomTabsActivityManager;
+    private CustomTabsActivityManager oAuthCustomTabsActivityManager;
     private PrideTia.Apps.ViewModels.Dialogs.Accounts.ConnectOAuthAccountDialogVM viewModel;
     private MainActivityBase _mainActivity;
     private string? defaultBrowserPackageLabel;
@@ -29,7 +29,7 @@ public class ConnectOAuthSecureAccountDialogManager
     private ConnectOAuthSecureAccountDialogManager()
     {
         _mainActivity = XDependencyService.Get<IMainActivityAccessor>().MainActivity;
-        this.oAuthCustomTabsActivityManager = new AGM.CustomTabsActivityManager(_mainActivity);
+        this.oAuthCustomTabsActivityManager = new CustomTabsActivityManager(_mainActivity);
 
         // This assignment replaces any earlier handler, so only this instance receives redirects.
         PrideTiaAppLifecycleController.Instance.OnOAuthUrl = OnOAuthUrl;
@@ -56,7 +56,7 @@ public class ConnectOAuthSecureAccountDialogManager
         if (mainActivity != null && mainActivity != _mainActivity)
         {
             _mainActivity = mainActivity;
-            this.oAuthCustomTabsActivityManager = new AGM.CustomTabsActivityManager(_mainActivity);
+            this.oAuthCustomTabsActivityManager = new CustomTabsActivityManager(_mainActivity);
         }
     }
 
@@ -80,7 +80,7 @@ public class ConnectOAuthSecureAccountDialogManager
         {
             var colorPrimaryApp = _mainActivity.Resources.GetColorExt(Resource.Color.primary_app);
 
-            var builder = new AGM.CustomTabsIntent.Builder(this.oAuthCustomTabsActivityManager.Session)
+            var builder = new CustomTabsIntent.Builder(this.oAuthCustomTabsActivityManager.Session)
                 .SetToolbarColor((int)colorPrimaryApp)
                 .SetShowTitle(true)
                 .SetStartAnimations(_mainActivity, Resource.Animation.abc_popup_enter, Resource.Animation.abc_popup_exit)
@@ -91,7 +91,7 @@ public class ConnectOAuthSecureAccountDialogManager
 
             var customTabsIntent = builder.Build();
 
-            AGM.CustomTabsHelper.AddKeepAliveExtra(_mainActivity, customTabsIntent.Intent);
+            CustomTabsHelper.AddKeepAliveExtra(_mainActivity, customTabsIntent.Intent);
             customTabsIntent.LaunchUrl(_mainActivity, Android.Net.Uri.Parse(url));
         }
         else
