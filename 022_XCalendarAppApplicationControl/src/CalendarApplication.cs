@@ -292,7 +292,7 @@ namespace XCalendarApp.ApplicationControl
 			{
                 // A whole-day appointment is cut to midnight of its start date and always lasts
                 // exactly one day. A timed appointment lasts one hour from the given start.
-                startDateTime = startDateTime.Date;  //Projektaufwand 20210225: #9697: Immer nur Ganztagstermine auf Mitternacht anlegen, danach erlauben wir Verschiebungen #9779 mit ReorganizeTypes.MoveAppointmentByOneDay
+                startDateTime = startDateTime.Date;  //Immer nur Ganztagstermine auf Mitternacht anlegen, danach erlauben wir Verschiebungen mit ReorganizeTypes.MoveAppointmentByOneDay
                 endDateTime = startDateTime.AddDays(1);
             }
 

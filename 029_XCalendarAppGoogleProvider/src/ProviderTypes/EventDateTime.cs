@@ -59,7 +59,7 @@ namespace XCalendarApp.GoogleProvider.ProviderTypes {
       } else if (DateTime.TryParse(dateTime, null, DateTimeStyles.AdjustToUniversal, out parsedDateTime)) {
         //nothing more to do
       } else {
-        //1. not official format but dateTime changed to earlier date BUG-9914
+        //1. not official format but dateTime changed to earlier date
         //when user selects a DateTime & the change the event to a All Day event
         if (dateTime.StartsWith("0000-")) {
           parsedDateTime = DateTime.MinValue.SetKind(DateTimeKind.Utc);

@@ -181,7 +181,7 @@ public class SetupAccountDialogVM : DialogVMBase
 		}
 		else
 		{
-			// n.b. updated T-1291: phase 3 task2 dialog call order - sync only if changes occurred
+			// sync only if changes occurred
 			ProcessExistingAccount(changed); // force full sync
 		}
 	}
@@ -320,7 +320,7 @@ public class SetupAccountDialogVM : DialogVMBase
 		// With no change no sync is started, only the dialogs are closed.
 		if (changed)
 		{
-			// T-1380 re-sync to make sure appointments or birthdays with wrong sync setting get removed, or additional appointments are retrieved
+			// re-sync to make sure appointments or birthdays with wrong sync setting get removed, or additional appointments are retrieved
 			XDependencyService.Get<XCalendarApp.ApplicationControl.ApplicationServices.SyncManager>().StartSync(
 					new XCalendarApp.Model.SyncParam(SyncReason.UserRefresh)
 					{
