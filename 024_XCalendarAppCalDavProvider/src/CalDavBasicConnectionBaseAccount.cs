@@ -35,8 +35,7 @@ public abstract class CalDavBasicConnectionBaseAccount<TCachedCalDavBaseCalendar
     /// </summary>
     protected override IConnection GetDavConnection(IServiceProvider scope)
     {
-        var _davConnection = scope.GetRequiredService<DavBasicConnection>();
-        return _davConnection;
+        return scope.GetRequiredService<DavBasicConnection>();
     }
 
     protected override async Task CreateSyncScope(IServiceProvider scope)

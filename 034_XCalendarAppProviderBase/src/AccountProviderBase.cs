@@ -366,8 +366,8 @@ namespace XCalendarApp.ProviderBase
                 // -2 is the value GetCalendarCategoryIDFromName returns for names matching
                 // VerjaardagPatterns. Such calendars start hidden, and the -2 is replaced before
                 // storing.
-                cachedCalendar.Display = calendarInfo.DefaultCategoryID != -2; // Verjaardagslijsten standaard niet displayen
-                if (cachedCalendar.CategoryID == -2) cachedCalendar.CategoryID = 22; // Als de categorie verjaardagen is toch default geven, omdat deze apart afgehandeld moet worden
+                cachedCalendar.Display = calendarInfo.DefaultCategoryID != Categories.BirthdayCategoryID; // Verjaardagslijsten standaard niet displayen
+                if (cachedCalendar.CategoryID == Categories.BirthdayCategoryID) cachedCalendar.CategoryID = Categories.BirthdayCategoryDefaultID; // Als de categorie verjaardagen is toch default geven, omdat deze apart afgehandeld moet worden
                 calendars.Add(cachedCalendar);
             }
 
@@ -383,9 +383,9 @@ namespace XCalendarApp.ProviderBase
             foreach (var verjaardagsLijstPattern in verjaardagsLijstPatterns)
             {
                 if (calendarName.Contains(verjaardagsLijstPattern, StringComparison.CurrentCultureIgnoreCase))
-                    return -2;
+                    return Categories.BirthdayCategoryID;
             }
-            return 8;
+            return Categories.PersonalCategoryDefaultID;
         }
 
         public IAccount Load(Guid accountID)
@@ -1043,9 +1043,9 @@ namespace XCalendarApp.ProviderBase
                                 cachedCalendar.CategoryID = providerCalendarInfo.DefaultCategoryID;
                                 cachedCalendar.Name = providerCalendarInfo.Name;
                                 cachedCalendar.TimeZoneId = providerCalendarInfo.TimezoneId;
-                                cachedCalendar.Display = providerCalendarInfo.DefaultCategoryID != -2;
+                                cachedCalendar.Display = providerCalendarInfo.DefaultCategoryID != Categories.BirthdayCategoryID;
                                 // Verjaardagslijst standaard niet laten zien
-                                if (cachedCalendar.CategoryID == -2) cachedCalendar.CategoryID = 22; // Als de categorie verjaardagen is toch default geven, omdat deze apart afgehandeld moet worden
+                                if (cachedCalendar.CategoryID == Categories.BirthdayCategoryID) cachedCalendar.CategoryID = Categories.BirthdayCategoryDefaultID; // Als de categorie verjaardagen is toch default geven, omdat deze apart afgehandeld moet worden
                                 // Category 0 takes the first ID from GetAllCalendarCategoryIDs
                                 // that no calendar uses, or 1 when all are used. Example: if it
                                 // lists 1, 2, 3 and 1 and 2 are in use, the new calendar gets 3.

@@ -23,13 +23,13 @@ namespace XCalendarApp.Model.Settings
         /// </summary>
         public static int GetIndex(int x, int y)
         {
-            return y * 4 + x;
+            return y * MaxColumns + x;
         }
 
         /// <summary>
         /// Never filled here; reads and writes go through the settings store.
         /// </summary>
-        public string[] FavoriteEmojis { get; private set; } = new string[16];
+        public string[] FavoriteEmojis { get; private set; } = new string[Total];
 
         public FavoriteEmojiSettings()
         {

@@ -52,7 +52,7 @@ namespace BraneLin.Apps.Common.Droid.Settings
 						value = prefs.GetString(key, Convert.ToString(defaultValue));
 						break;
 					case TypeCode.Int32:
-						var intValue = (defaultValue == null) ? (int)0 : Convert.ToInt32(defaultValue);
+						var intValue = (defaultValue == null) ? 0 : Convert.ToInt32(defaultValue);
 						value = prefs.GetInt(key, intValue);
 						break;
 					case TypeCode.Int16:

@@ -49,7 +49,7 @@ public class InvitesHelper(CalendarDatabase database)
         {
             // Parameters bind in order: cutoff ticks, then the status as int.
             appointments = connection.Query<InviteView>(sql,
-                dtFrom != null ? dtFrom.Value.Ticks : (long)0,
+                dtFrom != null ? dtFrom.Value.Ticks : 0,
                 (int)rsvpStatus);
         }
 

@@ -24,7 +24,7 @@ namespace XCalendarApp.ViewModels.Dialogs.Settings
         /// Sixteen favourite slots, filled from the stored settings in the constructor; slot
         /// indexes run 0 to 15.
         /// </summary>
-        public string[] FavoriteEmojis { get; private set; } = new string[16];
+        public string[] FavoriteEmojis { get; private set; } = new string[FavoriteEmojiSettings.Total];
 
         public EmojiSettingsDialogVM(bool showEnable)
         {

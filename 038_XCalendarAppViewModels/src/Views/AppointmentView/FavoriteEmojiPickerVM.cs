@@ -18,7 +18,7 @@ namespace XCalendarApp.ViewModels.Views.AppointmentView
         /// <summary>
         /// Fixed at 16 slots; SelectEmojiCommand indexes this array, so the index must be 0 to 15.
         /// </summary>
-        public string[] FavoriteEmojis { get; private set; } = new string[16];
+        public string[] FavoriteEmojis { get; private set; } = new string[FavoriteEmojiSettings.Total];
 
         public FavoriteEmojiPickerVM(Action<string> selectAction)
         {

@@ -37,7 +37,7 @@ namespace XCalendarApp.Native.Droid.ReminderNotifications
             foreach((ICalendarItem Appointment, UtcDateTime? ReminderTime) appointmentRemindOn in notificationAppointments
                 .Select(a => (Appointment: a, ReminderTime: a.ReminderTime()))
                 .Where(a => a.ReminderTime != null && a.ReminderTime > utcNow)
-                .OrderBy(a => a.ReminderTime).ToList().Take(100).ToList())
+                .OrderBy(a => a.ReminderTime).Take(100).ToList())
             {
                 SetAlarm(alarmManager,  appointmentRemindOn.Appointment, appointmentRemindOn.ReminderTime.Value);
             }

@@ -40,7 +40,7 @@ namespace XCalendarApp.Native.Droid.Dialogs.Settings
         /// <summary>
         /// 16 slots, one per cell of the 4×4 picker grid.
         /// </summary>
-        private readonly TextView[] FavoriteEmojiButton = new TextView[16];
+        private readonly TextView[] FavoriteEmojiButton = new TextView[FavoriteEmojiSettings.Total];
 
         public EmojiSettingsDialogFragment() : base(Resource.Layout.dialog_settings_emoji, true, false)
         {

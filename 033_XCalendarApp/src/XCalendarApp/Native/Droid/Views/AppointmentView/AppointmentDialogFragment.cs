@@ -208,10 +208,10 @@ public class AppointmentDialogFragment : DialogFragmentBase<AppointmentVM>
         if (resultCode == (int)Android.App.Result.Ok)
 
         {
-            // 47632 must match the request code the people view uses when it starts the contact
-            // picker; a result carrying any other code falls through to the base handler
+            // Only the request code the people view uses when it starts the contact picker is
+            // handled here; a result carrying any other code falls through to the base handler
             // untouched.
-            if (requestCode == 47632)
+            if (requestCode == AppointmentTabPeopleView.PickContactEMailRequestCode)
             {
 
                 string useremailaddress = null;
