@@ -23,7 +23,7 @@ namespace XCalendarApp.Native.ViewModels.Dialogs.Messages
         /// Wraps one IApplicationMessage for the list; selecting it opens the details dialog for
         /// that message.
         /// </summary>
-        public class ApplcationMessageVM : DialogVMBase
+        public class ApplicationMessageVM : DialogVMBase
         {
             private IApplicationMessage _applicationMessage;
 
@@ -43,7 +43,7 @@ namespace XCalendarApp.Native.ViewModels.Dialogs.Messages
                 }
             }
 
-            public ApplcationMessageVM(IApplicationMessage applicationMessage)
+            public ApplicationMessageVM(IApplicationMessage applicationMessage)
             {
                 this._applicationMessage = applicationMessage;
             }
@@ -69,8 +69,8 @@ namespace XCalendarApp.Native.ViewModels.Dialogs.Messages
             }
         }
 
-        public List<ApplcationMessageVM> applicationMessages;
-        public List<ApplcationMessageVM> ApplicationMessages
+        public List<ApplicationMessageVM> applicationMessages;
+        public List<ApplicationMessageVM> ApplicationMessages
         {
             get { return applicationMessages; }
             set
@@ -93,7 +93,7 @@ namespace XCalendarApp.Native.ViewModels.Dialogs.Messages
         {
             ApplicationMessages = AppMessages.ApplicationMessages.Instance.Messages.Select(m =>
             {
-                return new ApplicationMessagesDialogVM.ApplcationMessageVM(m);
+                return new ApplicationMessagesDialogVM.ApplicationMessageVM(m);
             }).ToList();
         }
 

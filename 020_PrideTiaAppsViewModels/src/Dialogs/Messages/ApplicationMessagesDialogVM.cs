@@ -11,9 +11,9 @@ namespace PrideTia.Apps.ViewModels.Dialogs.Messages
     /// </summary>
     public class ApplicationMessagesDialogVM : DialogVMBase
     {
-        public List<ApplcationMessageVM> applicationMessages;
+        public List<ApplicationMessageVM> applicationMessages;
 
-        public List<ApplcationMessageVM> ApplicationMessages
+        public List<ApplicationMessageVM> ApplicationMessages
         {
             get => applicationMessages;
             set => SetProperty(ref applicationMessages, value);
@@ -34,7 +34,7 @@ namespace PrideTia.Apps.ViewModels.Dialogs.Messages
             // Replaces the whole list instead of editing it, so SetProperty raises a change and
             // the view rebinds.
             ApplicationMessages = AppMessages.ApplicationMessages.Instance.Messages
-                .Select(m => new ApplcationMessageVM(m)).ToList();
+                .Select(m => new ApplicationMessageVM(m)).ToList();
         }
 
         private void ApplicationMessages_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
@@ -52,13 +52,13 @@ namespace PrideTia.Apps.ViewModels.Dialogs.Messages
             base.Dispose(disposing);
         }
 
-        public class ApplcationMessageVM : DialogVMBase
+        public class ApplicationMessageVM : DialogVMBase
         {
             private IApplicationMessage _applicationMessage;
             public ApplicationMessageType MessageType => _applicationMessage.MessageType;
             public string Subject => _applicationMessage.Subject;
 
-            public ApplcationMessageVM(IApplicationMessage applicationMessage)
+            public ApplicationMessageVM(IApplicationMessage applicationMessage)
             {
                 _applicationMessage = applicationMessage;
             }

@@ -1,3 +1,4 @@
+using System;
 using Android.Views;
 using AndroidX.AppCompat.Widget;
 using PrideTia.Apps.ViewModels.Interfaces;
@@ -5,8 +6,9 @@ using PrideTia.Apps.ViewModels.Interfaces;
 namespace PrideTia.Apps.Native.Droid.Dialogs;
 
 /// <summary>
-/// Marker interface with no members.
+/// Disposable so the owner can release the dialog when closing it.
 /// </summary>
-public interface IDialogFragment 
+public interface IDialogFragment : IDisposable
 {
+    void OnBackCommand();
 }

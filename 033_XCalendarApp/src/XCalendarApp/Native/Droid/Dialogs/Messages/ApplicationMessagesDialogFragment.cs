@@ -91,9 +91,9 @@ namespace XCalendarApp.Native.Droid.Dialogs.Messages
         }
 
 
-        public class ApplicationMessagesListAdapter : BaseListAdapter<ApplicationMessagesDialogVM.ApplcationMessageVM>
+        public class ApplicationMessagesListAdapter : BaseListAdapter<ApplicationMessagesDialogVM.ApplicationMessageVM>
         {
-            public ApplicationMessagesListAdapter(global::Android.App.Activity context, List<ApplicationMessagesDialogVM.ApplcationMessageVM> items)
+            public ApplicationMessagesListAdapter(global::Android.App.Activity context, List<ApplicationMessagesDialogVM.ApplicationMessageVM> items)
                 : base(Resource.Layout.cell_app_message, context, items)
             {
             }
@@ -102,7 +102,7 @@ namespace XCalendarApp.Native.Droid.Dialogs.Messages
             /// Each row shows the icon for its message type, set as the background of the
             /// ImageView, followed by the subject.
             /// </summary>
-            protected override void GetView(ApplicationMessagesDialogVM.ApplcationMessageVM item, View convertView)
+            protected override void GetView(ApplicationMessagesDialogVM.ApplicationMessageVM item, View convertView)
             {
                 var iconDrawableId = item.MessageType.GetMessageTypeIconResource();
                 convertView.FindViewById<ImageView>(Resource.Id.applicationMessageIcon).SetBackgroundResource(iconDrawableId);

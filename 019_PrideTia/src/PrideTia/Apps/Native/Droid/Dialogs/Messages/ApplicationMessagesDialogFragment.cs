@@ -88,9 +88,9 @@ namespace PrideTia.Apps.Native.Droid.Dialogs.Messages
                 GlobalExceptionHandler.HandleUnexpectedErrorFatal(ex);
             }
         }
-        public class ApplicationMessagesListAdapter : BaseListAdapter<ApplicationMessagesDialogVM.ApplcationMessageVM>
+        public class ApplicationMessagesListAdapter : BaseListAdapter<ApplicationMessagesDialogVM.ApplicationMessageVM>
         {
-            public ApplicationMessagesListAdapter(Android.App.Activity context, System.Collections.Generic.List<ApplicationMessagesDialogVM.ApplcationMessageVM> items) : base(Resource.Layout.list_error_item, context, items)
+            public ApplicationMessagesListAdapter(Android.App.Activity context, System.Collections.Generic.List<ApplicationMessagesDialogVM.ApplicationMessageVM> items) : base(Resource.Layout.list_error_item, context, items)
             {
             }
 
@@ -98,7 +98,7 @@ namespace PrideTia.Apps.Native.Droid.Dialogs.Messages
             /// Called with a recycled or new row view, so every field set here must be set for
             /// every item to avoid showing values from an earlier row.
             /// </summary>
-            protected override void GetView(ApplicationMessagesDialogVM.ApplcationMessageVM item, View convertView)
+            protected override void GetView(ApplicationMessagesDialogVM.ApplicationMessageVM item, View convertView)
             {
                 var iconResource = item.MessageType.GetMessageTypeIconResource();
 
