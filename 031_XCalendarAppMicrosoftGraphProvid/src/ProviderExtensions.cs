@@ -1,34 +1,57 @@
-using Microsoft.Extensions.DependencyInjection;
-using XCalendarApp.Common;
-using XCalendarApp.ProviderBase;
-using XCalendarApp.SQLite;
-using ProviderTypes = XCalendarApp.MicrosoftProvider.ProviderTypes;
+using XCalendarApp.MicrosoftProvider.ProviderTypes;
+using BraneLin.Apps.Common.Extensions;
 
 namespace XCalendarApp.MicrosoftGraphProvider;
 
-/// <summary>
-/// The root element name is a fixed serialization contract: renaming it means previously cached XML
-/// no longer deserializes into this type. Its spelling must stay exactly as written.
-/// </summary>
-[System.Xml.Serialization.XmlRootAttribute(ElementName = "AppoinmentDbDataOf" + "cachedMicrosoftCalendarCalendarCachedMicrosoftAppointmentEventCachedMicrosoftContactsCachedMicrosoftContactContact")]
-public class MicrosoftAppointmentDbData : AppointmentDbData<ProviderTypes.Event>
+public static class ProviderExtensions
 {
-}
+    public static string? GetID(this Event evt)
+    {
+        if (evt == null) return null;
+        return evt.Id;
+    }
 
-public static class Ext
-{
-  public static IServiceCollection AddMicrosoftGraphProvider(this IServiceCollection services)
-  {
-    // Binds the SQLite storage manager to the Microsoft cached types and this data root.
-    services.AddSqlStorageManager<CachedMicrosoftCalendar, ProviderTypes.Calendar, CachedMicrosoftAppointment, ProviderTypes.Event, CachedMicrosoftContacts, CachedMicrosoftContact, ProviderTypes.Contact, MicrosoftAppointmentDbData>();
+    public static string? GetLastUpdated(this Event evt)
+    {
+        if (evt != null)
+        {
+            if (evt.LastModifiedDateTime.HasValue)
+            {
+                // A year of 1 means an unset DateTime, so it counts as having no timestamp.
+                if (evt.LastModifiedDateTime.Value.Year > 1)
+                {
+                    return evt.LastModifiedDateTime.Value.ToRfc3339String();
+                }
+            }
+        }
+        return null;
+    }
 
-    services.AddTransient<MicrosoftGraphAccount>();
-    // Singleton so every sign-in shares one settings instance.
-    services.AddSingleton<OAuth2MicrosoftSettings>();
-    services.AddTransient<OAuth2MicrosoftSignin>();
-    // Scoped, so one API client per scope.
-    services.AddScoped<MicrosoftGraphApi>();
+    public static bool IsDeleted(this Event evt)
+    {
+        // Delta responses mark deleted items with a "removed" entry instead of the item data.
+        return evt.Removed != null;
+    }
 
-    return services;
-  }
+    public static string? GetID(this Contact contact)
+    {
+        if (contact == null) return null;
+        return contact.Id;
+    }
+
+    public static string? GetLastUpdated(this Contact contact)
+    {
+        if (contact != null)
+        {
+            // Unlike events, the contact timestamp is formatted without a check for an unset
+            // value.
+            return contact.LastModifiedDateTime.ToRfc3339String();
+        }
+        return null;
+    }
+
+    public static bool IsDeleted(this Contact contact)
+    {
+        return contact.Removed != null;
+    }
 }
