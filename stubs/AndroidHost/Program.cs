@@ -180,7 +180,7 @@ commands (one a line; ID is a view id name, a menu item id, or a text shown; quo
         {
             for (var dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
             {
-                if (Directory.Exists(Path.Combine(dir.FullName, "033_XCalendarApp"))) return dir.FullName;
+                if (Directory.Exists(Path.Combine(dir.FullName, "XCalendarApp.Native.Droid"))) return dir.FullName;
             }
             return null;
         }

@@ -1,5 +1,5 @@
 // Stands in for https://config.example: the remote config files the app reads at start
-// (license_config_android.json for 006 RemoteConfig, startup_message_config_android.json for 007
+// (license_config_android.json for BraneLin.RemoteConfig RemoteConfig, startup_message_config_android.json for BraneLin.StartupMessage
 // StartupMessageService). Files come from the folder config/ (XCAL_CONFIG_DIR); a test may replace
 // one with PUT https://stubs.test/config/NAME.json (kept in memory) and undo that with DELETE.
 using System.Collections.Concurrent;

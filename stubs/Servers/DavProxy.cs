@@ -1,4 +1,4 @@
-// Stands in for the fixed CalDAV/CardDAV servers that the app's account types name (024): iCloud
+// Stands in for the fixed CalDAV/CardDAV servers that the app's account types name (XCalendarApp.CalDavProvider): iCloud
 // (caldav.icloud.com, contacts.icloud.com), mailbox.org (dav.mailbox.org, its CardDAV under /carddav),
 // GMX (caldav.gmx.net/{user}) and Yahoo (caldav.calendar.yahoo.com/dav/). It hands each of their
 // requests to the real Radicale of stubs/servers.sh (XCAL_DAV_URL, https://dav.test:5232) without the

@@ -1,6 +1,6 @@
 // Stands in for Google sign-in (https://accounts.google.com/o/oauth2/auth and /o/oauth2/token, as
-// 029 OAuth2GoogleSettings/OAuth2GoogleSignin use them) and the user info endpoint
-// https://www.googleapis.com/oauth2/v1/userinfo (029 GoogleApi.GetCurrentUser). Also holds the
+// XCalendarApp.GoogleProvider OAuth2GoogleSettings/OAuth2GoogleSignin use them) and the user info endpoint
+// https://www.googleapis.com/oauth2/v1/userinfo (XCalendarApp.GoogleProvider GoogleApi.GetCurrentUser). Also holds the
 // in-memory Google users that GoogleCalendar and GooglePeople answer from. Sign-in signs in the user
 // named by login_hint, else test@gmail.test; each user starts with one primary calendar.
 using System.Globalization;

@@ -1,4 +1,4 @@
-// Stands in for the Google Calendar API v3 (https://www.googleapis.com/calendar/v3) as 029 GoogleApi
+// Stands in for the Google Calendar API v3 (https://www.googleapis.com/calendar/v3) as XCalendarApp.GoogleProvider GoogleApi
 // calls it: calendarList, events list (timeMin, syncToken, pageToken, showDeleted, timeZone=UTC),
 // get, instances, insert (and import, which keeps organizer and iCalUID: a test's way to put an
 // invitation in a calendar), patch, delete, events/watch and channels/stop. Also calendars insert

@@ -1,4 +1,4 @@
-// Stands in for the Google People API (https://content-people.googleapis.com/v1) as 029
+// Stands in for the Google People API (https://content-people.googleapis.com/v1) as XCalendarApp.GoogleProvider
 // GoogleApi.GetContacts reads it: people/me/connections with pageSize, personFields, pageToken and
 // requestSyncToken/syncToken (changes since the token, deleted contacts marked metadata.deleted).
 // Contacts are what clients created with people:createContact, changed with {id}:updateContact

@@ -1,4 +1,4 @@
-// Stands in for the cross-platform licensing service of 021 PrideTia.Licenses
+// Stands in for the cross-platform licensing service of PrideTia.Licenses PrideTia.Licenses
 // (identity./api./account.licensing-service.example). It always refuses: the sign-in page sends the
 // browser back to the app with error=access_denied, the token endpoint answers 400 invalid_grant, so
 // no token is ever issued and every API call under /api/v1 answers 401; the account web site

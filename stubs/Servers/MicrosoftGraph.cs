@@ -1,4 +1,4 @@
-// Stands in for Microsoft Graph v1.0 (https://graph.microsoft.com/v1.0) as 031 MicrosoftGraphApi
+// Stands in for Microsoft Graph v1.0 (https://graph.microsoft.com/v1.0) as XCalendarApp.MicrosoftGraphProvider MicrosoftGraphApi
 // calls it: /me, /me/calendars, calendarView/delta (nextLink/deltaLink absolute and pointing here),
 // /me/events/{id} get/patch/delete, events create, accept/tentativelyAccept/decline,
 // /subscriptions, /me/contacts/delta. Also /me/calendars POST and /me/contacts POST/PATCH/DELETE,

@@ -1,5 +1,5 @@
 // Stands in for the Microsoft identity platform (https://login.microsoftonline.com/common/oauth2/v2.0/
-// authorize and /token, as 031 OAuth2MicrosoftSettings and 009 OAuth2MicrosoftSettings use them).
+// authorize and /token, as XCalendarApp.MicrosoftGraphProvider OAuth2MicrosoftSettings and XCalendarApp.MicrosoftProvider OAuth2MicrosoftSettings use them).
 // Sign-in signs in the user named by login_hint, else test@outlook.test; the out-of-band redirect
 // urn:ietf:wg:oauth:2.0:oob ends on /common/oauth2/nativeclient?code=... as Microsoft's does.
 namespace Stubs.Servers;

@@ -1,4 +1,4 @@
-// Stands in for the Outlook REST API v2.0 (https://outlook.office.com/api/v2.0) as the older 009
+// Stands in for the Outlook REST API v2.0 (https://outlook.office.com/api/v2.0) as the older XCalendarApp.MicrosoftProvider
 // MicrosoftApi calls it: /me, /me/calendars, the calendar view with odata.track-changes
 // ($skiptoken / $deltatoken, deleted items as $deletedEntity), /me/events/{id} get/patch/delete,
 // events create, accept/tentativelyaccept/decline, /me/contacts with track-changes, and

@@ -1,4 +1,4 @@
-// Stands in for https://payment-service.example, the purchase verification server of 005
+// Stands in for https://payment-service.example, the purchase verification server of BraneLin.Licenses
 // PurchaseVerificationService: GET /api/health (warm-up) and GET /api/VerifyPlayStore. No payment is
 // taken here, so it knows no purchase and refuses every verification (402).
 using System.Text.Json.Nodes;

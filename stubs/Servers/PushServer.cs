@@ -1,4 +1,4 @@
-// Stands in for the push registration server https://www.pushserver.example of 025
+// Stands in for the push registration server https://www.pushserver.example of XCalendarApp.Common
 // NotificationServerClient: POST /registrations/registerdevice {DeviceID,ChannelUri,
 // NotificationServicesType} and POST /registrations/registersubscription {AccountType,AccountID,
 // CalendarID,Device} -> the subscription's GUID as a JSON string (the same GUID again for the same

@@ -1,4 +1,4 @@
-// Stands in for a WebCal server (039 WebCalApi): serves the .ics files of the folder webcal/
+// Stands in for a WebCal server (XCalendarApp.WebCalProvider WebCalApi): serves the .ics files of the folder webcal/
 // (XCAL_WEBCAL_DIR) as https://webcal.test/NAME.ics and, for webcal:// links, http://webcal.test/NAME.ics.
 // A test may drop files there, or put one in memory with PUT https://stubs.test/webcal/NAME.ics.
 using System.Collections.Concurrent;

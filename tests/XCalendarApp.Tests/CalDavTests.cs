@@ -37,9 +37,9 @@ using HttpMethod = System.Net.Http.HttpMethod;
 namespace XCalendarApp.Tests;
 
 /// <summary>
-/// The CalDAV provider (023/024) against the Radicale server of stubs/servers.sh, the WebCal
-/// provider (039) against the stand-in WebCal server, on a real SQLite file, joined by the app's
-/// own registrations; plus the iCalendar rules of 030/040 the sync rests on.
+/// The CalDAV provider (XCalendarApp.CalDavBaseProvider, XCalendarApp.CalDavProvider) against the Radicale server of stubs/servers.sh, the WebCal
+/// provider (XCalendarApp.WebCalProvider) against the stand-in WebCal server, on a real SQLite file, joined by the app's
+/// own registrations; plus the iCalendar rules of XCalendarApp.ICal and CalDav.iCalendar the sync rests on.
 /// </summary>
 public class CalDavTests : IDisposable
 {
@@ -62,7 +62,7 @@ public class CalDavTests : IDisposable
     public CalDavTests()
     {
         var services = TestPlatform.CalendarServices(_folder);
-        // As 022 AddApplicationControl registers the providers.
+        // As XCalendarApp.ApplicationControl AddApplicationControl registers the providers.
         services.AddCalDavProviders();
         services.AddWebCalProvider();
         services.AddTransient<ContactsCalDavAccount>();
@@ -160,7 +160,7 @@ public class CalDavTests : IDisposable
         Assert.False(invitation.IsUserOrganizer);
         Assert.Equal(RsvpType.NotReplied, invitation.RsvpStatus);
 
-        // As 022 SetAppointmentReplyStatusCommand does through Model.SetAppointmentStatus; the
+        // As XCalendarApp.ApplicationControl SetAppointmentReplyStatusCommand does through Model.SetAppointmentStatus; the
         // next sync puts the answer on the server.
         account.SetAppointmentStatus(invitation.UniqueModelID, invitation, RsvpType.Accept);
         await Sync(account);
@@ -280,7 +280,7 @@ public class CalDavTests : IDisposable
 
     private async Task<TAccount> Connect<TAccount>(AccountFactoryProviderBase<TAccount> factory) where TAccount : class, ICalendarAccount
     {
-        // As 020 ConnectCaldavAccountDialogVM, 022 AccountFactory and 032 Model.AddNewAccount do:
+        // As PrideTia.Apps.ViewModels ConnectCaldavAccountDialogVM, XCalendarApp.ApplicationControl AccountFactory and XCalendarApp.Model Model.AddNewAccount do:
         // create through the factory (credentials checked, calendars listed), then store with Init.
         var account = (TAccount)await factory.Create(
             new AccountSecurityInfo { UserName = DavUser, Password = DavPassword, ServerUrl = DavServer },

@@ -32,7 +32,7 @@ using GoogleTypes = XCalendarApp.GoogleProvider.ProviderTypes;
 namespace XCalendarApp.Tests;
 
 /// <summary>
-/// The Google (029) and Microsoft Graph (031) accounts against the stand-in servers
+/// The Google (XCalendarApp.GoogleProvider) and Microsoft Graph (XCalendarApp.MicrosoftGraphProvider) accounts against the stand-in servers
 /// (stubs/Servers, reached through /etc/hosts as accounts.google.com, www.googleapis.com,
 /// people.googleapis.com, login.microsoftonline.com and graph.microsoft.com), each test with its
 /// own new user there and its own calendar database.
@@ -405,7 +405,7 @@ public class CloudProviderTests : IDisposable
         return token;
     }
 
-    /// <summary>As 020 ConnectOAuthAccountDialogVM does through 022 AccountFactory: create, then store.</summary>
+    /// <summary>As PrideTia.Apps.ViewModels ConnectOAuthAccountDialogVM does through XCalendarApp.ApplicationControl AccountFactory: create, then store.</summary>
     private static async Task<T> Connect<T>(AccountFactoryProviderBase<T> factory, OAuth2AccessToken token) where T : class, ICalendarAccount
     {
         var account = (T)await factory.Create(new AccountSecurityInfo { OAuth2AccessToken = token }, new AccountOptionsBase());

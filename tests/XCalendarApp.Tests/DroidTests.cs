@@ -4,7 +4,7 @@ using Xunit;
 namespace XCalendarApp.Tests;
 
 /// <summary>
-/// Rules of the Android app's own code (033) that its jobs rest on.
+/// Rules of the Android app's own code (XCalendarApp.Native.Droid) that its jobs rest on.
 /// </summary>
 public class DroidTests
 {

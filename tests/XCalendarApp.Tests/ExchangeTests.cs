@@ -30,7 +30,7 @@ using Ews = XCalendarApp.ExchangeProvider.EWS;
 namespace XCalendarApp.Tests;
 
 /// <summary>
-/// The Exchange provider (027 ExchangeAccount over EwsClient) against the EWS stand-in
+/// The Exchange provider (XCalendarApp.ExchangeProvider ExchangeAccount over EwsClient) against the EWS stand-in
 /// (stubs/Servers/Ews: https://exchange.test), each test with its own new mailboxes there and its
 /// own calendar database.
 /// </summary>
@@ -235,7 +235,7 @@ public class ExchangeTests : IDisposable
         return email;
     }
 
-    /// <summary>As 020 ConnectExchangeAccountDialogVM does through 022 AccountFactory: create, then store.</summary>
+    /// <summary>As PrideTia.Apps.ViewModels ConnectExchangeAccountDialogVM does through XCalendarApp.ApplicationControl AccountFactory: create, then store.</summary>
     private async Task<ExchangeAccount> Connect(string email, string password, string url)
     {
         var security = new AccountSecurityInfo { EMailAdress = email, Password = password, ServerUrl = url, AutoDiscover = url == null };

@@ -15,7 +15,7 @@ namespace XCalendarApp.Tests;
 
 /// <summary>
 /// Premium licence, remote licence config and the licence account, registered as the app does
-/// (033 DroidAppLifeCycleController), against the billing stand-in and the stand-in servers.
+/// (XCalendarApp.Native.Droid DroidAppLifeCycleController), against the billing stand-in and the stand-in servers.
 /// </summary>
 public class LicenseTests : IDisposable
 {

@@ -24,7 +24,7 @@ using Xunit;
 namespace XCalendarApp.Tests;
 
 /// <summary>
-/// The storage layer (034 AccountProviderBase, 036 SQLite, 035 query handlers) on a real SQLite
+/// The storage layer (XCalendarApp.ProviderBase AccountProviderBase, XCalendarApp.SQLite SQLite, XCalendarApp.QueryHandlers query handlers) on a real SQLite
 /// file in a temp folder, joined by the app's own registrations.
 /// </summary>
 public class StorageTests : IDisposable
@@ -36,7 +36,7 @@ public class StorageTests : IDisposable
     public StorageTests()
     {
         var services = TestPlatform.CalendarServices(_folder);
-        // A provider registers its storage manager and account like this (e.g. 039 AddWebCalProvider).
+        // A provider registers its storage manager and account like this (e.g. XCalendarApp.WebCalProvider AddWebCalProvider).
         services.AddSqlStorageManager<TestCalendar, TestCalendarItem, TestAppointment, TestEvent, TestContacts, TestContact, string, TestAppointmentDbData>();
         services.AddTransient<TestAccount>();
         _services = TestPlatform.StartCalendar(services);
@@ -90,7 +90,7 @@ public class StorageTests : IDisposable
 
     private async Task<TestAccount> CreateAccount()
     {
-        // As 022 AccountFactory and 032 Model.AddNewAccount do: create, then store with Init.
+        // As XCalendarApp.ApplicationControl AccountFactory and XCalendarApp.Model Model.AddNewAccount do: create, then store with Init.
         var account = _services.GetRequiredService<TestAccount>();
         await account.Create(new AccountSecurityInfo(), new AccountOptionsBase());
         account.Init();

@@ -27,8 +27,8 @@ using Xunit;
 namespace XCalendarApp.Tests;
 
 /// <summary>
-/// The TaskApp provider (037 TaskAppAccount) reading the One Task app's event store
-/// (OneTaskEvents.db, written here with 017's EventStoreDatabase as One Task writes it) through
+/// The TaskApp provider (XCalendarApp.TaskAppProvider TaskAppAccount) reading the One Task app's event store
+/// (OneTaskEvents.db, written here with PrideTia.Apps.EventStore's EventStoreDatabase as One Task writes it) through
 /// TaskAppEventStoreReader.
 /// </summary>
 public class TaskAppTests : IDisposable

@@ -27,7 +27,7 @@ using XCalendarApp.SQLite;
 namespace XCalendarApp.Tests;
 
 /// <summary>
-/// The platform services that Android fills in the app (004), given by the tests.
+/// The platform services that Android fills in the app (BraneLin.Apps.Common.Droid), given by the tests.
 /// </summary>
 public class TestAppSettings : AppSettingsBase
 {
@@ -79,7 +79,7 @@ public class TestHttpMessageHandlerFactory : IHttpMessageHandlerFactory
 public static class TestPlatform
 {
     /// <summary>
-    /// The framework's registrations (002 AddCommonServices) plus the platform services above.
+    /// The framework's registrations (BraneLin.Apps.Common AddCommonServices) plus the platform services above.
     /// </summary>
     public static ServiceCollection CommonServices()
     {
@@ -106,8 +106,8 @@ public static class TestPlatform
     }
 
     /// <summary>
-    /// The calendar's storage, model and provider base (025, 035, 036, 032, 034) on a SQLite file in
-    /// folder, with the platform's file, time zone (026 XTimeZoneHelper) and text services.
+    /// The calendar's storage, model and provider base (XCalendarApp.Common, XCalendarApp.QueryHandlers, XCalendarApp.SQLite, XCalendarApp.Model, XCalendarApp.ProviderBase) on a SQLite file in
+    /// folder, with the platform's file, time zone (XCalendarApp.Common.Droid XTimeZoneHelper) and text services.
     /// </summary>
     public static ServiceCollection CalendarServices(string folder)
     {
@@ -125,7 +125,7 @@ public static class TestPlatform
 
     /// <summary>
     /// Builds the container, then creates the schema and moves the expanded range to its new end, as
-    /// the app's start (022 CalendarApplicationStarter) and sync (032 Model) do.
+    /// the app's start (XCalendarApp.ApplicationControl CalendarApplicationStarter) and sync (XCalendarApp.Model Model) do.
     /// </summary>
     public static IServiceProvider StartCalendar(IServiceCollection services)
     {
@@ -137,7 +137,7 @@ public static class TestPlatform
     }
 
     /// <summary>
-    /// Builds the one container as the app does (002 XDependencyService.Build).
+    /// Builds the one container as the app does (BraneLin.Apps.Common XDependencyService.Build).
     /// </summary>
     public static IServiceProvider Start(IServiceCollection services)
     {
@@ -159,7 +159,7 @@ public class TestAppLauncher : BraneLin.Apps.Common.Launching.IAppLauncher
 }
 
 /// <summary>
-/// The app's data folder, here a temp folder (004 XFileHelper on Android).
+/// The app's data folder, here a temp folder (BraneLin.Apps.Common.Droid XFileHelper on Android).
 /// </summary>
 public class TestFileHelper(string folder) : IFileHelper
 {
@@ -172,7 +172,7 @@ public class TestFileHelper(string folder) : IFileHelper
 }
 
 /// <summary>
-/// The platform texts (004 XLocalization on Android); no key is known here.
+/// The platform texts (BraneLin.Apps.Common.Droid XLocalization on Android); no key is known here.
 /// </summary>
 public class TestLocalization : ILocalization
 {

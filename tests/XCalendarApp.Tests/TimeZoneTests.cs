@@ -11,8 +11,8 @@ using Xunit;
 namespace XCalendarApp.Tests;
 
 /// <summary>
-/// The app's own time values (025 TZDateTime, AppDateTime) on its time zone map and the
-/// platform's zone helper (026 XTimeZoneHelper).
+/// The app's own time values (XCalendarApp.Common TZDateTime, AppDateTime) on its time zone map and the
+/// platform's zone helper (XCalendarApp.Common.Droid XTimeZoneHelper).
 /// </summary>
 public class TimeZoneTests
 {

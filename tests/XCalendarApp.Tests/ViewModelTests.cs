@@ -61,7 +61,7 @@ namespace XCalendarApp.Tests;
 
 /// <summary>
 /// The view models and services as the screens call them, in the container the app builds
-/// (020 PrideTiaAppLifecycleController.OnStartup through 038 CalendarAppLifecycleController), with
+/// (PrideTia.Apps.ViewModels PrideTiaAppLifecycleController.OnStartup through XCalendarApp.ViewModels CalendarAppLifecycleController), with
 /// the platform parts Android fills given by the tests below.
 /// </summary>
 public class ViewModelTests : IDisposable
@@ -73,7 +73,7 @@ public class ViewModelTests : IDisposable
     {
         _app = new TestAppLifecycleController(_folder);
         _app.OnStartup("test");
-        // As the main screen does after it is shown (020 AfterShowMain).
+        // As the main screen does after it is shown (PrideTia.Apps.ViewModels AfterShowMain).
         _app.LoadAccounts(new TimeoutLogger()).GetAwaiter().GetResult();
     }
 
@@ -171,7 +171,7 @@ public class ViewModelTests : IDisposable
     }
 
     /// <summary>
-    /// An account created and set up as the connect dialogs end (038 VMCreateOrReconnectAccount:
+    /// An account created and set up as the connect dialogs end (XCalendarApp.ViewModels VMCreateOrReconnectAccount:
     /// create, then SetupAccountDialogVM, whose Done adds it).
     /// </summary>
     private async Task<MemoryAccount> AddAccount(string user)
@@ -220,7 +220,7 @@ public class ViewModelTests : IDisposable
 }
 
 /// <summary>
-/// The app's lifecycle with the Android registrations (033 DroidAppLifeCycleController) replaced
+/// The app's lifecycle with the Android registrations (XCalendarApp.Native.Droid DroidAppLifeCycleController) replaced
 /// by the test platform.
 /// </summary>
 public class TestAppLifecycleController(string folder) : CalendarAppLifecycleController(false)
@@ -313,7 +313,7 @@ public class TestAlertService : IXAlertService, ITextInputDialog
 }
 
 /// <summary>
-/// Runs sync and scheduling in process, one after another, as 033 XBackgroundTaskRunner does with
+/// Runs sync and scheduling in process, one after another, as XCalendarApp.Native.Droid XBackgroundTaskRunner does with
 /// its serial job service.
 /// </summary>
 public class TestBackgroundTaskRunner : IXBackgroundTaskRunner
@@ -418,7 +418,7 @@ public class TestClipboardHelper : IClipboardHelper
 }
 
 /// <summary>
-/// The calendar's own view of the network (026 XNetworkConnectivity on Android).
+/// The calendar's own view of the network (XCalendarApp.Common.Droid XNetworkConnectivity on Android).
 /// </summary>
 public class TestXNetworkConnectivity : XCalendarApp.Common.Net.IXNetworkConnectivity
 {
@@ -426,7 +426,7 @@ public class TestXNetworkConnectivity : XCalendarApp.Common.Net.IXNetworkConnect
 }
 
 /// <summary>
-/// The calendar's own log file (026 XLogger on Android).
+/// The calendar's own log file (XCalendarApp.Common.Droid XLogger on Android).
 /// </summary>
 public class TestXLogger : XCalendarApp.Common.Logging.IXLogger
 {
@@ -451,7 +451,7 @@ public class TestEmojiSupport : IEmojiSupport
 
 /// <summary>
 /// Collects what reaches the global exception handler, so a test sees errors the app would only
-/// log. The handler is resolved once per process (002 GlobalExceptionHandler), so the list is
+/// log. The handler is resolved once per process (BraneLin.Apps.Common GlobalExceptionHandler), so the list is
 /// static.
 /// </summary>
 public class TestExceptionPlugin : IExceptionHandlerPlugin
@@ -565,7 +565,7 @@ public class MemoryAccount(IServiceProvider serviceProvider, IStorageManager<Mem
 }
 
 /// <summary>
-/// 007 StartupMessageService against a config file served here, as the app registers it.
+/// BraneLin.StartupMessage StartupMessageService against a config file served here, as the app registers it.
 /// </summary>
 public class StartupMessageTests
 {

@@ -5,8 +5,8 @@
 #
 #   stubs/Android/resources/check-names.sh RESOURCE.cs [-x EXCLUDED] [PATH...]
 #
-# PATH...: folders or .cs files to search, relative to the repository root (default: 003_BraneLinAppsCommon
-# 004_BraneLinAppsCommon 019_PrideTia 026_XCalendarAppCommonDroid 033_XCalendarApp). EXCLUDED: a file whose
+# PATH...: folders or .cs files to search, relative to the repository root (default: BraneLin.Apps.Common.Droid
+# PrideTia.Apps.Native.Droid XCalendarApp.Common.Droid XCalendarApp.Native.Droid). EXCLUDED: a file whose
 # lines (first tab-separated column; '#' lines skipped) name files or folders left out of the build; they are
 # not searched. Prints "missing: Kind.Name" for each name not found and exits 1 if there is any.
 set -euo pipefail
@@ -24,7 +24,7 @@ if [ "${1:-}" = -x ]; then
 fi
 root=$(cd "$(dirname "$0")/../../.." && pwd)
 cd "$root"
-[ $# -gt 0 ] || set -- 003_BraneLinAppsCommon 004_BraneLinAppsCommon 019_PrideTia 026_XCalendarAppCommonDroid 033_XCalendarApp
+[ $# -gt 0 ] || set -- BraneLin.Apps.Common.Droid PrideTia.Apps.Native.Droid XCalendarApp.Common.Droid XCalendarApp.Native.Droid
 
 find "$@" -name '*.cs' | sort | perl -e '
     my ($excluded, $resource_cs) = @ARGV;

@@ -5,8 +5,8 @@
 #   stubs/Android/resources/gen-resource.sh OUT.cs
 #
 # Resource folders (repository-relative, in this order; a folder that does not exist is skipped):
-#   033_XCalendarApp/Resources  019_PrideTia/Resources  004_BraneLinAppsCommon/Resources
-# with the manifest 033_XCalendarApp/AndroidManifest.xml (package biz.branelin.dallalin) and the framework
+#   XCalendarApp.Native.Droid/Resources  PrideTia.Apps.Native.Droid/Resources  BraneLin.Apps.Common.Droid/Resources
+# with the manifest XCalendarApp.Native.Droid/AndroidManifest.xml (package biz.branelin.dallalin) and the framework
 # resources of /usr/share/android-framework-res/framework-res.apk (packages aapt and android-framework-res,
 # installed with apt-get when missing).
 #
@@ -46,7 +46,7 @@ out_dir=$(dirname "$out_cs")
 here=$(cd "$(dirname "$0")" && pwd)
 root=$(cd "$here/../../.." && pwd)
 framework=/usr/share/android-framework-res/framework-res.apk
-manifest=033_XCalendarApp/AndroidManifest.xml
+manifest=XCalendarApp.Native.Droid/AndroidManifest.xml
 
 if ! command -v aapt >/dev/null 2>&1 || [ ! -f "$framework" ]; then
     export DEBIAN_FRONTEND=noninteractive
@@ -55,7 +55,7 @@ if ! command -v aapt >/dev/null 2>&1 || [ ! -f "$framework" ]; then
 fi
 
 dirs=()
-for d in 033_XCalendarApp/Resources 019_PrideTia/Resources 004_BraneLinAppsCommon/Resources; do
+for d in XCalendarApp.Native.Droid/Resources PrideTia.Apps.Native.Droid/Resources BraneLin.Apps.Common.Droid/Resources; do
     [ -d "$root/$d" ] && dirs+=("$d")
 done
 

@@ -1,4 +1,4 @@
-// Stands in for Exchange Web Services, https://exchange.test/EWS/Exchange.asmx, as 027 EwsClient
+// Stands in for Exchange Web Services, https://exchange.test/EWS/Exchange.asmx, as XCalendarApp.ExchangeProvider EwsClient
 // calls it: SOAP 1.1 POSTs with Basic credentials (user e-mail address or name, a DOMAIN\ in front
 // is dropped; 401 otherwise) answering GetUserOofSettings, FindFolder (the calendar folders under a
 // folder), SyncFolderItems, GetItem, CreateItem (calendar items, and the meeting answers AcceptItem,

@@ -1,5 +1,5 @@
 // Stands in for the Exchange Autodiscover service (POX, the Outlook schema) of the test domain, as
-// 027 Autodiscover asks it: POST https://exchange.test/autodiscover/autodiscover.xml (or
+// XCalendarApp.ExchangeProvider Autodiscover asks it: POST https://exchange.test/autodiscover/autodiscover.xml (or
 // https://autodiscover.exchange.test/...) with Basic credentials and the mailbox's address in
 // EMailAddress answers the user and the EWS url (EwsUrl of the EXCH and EXPR protocols); an address
 // without a mailbox here gets Autodiscover's error answer, wrong credentials a 401.

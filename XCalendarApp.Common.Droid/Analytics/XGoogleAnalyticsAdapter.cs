@@ -5,7 +5,7 @@ using XCalendarApp.Common.Analytics;
 namespace XCalendarApp.Common.Droid.Analytics
 {
 	/// <summary>
-	/// The tracker behind 025 DallaLinAnalytics: the app's analytics.
+	/// The tracker behind XCalendarApp.Common DallaLinAnalytics: the app's analytics.
 	/// </summary>
 	public class XGoogleAnalyticsAdapter : IXGoogleAnalytics
 	{

@@ -4,7 +4,7 @@ using XCalendarApp.Common.Logging;
 namespace XCalendarApp.Common.Droid.Logging
 {
 	/// <summary>
-	/// The calendar's log (025 Logger) written through the app's one log writer.
+	/// The calendar's log (XCalendarApp.Common Logger) written through the app's one log writer.
 	/// </summary>
 	public class XLoggerAdapter : IXLogger
 	{

@@ -4,7 +4,7 @@ using XCalendarApp.Common.Net;
 namespace XCalendarApp.Common.Droid.Net
 {
 	/// <summary>
-	/// The network state for 025 NetworkConnection, read from the platform's network connectivity.
+	/// The network state for XCalendarApp.Common NetworkConnection, read from the platform's network connectivity.
 	/// </summary>
 	public class XNetworkConnectivityAdapter : IXNetworkConnectivity
 	{

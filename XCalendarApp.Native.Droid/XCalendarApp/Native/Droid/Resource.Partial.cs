@@ -1,7 +1,7 @@
 #pragma warning disable 1591
 
 // The resource ids come from the one generated class _Microsoft.Android.Resource.Designer.Resource
-// (made from 033_XCalendarApp/Resources and 019_PrideTia/Resources). The 033 code says Resource in
+// (made from XCalendarApp.Native.Droid/Resources and PrideTia.Apps.Native.Droid/Resources). The XCalendarApp.Native.Droid code says Resource in
 // namespace XCalendarApp.Native.Droid; PrideTia.Apps.Native.Droid and Controls get theirs in 019.
 
 namespace XCalendarApp.Native.Droid {

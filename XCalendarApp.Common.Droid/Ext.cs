@@ -21,9 +21,9 @@ namespace XCalendarApp.Common.Droid
 	public static class Ext
 	{
 		/// <summary>
-		/// The Android platform services (004) plus the calendar's own: the time zone helper, the maps
-		/// integration, the One Task event store, and the 025 IX* services the calendar code still
-		/// resolves, each served by the matching 004 service.
+		/// The Android platform services (BraneLin.Apps.Common.Droid) plus the calendar's own: the time zone helper, the maps
+		/// integration, the One Task event store, and the XCalendarApp.Common IX* services the calendar code still
+		/// resolves, each served by the matching BraneLin.Apps.Common.Droid service.
 		/// </summary>
 		public static IServiceCollection AddCalendarCommonDroidServices(this IServiceCollection services)
 		{
