@@ -118,7 +118,7 @@ public class GoogleAccount : AccountProviderBase<
 				// Category 22 from the name lookup keeps priority over the calendar's colorId.
 				// Otherwise a colorId from 1 to 24 replaces the category. Other values or
 				// unparsable values are ignored.
-				if (providerCalendarInfo.DefaultCategoryID != 22 && !string.IsNullOrEmpty(calendar.colorId))
+				if (providerCalendarInfo.DefaultCategoryID != Categories.BirthdayCategoryDefaultID && !string.IsNullOrEmpty(calendar.colorId))
 				{
 					//Parse calendar color 
 					//https://developers.google.com/workspace/calendar/api/v3/reference/calendars/get

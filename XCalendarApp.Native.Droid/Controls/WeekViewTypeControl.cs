@@ -102,7 +102,7 @@ public class WeekViewTypeControl : CustomGridLayout
                 // to 7 show day numbers 1 to 7.
                 for (short i = 0; i < 8; i++)
                 {
-                    var day = createWeekDay("" + (i == 0 ? "" : $"{i}"), chromeColorNative, chromeTextColorNative);
+                    var day = createWeekDay(i == 0 ? "" : $"{i}", chromeColorNative, chromeTextColorNative);
                     // Only the first column gets a left margin, so neighbouring columns do not
                     // draw a double gap between them.
                     var margin = i == 0 ? ViewMargin.AllMargin : ViewMargin.TopRightBottomMargin;
@@ -114,7 +114,7 @@ public class WeekViewTypeControl : CustomGridLayout
             case WeekViewType.ColumnsWithSubRows:
                 for (var i = 0; i < 8; i++)
                 {
-                    var day = createWeekDay("" + (i == 7 ? "" : $"{i + 1}"), chromeColorNative, chromeTextColorNative);
+                    var day = createWeekDay(i == 7 ? "" : $"{i + 1}", chromeColorNative, chromeTextColorNative);
                     var position = WeeksVM.CalculatePosition(i, true, 4, 2);
                     var margin = CalculateMargin(position);
                     // Position.Item2 is the box column (0 or 1), so multiplying by 4 gives grid
@@ -125,7 +125,7 @@ public class WeekViewTypeControl : CustomGridLayout
             case WeekViewType.RowsWithSubColumns:
                 for (var i = 0; i < 8; i++)
                 {
-                    var day = createWeekDay("" + (i == 7 ? "" : $"{i + 1}"), chromeColorNative, chromeTextColorNative);
+                    var day = createWeekDay(i == 7 ? "" : $"{i + 1}", chromeColorNative, chromeTextColorNative);
                     var position = WeeksVM.CalculatePosition(i, false, 4, 2);
                     var margin = CalculateMargin(position);
                     AddViewInGrid(day, position.Item1, (short)(position.Item2 * 4), 1, 4, margin);

@@ -85,67 +85,67 @@ namespace XCalendarApp.SQLite.Repositories
         public void DeleteForCalendar(Guid calendarID)
         {
             //remove from index
-            var query1 = @"DELETE FROM CIExpanded_index WHERE CIExpanded_index.CIExpandedId IN (SELECT CIExpandedId FROM CIExpanded_data WHERE CalendarItemId IN (SELECT AppointmentItemID FROM AppointmentItem WHERE CalendarID = ?))";
+            var deleteIndexSql = @"DELETE FROM CIExpanded_index WHERE CIExpanded_index.CIExpandedId IN (SELECT CIExpandedId FROM CIExpanded_data WHERE CalendarItemId IN (SELECT AppointmentItemID FROM AppointmentItem WHERE CalendarID = ?))";
 
             // Runs before appointments are deleted, as it finds rows through AppointmentItem.
-            var query2 = @"DELETE FROM CIExpanded_data WHERE CalendarItemId IN (SELECT AppointmentItemID FROM AppointmentItem WHERE CalendarID = ?)";
+            var deleteDataSql = @"DELETE FROM CIExpanded_data WHERE CalendarItemId IN (SELECT AppointmentItemID FROM AppointmentItem WHERE CalendarID = ?)";
 
-            DbConnection.Execute(query1, calendarID);
-            DbConnection.Execute(query2, calendarID);
+            DbConnection.Execute(deleteIndexSql, calendarID);
+            DbConnection.Execute(deleteDataSql, calendarID);
         }
 
         public void DeleteForCalendarItem(Guid calendarItemID)
         {
             //remove from index
-            var query1 = @"DELETE FROM CIExpanded_index WHERE CIExpanded_index.CIExpandedId IN (SELECT CIExpandedId FROM CIExpanded_data WHERE CalendarItemId = ?)";
+            var deleteIndexSql = @"DELETE FROM CIExpanded_index WHERE CIExpanded_index.CIExpandedId IN (SELECT CIExpandedId FROM CIExpanded_data WHERE CalendarItemId = ?)";
 
-            var query2 = @"DELETE FROM CIExpanded_data WHERE CalendarItemId  = ?";
+            var deleteDataSql = @"DELETE FROM CIExpanded_data WHERE CalendarItemId  = ?";
 
-            DbConnection.Execute(query1, calendarItemID);
-            DbConnection.Execute(query2, calendarItemID);
+            DbConnection.Execute(deleteIndexSql, calendarItemID);
+            DbConnection.Execute(deleteDataSql, calendarItemID);
         }
 
 
         public void DeleteContactsForAccount(Guid accountID)
         {
             //remove from index
-            var query1 = @"DELETE FROM CIExpanded_index WHERE CIExpanded_index.CIExpandedId IN (SELECT CIExpandedId FROM CIExpanded_data WHERE CalendarItemId IN (SELECT ContactItemID FROM ContactItem WHERE AccountID = ?))";
+            var deleteIndexSql = @"DELETE FROM CIExpanded_index WHERE CIExpanded_index.CIExpandedId IN (SELECT CIExpandedId FROM CIExpanded_data WHERE CalendarItemId IN (SELECT ContactItemID FROM ContactItem WHERE AccountID = ?))";
 
-            var query2 = @"DELETE FROM CIExpanded_data WHERE CalendarItemId IN (SELECT ContactItemID FROM ContactItem WHERE AccountID = ?)";
+            var deleteDataSql = @"DELETE FROM CIExpanded_data WHERE CalendarItemId IN (SELECT ContactItemID FROM ContactItem WHERE AccountID = ?)";
 
-            DbConnection.Execute(query1, accountID);
-            DbConnection.Execute(query2, accountID);
+            DbConnection.Execute(deleteIndexSql, accountID);
+            DbConnection.Execute(deleteDataSql, accountID);
         }
 
         public void DeleteAppointmentsForAccount(Guid accountID)
         {
             //remove from index
-            var query1 = @"DELETE FROM CIExpanded_index WHERE CIExpanded_index.CIExpandedId IN (SELECT CIExpandedId FROM CIExpanded_data WHERE CalendarItemId IN (SELECT AppointmentItemID FROM AppointmentItem WHERE AccountID = ?))";
+            var deleteIndexSql = @"DELETE FROM CIExpanded_index WHERE CIExpanded_index.CIExpandedId IN (SELECT CIExpandedId FROM CIExpanded_data WHERE CalendarItemId IN (SELECT AppointmentItemID FROM AppointmentItem WHERE AccountID = ?))";
 
-            var query2 = @"DELETE FROM CIExpanded_data WHERE CalendarItemId IN (SELECT AppointmentItemID FROM AppointmentItem WHERE AccountID = ?)";
+            var deleteDataSql = @"DELETE FROM CIExpanded_data WHERE CalendarItemId IN (SELECT AppointmentItemID FROM AppointmentItem WHERE AccountID = ?)";
 
-            DbConnection.Execute(query1, accountID);
-            DbConnection.Execute(query2, accountID);
+            DbConnection.Execute(deleteIndexSql, accountID);
+            DbConnection.Execute(deleteDataSql, accountID);
         }
         public void DeleteTasksForAccount(Guid accountID)
         {
             //remove from index
-            var query1 = @"DELETE FROM CIExpanded_index WHERE CIExpanded_index.CIExpandedId IN (SELECT CIExpandedId FROM CIExpanded_data WHERE CalendarItemId IN (SELECT TaskItemID FROM TaskItem WHERE AccountID = ?))";
+            var deleteIndexSql = @"DELETE FROM CIExpanded_index WHERE CIExpanded_index.CIExpandedId IN (SELECT CIExpandedId FROM CIExpanded_data WHERE CalendarItemId IN (SELECT TaskItemID FROM TaskItem WHERE AccountID = ?))";
 
-            var query2 = @"DELETE FROM CIExpanded_data WHERE CalendarItemId IN (SELECT TaskItemID FROM TaskItem WHERE AccountID = ?)";
+            var deleteDataSql = @"DELETE FROM CIExpanded_data WHERE CalendarItemId IN (SELECT TaskItemID FROM TaskItem WHERE AccountID = ?)";
 
-            DbConnection.Execute(query1, accountID);
-            DbConnection.Execute(query2, accountID);
+            DbConnection.Execute(deleteIndexSql, accountID);
+            DbConnection.Execute(deleteDataSql, accountID);
         }
         public void DeleteForTaskList(Guid taskListID)
         {
             //remove from index
-            var query1 = @"DELETE FROM CIExpanded_index WHERE CIExpanded_index.CIExpandedId IN (SELECT CIExpandedId FROM CIExpanded_data WHERE CalendarItemId IN (SELECT TaskItemID FROM TaskItem WHERE taskListID = ?))";
+            var deleteIndexSql = @"DELETE FROM CIExpanded_index WHERE CIExpanded_index.CIExpandedId IN (SELECT CIExpandedId FROM CIExpanded_data WHERE CalendarItemId IN (SELECT TaskItemID FROM TaskItem WHERE taskListID = ?))";
 
-            var query2 = @"DELETE FROM CIExpanded_data WHERE CalendarItemId IN (SELECT TaskItemID FROM TaskItem WHERE TaskListID = ?)";
+            var deleteDataSql = @"DELETE FROM CIExpanded_data WHERE CalendarItemId IN (SELECT TaskItemID FROM TaskItem WHERE TaskListID = ?)";
 
-            DbConnection.Execute(query1, taskListID);
-            DbConnection.Execute(query2, taskListID);
+            DbConnection.Execute(deleteIndexSql, taskListID);
+            DbConnection.Execute(deleteDataSql, taskListID);
         }
 
 

@@ -59,18 +59,18 @@ namespace PrideTia.Apps.Native.Droid.Util
             // Always inflates a new view, ignoring convertView, so recycling here is never used.
             convertView = context.LayoutInflater.Inflate(Android.Resource.Layout.SimpleListItem2, parent, false);
 
-            string str0 = item.ToString();
+            string itemText = item.ToString();
 
-            var textView0 = convertView.FindViewById<TextView>(Android.Resource.Id.Text1);
+            var titleView = convertView.FindViewById<TextView>(Android.Resource.Id.Text1);
 
-            textView0.Text = title;
-            textView0.SetTextSize(ComplexUnitType.Sp, 16);
+            titleView.Text = title;
+            titleView.SetTextSize(ComplexUnitType.Sp, 16);
 
-            var textView1 = convertView.FindViewById<TextView>(Android.Resource.Id.Text2);
+            var valueView = convertView.FindViewById<TextView>(Android.Resource.Id.Text2);
 
-            textView1.Text = str0;
-            textView1.SetTextAppearanceExt(context, Android.Resource.Attribute.TextAppearanceListItemSecondary);
-            textView1.SetTextColor(ColorHelper.GetTertiaryTextColor());
+            valueView.Text = itemText;
+            valueView.SetTextAppearanceExt(context, Android.Resource.Attribute.TextAppearanceListItemSecondary);
+            valueView.SetTextColor(ColorHelper.GetTertiaryTextColor());
 
             convertView.SetPadding(PixelHelper.DipToPixels(4),  0, PixelHelper.DipToPixels(4), 0);
 

@@ -515,21 +515,21 @@ namespace XCalendarApp.Native.Droid.Views.AppointmentView
         {
             try
             {
-                var unchecked1 = MainActivity.Instance.Resources.GetColorExt(Resource.Color.gray_dark).ToArgb();
-                var unchecked2 = MainActivity.Instance.Resources.GetColorExt(Resource.Color.gray_light).ToArgb();
+                var uncheckedDarkColor = MainActivity.Instance.Resources.GetColorExt(Resource.Color.gray_dark).ToArgb();
+                var uncheckedLightColor = MainActivity.Instance.Resources.GetColorExt(Resource.Color.gray_light).ToArgb();
 
 
                 // Index 0 is the unchecked colour and index 1 the checked colour, matching the
                 // entries of states.
                 int[] colors = new int[]
                 {
-            unchecked1,
+            uncheckedDarkColor,
             appointmentColor
                 };
 
                 int[] tracks = new int[]
                 {
-            unchecked2,
+            uncheckedLightColor,
             appointmentColor
                 };
 
