@@ -27,7 +27,7 @@ namespace XCalendarApp.ProviderBase
     {
         /// <summary>
         /// Filled only by SetRecurrenceEndDate, so it is null until the provider fields have been
-        /// mapped or an occurrence has been updated.
+        /// mapped, the fields have been set by the user or an occurrence has been updated.
         /// </summary>
         protected TZDateTime? recurrenceEndDate;
 
@@ -181,14 +181,16 @@ namespace XCalendarApp.ProviderBase
             }
 
             // This picks up modified occurrences whose original slot lies outside the range but
-            // which were moved into it. The series duration estimates the original slot's end, for
+            // which were moved into it, unless the loop above already put them in place of an
+            // earlier moved version. The series duration estimates the original slot's end, for
             // example a 1-hour series with original start 09:00 gives the slot 09:00 to 10:00.
             foreach (var modifiedOccurence in modifiedOccurrences)
             {
                 // The duration is loop-invariant and is computed from the series master's current
                 // fields.
                 var diff = this.EndDateTime - this.StartDateTime;
-                if (DateTimeRange.IsInRange(modifiedOccurence.OriginalStartDateTime, modifiedOccurence.OriginalStartDateTime.Add(diff), rangeStartDate, rangeEndDate) == false)
+                if (DateTimeRange.IsInRange(modifiedOccurence.OriginalStartDateTime, modifiedOccurence.OriginalStartDateTime.Add(diff), rangeStartDate, rangeEndDate) == false
+                    && !result.Contains(modifiedOccurence))
                 {
                     if (DateTimeRange.IsInRange(modifiedOccurence.StartDateTime, modifiedOccurence.EndDateTime, rangeStartDate, rangeEndDate))
                     {
@@ -382,6 +384,7 @@ namespace XCalendarApp.ProviderBase
             this.SyncOperation = SyncOperation.ToBeAdded;
             this.SyncStatus = AppointmentSyncStatus.None;
             this.SyncStatusMessage = null;
+            SetRecurrenceEndDate();
         }
 
         public void RestoreFromDatabase(AppointmentItemEntity appointmentEntity, T providerItem, CachedAppointmentFields addedOrUpdatedFieldValues,  
@@ -418,6 +421,8 @@ namespace XCalendarApp.ProviderBase
             {
                 this.SyncOperation = SyncOperation.ToBeUpdated;
             }
+            // The new pattern or times give a new series end.
+            SetRecurrenceEndDate();
         }
 
         #endregion

@@ -406,8 +406,8 @@ namespace XCalendarApp.ProviderBase {
         }
 
         public TCachedContact GetContactByProviderID(UnitOfWork unitOfWork, string providerID) {
-            ContactItemEntity entity = unitOfWork.ContactItems.GetByProviderID(providerID);
-            // The lookup is by provider ID only. It is not limited to this account.
+            ContactItemEntity entity = unitOfWork.ContactItems.GetByProviderID(mAccountID, providerID);
+            // The lookup is limited to this account.
             return entity != null ? EntityToCached(entity) : default(TCachedContact);
         }
 

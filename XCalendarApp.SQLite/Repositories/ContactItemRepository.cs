@@ -28,12 +28,13 @@ namespace XCalendarApp.SQLite.Repositories
         }
 
         /// <summary>
-        /// Searches all accounts; two contacts sharing a provider ID make SingleOrDefault throw.
+        /// Searches one account, as the same contact can be synced in several; two of its contacts
+        /// sharing a provider ID make SingleOrDefault throw.
         /// </summary>
-        public ContactItemEntity? GetByProviderID( string providerID)
+        public ContactItemEntity? GetByProviderID(Guid accountID, string providerID)
         {
-            var query = "SELECT * FROM ContactItem WHERE ProviderItemID = ?";
-            var entities = this.DbConnection.Query<ContactItemEntity>(query, providerID);
+            var query = "SELECT * FROM ContactItem WHERE AccountID = ? AND ProviderItemID = ?";
+            var entities = this.DbConnection.Query<ContactItemEntity>(query, accountID, providerID);
             return entities.SingleOrDefault();
         }
 

@@ -138,6 +138,53 @@ public class CalDavTests : IDisposable
     }
 
     [Fact]
+    public async Task CalDavSeries_EditedBeforeTheNextSync_IsExpandedPastItsOldEnd_AndAMovedOccurrenceShowsOnce()
+    {
+        var tomorrow = AppDate.Today.AddDays(1);
+        string Utc(AppDate day, int hour) => $"{day.Year:0000}{day.Month:00}{day.Day:00}T{hour:00}0000Z";
+        Dav(HttpMethod.Put, _calendarUrl + "series.ics", "text/calendar", Ics(
+            "BEGIN:VEVENT", "UID:course@test", "DTSTAMP:20250101T000000Z", "DTSTART:" + Utc(tomorrow, 10), "DTEND:" + Utc(tomorrow, 11),
+            "RRULE:FREQ=DAILY;COUNT=3", "SUMMARY:Course", "END:VEVENT"));
+        // A weekly series with one occurrence, past the expanded range (25 months ahead), moved to the 3rd day.
+        var far = tomorrow.AddDays(7 * 118);
+        Dav(HttpMethod.Put, _calendarUrl + "yoga.ics", "text/calendar", Ics(
+            "BEGIN:VEVENT", "UID:yoga@test", "DTSTAMP:20250101T000000Z", "DTSTART:" + Utc(tomorrow, 7), "DTEND:" + Utc(tomorrow, 8),
+            "RRULE:FREQ=WEEKLY", "SUMMARY:Yoga", "END:VEVENT",
+            "BEGIN:VEVENT", "UID:yoga@test", "DTSTAMP:20250101T000000Z", "RECURRENCE-ID:" + Utc(far, 7),
+            "DTSTART:" + Utc(tomorrow.AddDays(2), 12), "DTEND:" + Utc(tomorrow.AddDays(2), 13), "SUMMARY:Yoga", "END:VEVENT"));
+        var account = await Connect<CalDavAccount>(new CalDavAccountFactory());
+        await Sync(account);
+
+        // The series is made endless in the app. The server still has its 3 days, but when the expanded range
+        // moves on, as XCalendarApp.Model Model does with the clock, it is expanded there too.
+        var course = ItemsOn(tomorrow, tomorrow.AddDays(1)).Single(i => i.Subject == "Course");
+        account.UpdateAppointment(new UniqueModelID { ID = course.UniqueModelID.ID }, new CachedAppointmentFields
+        {
+            Subject = "Course",
+            StartDateTime = new TZDateTime(tomorrow.Year, tomorrow.Month, tomorrow.Day, 10, 0, 0),
+            EndDateTime = new TZDateTime(tomorrow.Year, tomorrow.Month, tomorrow.Day, 11, 0, 0),
+            RecurrenceType = RecurrenceType.Series,
+            RecurrenceInfo = new RecurrenceInfo(new RecurrencePatternDaily(1, null)),
+        });
+        var range = _services.GetRequiredService<IExpandedDataManager>().GetCurrentRange();
+        account.UpdateExpandedData(range.UtcExpandedEndDateTime, range.UtcExpandedEndDateTime.AddMonths(1));
+        var later = AppDate.Today.AddMonths(25).GetFirstDayOfMonth().AddDays(3);
+        Assert.Single(ItemsOn(later, later.AddDays(1)), i => i.Subject == "Course");
+
+        // The occurrence the server moved, changed once more in the app, shows once.
+        var yoga = ItemsOn(tomorrow.AddDays(2), tomorrow.AddDays(3)).Single(i => i.Subject == "Yoga");
+        var third = tomorrow.AddDays(2);
+        account.UpdateAppointment(yoga.UniqueModelID, new CachedAppointmentFields
+        {
+            Subject = "Yoga outside",
+            StartDateTime = new TZDateTime(third.Year, third.Month, third.Day, 14, 0, 0),
+            EndDateTime = new TZDateTime(third.Year, third.Month, third.Day, 15, 0, 0),
+            RecurrenceType = RecurrenceType.Occurence,
+        });
+        Assert.Single(ItemsOn(third, third.AddDays(1)), i => i.Subject == "Yoga outside");
+    }
+
+    [Fact]
     public async Task CalDavInvitation_IsUnanswered_AndTheAcceptanceReachesTheServer()
     {
         var day = AppDate.Today.AddDays(2);
@@ -201,6 +248,10 @@ public class CalDavTests : IDisposable
         var birthday = Assert.Single(ItemsOn(tomorrow, tomorrow.AddDays(1)), i => i.Subject != null && i.Subject.Contains(name));
         Assert.Equal(CalendarItemType.Birthday, birthday.CalendarItemType);
         Assert.True(birthday.IsAllDay);
+
+        // A second account on the same address book keeps a contact of its own.
+        await Sync(await Connect<ContactsCalDavAccount>(new ContactsCalDavAccountFactory()));
+        Assert.Equal(2, ItemsOn(tomorrow, tomorrow.AddDays(1)).Count(i => i.Subject != null && i.Subject.Contains(name)));
     }
 
     [Fact]

@@ -584,8 +584,8 @@ namespace XCalendarApp.ProviderBase;
 
         public TCachedContact? GetContactByProviderID(IUnitOfWork unitOfWork, string providerID)
         {
-            // Unlike the appointment lookup, this one is not narrowed to the current account.
-            var contactEntity = unitOfWork.ToCalendarDbContext().ContactItems.GetByProviderID(providerID);
+            // Like the appointment lookup, this one is narrowed to the current account.
+            var contactEntity = unitOfWork.ToCalendarDbContext().ContactItems.GetByProviderID(mAccountID, providerID);
             if (contactEntity != null)
             {
                 return EntityToCached(contactEntity);
