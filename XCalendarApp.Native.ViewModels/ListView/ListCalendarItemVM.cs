@@ -13,8 +13,7 @@ namespace XCalendarApp.Native.ViewModels.ListView
         public string TimeAndLocation { get; set; }
 
         /// <summary>
-        /// Value comparison used to decide whether a rebuilt list differs; RsvpStatus is not
-        /// compared.
+        /// Value comparison used to decide whether a rebuilt list differs.
         /// </summary>
         public bool Equals(ListCalendarItemVM y)
         {
@@ -37,6 +36,10 @@ namespace XCalendarApp.Native.ViewModels.ListView
                 return false;
             }
             if (x.TimeAndLocation != y.TimeAndLocation)
+            {
+                return false;
+            }
+            if (x.RsvpStatus != y.RsvpStatus)
             {
                 return false;
             }

@@ -53,8 +53,8 @@ namespace XCalendarApp.Native.ViewModels.MenuBar
             Title = date.ToString("dddd d MMMM");
 
             mModel = CalendarApplication.Instance.GetModel();
-            // Handlers are attached here and nowhere in this class are they removed, so model and
-            // category events keep this view model reachable while the model lives.
+            // Handlers are attached here and removed in Dispose; until then model and category
+            // events keep this view model reachable.
             mModel.ModelUpdated += mModel_ModelUpdated;
 
             mModel.ViewSettings.ExcludedCategories.CollectionChanged += ViewedCalendarTypes_CollectionChanged;
@@ -168,6 +168,16 @@ namespace XCalendarApp.Native.ViewModels.MenuBar
             return calendarItemsVM;
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                mModel.ModelUpdated -= mModel_ModelUpdated;
+                mModel.ViewSettings.ExcludedCategories.CollectionChanged -= ViewedCalendarTypes_CollectionChanged;
+                Category.BirthdayColorChanged -= Category_CategoryColorChanged;
+            }
+            base.Dispose(disposing);
+        }
 
     }
 }

@@ -53,6 +53,7 @@ using XCalendarApp.ViewModels.Views.AppointmentView;
 using XCalendarApp.ViewModels.Views.DayView;
 using XCalendarApp.ViewModels.Views.ListView;
 using XCalendarApp.ViewModels.Views.MonthView;
+using XCalendarApp.ViewModels.Views.MonthView.MonthDayPopup;
 using XCalendarApp.ViewModels.Views.SearchView;
 using XCalendarApp.ViewModels.Views.YearView;
 using Xunit;
@@ -168,6 +169,32 @@ public class ViewModelTests : IDisposable
         Assert.Equal(new[] { "Team lunch", "Dentist" },
             Get<ScheduleManager>().GetNotificationReminderAppointments(UtcDateTime.Now).Select(i => i.Subject));
         Assert.Equal(0, ((TestBadgeManager)Get<IXBadgeManager>()).Count);
+    }
+
+    [Fact]
+    public void ListView_TellsApartDaysThatDifferOnlyInTheAnswerToAnInvite()
+    {
+        var id = new UniqueModelID();
+        // As ListVM builds them, and as its Days setter compares the old days with the new.
+        ListDayVMList Days(RsvpType answer) => new()
+        {
+            new ListDayVM { Date = AppDate.Today, CalendarItems = new() { new ListCalendarItemVM { UniqueModelID = id, Day = AppDate.Today, Text = "Review", RsvpStatus = answer } } },
+        };
+
+        Assert.False(Days(RsvpType.NotReplied).Equals(Days(RsvpType.Accept)));
+    }
+
+    [Fact]
+    public void DayPopup_StopsFollowingTheModel_OnceClosed()
+    {
+        var popup = new MonthDayPopupVM(AppDate.Today);
+        var items = popup.CalendarItems;
+
+        // As MonthDayPopupDialogFragment does when its view is destroyed, then a filter change.
+        popup.Dispose();
+        Get<IModel>().ViewSettings.ExcludedCategories.Add(1);
+
+        Assert.Same(items, popup.CalendarItems);
     }
 
     /// <summary>

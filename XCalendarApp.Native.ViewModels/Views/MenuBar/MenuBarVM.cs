@@ -65,7 +65,9 @@ namespace XCalendarApp.Native.ViewModels.Views.MenuBar
         {
             Months.SetSelectedDate(newDate);
             // A new list instance is assigned instead of updating the old one, so SetProperty
-            // raises a change notification and bindings pick up the new date.
+            // raises a change notification and bindings pick up the new date; the old one lets go
+            // of the model.
+            List.Dispose();
             List = new MenuBarListVM(newDate);
         }
 

@@ -26,6 +26,7 @@ namespace XCalendarApp.ViewModels.Views.ListView
             if (x.Color != y.Color) return false;
             if (x.Text != y.Text) return false;
             if (x.TimeAndLocation != y.TimeAndLocation) return false;
+            if (x.RsvpStatus != y.RsvpStatus) return false;
             return true;
         }
     }

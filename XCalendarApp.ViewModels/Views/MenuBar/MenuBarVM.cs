@@ -50,7 +50,9 @@ public class MenuBarVM : VMBase
     public void NavigateInListToNewDate(AppDate newDate)
     {
         this.Months.SetSelectedDate(newDate);
-        // The list is rebuilt for the new date and not moved, and raises a property change.
+        // The list is rebuilt for the new date and not moved, and raises a property change; the
+        // old one lets go of the model.
+        this.List.Dispose();
         this.List = new MenuBarListVM(newDate);
     }
 

@@ -39,8 +39,8 @@ namespace XCalendarApp.Native.ViewModels.Views.MonthView.MonthDayPopup
             Title = date.ToString("dddd d").ToUpper();
 
             mModel = CalendarApplication.Instance.GetModel();
-            // These handlers are added here and never removed in this class, so the model keeps
-            // the popup alive after it closes.
+            // These handlers are added here and removed in Dispose, so the model lets go of the
+            // popup once it closes.
             mModel.ModelUpdated += mModel_ModelUpdated;
             mModel.ViewSettings.ExcludedCategories.CollectionChanged += ViewedCalendarTypes_CollectionChanged;
             Category.BirthdayColorChanged += Category_CategoryColorChanged;
@@ -173,6 +173,17 @@ namespace XCalendarApp.Native.ViewModels.Views.MonthView.MonthDayPopup
             }
 
             return calendarItems;
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                mModel.ModelUpdated -= mModel_ModelUpdated;
+                mModel.ViewSettings.ExcludedCategories.CollectionChanged -= ViewedCalendarTypes_CollectionChanged;
+                Category.BirthdayColorChanged -= Category_CategoryColorChanged;
+            }
+            base.Dispose(disposing);
         }
     }
 }

@@ -55,8 +55,8 @@ namespace XCalendarApp.ViewModels.Views.MenuBar.List
             Title = date.ToString("dddd d MMMM");
 
             mModel = XDependencyService.Get<XCalendarApp.Model.IModel>();
-            // Both subscriptions keep this dialog reachable from the model for as long as they
-            // stay attached.
+            // Both subscriptions keep this dialog reachable from the model until Dispose removes
+            // them.
             mModel.ModelUpdated += mModel_ModelUpdated;
             mModel.ViewSettings.ExcludedCategories.CollectionChanged += ViewedCalendarTypes_CollectionChanged;
 
@@ -161,6 +161,16 @@ namespace XCalendarApp.ViewModels.Views.MenuBar.List
             }
                
             return calendarItems;
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                mModel.ModelUpdated -= mModel_ModelUpdated;
+                mModel.ViewSettings.ExcludedCategories.CollectionChanged -= ViewedCalendarTypes_CollectionChanged;
+            }
+            base.Dispose(disposing);
         }
     }
 }

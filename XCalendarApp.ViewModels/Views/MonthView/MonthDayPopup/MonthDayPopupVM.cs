@@ -46,7 +46,7 @@ public class MonthDayPopupVM : DialogVMBase
         Date = date;
         Title = date.ToString("dddd d").ToUpper();
         mModel = XDependencyService.Get<IModel>();
-        // Both subscriptions belong to the shared model and are never removed here.
+        // Both subscriptions belong to the shared model; Dispose removes them when the popup closes.
         mModel.ModelUpdated += new EventHandler<ModelUpdateEventArgs>(mModel_ModelUpdated);
         mModel.ViewSettings.ExcludedCategories.CollectionChanged += ViewedCalendarTypes_CollectionChanged;
         UpdateCalendarItems();
@@ -166,5 +166,15 @@ public class MonthDayPopupVM : DialogVMBase
         }
 
         return calendarItems;
+    }
+
+    protected override void Dispose(bool disposing)
+    {
+        if (disposing)
+        {
+            mModel.ModelUpdated -= mModel_ModelUpdated;
+            mModel.ViewSettings.ExcludedCategories.CollectionChanged -= ViewedCalendarTypes_CollectionChanged;
+        }
+        base.Dispose(disposing);
     }
 }
