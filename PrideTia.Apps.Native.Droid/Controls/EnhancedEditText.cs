@@ -111,6 +111,10 @@ namespace Controls
                 // Stored first because SetPadding reads ReadOnly.
                 readOnly = value;
 
+                // Allow copy/paste of text. Turning it off also turns off clicks and touch focus,
+                // so it comes before the key listener is put back.
+                SetTextIsSelectable(value);
+
                 if (value is true)
                 {
                     // Only a present listener is saved, so setting ReadOnly to true twice does not
@@ -129,11 +133,9 @@ namespace Controls
                     {
                         // Enable editing
                         KeyListener = originalKeyListener;
+                        FocusableInTouchMode = true;
                     }
                 }
-
-                // Allow copy/paste of text
-                SetTextIsSelectable(value);
 
                 Background = readOnly is false ? selectorDrawable : null;
                 SetPadding();

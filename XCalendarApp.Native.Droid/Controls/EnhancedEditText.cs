@@ -94,6 +94,10 @@ namespace Controls
             set
             {
                 readOnly = value;
+                // Without a key listener the text cannot be edited; making it selectable keeps
+                // copying possible in read-only mode. Turning it off also turns off clicks and
+                // touch focus, so it comes before the key listener is put back.
+                SetTextIsSelectable(value);
                 if (value)
                 {
                     // Saved only when present, so setting ReadOnly to true twice does not
@@ -109,12 +113,10 @@ namespace Controls
                     if (KeyListener == null)
                     {
                         KeyListener = originalKeyListener;
+                        FocusableInTouchMode = true;
                     }
                 }
 
-                // Without a key listener the text cannot be edited; making it selectable keeps
-                // copying possible in read-only mode.
-                SetTextIsSelectable(value);
                 Background = !value ? selectorDrawable : null;
                 SetPadding();
             }

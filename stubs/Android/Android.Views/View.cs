@@ -136,6 +136,7 @@ namespace Android.Views
 
         public bool Clickable { get; set; }
         public bool Focusable { get; set; }
+        public bool FocusableInTouchMode { get; set; }
 
         public virtual Drawable Background { get; set; }
 
