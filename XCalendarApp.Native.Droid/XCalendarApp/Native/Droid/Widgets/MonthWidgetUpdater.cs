@@ -165,9 +165,8 @@ namespace XCalendarApp.Native.Droid.Widgets
             int widgetHeight = currentOrientation == Android.Content.Res.Orientation.Landscape ?
                 heightMin :
                 heightMax;
-            // The header height is subtracted and the sub-header height added back, exactly as
-            // written.
-            int widgetHeightMinusHeader = widgetHeight - LayoutManager.WidgetMonthHeaderHeight + LayoutManager.WidgetMonthSubHeaderHeight;
+            // The header and the sub-header (day names) above the weeks take their heights off.
+            int widgetHeightMinusHeader = widgetHeight - LayoutManager.WidgetMonthHeaderHeight - LayoutManager.WidgetMonthSubHeaderHeight;
 
             // With no non-null weeks the division below would throw DivideByZeroException.
             int weeks = monthVM.Weeks.Count(w => w != null);
