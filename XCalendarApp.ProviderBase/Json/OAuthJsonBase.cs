@@ -48,7 +48,7 @@ namespace XCalendarApp.ProviderBase.Json
             where TRequest : new()
         {
             var requestDataString = await JsonUtility.EncodeJsonASync(requestData);
-            return await ExecuteRequest<TResult>(BaseApiUrl, param, HttpMethod.Post, requestDataString, refreshAllowed, requestHeaders);
+            return await ExecuteRequest<TResult>(baseApiUrl, param, HttpMethod.Post, requestDataString, refreshAllowed, requestHeaders);
         }
 
         protected async Task<TResult> PutData<TResult, TRequest>(string baseApiUrl, string param, TRequest requestData, bool refreshAllowed = true, Dictionary<string, string> requestHeaders = null)
@@ -56,7 +56,7 @@ namespace XCalendarApp.ProviderBase.Json
             where TRequest : new()
         {
             var requestDataString = await JsonUtility.EncodeJsonASync(requestData);
-            return await ExecuteRequest<TResult>(BaseApiUrl, param, HttpMethod.Put, requestDataString, refreshAllowed, requestHeaders);
+            return await ExecuteRequest<TResult>(baseApiUrl, param, HttpMethod.Put, requestDataString, refreshAllowed, requestHeaders);
         }
 
         protected async Task<TResult> PatchData<TResult, TRequest>(string baseApiUrl, string param, TRequest requestData, bool refreshAllowed = true, Dictionary<string, string> requestHeaders = null)
@@ -64,12 +64,12 @@ namespace XCalendarApp.ProviderBase.Json
             where TRequest : new()
         {
             var requestDataString = await JsonUtility.EncodeJsonASync(requestData);
-            return await ExecuteRequest<TResult>(BaseApiUrl, param, HttpMethod.Patch, requestDataString, refreshAllowed, requestHeaders);
+            return await ExecuteRequest<TResult>(baseApiUrl, param, HttpMethod.Patch, requestDataString, refreshAllowed, requestHeaders);
         }
 
         protected Task<object> DeleteData(string baseApiUrl, string param, bool refreshAllowed = true)
         {
-            return ExecuteRequest<object>(BaseApiUrl, param, HttpMethod.Delete, null, refreshAllowed, null);
+            return ExecuteRequest<object>(baseApiUrl, param, HttpMethod.Delete, null, refreshAllowed, null);
         }
 
         protected virtual async Task<T> ExecuteRequest<T>(string baseApiUrl, string param,
