@@ -121,9 +121,9 @@ namespace XCalendarApp.Model.Updates
 
         public bool IsNone()
         {
-            // Only the untouched initial bounds count as empty; merging None into a range keeps it
-            // unchanged.
-            return MinUpdateDateTime == AppDateTime.MaxValue && MaxUpdateDateTime == AppDateTime.MinValue;
+            // Only the untouched initial bounds with no birthday month count as empty; merging None
+            // into a range keeps it unchanged.
+            return MinUpdateDateTime == AppDateTime.MaxValue && MaxUpdateDateTime == AppDateTime.MinValue && !UpdatedMonths.Contains(true);
         }
 
         public override string ToString()
