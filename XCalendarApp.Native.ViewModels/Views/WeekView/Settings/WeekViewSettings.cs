@@ -40,7 +40,7 @@ namespace XCalendarApp.Native.ViewModels.Views.WeekView.Settings
                 // columns with sub-rows.
                 return _applicationSettings.GetSetting("DefaultWeekViewType",
                         DeviceInfo.GetOSType() == OSType.Windows
-                            ? WeekViewType.Columns
+                            ? WeekViewType.Columns8
                             : WeekViewType.ColumnsWithSubRows);
             }
             set
